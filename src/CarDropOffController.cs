@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CarDropOffController : TransitStructureController
+{
+    public override int MaxObjectsToLoad => 15;
+}

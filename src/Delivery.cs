@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Serializable model with no fields yet.
+/// </summary>
+[Serializable]
+public class Delivery
+{
+}

@@ -1,0 +1,7 @@
+public interface IFloorTransition
+{
+    /// <summary>
+    /// Settable transition data for objects that link floors.
+    /// </summary>
+    FloorTransitionData TransitionData { get; set; }
+}

@@ -1,0 +1,7 @@
+public interface INodeInteractable
+{
+    /// <summary>
+    /// Runs when an agent reaches or uses the node.
+    /// </summary>
+    void Interact();
+}

@@ -1,0 +1,7 @@
+public interface IObserverDaysTime
+{
+    /// <summary>
+    /// Called once per in-game day.
+    /// </summary>
+    void NotifyDayHasPassed();
+}

@@ -1,0 +1,7 @@
+public interface IObserverHalfHourTime
+{
+    /// <summary>
+    /// Called once per in-game half hour.
+    /// </summary>
+    void NotifyHalfHourHasPassed();
+}

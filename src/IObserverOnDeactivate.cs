@@ -1,0 +1,7 @@
+public interface IObserverOnDeactivate
+{
+    /// <summary>
+    /// Called when the observed subject deactivates.
+    /// </summary>
+    void NotifyOnDeactivate();
+}

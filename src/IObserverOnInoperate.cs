@@ -1,0 +1,7 @@
+public interface IObserverOnInoperate
+{
+    /// <summary>
+    /// Called when the subject stops operating.
+    /// </summary>
+    void NotifyOnInoperate();
+}

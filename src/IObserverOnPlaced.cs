@@ -1,0 +1,7 @@
+public interface IObserverOnPlaced
+{
+    /// <summary>
+    /// Called when the subject is placed.
+    /// </summary>
+    void NotifyOnPlaced();
+}

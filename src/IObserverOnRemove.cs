@@ -1,0 +1,7 @@
+public interface IObserverOnRemove
+{
+    /// <summary>
+    /// Called when the subject is removed.
+    /// </summary>
+    void NotifyOnRemove();
+}

@@ -1,0 +1,7 @@
+public interface IObserverQuartersTime
+{
+    /// <summary>
+    /// Called once per in-game quarter hour.
+    /// </summary>
+    void NotifyQuarterHasPassed();
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Enums;
+
+public interface IObserverTutorial
+{
+    void NotifyTutorialCompleted();
+
+    /// <summary>
+    /// Gets the next branch so observers know where the tutorial goes after this one.
+    /// </summary>
+    void NotifyBranchCompleted(TutorialController.TutorialBranch nextBranch);
+}

@@ -1,0 +1,8 @@
+public interface IQueueableObject
+{
+    /// <summary>
+    /// Returns the queue attached to this object.
+    /// </summary>
+    QueueController GetAttachedQueue();
+    string GetReferenceID();
+}

@@ -1,0 +1,8 @@
+public interface IRemovableObject
+{
+    /// <summary>
+    /// Callers check CanDemolish before calling Remove.
+    /// </summary>
+    void Remove();
+    bool CanDemolish();
+}

@@ -1,0 +1,7 @@
+public interface ISecureAreaNumber
+{
+    /// <summary>
+    /// Read-only zone area number.
+    /// </summary>
+    int ZoneAreaNumber { get; }
+}

@@ -1,0 +1,7 @@
+public interface IShipmentObject
+{
+    /// <summary>
+    /// Asked so an unwanted incoming shipment can be dropped.
+    /// </summary>
+    bool IsIncomingShipmentStillDesired();
+}

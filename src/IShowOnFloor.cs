@@ -1,0 +1,7 @@
+public interface IShowOnFloor
+{
+    /// <summary>
+    /// Answers per floor index whether the object should be drawn.
+    /// </summary>
+    bool ShouldShowOnFloor(int floor);
+}

@@ -1,0 +1,9 @@
+public interface ISubjectOnActivate
+{
+    /// <summary>
+    /// Notifies all subscribed activate observers.
+    /// </summary>
+    void NotifyObserversOnActivate();
+    void SubscribeToActivate(IObserverOnActivate observer);
+    void UnsubscribeFromActivate(IObserverOnActivate observer);
+}

@@ -1,0 +1,11 @@
+using Enums;
+
+public interface ISubjectOnFoundationChange
+{
+    /// <summary>
+    /// Passes the new foundation to every subscribed observer.
+    /// </summary>
+    void NotifyObserversOnFoundationChange(FoundationType newFoundation);
+    void SubscribeToFoundationChange(IObserverOnFoundationChange observer);
+    void UnsubscribeFromFoundationChange(IObserverOnFoundationChange observer);
+}

@@ -1,0 +1,7 @@
+public interface ITerminalAreaNumber
+{
+    /// <summary>
+    /// Read-only terminal number.
+    /// </summary>
+    int TerminalNumber { get; }
+}

@@ -1,0 +1,7 @@
+public interface ITestButton
+{
+    /// <summary>
+    /// Hook for a test button.
+    /// </summary>
+    void TestScript();
+}

@@ -1,0 +1,9 @@
+using Enums;
+
+public interface ITileType
+{
+    /// <summary>
+    /// Read-only tile type.
+    /// </summary>
+    TileType TileType { get; }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+/// <summary>
+/// An empty type.
+/// </summary>
+public class MeshBuilder { }

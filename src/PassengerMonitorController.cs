@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Singleton with no members of its own.
+/// </summary>
+public class PassengerMonitorController : Singleton<PassengerMonitorController>
+{
+
+}

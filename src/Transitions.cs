@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using Nodes;
+
+public struct Transitions : IEquatable<Transitions>
+{
+    public byte[] transitionItemA, transitionItemB;
+
+    /// <summary>
+    /// Unordered pair, so (A,B) equals (B,A); the arrays are compared by reference, not by content.
+    /// </summary>
+    public bool Equals(Transitions other)
+    {
+        if ((transitionItemA == other.transitionItemA && transitionItemB == other.transitionItemB) || (transitionItemA == other.transitionItemB && transitionItemB == other.transitionItemA))
+        {
+            return true;
+        }
+        return false;
+    }
+}

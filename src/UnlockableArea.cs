@@ -1,0 +1,9 @@
+using Types;
+using Unlockable = Enums.Unlockable;
+
+/// <summary>
+/// Declares no fields or methods, so instances carry no state.
+/// </summary>
+public class UnlockableArea
+{
+}
