@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Security.Cryptography;
 using System;
-using Newtonsoft.Json;
 using UnityEngine.Rendering;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Epic.OnlineServices;
 using Galaxy.Api;
 using Steamworks;
 using UnityEngine;

@@ -1,7 +1,5 @@
-using Enums = GameEnums;
 using UnityEngine;
 using System.Collections;
-using SimulationCore.Singletons;
 
 public class AircraftAudioManager : MonoBehaviour
 {
@@ -171,7 +169,7 @@ public class AircraftAudioManager : MonoBehaviour
 
         if (status)
         {
-            ambiance.clip = SingletonNonDestroy<DataPlaceholderAudio>.Instance.GetAudioClip(engineType == Enums.AircraftEngineType.Prop ? GameEnums.AudioClip.EnginePropBroken : GameEnums.AudioClip.EngineJetBroken);
+            ambiance.clip = SingletonNonDestroy<DataPlaceholderAudio>.Instance.GetAudioClip(engineType == Enums.AircraftEngineType.Prop ? Enums.AudioClip.BrokenPropEngine : Enums.AudioClip.BrokenJetEngine);
             ambiance.Play();
         }
         else

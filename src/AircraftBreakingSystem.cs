@@ -1,4 +1,3 @@
-using Enums = GameEnums;
 using System;
 using UnityEngine;
 

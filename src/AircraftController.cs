@@ -958,7 +958,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
     {
         // Small stands are skipped. Others snap the heading to the stand rotation minus 90 degrees
         // when it is more than 5 degrees off.
-        if (StandIsAssigned && Stand.objectSize != Enums.MediumScaleThreeSizes.Small)
+        if (StandIsAssigned && Stand.objectSize != Enums.ThreeStepScale.Small)
         {
             int taxiwayDirection = Utils.CorrectNegativeAngleValue((int)(Stand.Rotation.eulerAngles.z - 90));
 
@@ -1883,7 +1883,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
         am.hasBeenDeiced = true;
 
         //add rating for using deicing fluid only once its finished
-        Singleton<AirportRatingManager>.Instance.ReportCostRating(FlightModel.flightType == Enums.FlightType.GeneralAviation ? Enums.RatingType.AverageCostGeneralAviation : Enums.RatingType.AverageCostCommercialAircraft, Enums.RatingEvaluationType.DeicingFluid, Enums.ThreeStepScale.Small);
+        Singleton<AirportRatingManager>.Instance.ReportCostRating(FlightModel.flightType == Enums.FlightType.GeneralAviation ? Enums.RatingType.GAGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, Enums.RatingEvaluationType.DeicingFluid, Enums.ThreeStepScale.Small);
 
         yield return new WaitForSeconds(10f); //quick rest for animation to complete
 
@@ -2127,9 +2127,9 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
 
         var isGa = FlightModel.flightType == Enums.FlightType.GeneralAviation;
 
-        Singleton<AirportRatingManager>.Instance.ReportTimeRating(isGa ? Enums.RatingType.AverageWaitTimeGeneralAviation : Enums.RatingType.AverageWaitTimeCommercialAviation, isGa ? Enums.RatingEvaluationType.GALandingTime : Enums.RatingEvaluationType.CommLandingTime, FlightModel.departureTimeDT);
-        Singleton<StatisticsRepository>.Instance.ReportStatistic(isGa ? Enums.StatisticType.GAExitSystem : Enums.StatisticType.CommExitSystem);
-        Singleton<StatisticsRepository>.Instance.ReportStatistic(am.weightClass == Enums.ThreeStepScale.Small ? Enums.StatisticType.DepartureAircraftType1 : am.weightClass == Enums.ThreeStepScale.Medium ? Enums.StatisticType.DepartureAircraftType2 : Enums.StatisticType.DepartureAircraftType3);
+        Singleton<AirportRatingManager>.Instance.ReportTimeRating(isGa ? Enums.RatingType.GADepartureTimeRating : Enums.RatingType.AirlineDepartureTimeRating, isGa ? Enums.RatingEvaluationType.GATimeDelayed : Enums.RatingEvaluationType.AirlineTimeDelayed, FlightModel.departureTimeDT);
+        Singleton<StatisticsRepository>.Instance.ReportStatistic(isGa ? Enums.StatisticType.GAFlightsHandled : Enums.StatisticType.CommercialFlightsHandled);
+        Singleton<StatisticsRepository>.Instance.ReportStatistic(am.weightClass == Enums.ThreeStepScale.Small ? Enums.StatisticType.SmallAircraftHandled : am.weightClass == Enums.ThreeStepScale.Medium ? Enums.StatisticType.MediumAircrafHandled : Enums.StatisticType.LargeAircraftHandled);
     }
     protected virtual void LiftOff()
     {
@@ -2325,7 +2325,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
                         var lookAheadNode2 = path.nodes[TargetIndex + nextLookAheadIndex2 - 1];
                         currentNode = path.nodes[TargetIndex];
                         if (Utils.ChanceOccured(0.1f) && currentNode != null)
-                            Singleton<AirportRatingManager>.Instance.ReportQualityRating(flightType == Enums.FlightType.GeneralAviation  ? Enums.RatingType.QualityGeneralAviation : Enums.RatingType.QualityCommercialAviation, currentNode.GetQuality(), false);
+                            Singleton<AirportRatingManager>.Instance.ReportQualityRating(flightType == Enums.FlightType.GeneralAviation  ? Enums.RatingType.GAInfraQualityRating : Enums.RatingType.AirlineInfraQualityRating, currentNode.GetQuality(), false);
 
                         shouldBreakForAnimal = Singleton<EnvironmentController>.Instance.IsAnimalDisruptingPath(Position, false, TAXI_SAFETY_DISTANCE, out shouldBreakForAnimal, out var animalStruck);
                         if (shouldBreakForAnimal)
@@ -2938,7 +2938,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
 
         if (ShouldShowOnFloor(FloorManager.currentFloor))
         {
-            audioManager.TouchDown(am.weightClass, Runway != null ? Runway.Foundation : Enums.FoundationType.Brick);
+            audioManager.TouchDown(am.weightClass, Runway != null ? Runway.Foundation : Enums.FoundationType.Unspecified);
             effectsManager.PlayTouchDownFX(am.flyingSpeed);
         }
         Position = Utils.SetZ(Position, 0f);
@@ -2963,7 +2963,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
         if (IsOnFire) //engine fire on landing
             effectsManager.ConvertAircraftEngineEffect(Enums.EngineState.OnFire, false);
 
-        Singleton<AirportRatingManager>.Instance.ReportTimeRating(isGa ? Enums.RatingType.AverageWaitTimeGeneralAviation : Enums.RatingType.AverageWaitTimeCommercialAviation, isGa ? Enums.RatingEvaluationType.GALandingTime : Enums.RatingEvaluationType.CommLandingTime, FlightModel.arrivalTimeDT);
+        Singleton<AirportRatingManager>.Instance.ReportTimeRating(isGa ? Enums.RatingType.GAArrivalTimeRating : Enums.RatingType.AirlineArrivalTimeRating, isGa ? Enums.RatingEvaluationType.GATimeDelayed : Enums.RatingEvaluationType.AirlineTimeDelayed, FlightModel.arrivalTimeDT);
     }
 
     void OnGoAround()
@@ -3041,7 +3041,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
 
             // The flight completes normally unless it was reset by an emergency that is now set up
             // as a departure emergency.
-            if (!FlightModel.resetByEmergency || !FlightModel.TrySetDepartureEmergency(IsOnFire ? Enums.IncidentType.AircraftEngineFireUponTakeoffResolved : Enums.IncidentType.AircraftCollisionResolved))
+            if (!FlightModel.resetByEmergency || !FlightModel.TrySetDepartureEmergency(IsOnFire ? Enums.IncidentType.BirdStrike : Enums.IncidentType.WheelPuncture))
                 FlightModel.CompleteFlight();
 
             var commercialFlight = FlightModel as CommercialFlightModel;

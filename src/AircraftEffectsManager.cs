@@ -52,9 +52,9 @@ public class AircraftEffectsManager : MonoBehaviour
                 wheelCount++;
             }
 
-        // Heat haze is created only on iOS and only when enabled, one per engine, placed on its
+        // Heat haze is created only on macOS and only when enabled, one per engine, placed on its
         // exhaust.
-        if (spawnHeatHaze && Utils.GetOperatingSystem() == Enums.OperatingSystem.iOS)
+        if (spawnHeatHaze && Utils.GetOperatingSystem() == Enums.OperatingSystem.MacOS)
         {
             engineHeatHazeEffects = new CustomParticleEffect[engineCount];
             for (var i = 0; i < engineCount; i++)

@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Serializable so Unity and its serializers can store and load airport records as plain fields.

@@ -84,13 +84,13 @@ public class AirportDeliveryController : Singleton<AirportDeliveryController>
                     {
                         case Enums.DeliveryContainerType.LiquidStorageTank:
                             deliveryVehicleType = Enums.VehicleType.FluidSupplyTruck;
-                            deliveryVehicleSubType = shipment.contentType == Enums.DeliveryContentType.DeicingFluid ? Enums.VehicleSubType.DeicingFluidSupplyTruck : Enums.VehicleSubType.FuelSupplyTruck;
+                            deliveryVehicleSubType = Enums.VehicleSubType.Trailer;
                             break;
                         case Enums.DeliveryContainerType.DeliveryBox:
                         case Enums.DeliveryContainerType.RollContainer:
                         case Enums.DeliveryContainerType.TrashBag:
                             deliveryVehicleType = Enums.VehicleType.DeliveryTruck;
-                            deliveryVehicleSubType =  shipment.contentType == Enums.DeliveryContentType.Waste ? Enums.VehicleSubType.WasteLogisticsTruck : Enums.VehicleSubType.RemoteShippingTruck;
+                            deliveryVehicleSubType =  shipment.contentType == Enums.DeliveryContentType.Waste ? Enums.VehicleSubType.HazardousHauler : Enums.VehicleSubType.Unspecified;
                             break;
                     }
 

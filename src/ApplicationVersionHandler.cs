@@ -3,9 +3,7 @@ using System.Linq;
 
 using UnityEngine;
 
-using Ionic.Zip;
 
-using Newtonsoft.Json;
 
 public class ApplicationVersionHandler : Singleton<ApplicationVersionHandler>
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using DevelopmentConsole;
-using Dorsalio;
 using UnityEngine;
 using UnityEngine.Rendering;
 

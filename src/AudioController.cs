@@ -604,7 +604,7 @@ public class AudioController : Singleton<AudioController>, IObserverMinutesTime,
 
             for (int i = 0; i < unplayedSoundtrackSongIndexes.Count; i += 1)
             {
-                if (soundtrackSongs[unplayedSoundtrackSongIndexes[i]].modus == Enums.Modus.Indifferent && soundtrackSongs[unplayedSoundtrackSongIndexes[i]].tempo == Enums.Tempo.Medium) 
+                if (soundtrackSongs[unplayedSoundtrackSongIndexes[i]].modus == Enums.Modus.Indifferent && soundtrackSongs[unplayedSoundtrackSongIndexes[i]].tempo == Enums.Tempo.Normal) 
                 {
                     selectedSongIndex = unplayedSoundtrackSongIndexes[i];
                     break;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +5,6 @@ using UnityEngine.UI;
 using System.Linq;
 using TMPro;
 using UnityEngine.Video;
-using Newtonsoft.Json;
 using Nodes;
 
 /// <summary>

@@ -397,10 +397,10 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                         {
                             distance = Utils.GetDistance2D(tempULD.transform.position, ULDTargetPosition);
 
-                            this.MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
+                            MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
                             if (finalPositionIsPreLoading && distance < 0.5f)
                             {
-                                this.MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 3f);
+                                MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 3f);
                             }
 
                             yield return null;
@@ -443,21 +443,21 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                         {
                             distance = Utils.GetDistance2D(tempULD.transform.position, ULDTargetPosition);
 
-                            this.MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
+                            MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
                             if (distance < 3f)
                             {
-                                this.MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 1f);
+                                MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 1f);
                             }
 
                             // While the first ULD drives to its trailer, the second moves up from
                             // point B to point A behind it.
                             if (simulateMultipleULDs && k == 0)
                             {
-                                this.MovementManager.Move(this.ULDB.transform,
+                                MovementManager.Move(this.ULDB.transform,
                                     this.cargoTransferPointA.transform.position, 1f);
                                 if (Utils.GetDistance2D(this.ULDB.transform.position, this.cargoTransferPointA.position) < 0.5f)
                                 {
-                                    this.MovementManager.RotateTowards(this.ULDB.transform,
+                                    MovementManager.RotateTowards(this.ULDB.transform,
                                         this.cargoTransferDirectionPointA.position, 4f);
                                 }
                             }
@@ -557,10 +557,10 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                         {
                             distance = Utils.GetDistance2D(tempULD.transform.position, ULDTargetPosition);
 
-                            this.MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
+                            MovementManager.Move(tempULD.transform, ULDTargetPosition, 1f);
                             if (distance < 2.5f)
                             {
-                                this.MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 2.5f);
+                                MovementManager.RotateTowards(tempULD.transform, ULDTargetRotationPosition, 2.5f);
                             }
 
                             yield return null;
@@ -589,8 +589,8 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                         {
                             if (this.ULDA != null)
                             {
-                                this.MovementManager.Move(this.ULDA.transform, ULDTargetRotationPosition, 1f);
-                                this.MovementManager.RotateTowards(this.ULDA.transform, ULDTargetRotationPosition, 1f);
+                                MovementManager.Move(this.ULDA.transform, ULDTargetRotationPosition, 1f);
+                                MovementManager.RotateTowards(this.ULDA.transform, ULDTargetRotationPosition, 1f);
 
                                 ULDADistance = Utils.GetDistance2D(this.ULDA.transform.position,
                                     this.cargoAircraftPoint.position);
@@ -598,8 +598,8 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
 
                             if (this.ULDB != null)
                             {
-                                this.MovementManager.Move(this.ULDB.transform, ULDTargetRotationPosition, 1f);
-                                this.MovementManager.RotateTowards(this.ULDB.transform, ULDTargetRotationPosition, 2.5f);
+                                MovementManager.Move(this.ULDB.transform, ULDTargetRotationPosition, 1f);
+                                MovementManager.RotateTowards(this.ULDB.transform, ULDTargetRotationPosition, 2.5f);
 
                                 ULDBDistance = Utils.GetDistance2D(this.ULDB.transform.position,
                                     this.cargoAircraftPoint.position);
@@ -750,15 +750,15 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
 
         while (!Mathf.Approximately(this.levelLoaderTransform.transform.position.z, levelLoaderTargetVector.z))
         {
-            this.MovementManager.Move(this.levelLoaderTransform, levelLoaderTargetVector, 1f);
+            MovementManager.Move(this.levelLoaderTransform, levelLoaderTargetVector, 1f);
 
             if (ULDA != null)
             {
-                this.MovementManager.Move(ULDA, ULDAtargetVector, 1f);
+                MovementManager.Move(ULDA, ULDAtargetVector, 1f);
             }
             if (ULDB != null)
             {
-                this.MovementManager.Move(ULDB, ULDBtargetVector, 1f);
+                MovementManager.Move(ULDB, ULDBtargetVector, 1f);
             }
 
             yield return null;

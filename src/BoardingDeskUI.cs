@@ -78,7 +78,7 @@ public class BoardingDeskUI : DeskUI, IObjectPanel<BoardingDeskController>
         ObjectPanelUI.Instance.defaultButtonsPanel.Reset();
 
         //Spawn employee selector (not for mini desks)
-        if (boardingDesk.objectSize != Enums.PlaceableObjectSize.Mini)
+        if (boardingDesk.objectSize != Enums.ThreeStepScale.Small)
         {
             ObjectPanelUI.Instance.SpawnNbrOfStationedEmployeesSelector(boardingDesk, LocalizationManager.GetLocalizedValue("generic.key.passenger-service-agent").ToLower());
         }

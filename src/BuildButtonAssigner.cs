@@ -90,7 +90,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
       case Enums.ObjectType.Structure:
         component.onClick.AddListener((UnityAction) (() =>
         {
-          if (this.structureType == Enums.StructureType.RoadType)
+          if (this.structureType == Enums.StructureType.Road)
             Singleton<BuildingController>.Instance.SpawnStructure(this.structureType, this.roadType);
           else
             Singleton<BuildingController>.Instance.SpawnStructure(this.structureType);
@@ -127,7 +127,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
     GameObject gameObject;
     if (this.objectType == Enums.ObjectType.Structure)
     {
-      if (this.structureType == Enums.StructureType.RoadType)
+      if (this.structureType == Enums.StructureType.Road)
         gameObject = Singleton<BuildingController>.Instance.GetStructureGameObject(this.structureType, this.roadType);
       else
         gameObject = Singleton<BuildingController>.Instance.GetStructureGameObject(this.structureType);
@@ -183,7 +183,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
     switch (this.objectType)
     {
       case Enums.ObjectType.Structure:
-        description = this.structureType != Enums.StructureType.RoadType ? ObjectDescriptionController.GetObjectDescription(this.structureType) : ObjectDescriptionController.GetObjectDescription(this.roadType);
+        description = this.structureType != Enums.StructureType.Road ? ObjectDescriptionController.GetObjectDescription(this.structureType) : ObjectDescriptionController.GetObjectDescription(this.roadType);
         break;
       case Enums.ObjectType.Item:
         description = ObjectDescriptionController.GetObjectDescription(this.itemType);

@@ -1187,7 +1187,7 @@ public class BuildingController : Singleton<BuildingController>
 
         // -1 means "not in a terminal", and 0 means "not in a secure or international zone". These
         // are what ItemsManager receives to limit the search to the person's current area.
-        int genericAreaNumber = requestingPerson.currentGenericZoneType == GenericZoneType.TerminalZone ?
+        int genericAreaNumber = requestingPerson.currentGenericZoneType == GenericZoneType.OpenZone ?
             AreaManager<TerminalArea>.GetAreaNumber(requestPosition) : -1;
 
         int secureAreaNumber = requestingPerson.currentGenericZoneType == GenericZoneType.SecureZone ?
@@ -1678,7 +1678,7 @@ public class BuildingController : Singleton<BuildingController>
         }
 
         toConstruct += Singleton<TiledObjectsManager>.Instance.GetBuildablesCountWhere(
-            (buildable) => buildable.BuildStatus == ConstructionType.ToBuild
+            (buildable) => buildable.BuildStatus == Enums.ConstructionType.ToBuild
         );
 
         return new Tuple<int, int, int>(toConstruct, toDemolish, toRemove);
@@ -2420,7 +2420,7 @@ public class BuildingController : Singleton<BuildingController>
         {
             case RoadType.ServiceRoad:
                 return serviceRoad;
-            case RoadType.Standard:
+            case RoadType.PublicRoad:
                 return road;
             case RoadType.OneWay:
                 return oneWayRoad;

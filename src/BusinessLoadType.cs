@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Pairs a load path with the business type it belongs to.

@@ -368,7 +368,7 @@ public class NegotiationValue
     {
         // The color is chosen with the sign inverted for negative values, so a cost that goes down
         // is shown like a gain.
-        return ColoredSingleText($" ({GetCurrencyFormat(diff, format)})", SingletonNonDestroy<DataPlaceholderColors>.Instance.GetColorBasedOnValue(diff, !positive));
+        return Utils.ColoredSingleText($" ({Utils.GetCurrencyFormat(diff, format)})", SingletonNonDestroy<DataPlaceholderColors>.Instance.GetColorBasedOnValue(diff, !positive));
     }
 
 }
@@ -406,7 +406,7 @@ public class AirlineModel : BusinessModel
         }
         set
         {
-            payModifierPerSmallFlight = Clamp(value, 0.5f, 1.5f);
+            payModifierPerSmallFlight = Utils.Clamp(value, 0.5f, 1.5f);
         }
     }
 
@@ -430,7 +430,7 @@ public class AirlineModel : BusinessModel
         }
         set
         {
-            payModifierPerMediumFlight = Clamp(value, 0.5f, 1.5f);
+            payModifierPerMediumFlight = Utils.Clamp(value, 0.5f, 1.5f);
         }
     }
 
@@ -452,7 +452,7 @@ public class AirlineModel : BusinessModel
         }
         set
         {
-            payModifierPerLargeFlight = Clamp(value, 0.5f, 1.5f);
+            payModifierPerLargeFlight = Utils.Clamp(value, 0.5f, 1.5f);
         }
     }
 
@@ -711,21 +711,21 @@ public class AirlineModel : BusinessModel
             case ThreeStepScale.Small:
                 if (smallList.Count > 0)
                 {
-                    b747Enum = RandomItemInCollection(smallList);
+                    b747Enum = Utils.RandomItemInCollection(smallList);
                 }
 
                 break;
             case ThreeStepScale.Medium:
                 if (mediumList.Count > 0)
                 {
-                    b747Enum = RandomItemInCollection(mediumList);
+                    b747Enum = Utils.RandomItemInCollection(mediumList);
                 }
 
                 break;
             case ThreeStepScale.Large:
                 if (largeList.Count > 0)
                 {
-                    b747Enum = RandomItemInCollection(largeList);
+                    b747Enum = Utils.RandomItemInCollection(largeList);
                 }
 
                 break;
@@ -754,7 +754,7 @@ public class AirlineModel : BusinessModel
         // An emergency creates one flight; otherwise 2 to 5 are created, capped by the remaining
         // room, for example max 6 with 5 active gives 1.
         int serieNum = isEmergency ? 1 : RandomRangeI(2, 5);
-        if (!isEmergency) serieNum = ClampMax(serieNum, maxFlights - ActiveCount);
+        if (!isEmergency) serieNum = Utils.ClampMax(serieNum, maxFlights - ActiveCount);
 
         for (int i = 0; i < serieNum; i++)
         {
@@ -1040,7 +1040,7 @@ public class AviationFuelSupplierModel : BusinessModel
             // discount applies and empty when none does.
             float diff = CostPerLiterAvgas100LL - (costPerLiterAvgas100LL * ModifierAvgas100LL * GetOilCrisisModifier());
             if (diff == 0f) return "";
-            return $"{TextSprite(11, Color.black, 20)}{GetCurrencyFormat(diff, "C2")}";
+            return $"{TextSprite(11, Color.black, 20)}{Utils.GetCurrencyFormat(diff, "C2")}";
         }
     }
 
@@ -1057,7 +1057,7 @@ public class AviationFuelSupplierModel : BusinessModel
         }
         set
         {
-            modifierAvgas100LL = Clamp(value, 0.5f, 1.5f);
+            modifierAvgas100LL = Utils.Clamp(value, 0.5f, 1.5f);
         }
     }
 
@@ -1069,7 +1069,7 @@ public class AviationFuelSupplierModel : BusinessModel
         }
         set
         {
-            modifierJetA1 = Clamp(value, 0.5f, 1.5f);
+            modifierJetA1 = Utils.Clamp(value, 0.5f, 1.5f);
         }
     }
     /// <summary>
@@ -1115,19 +1115,19 @@ public class AviationFuelSupplierModel : BusinessModel
         {
             case BusinessClass.Cheap:
             case BusinessClass.Small:
-                costPerLiterAvgas100LL = RoundToNearest(RandomRangeF(1.45f, 1.65f), 0.01f);
-                costPerLiterJetA1 = RoundToNearest(RandomRangeF(0.35f, 0.45f), 0.01f);
+                costPerLiterAvgas100LL = Utils.RoundToNearest(RandomRangeF(1.45f, 1.65f), 0.01f);
+                costPerLiterJetA1 = Utils.RoundToNearest(RandomRangeF(0.35f, 0.45f), 0.01f);
                 fuelQuantityPerDelivery = 200000;
                 break;
             case BusinessClass.Medium:
-                costPerLiterAvgas100LL = RoundToNearest(RandomRangeF(1.25f, 1.55f), 0.01f);
-                costPerLiterJetA1 = RoundToNearest(RandomRangeF(0.25f, 0.35f), 0.01f);
+                costPerLiterAvgas100LL = Utils.RoundToNearest(RandomRangeF(1.25f, 1.55f), 0.01f);
+                costPerLiterJetA1 = Utils.RoundToNearest(RandomRangeF(0.25f, 0.35f), 0.01f);
                 fuelQuantityPerDelivery = 400000;
                 break;
             case BusinessClass.Large:
             case BusinessClass.Exclusive:
-                costPerLiterAvgas100LL = RoundToNearest(RandomRangeF(0.75f, 1.25f), 0.01f);
-                costPerLiterJetA1 = RoundToNearest(RandomRangeF(0.15f, 0.25f), 0.01f);
+                costPerLiterAvgas100LL = Utils.RoundToNearest(RandomRangeF(0.75f, 1.25f), 0.01f);
+                costPerLiterJetA1 = Utils.RoundToNearest(RandomRangeF(0.15f, 0.25f), 0.01f);
                 fuelQuantityPerDelivery = 800000;
                 break;
         }

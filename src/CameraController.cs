@@ -432,7 +432,7 @@ public class CameraController : Singleton<CameraController>
         if (screenSaverObject is ServiceVehicleController vehicleController)
         {
             return vehicleController.ServiceVehicleModel.currentActivity ==
-                       Enums.ServiceVehicleActivity.DisembarkingAtDestination
+                       Enums.ServiceVehicleActivity.DeboardOnboardPersons
                    || vehicleController.ServiceVehicleModel.currentActivity ==
                        Enums.ServiceVehicleActivity.Roaming
                    || vehicleController.ServiceVehicleModel.currentActivity ==

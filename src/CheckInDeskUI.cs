@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using TMPro;
 using Unity.Mathematics;
 using System.Linq;
-using DevionGames;
 
 /// <summary>
 /// Panel for one check-in desk, or for several when more than one is selected. The desk is held in
@@ -199,7 +198,7 @@ public class CheckInDeskUI : DeskUI, IObjectPanel<CheckInDeskController>
         if (!checkInDesk.isAutomated)
         {
             // Small desks get no agent selector and, further down, no baggage bay buttons.
-            if (checkInDesk.objectSize != Enums.Size.small)
+            if (checkInDesk.objectSize != Enums.ThreeStepScale.Small)
             {
                 ObjectPanelUI.Instance.SpawnNbrOfStationedEmployeesSelector(checkInDesk, LocalizationManager.GetLocalizedValue("generic.key.passenger-service-agent").ToLower()); //Nbr of Passenger Service Agents
             }
@@ -223,7 +222,7 @@ public class CheckInDeskUI : DeskUI, IObjectPanel<CheckInDeskController>
                 else
                 {
                     //If the check-in desk is small, there is no need to have a connection with a baggage bay, because it can't connect to bins and bags
-                    if (checkInDesk.objectSize != Enums.Size.small)
+                    if (checkInDesk.objectSize != Enums.ThreeStepScale.Small)
                     {
                         ObjectPanelUI.Instance.SpawnMessageDisplay(LocalizationManager.GetLocalizedValue("StandUI.cs.key.31"), LocalizationManager.GetLocalizedValue("CheckInDeskUI.cs.key.34"), SingletonNonDestroy<DataPlaceholderColors>.Instance.orange); //No baggage bay in reach
                     }
@@ -249,7 +248,7 @@ public class CheckInDeskUI : DeskUI, IObjectPanel<CheckInDeskController>
             ObjectPanelUI.Instance.SpawnMessageDisplay(LocalizationManager.GetLocalizedValue("StandUI.cs.key.50"), LocalizationManager.GetLocalizedValue("CheckInDeskUI.cs.key.security-not-allowed"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed);
         }
 
-        if (checkInDesk.objectSize != Enums.Size.small)
+        if (checkInDesk.objectSize != Enums.ThreeStepScale.Small)
         {
             // The buttons depend on whether a bay is assigned at all, not on
             // connectedToBaggageBay. So a desk whose bay is out of reach still gets the remove

@@ -185,7 +185,7 @@ public class WeatherData
         {
             switch (GameSettingManager.UnitSystem)
             {
-                case Enums.UnitSystemType.Metric:
+                case Enums.UnitSystem.Metric:
                 {
                     return temperature.ToString("N1") + " °C";
                 }
@@ -244,7 +244,7 @@ public class WeatherData
         {
             switch(GameSettingManager.UnitSystem)
             {
-                case Enums.UnitSystemType.Metric:
+                case Enums.UnitSystem.Metric:
                 {
                     return precipitation.ToString("F1") + " mm";
                 }
@@ -318,7 +318,7 @@ public class WeatherStation
 
         switch (temperatureCharacter)
         {
-            case Enums.WeatherCondition.Normal:
+            case Enums.WeatherCondition.Average:
             {
                 atmosphere.x += Utils.RandomRangeF(-0.5f, 0.5f);
                 break;

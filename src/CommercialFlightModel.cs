@@ -434,7 +434,7 @@ public class CommercialFlightModel : FlightModel, ITerminalAreaNumber
 
             passengerModel.flightReferenceID = this.referenceID;
             passengerModel.travelDirection = travelDirection;
-            passengerModel.wealthClass = Utils.ChanceOccured(0.2f) ? Enums.PersonWealthClass.High : Enums.PersonWealthClass.Medium;
+            passengerModel.wealthClass = Utils.ChanceOccured(0.2f) ? Enums.PersonWealthClass.High : Enums.PersonWealthClass.Low;
             if (passengerModel.wealthClass == Enums.PersonWealthClass.High && Utils.ChanceOccured(0.9f))
             {
                 passengerModel.personApperance.personClothingColorVector = Color.white;

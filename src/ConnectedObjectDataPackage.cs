@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Names a connected object by type and string reference id.

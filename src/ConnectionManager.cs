@@ -106,15 +106,14 @@ public class ConnectionManager : Singleton<ConnectionManager>
     }
 
     /// <summary>
-    /// Only the generic trigger types act; any other type is ignored.
+    /// Only All and Generic act; any other type is ignored.
     /// </summary>
     public void TriggerUpdate(Enums.ConnectionTriggerType triggerType, bool triggerImmediately = false)
     {
         switch (triggerType)
         {
-            case Enums.ConnectionTriggerType.Generic_Cargo:
-            case Enums.ConnectionTriggerType.Generic_Structure:
-            case Enums.ConnectionTriggerType.Generic_Water:
+            case Enums.ConnectionTriggerType.All:
+            case Enums.ConnectionTriggerType.Generic:
               if (triggerImmediately)
               {
                   for (int i = 0; i < connectableObjects.Count; i++)

@@ -463,7 +463,7 @@ public class ConstructionController : Singleton<ConstructionController>
         }
         
         // check if the structure can be built - if they are non floor tile structures, they cannot be built if there is no floor tile underneath - this does not apply for non-floor tile structures
-        if ((int)flooredPosition.w == (int)Enums.TileType.WindowTile && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(flooredPosition, 0), Enums.TileType.Floor))
+        if ((int)flooredPosition.w == 1 && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(flooredPosition, 0), Enums.TileType.Floor))
             return;
 
         // first of all - add to interaction event queue
@@ -1014,7 +1014,7 @@ public class ConstructionController : Singleton<ConstructionController>
             ConstructionOrder constrOrder = constructionData.orderQueue[i];
             if(constrOrder.isCompleted)
                 constructionData.orderQueue.Remove(constrOrder);                                        // remove any construction orders that are already completed
-            else if ((int)constrOrder.constructionObjectLocation.w == (int)Enums.TileType.WindowTile && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(constrOrder.constructionObjectLocation, 0), Enums.TileType.Floor))
+            else if ((int)constrOrder.constructionObjectLocation.w == 1 && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(constrOrder.constructionObjectLocation, 0), Enums.TileType.Floor))
                 constructionData.orderQueue.Remove(constrOrder);                                        // remove any construction orders without a floor tile underneath them
             else
             {

@@ -110,7 +110,7 @@ public class ContractorController : PersonController
     {
         base.Pause(removeFromAirport, disable);
 
-        cancellationAction(false, LeaveDataJSON.EvaluationMessage.paused);
+        cancellationAction(false, "paused");
     }
 
     /***
@@ -330,7 +330,7 @@ public class ContractorController : PersonController
 
             if (EmployeeModel.currentActionDescriptionList.Count == 0)
             {
-                cancellationAction(false, LeaveDataJSON.EvaluationMessage.success);
+                cancellationAction(false, "success");
                 return;
             }
             else

@@ -34,9 +34,9 @@ public class ConveyorBeltCargoDestroyerController : ConveyorBeltScannerControlle
 		{
 			int threatLevel = asset.AssetModel.threatLevel;
 			// Only threat level 2 earns a positive rating (1); every other level reports 0 and
-			// counts as a forbidden item.
+			// counts as incorrectly destroyed.
 			Singleton<AirportRatingManager>.Instance.ReportGenericRating(Enums.RatingType.CargoCorrectlyDestroyedRating, (threatLevel == 2) ? 1 : 0);
-			Singleton<StatisticsRepository>.Instance.ReportStatistic((threatLevel == 2) ? Enums.StatisticType.PunishedSuspiciousItem : Enums.StatisticType.PunishedForbiddenItem);
+			Singleton<StatisticsRepository>.Instance.ReportStatistic((threatLevel == 2) ? Enums.StatisticType.BaggageCorrectlyDestroyed : Enums.StatisticType.BaggageIncorrectlyDestroyed);
 			StartCoroutine(AnimateCargoDestruction());
 		}
 		return true;

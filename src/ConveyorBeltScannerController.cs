@@ -171,7 +171,7 @@ public class ConveyorBeltScannerController : PlaceableItem, IVariation
         Singleton<AirportController>.Instance.AirportData.nbrBagsScanned++;
         TransportableAssetModel transportableAssetModel = asset.TransportableAssetModel;
         bool showOnFloor = ShouldShowOnFloor(FloorManager.currentFloor);
-        if (scannerType == Enums.DeliveryContentType.Binary)
+        if (scannerType == Enums.DeliveryContentType.Unspecified)
         {
             if (transportableAssetModel.maxTierScanned < 0)
             {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Enums;
+using static Enums;
 using System;
 using System.Globalization;
 

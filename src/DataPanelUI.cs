@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Data screen. It shows groups of statistic graphs for one category at a time, using pooled graph

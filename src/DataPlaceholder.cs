@@ -452,13 +452,13 @@ public class DataPlaceholder : SingletonNonDestroy<DataPlaceholder>
 	}
 
 	/// <summary>
-	/// Only Low picks from the small set; every other size, Medium or High, uses the medium set.
+	/// Only Small picks from the small set; every other size, Medium or Large, uses the medium set.
 	/// </summary>
 	public Sprite GetRandomTearSprite(Enums.ThreeStepScale size)
 	{
 		switch(size)
 		{
-			case (Enums.ThreeStepScale.Low):
+			case (Enums.ThreeStepScale.Small):
 				return Utils.RandomItemInCollection<Sprite>(smallStandTear);
 		}
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FSG.MeshAnimator.ShaderAnimated;
 
 public class DataPlaceholderAnimations : SingletonNonDestroy<DataPlaceholderAnimations>
 {

@@ -2,7 +2,6 @@ using i64 = System.Int64;
 using u64 = System.UInt64;
 using u8 = System.Byte;
 using Unity.Mathematics;
-using Newtonsoft.Json;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

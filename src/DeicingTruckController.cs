@@ -1,4 +1,3 @@
-using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -379,7 +378,7 @@ public class DeicingTruckController : ServiceVehicleController, ICombineMaterial
         {
             int aircraftMultipler = aircraft.am.weightClass switch
             {
-                Enums.ThreeStepScale.Huge => 200,
+                Enums.ThreeStepScale.Large => 200,
                 Enums.ThreeStepScale.Medium => 100,
                 Enums.ThreeStepScale.Small => 50,
                 _ => 200,

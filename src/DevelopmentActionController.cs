@@ -1,27 +1,20 @@
-using ColorKeys = Enums.ColorKeys;
 using System;
 using ContextType = Enums.ContextType;
 using DeliveryContainerType = Enums.DeliveryContainerType;
 using DeliveryContentType = Enums.DeliveryContentType;
-using DeliveryType = Enums.DeliveryType;
 using EmployeeType = Enums.EmployeeType;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using StructureSubType = Enums.StructureSubType;
 using StructureType = Enums.StructureType;
-using TaskTaskType = Enums.TaskTaskType;
-using TaskType = Enums.TaskType;
 using TimeUnit = Enums.TimeUnit;
 using TravelDirection = Enums.TravelDirection;
 using UnityEngine;
 using ItemType = Enums.ItemType;
 using RoomType = Enums.RoomType;
 using TextAlignmentOptions = TMPro.TextAlignmentOptions;
-using Newtonsoft.Json;
 using NotificationType = Enums.NotificationType;
 using NotificationOnClickAction = Enums.NotificationOnClickAction;
-using TimeTracking = Enums.TimeTracking;
 using DayState = Enums.DayState;
 using WeatherState = Enums.WeatherState;
 using TMPro;
@@ -801,7 +794,7 @@ public class DevelopmentActionController : MonoBehaviour
         var values = System.Enum.GetValues(typeof(Enums.RatingType));
 
         // Each reportable rating type gets 25 reports. The current and average aggregate ratings
-        // and None are skipped, so only individual rating types are reported.
+        // are skipped, so only individual rating types are reported.
         for (int i = 0; i < 25; i++)
         {
             for (int j = 0; j < values.Length; j++)
@@ -809,7 +802,7 @@ public class DevelopmentActionController : MonoBehaviour
                 Enums.RatingType ratingType = (Enums.RatingType)values.GetValue(j);
 
                 if (ratingType == Enums.RatingType.CurrentAirportRating ||
-                    ratingType == Enums.RatingType.None ||
+                    ratingType == Enums.RatingType.AverageAirportRating ||
                     ratingType == Enums.RatingType.CurrentGARating ||
                     ratingType == Enums.RatingType.AverageGARating ||
                     ratingType == Enums.RatingType.CurrentAirlineRating ||
@@ -848,8 +841,8 @@ public class DevelopmentActionController : MonoBehaviour
 
     public void TestPerformanceReport(Enums.PerformanceReportType reportType)
     {
-        EmployeeType employeeType = reportType == Enums.PerformanceReportType.Security ?
-            Enums.EmployeeType.SecurityOfficer : Enums.EmployeeType.Firefighter;
+        EmployeeType employeeType = reportType == Enums.PerformanceReportType.Operations ?
+            Enums.EmployeeType.SecurityOfficer : Enums.EmployeeType.FireFighter;
 
         // If no employee of the report's type exists, one is spawned in a staff room first, so the
         // report has someone to cover.

@@ -617,7 +617,7 @@ public class DevelopmentConsoleController : MonoBehaviour
         else if (consoleFunctionKeyword.Equals("report "))
         {
             // Only "economy" picks the economy report. Any other text picks the rating report.
-            DevelopmentActionController.Instance.TestPerformanceReport((Utils.SafeSubstring(consoleInput, 7, consoleInput.Length).Equals("economy") ? Enums.PerformanceReportType.Economy : Enums.PerformanceReportType.Rating));
+            DevelopmentActionController.Instance.TestPerformanceReport((Utils.SafeSubstring(consoleInput, 7, consoleInput.Length).Equals("economy") ? Enums.PerformanceReportType.Economy : Enums.PerformanceReportType.Operations));
 
             executionResponse.executionMessage = "OK boss...";
             executionResponse.executionResult = true;
@@ -647,7 +647,7 @@ public class DevelopmentConsoleController : MonoBehaviour
             }
             else
             {
-                EmailModel emailModel = new EmailModel(Enums.EmailType.Internal);
+                EmailModel emailModel = new EmailModel(0);
 
                 emailModel.subject = values[0];
                 emailModel.message1 = values[1];
@@ -728,8 +728,8 @@ public class DevelopmentConsoleController : MonoBehaviour
             Enums.IncidentType incidentType = (Enums.IncidentType)System.Enum.Parse(typeof(Enums.IncidentType), incidentEnumName);
 
             // The check relies on enum declaration order. Only members declared from
-            // BadWeatherContract1 through FireContract can be prompted.
-            if (incidentType < Enums.IncidentType.BadWeatherContract1 || incidentType > Enums.IncidentType.FireContract)
+            // EngineFailure through StaffStrike can be prompted.
+            if (incidentType < Enums.IncidentType.EngineFailure || incidentType > Enums.IncidentType.StaffStrike)
                 executionResponse.executionMessage = "Can't prompt this type of incident!";
             else
             {
@@ -748,9 +748,9 @@ public class DevelopmentConsoleController : MonoBehaviour
 
             Enums.IncidentType incidentType = (Enums.IncidentType)System.Enum.Parse(typeof(Enums.IncidentType), incidentEnumName);
             
-            // Only members declared from PersonInFireEvacuationRoom through EVTowedJet are
-            // accepted. Reordering the enum changes this range.
-            if (incidentType < Enums.IncidentType.PersonInFireEvacuationRoom || incidentType > Enums.IncidentType.EVTowedJet)
+            // Only members declared from StaffStrike through OilCrisis are accepted. Reordering
+            // the enum changes this range.
+            if (incidentType < Enums.IncidentType.StaffStrike || incidentType > Enums.IncidentType.OilCrisis)
                 executionResponse.executionMessage = "Can't test this type of incident!";
             else
             {
@@ -769,14 +769,14 @@ public class DevelopmentConsoleController : MonoBehaviour
 
             Enums.IncidentType incidentType = (Enums.IncidentType)System.Enum.Parse(typeof(Enums.IncidentType), incidentEnumName);
 
-            // Declaration order splits this enum. Members before JewerlyThefts are rejected,
-            // members from there up to BungeeJumpers go through TestInvokeIncident, and later ones
-            // are spawned directly.
-            if (incidentType < Enums.IncidentType.JewerlyThefts)
+            // Declaration order splits this enum. Members before AircraftNotAirworthy are
+            // rejected, members from there up to BirdStrike go through TestInvokeIncident, and
+            // later ones are spawned directly.
+            if (incidentType < Enums.IncidentType.AircraftNotAirworthy)
                 executionResponse.executionMessage = "Can't invoke this type of incident!";
             else
             {
-                if (incidentType < Enums.IncidentType.BungeeJumpers)
+                if (incidentType < Enums.IncidentType.BirdStrike)
                 {
                     Singleton<IncidentController>.Instance.TestInvokeIncident(incidentType);
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 using UnityEngine;
 
 /// <summary>
@@ -49,10 +49,10 @@ public class EconomyController : Singleton<EconomyController>, IObserverHoursTim
 
     public void StartEconomySimulationCoroutines()
     {
-        // Only a new game (None or EditorNewGame) builds fresh data with the Easy starting funds.
+        // Only a new game (NewGame or EditorNewGame) builds fresh data with the Easy starting funds.
         // SetStartFunds can override these afterwards. Loaded games keep the data given through
         // SetEconomyData.
-        if (Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.None || Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.EditorNewGame)
+        if (Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.NewGame || Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.EditorNewGame)
         {
             // "New game"-specific startup "scripting"
             economyData = new EconomyData();
@@ -60,7 +60,7 @@ public class EconomyController : Singleton<EconomyController>, IObserverHoursTim
             economyData.funds = StartMoneyEasy;
         }
         
-        Singleton<TimeController>.Instance.Subscribe(this);
+        Singleton<TimeController>.Instance.Subscribe(this as IObserverHoursTimeInstant);
         Singleton<TimeController>.Instance.Subscribe(this as IObserverMinutesTime);
         Singleton<TimeController>.Instance.Subscribe(this as IObserverDaysTime);
         
@@ -1191,9 +1191,9 @@ public class EconomyController : Singleton<EconomyController>, IObserverHoursTim
             case VehicleType.FuelTruck:
             case VehicleType.FuelTruckAvgas100LL:
             case VehicleType.FuelTruckJetA1:
-                // Fuel trucks of the Aviation subtype cost 50 for variant 0 and 75 otherwise.
+                // Fuel trucks of the Unspecified subtype cost 50 for variant 0 and 75 otherwise.
                 // Other subtypes cost 100 and 150.
-                if (vehicleSubType == VehicleSubType.Aviation)
+                if (vehicleSubType == VehicleSubType.Unspecified)
                 {   if (variationIndex == 0) return 50; return 75; }
                 else
                 {   if (variationIndex == 0) return 100; return 150; }

@@ -4,8 +4,6 @@ using Nodes;
 using static Enums;
 using TMPro;
 using static Utils;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 
 public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilderUpdate
 {
@@ -175,8 +173,8 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
                 {
                     wallBuilders.Add(ii, new WallBuilder[]
                     {
-                        TileBuilderManager.Instance.CreateWallBuilder(SetZ( RoundVectorToInt(rightWall.transform.position), ii), 1),
-                        TileBuilderManager.Instance.CreateWallBuilder(SetZ(RoundVectorToInt(leftWall.transform.position), ii), 1)
+                        TileBuilderManager.Instance.CreateWallBuilder(Utils.SetZ( Utils.RoundVectorToInt(rightWall.transform.position), ii), 1),
+                        TileBuilderManager.Instance.CreateWallBuilder(Utils.SetZ(Utils.RoundVectorToInt(leftWall.transform.position), ii), 1)
                     });
                 }
             }
@@ -379,15 +377,15 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
                 var ftd = new FloorTransitionData(this, new TransitionPair[]{
                 new TransitionPair(
                     EscalatorDirection.Up,
-                    GridManager.GetPersonNodeFromPosition(SetZ(transitionPointA.position, toFloor)),
-                    GridManager.GetPersonNodeFromPosition(SetZ(transitionPointA.position, floor)),
+                    GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointA.position, toFloor)),
+                    GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointA.position, floor)),
                     TransitionType.Teleport,
                     TransitionItemType.Elevator
                     ),
                 new TransitionPair(
                     EscalatorDirection.Down,
-                    GridManager.GetPersonNodeFromPosition(SetZ(transitionPointB.position, toFloor)),
-                    GridManager.GetPersonNodeFromPosition(SetZ(transitionPointB.position, floor)),
+                    GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointB.position, toFloor)),
+                    GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointB.position, floor)),
                     TransitionType.Teleport,
                     TransitionItemType.Elevator
                     )
@@ -414,8 +412,8 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
                 transitionData.RemoveAt(i);
             }
         }
-        GridManager.GetPersonNodeFromPosition(SetZ(transitionPointA.position, floor)).ResetTransitionNode();
-        GridManager.GetPersonNodeFromPosition(SetZ(transitionPointB.position, floor)).ResetTransitionNode();
+        GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointA.position, floor)).ResetTransitionNode();
+        GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointB.position, floor)).ResetTransitionNode();
         UpdateTransitionNodes(floor);
     }
 
@@ -425,8 +423,8 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
         {
             if(elevatorTypes[i] != ElevatorType.None)
             {
-                GridManager.GetPersonNodeFromPosition(SetZ(transitionPointA.position, GetFloorByIndex(i))).ResetTransitionNode();
-                GridManager.GetPersonNodeFromPosition(SetZ(transitionPointB.position, GetFloorByIndex(i))).ResetTransitionNode();
+                GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointA.position, GetFloorByIndex(i))).ResetTransitionNode();
+                GridManager.GetPersonNodeFromPosition(Utils.SetZ(transitionPointB.position, GetFloorByIndex(i))).ResetTransitionNode();
             }
         }
     }
@@ -507,8 +505,8 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
     {
         int startFloor = GetFloorByIndex(startIndex);
         int targetFloor = GetFloorByIndex(targetIndex);
-        PersonNode nodeA = GridManager.GetPersonNodeFromPosition(SetZ(point.position, startFloor));
-        PersonNode nodeB = GridManager.GetPersonNodeFromPosition(SetZ(point.position, targetFloor));
+        PersonNode nodeA = GridManager.GetPersonNodeFromPosition(Utils.SetZ(point.position, startFloor));
+        PersonNode nodeB = GridManager.GetPersonNodeFromPosition(Utils.SetZ(point.position, targetFloor));
         nodeA.SetTransitionNode(nodeB, TransitionType.Teleport, TransitionItemType.Elevator);
         if(nodeA.transitionData != null)
         {
@@ -624,8 +622,8 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
         leftWall.sortingLayerName = layerName;
         rightWall.sortingLayerName = layerName;
         shaftWall.sortingLayerName = layerName;
-        spriteTransform.position = SetZ(spriteTransform.position, floor > 0 ? -0.1f : 0.0f);
-        elevatorCar.localPosition = SetZ(elevatorCar.localPosition, floor > 0 ? -0.073f : -0.063f);
+        spriteTransform.position = Utils.SetZ(spriteTransform.position, floor > 0 ? -0.1f : 0.0f);
+        elevatorCar.localPosition = Utils.SetZ(elevatorCar.localPosition, floor > 0 ? -0.073f : -0.063f);
         base.ToggleSprite(value);
     }
 

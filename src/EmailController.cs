@@ -236,9 +236,9 @@ public class EmailController : Singleton<EmailController>, IObserverDaysTime
         // This constructor delay is replaced further down, where sendContinuousDateTime is set
         // again before the mail is queued.
         EmailModel email = new EmailModel(Utils.RandomRangeI(2, 10));
-        // The Economy report comes from the CFO. Every other report type comes from the CCO, even
+        // The Economy report comes from the CFO. Every other report type comes from the COO, even
         // though the local variable below is named CFO.
-        Enums.EmployeeType employeeType = reportType == Enums.PerformanceReportType.Economy ? Enums.EmployeeType.CFO : Enums.EmployeeType.CCO;
+        Enums.EmployeeType employeeType = reportType == Enums.PerformanceReportType.Economy ? Enums.EmployeeType.CFO : Enums.EmployeeType.COO;
         EmployeeModel CFO = AirportController.Instance.GetExecutiveByType(employeeType).EmployeeModel;
         email.from = GenerateEmailAddressFromName(CFO.firstName, CFO.lastName, GameDataController.GetUpdatedPlayerSessionProfileData().playerAirport.airportName, "com");
 
@@ -841,15 +841,4 @@ public class EmailController : Singleton<EmailController>, IObserverDaysTime
 
         this.emailData = emailData;
     }
-}
-
-public class EmailData
-{
-    public List<EmailModel> allEmails = new List<EmailModel>();
-
-    public bool hasGeneratedAirportContestIntroMail = false;
-    public bool hasGeneratedWelcomeMail = false;
-    public bool hasGeneratedPerformanceReportsIntoMail = false;
-
-    public void AddEmail(EmailModel email) { allEmails.Add(email); }
 }

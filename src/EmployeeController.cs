@@ -386,7 +386,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
                         // Employees without unrestricted access must be in the matching zone.
                         // Tasks outside secure areas (area 0) are worked from the public zone, and
                         // tasks in a numbered area need security first.
-                        if (EmployeeModel.currentGenericZoneType == Enums.GenericZoneType.Public && secureAreaNumber == 0 && ActivityNotRecentlyFailed(Enums.EmployeeActivity.Working))
+                        if (EmployeeModel.currentGenericZoneType == Enums.GenericZoneType.OpenZone && secureAreaNumber == 0 && ActivityNotRecentlyFailed(Enums.EmployeeActivity.Working))
                         {
                             EmployeeModel.currentActivity = Enums.EmployeeActivity.Working;
                         }
@@ -394,7 +394,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
                         {
                             EmployeeModel.currentActivity = Enums.EmployeeActivity.LeavingSecureZone;
                         }
-                        else if (EmployeeModel.currentGenericZoneType == Enums.GenericZoneType.Public && secureAreaNumber > 0 && ActivityNotRecentlyFailed(Enums.EmployeeActivity.PassingSecurity))
+                        else if (EmployeeModel.currentGenericZoneType == Enums.GenericZoneType.OpenZone && secureAreaNumber > 0 && ActivityNotRecentlyFailed(Enums.EmployeeActivity.PassingSecurity))
                         {
                             EmployeeModel.currentActivity = Enums.EmployeeActivity.PassingSecurity;
                         }
@@ -494,7 +494,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
                                         {
                                             EmployeeModel.currentActivity = Enums.EmployeeActivity.GoingToStaffRoom;
                                         }
-                                        else if (ActivityNotRecentlyFailed(Enums.EmployeeActivity.LeavingSecureZone) && EmployeeModel.currentGenericZoneType != Enums.GenericZoneType.Public)
+                                        else if (ActivityNotRecentlyFailed(Enums.EmployeeActivity.LeavingSecureZone) && EmployeeModel.currentGenericZoneType != Enums.GenericZoneType.OpenZone)
                                         {
                                             EmployeeModel.currentActivity = Enums.EmployeeActivity.LeavingSecureZone;
                                         }
@@ -1395,7 +1395,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
                 }
                 else if (((currentInteractionItem == null) && (EmployeeModel.currentInteractionItemReferenceID.Equals(""))))
                 {
-                    Enums.InteractionItemGroup interactionGroupType = (EmployeeModel.currentActivity == Enums.EmployeeActivity.Snacking ? Enums.InteractionItemGroup.SnackItems : Enums.InteractionItemGroup.TrashItems);
+                    Enums.InteractionItemGroup interactionGroupType = (EmployeeModel.currentActivity == Enums.EmployeeActivity.Snacking ? Enums.InteractionItemGroup.FoodItems : Enums.InteractionItemGroup.TrashItems);
 
                     // Vending machines are searched within 50, garbage containers within 25,
                     // measured from the current floor position.
@@ -2139,9 +2139,9 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
 
         if (currentJobTaskObject as DeskController != null)
         {
-            // Check-in, passport and untyped desks, and larger security stations, are worked
+            // Check-in, passport and information desks, and larger security stations, are worked
             // seated.
-            if ((currentJobTaskObject as DeskController).itemType == Enums.ItemType.CheckInDesk || (currentJobTaskObject as DeskController).itemType == Enums.ItemType.None || (currentJobTaskObject as DeskController).itemType == Enums.ItemType.PassportDesk || ((currentJobTaskObject as DeskController).objectSize != Enums.ObjectSizeType.OneByOneOneByOne && currentJobTask.employeeJobTaskType == Enums.EmployeeJobTaskType.SecurityStationOperation))
+            if ((currentJobTaskObject as DeskController).itemType == Enums.ItemType.CheckInDesk || (currentJobTaskObject as DeskController).itemType == Enums.ItemType.InformationDesk || (currentJobTaskObject as DeskController).itemType == Enums.ItemType.PassportDesk || ((currentJobTaskObject as DeskController).objectSize != Enums.ThreeStepScale.Small && currentJobTask.employeeJobTaskType == Enums.EmployeeJobTaskType.SecurityStationOperation))
             {
                 // Seated desks sit the employee down before the start.
                 PersonModel.personAnimationData.SitDown();
@@ -2255,7 +2255,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
                         if (currentJobTaskObject as PlaceableItem != null)
                         {
                             Enums.IncidentType incidentType = Singleton<IncidentController>.Instance.GetActiveIncidentTypeByItemType((currentJobTaskObject as PlaceableItem).itemType);
-                            if ((incidentType != Enums.IncidentType.None))
+                            if ((incidentType != Enums.IncidentType.Unspecified))
                             {
                                 // A power surge incident is not tied to a room, so null is passed.
                                 // Other incidents use the item's parent room.
@@ -2896,7 +2896,7 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
             {
                 // Seated desk types snap the employee onto their interaction point. Counters and
                 // cooking stations are staffed standing, at the start location.
-                if (currentJobTaskObjectDesk.itemType == Enums.ItemType.CheckInDesk || currentJobTaskObjectDesk.itemType == Enums.ItemType.None || currentJobTaskObjectDesk.itemType == Enums.ItemType.PassportDesk || (currentJobTaskObjectDesk.objectSize != Enums.ObjectSizeType.OneByOneOneByOne && currentJobTask.employeeJobTaskType == Enums.EmployeeJobTaskType.SecurityStationOperation))
+                if (currentJobTaskObjectDesk.itemType == Enums.ItemType.CheckInDesk || currentJobTaskObjectDesk.itemType == Enums.ItemType.InformationDesk || currentJobTaskObjectDesk.itemType == Enums.ItemType.PassportDesk || (currentJobTaskObjectDesk.objectSize != Enums.ThreeStepScale.Small && currentJobTask.employeeJobTaskType == Enums.EmployeeJobTaskType.SecurityStationOperation))
                 {
                     // Seated work places the employee directly on the interaction point instead of
                     // walking to it.

@@ -549,7 +549,8 @@ public class Enums
         Medium,
         Large,
         Exclusive,
-        Unspecified
+        Unspecified,
+        Premium
     }
 
     public enum BusinessType
@@ -1034,7 +1035,8 @@ public class Enums
     {
         Rock,
         Palm,
-        Tree
+        Tree,
+        Bush
     }
 
     public enum FlightRouteType
@@ -1052,7 +1054,8 @@ public class Enums
         Unspeficied,
         Commercial,
         GeneralAviation,
-        Cargo
+        Cargo,
+        Arrival
     }
 
     public enum FoundationType
@@ -1192,7 +1195,10 @@ public class Enums
         PassengerDeniedSecurityClearance,
         PassengerDeniedInternationalClearance,
         AircraftCargoNotSecure,
-        AircraftNotDeiced
+        AircraftNotDeiced,
+        AircraftArrivingWithEmergencyLanding,
+        AircraftDepartingWithEmergencyLanding,
+        AirflowSecurityBreach
     }
 
     public enum InteractableObjectType
@@ -1931,7 +1937,10 @@ public class Enums
         LeastOccupied,
         MostOccupied,
         Cyclic,
-        Random
+        Random,
+        Inverted,
+        Preference,
+        NearestAvailable
     }
 
     public enum QueueMode
@@ -2266,7 +2275,8 @@ public class Enums
         AVAILABLE,
         None,
         RestrictedZone,
-        InternationalZone
+        InternationalZone,
+        BelowExtension
     }
 
     /// <summary>
@@ -2534,7 +2544,8 @@ public class Enums
         FlowerBed,
         TerminalZone,
         Fence,
-        Pond
+        Pond,
+        None
     }
 
     /// <summary>
@@ -2856,7 +2867,14 @@ public class Enums
         DeicingTruck,
         AircraftCabinCleaningTruck,
         LargePushbackTruck,
-        LargeBeltLoaderTruck
+        LargeBeltLoaderTruck,
+        CargoLoader,
+        CargoTruck,
+        DryBulkTruck,
+        WaterTruck,
+        EquipmentManagementVehicle,
+        ThirdPartyToEquipmentManagementVehicle,
+        LostAndFoundVan
     }
 
     public enum WeatherCondition
@@ -2866,7 +2884,9 @@ public class Enums
         Clouds,
         Warm,
         Cold,
-        Fog
+        Fog,
+        Rain,
+        Snow
     }
 
     /// <summary>
@@ -2962,5 +2982,24 @@ public class Enums
     {
         GenericZoneType,
         SpecificZoneType
+    }
+
+    /// <summary>
+    /// Grid steps as their cell counts, for (int) casts: a Quad tile snaps to 4 cells.
+    /// </summary>
+    public enum GridSize
+    {
+        Quad = 4
+    }
+
+    /// <summary>
+    /// Distances handed to the vehicle controllers' CantProceedWithAction checks as maxDistance.
+    /// None = 0 only checks that the object exists; S is the 40 units the other service vehicles
+    /// pass for their stand.
+    /// </summary>
+    public static class PlaceableWithAccessSize
+    {
+        public const int None = 0;
+        public const int S = 40;
     }
 }

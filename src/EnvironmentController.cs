@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DataVariants;
 
 public class EnvironmentController : Singleton<EnvironmentController>, IObserverMinutesTime, IObserverQuartersTime, IObserverHoursTime, IMultipleFloorToggler, IIndexable, ISubjectSeasonChange
 {
@@ -218,10 +217,10 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
                 break;
         }
         HashSet<Vector2> excludedTilePositions = new HashSet<Vector2>();
-        // Water, terrain objects, starter depots and the refund reset run only for LoadNoSave and
+        // Water, terrain objects, starter depots and the refund reset run only for NewGame and
         // EditorNewGame; a loaded save restores these itself, so running them here would duplicate
         // them.
-        if (Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.LoadNoSave || Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.EditorNewGame)
+        if (Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.NewGame || Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.EditorNewGame)
         {
             // Desert never gets ponds, so excludedTilePositions stays empty and nothing is blocked
             // for the placers below.
@@ -241,7 +240,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         
         
         // Small worlds start with the left area open, larger ones with the centre.
-        if (airportData.worldSizeType == Enums.WorldSize.Small)
+        if (airportData.worldSizeType == Enums.WorldSize.Normal)
         {
             airportData.leftUnlocked = true;
         }
@@ -303,12 +302,12 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         Transform cornerTopRight = corners.Find("TopRight");
         SetupArea(cornerTopRight, UnlockTopRightArea, leftText);
         // TopRight and Right are hidden on small worlds whatever the unlock state.
-        if (airportData.worldSizeType == Enums.WorldSize.Small || AirportController.Instance.AirportData.HasUnlock(Enums.CornerType.TopRight)) {
+        if (airportData.worldSizeType == Enums.WorldSize.Normal || AirportController.Instance.AirportData.HasUnlock(Enums.CornerType.TopRight)) {
             Utils.AttemptEnableDisableGameObject(cornerTopRight.gameObject, false);
         }
         Transform cornerRight = corners.Find("Right");
         SetupArea(cornerRight, UnlockRightArea, leftText);
-        if (airportData.worldSizeType == Enums.WorldSize.Small || AirportController.Instance.AirportData.HasUnlock(Enums.CornerType.Right)) {
+        if (airportData.worldSizeType == Enums.WorldSize.Normal || AirportController.Instance.AirportData.HasUnlock(Enums.CornerType.Right)) {
             Utils.AttemptEnableDisableGameObject(cornerRight.gameObject, false);
         }
 
@@ -407,7 +406,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         // The tunnel x snaps half the width to a multiple of 4 and adds 2.5; new-format small
         // worlds use a quarter width instead, to match where the starter depots go.
         Vector2 tunnelPosition = new Vector2(Utils.RoundToNearest(worldSize.x / 2, 4f) + 2.5f, TUNNEL_START_Y);
-        if (useNewWorldSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Small)
+        if (useNewWorldSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal)
         {
             tunnelPosition = new Vector2(worldSize.x / 4 + 3.5f, TUNNEL_START_Y);
         }
@@ -419,7 +418,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         // The road is two lanes 4 units apart and 20 segments of 4 units, running 80 units up from
         // y 28.5.
         Vector2 roadStartPosition = new Vector2(Utils.RoundToNearest(worldSize.x / 2, 4f) + 0.5f, ROAD_START_Y);
-        if (useNewWorldSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Small)
+        if (useNewWorldSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal)
         {
             roadStartPosition = new Vector2(worldSize.x / 4 + 1.5f, ROAD_START_Y);
         }
@@ -443,7 +442,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
     {
         Vector2 worldSize = GridManager.currentWorldSize;
         Vector2 airportEntity = new Vector2(worldSize.x / 2, worldSize.y / 2);
-        if (useNewSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Small)
+        if (useNewSize && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal)
         {
             airportEntity = new Vector2(worldSize.x / 4, worldSize.y / 2);
         }
@@ -1206,7 +1205,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         {
             // When turning grids on in a small world the last three are left alone; turning them
             // off covers every grid.
-            if (value && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Small && i >= allGrids.Length - 3)
+            if (value && Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal && i >= allGrids.Length - 3)
             {
                 // skip the last 3 grids on small world size
                 break;
@@ -1288,7 +1287,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
 
         for (int i = 0; i < allGrids.Length; i++)
         {
-            if (Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Small && i >= allGrids.Length - 3)
+            if (Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal && i >= allGrids.Length - 3)
             {
                 // skip the last 3 grids on small world size
                 break;

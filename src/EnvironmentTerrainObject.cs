@@ -39,10 +39,10 @@ public class EnvironmentTerrainObject : PlaceableStructure, IObserverSeasonChang
         stem = spriteTransform.Find("Stem").GetComponent<Transform>();
 
         //set appearance based on climate for placeholder trees/palms
-        if (terrainObjectType != EnvironmentTerrainObjectType.None && SaveLoadGameDataController.loadComplete)
+        if (terrainObjectType != EnvironmentTerrainObjectType.Rock && SaveLoadGameDataController.loadComplete)
         {
             Climate currentClimate = WeatherController.Instance.Climate;
-            // Only after loading completes, any non-None type becomes a palm in tropical or desert
+            // Only after loading completes, any type but Rock becomes a palm in tropical or desert
             // climates and a tree otherwise. This overwrites the serialized inspector value.
             terrainObjectType = currentClimate == Climate.Tropical || currentClimate == Climate.Desert ? EnvironmentTerrainObjectType.Palm : EnvironmentTerrainObjectType.Tree;
         }
@@ -62,16 +62,16 @@ public class EnvironmentTerrainObject : PlaceableStructure, IObserverSeasonChang
     }
 
     /// <summary>
-    /// Winter picks one random winter colour and applies it without subscribing. Desert does
+    /// Polar picks one random winter colour and applies it without subscribing. Desert does
     /// nothing. Every other climate subscribes to seasonal recolouring.
     /// </summary>
     public void SetForClimate(Climate climate)
     {
         //desert is probably always going to be repurposed as meadow only here, so leaving for consistency
-        if (climate == Climate.Winter || climate == Climate.Desert)
+        if (climate == Climate.Polar || climate == Climate.Desert)
         {
             //climate driven ones aren't affected by seasonal changes since they're meant to replace the seasonal colours
-            if (climate == Climate.Winter)
+            if (climate == Climate.Polar)
             {
                 winterColorIndex = Utils.RandomIndexInCollection(SingletonNonDestroy<DataPlaceholderColors>.Instance.winterTerrainColors);
                 currentColor = SingletonNonDestroy<DataPlaceholderColors>.Instance.winterTerrainColors[winterColorIndex];

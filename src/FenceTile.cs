@@ -17,7 +17,7 @@ public class FenceTile : Tile
     {
         get
         {
-            if (this.fenceBuilder.pieceType == Enums.StructrueBuilderType.Straight)
+            if (this.fenceBuilder.pieceType == Enums.BuilderPieceType.Straight)
             {
                 return DataPlaceholderStructures.Instance.GetRotatedStraightPiece(fenceBuilder.pieceRotation, Enums.StructureType.Fence);
             }

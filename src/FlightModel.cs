@@ -1,5 +1,4 @@
 using System;
-using Newtonsoft.Json;
 using UnityEngine;
 
 
@@ -454,7 +453,7 @@ public class FlightModel : System.IComparable<FlightModel>
                         cabinCleaningServiceRequested = false;
                     }
                     // Cancel deboarding, boarding, cargo unloading, cargo loading, catering and cabin cleaning; adjust stair access and refueling
-                    else if (incident.type == Enums.IncidentType.AircraftNotAirworthy || incident.type == Enums.IncidentType.AircraftArrivingWithEmergencyLanding || incident.type == Enums.IncidentType.WindshearWarning || incident.type == Enums.IncidentType.SevereWeather || incident.type == Enums.IncidentType.AircraftDepartingWithEmergencyLanding)
+                    else if (incident.type == Enums.IncidentType.AircraftNotAirworthy || incident.type == Enums.IncidentType.AircraftArrivingWithEmergencyLanding || incident.type == Enums.IncidentType.WeatherWarning || incident.type == Enums.IncidentType.SevereWeather || incident.type == Enums.IncidentType.AircraftDepartingWithEmergencyLanding)
                     {
                         deboardingRequested = false;
                         boardingRequested = false;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using Nodes;
-using DefaultNamespace.FacilitySystem.Public.ScriptableObjects.Prefabs.Tools;
 
 /// <summary>
 /// A floor link (escalator, stair, checkpoint or stand) between two floors, held as pairs of lower
@@ -110,7 +109,7 @@ public class FloorTransitionData : IEquatable<FloorTransitionData>, IHeapItem<Fl
             return false;
         }
 
-        if (direction == Enums.EscalatorDirection.All)
+        if (direction == Enums.EscalatorDirection.None)
         {
             return true;
         }
@@ -151,7 +150,7 @@ public class FloorTransitionData : IEquatable<FloorTransitionData>, IHeapItem<Fl
     /// </summary>
     public GenericArea GetOppositeArea(GenericArea currentArea)
     {
-        if (direction == Enums.EscalatorDirection.All)
+        if (direction == Enums.EscalatorDirection.None)
         {
             if (UpperNode.areaNbr == currentArea.nbr)
             {
@@ -232,9 +231,9 @@ public class FloorTransitionData : IEquatable<FloorTransitionData>, IHeapItem<Fl
             }
 
 
-            // An All pair returns at once, falling back to the lower node if the current area
-            // matches neither end.
-            if (pair.direction == Enums.EscalatorDirection.All)
+            // A pair with no direction returns at once, falling back to the lower node if the
+            // current area matches neither end.
+            if (pair.direction == Enums.EscalatorDirection.None)
             {
                 if (currentNode.CompareArea(pair.transitionNodeUpper))
                 {
@@ -308,7 +307,7 @@ public class FloorTransitionData : IEquatable<FloorTransitionData>, IHeapItem<Fl
                 }
             }
 
-            if (pair.direction == Enums.EscalatorDirection.All)
+            if (pair.direction == Enums.EscalatorDirection.None)
             {
                 if (currentNode.CompareArea(pair.transitionNodeUpper))
                 {

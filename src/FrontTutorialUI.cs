@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using AssetPackage;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -103,9 +102,9 @@ public class FrontTutorialUI : MonoBehaviour, IObserverMinutesTimeInstant, IObse
         isDisplayed = false;
         showChecklist = false;
 
-        // Only branch A carries the introduction; starting in any later branch marks it as already
-        // done.
-        IntroductionCompleted = Singleton<TutorialController>.Instance.currentBranchType != TutorialController.TutorialBranch.A;
+        // Only the Introduction branch carries the introduction; starting in any later branch marks
+        // it as already done.
+        IntroductionCompleted = Singleton<TutorialController>.Instance.currentBranchType != TutorialController.TutorialBranch.Introduction;
         // Seeds lastCompletedStep with the current step so that loading a game part-way through a
         // tutorial is not treated as a fresh completion on the first refresh.
         Singleton<TutorialController>.Instance.GetCurrentTutorialStep(out lastCompletedStep);

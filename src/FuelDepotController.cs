@@ -944,9 +944,9 @@ public class FuelDepotController : PlaceableStructure, IVehicleAccessible, IFloo
         // Lines are shown only when they were active and the sprite is visible, so an idle line
         // stays hidden when the floor comes back into view.
         if(fuelLine0 != null)
-            fuelLine0.gameObject.ToggleActivationExtension(fuelLine0Activated && value);
+            fuelLine0.gameObject.AttemptEnableDisableGameObject(fuelLine0Activated && value);
         if(fuelLine1 != null)
-            fuelLine1.gameObject.ToggleActivationExtension(fuelLine1Activated && value);
+            fuelLine1.gameObject.AttemptEnableDisableGameObject(fuelLine1Activated && value);
         base.ToggleSprite(value);
     }
     #endregion

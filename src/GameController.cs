@@ -713,7 +713,7 @@ public class GameController : Singleton<GameController> {
         yield return null;
         if (Singleton<SaveLoadGameDataController>.Instance.inputGameLoadSetting == Enums.GameLoadSetting.ContinueGame)
         {
-            if (Singleton<TutorialController>.Instance.currentBranchType == Enums.BranchTypes.Introduction)
+            if (Singleton<TutorialController>.Instance.currentBranchType == TutorialController.TutorialBranch.Introduction)
             {
                 FrontTutorialUI.Instance.ShowHideFrontTutorialPanel(true, true);
                 FrontTutorialUI.Instance.StartIntroduction();

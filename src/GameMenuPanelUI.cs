@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using RALNEZO.Animation;
 using System;
 using System.IO;
-using RALNEZO.Tween;
 
 public class GameMenuPanelUI : Singleton<GameMenuPanelUI>, IPanel
 {

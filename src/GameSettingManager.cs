@@ -3,9 +3,7 @@ using UnityEngine.SceneManagement;
 using System.Globalization;
 using System;
 using System.Linq;
-using Febucci.UI;
 using System.Collections.Generic;
-using Ionic.Zip;
 using System.Threading;
 using TMPro;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using RALNEZO.Animation;
-using RALNEZO.Tween;
 using UnityEngine.UI;
 
 public class GameSettingsPanelUI : Singleton<GameSettingsPanelUI>, IPanel

@@ -1,11 +1,9 @@
-using Michsky.UI.ModernUIPack;
 using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utils = ATCUtils;
 
 /// <summary> Gameplay settings panel controller. </summary>
 public class GameplaySettingsPanel : MonoBehaviour, IPanel
@@ -283,13 +281,13 @@ public class GameplaySettingsPanel : MonoBehaviour, IPanel
             // Initialization runs only the first time, but onLoad runs on every open.
             InitializePanel();
             onLoad.Invoke();
-            ((IPanel)this).IsDisplayed = true;
+            IsDisplayed = true;
         }
 
         // Disabling panel, save settings.
         else if (!value && ((IPanel)this).IsDisplayed)
         {
-            ((IPanel)this).IsDisplayed = false;
+            IsDisplayed = false;
             // Settings are saved each time the panel closes, and not only through the save button.
             GameSettingManager.SaveGameSettings();
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameCreator.Variables;
 
 /// <summary>
 /// Walkable area of one generic zone type; each node stores its slot in genericIndex for

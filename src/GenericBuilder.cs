@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 using Nodes;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using UnityEngine.UI;
 
 public class GenericZone : PlaceableZone

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utils = ATCUtils;
 
 /// <summary> Graphics setting panel controller. </summary>
 public class GraphicsSettingPanel : MonoBehaviour, IPanel
@@ -199,13 +198,13 @@ public class GraphicsSettingPanel : MonoBehaviour, IPanel
         {
             InitializePanel();
             onLoad.Invoke();
-            ((IPanel)this).IsDisplayed = true;
+            IsDisplayed = true;
         }
 
         // Disabling panel, save settings.
         else if (!value && ((IPanel)this).IsDisplayed)
         {
-            ((IPanel)this).IsDisplayed = false;
+            IsDisplayed = false;
             GameSettingManager.SaveGameSettings();
         }
 

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Jobs;
-using DG.Tweening;
 using static Utils;
 using System;
 using InputCategory;
@@ -928,7 +927,7 @@ public class GridController : SingletonNonDestroy<GridController>, IMultipleFloo
             int count = node.NeighbourCount;
             // Scanning starts at a random neighbour and wraps around, so each neighbour is visited
             // exactly once. Among neighbours at the same distance, the one returned is random.
-            int index = RandomIndexInCollection(node.neighbours);
+            int index = Utils.RandomIndexInCollection(node.neighbours);
             while (limitEscape < count)
             {
                 limitEscape++;
@@ -992,7 +991,7 @@ public class GridController : SingletonNonDestroy<GridController>, IMultipleFloo
             // at most one step away from the nearest node.
             while (loop < count)
             {
-                Nodes.PersonNode neighbour = RandomItemInCollection(personNode.neighbours);
+                Nodes.PersonNode neighbour = Utils.RandomItemInCollection(personNode.neighbours);
                 loop++;
                 // The step is only taken when the start node has zero penalty for this person and
                 // the neighbour is walkable with the same generic and specific zone types.

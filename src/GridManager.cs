@@ -444,7 +444,7 @@ public static class GridManager
         float sizeY = worldSizeY / 2;
         float sizeX = worldSizeX / 3;
         
-        if (Singleton<AirportController>.Instance.AirportData.worldSizeType == WorldSizeType.Step1)
+        if (Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal)
         {
             // Step1 splits the map into halves. With 700 by 700, sizeX is 350, so Left covers x 0
             // to 349 and y 0 to 349, and Front covers x 349 and up with y 349 and up.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using Enums;
+using static Enums;
 using Nodes;
 using System.Collections.Generic;
 

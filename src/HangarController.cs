@@ -452,7 +452,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
         }
         else
         {
-            return new VehicleNonNodePath(new() { GetWaitAreaPosition(vehicleType, parkingSpaceIndex).position }, -1);
+            return new VehicleNonNodePath(new List<Vector2>() { GetWaitAreaPosition(vehicleType, parkingSpaceIndex).position }, -1);
         }
 
         return output;
@@ -603,7 +603,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
     }
     public VehicleNonNodePath GetExitPath(Enums.VehicleType vehicleType, Enums.TravelDirection travelDirection, int parkingSpaceIndex, Vector3 vehicleRequestPosition)
     {
-        return new(new() { GetEntryExitPoint(vehicleType, Enums.TravelDirection.Departure, parkingSpaceIndex) }, -1);
+        return new(new List<Vector2>() { GetEntryExitPoint(vehicleType, Enums.TravelDirection.Departure, parkingSpaceIndex) }, -1);
     }
 
     #endregion
@@ -780,7 +780,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
     /// </summary>
     private void RepairAircraft(int stepCount)
     {
-        if (flightType == Enums.FlightType.Undefined && CurrentAircraft.FlightModel != null)
+        if (flightType == Enums.FlightType.Unspeficied && CurrentAircraft.FlightModel != null)
         {
             flightType = CurrentAircraft.FlightModel.flightType;
         }
@@ -798,9 +798,9 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
                 hangarAudio.Play();
             }
 
-            if (flightType != Enums.FlightType.Undefined)
+            if (flightType != Enums.FlightType.Unspeficied)
             {
-                Singleton<AirportRatingManager>.Instance.ReportCostRating(flightType == Enums.FlightType.GeneralAviation ? Enums.RatingType.GeneralAviation : Enums.RatingType.AirlineOperations, Enums.RatingEvaluationType.HangarAircraftRepair, objectSize);
+                Singleton<AirportRatingManager>.Instance.ReportCostRating(flightType == Enums.FlightType.GeneralAviation ? Enums.RatingType.GAGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, Enums.RatingEvaluationType.HangarAircraftRepair, objectSize);
             }
         }
         else if (requiresPushbackTruck)

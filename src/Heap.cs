@@ -90,6 +90,32 @@ public partial class Heap<T> where T : IHeapItem<T> {
     }
 
     [MethodImpl(256)]
+    private void SortDown(T item) {
+        while (true) {
+            // Children of index i sit at 2i+1 and 2i+2.
+            var childIndexLeft = item.HeapIndex * 2 + 1;
+            var childIndexRight = childIndexLeft + 1;
+
+            if (childIndexLeft >= Count) {
+                break;
+            }
+
+            var swapIndex = childIndexLeft;
+
+            if (childIndexRight < Count && items[childIndexLeft].CompareItemTo(items[childIndexRight]) > 0) {
+                swapIndex = childIndexRight;
+            }
+
+            if (item.CompareItemTo(items[swapIndex]) > 0) {
+                Swap(item, items[swapIndex]);
+            }
+            else {
+                break;
+            }
+        }
+    }
+
+    [MethodImpl(256)]
     private void SortUp(T item) {
         while (true) {
             // Index 0 gives parent 0, which compares equal to itself and ends the loop.

@@ -81,7 +81,7 @@ public class HoverPanel : MonoBehaviour
         // it with movementSmoothness as the approximate time to reach it.
         while (true) {
             // If the game is paused
-            if (Singleton<TimeController>.Instance.GetCurrentTimeState() == Enums.TimeState.Paused) {
+            if (Singleton<TimeController>.Instance.GetCurrentTimeState() == Enums.TimeState.Pause) {
                 // Only a world-anchored panel follows customTransform; screen tooltips follow the
                 // mouse.
                 transform.position = (useCustomTransform) ? Utils.ConvertWorldPointToScreen(customTransform.position) : (Vector3)Input.mousePosition;
@@ -96,7 +96,7 @@ public class HoverPanel : MonoBehaviour
             }
             
             // Yield depending on whether the game is pause or not
-            if (Singleton<TimeController>.Instance.GetCurrentTimeState() == Enums.TimeState.Paused) {
+            if (Singleton<TimeController>.Instance.GetCurrentTimeState() == Enums.TimeState.Pause) {
                 yield return wait;
             } else {
                 yield return null;

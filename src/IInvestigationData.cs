@@ -1,5 +1,5 @@
 using System;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Every investigation also carries failed-activity data through IFailedInvestigationData.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Contract for staff or vehicles that take job tasks; position comes from IFloorPosition.

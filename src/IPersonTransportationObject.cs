@@ -1,5 +1,5 @@
 using UnityEngine;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Transport object for people; vehicle-related calls take a parking space index to pick one bay.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Vehicles occupy parking by reference id; Occupy and Unoccupy must be paired.

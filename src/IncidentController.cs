@@ -410,7 +410,7 @@ public class IncidentController : Singleton<IncidentController>, IObserverMinute
     private void AddIncident(Incident incident)
     {
         allIncidents.Add(incident);
-        Singleton<StatisticsRepository>.Instance.ReportStatistic(incident.investigatableObjectType == Enums.InteractableObjectType.Aircraft ? Enums.StatisticType.EmergenciesAircraft : Enums.StatisticType.EmergenciesStructure);
+        Singleton<StatisticsRepository>.Instance.ReportStatistic(incident.investigatableObjectType == Enums.InteractableObjectType.Aircraft ? Enums.StatisticType.OccurredATCIncidents : Enums.StatisticType.OccurredOtherIncidents);
     }
     #endregion
 
@@ -533,7 +533,7 @@ public class IncidentController : Singleton<IncidentController>, IObserverMinute
     public void SpawnIncidentNotificiation(Incident incident)
     {
         Singleton<NotificationController>.Instance.SpawnNotification(Enums.NotificationType.Emergency, Vector3.zero, true, null,
-            incident.Text, incident.InvestigatableObject != null ? Enums.NotificationOnClickAction.OpenInvestigationWindow : Enums.NotificationOnClickAction.None);
+            incident.Text, incident.InvestigatableObject != null ? Enums.NotificationOnClickAction.OpenInvestigationPanel : Enums.NotificationOnClickAction.None);
     }
 
     /// <summary>
@@ -617,7 +617,7 @@ public class IncidentController : Singleton<IncidentController>, IObserverMinute
             case Enums.IncidentType.SevereWeather:
                 if (type == Enums.IncidentType.VolcanoEruption)
                 {
-                    Singleton<WeatherController>.Instance.EnableDisableSevereWeather(status, Enums.WeatherState.VolcanicAsh, serialized: serialized);
+                    Singleton<WeatherController>.Instance.EnableDisableSevereWeather(status, Enums.WeatherState.Ash, serialized: serialized);
                 }
                 // Flights are rescheduled only once, at the first start, so restoring a save does
                 // not delay them again.

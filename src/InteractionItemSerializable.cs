@@ -4,8 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using CI.QuickSave;
-using DG.Tweening;
 
 [Serializable]
 public class InteractionItemSerializable : PlaceableItemSerializable

@@ -1130,7 +1130,7 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
         // The resting colour depends on planning mode: light blue while planning, dark blue
         // otherwise. Reset must therefore run again when planning mode changes, or buttons keep
         // the old tint.
-        ColorBlock cb = SingletonNonDestroy<DataPlaceholderColors>.Instance.GetColorBlockBasedOnEnum(Singleton<BuildingController>.Instance.PlanningMode ? Enums.Colors.lightBlue : Enums.Colors.darkBlue, true);
+        ColorBlock cb = SingletonNonDestroy<DataPlaceholderColors>.Instance.GetColorBlockBasedOnEnum(Singleton<BuildingController>.Instance.PlanningMode ? Enums.Colors.lightBlue : Enums.Colors.DarkBlue, true);
         // Iterates the fifteen-entry buildButtons array, so a button left out of that array keeps
         // its selected colour after a reset.
         for (int i = 0; i < buildButtons.Length; i++)
@@ -1232,7 +1232,7 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
 
         // Paused state marks only the pause button, in light red. The three speed buttons share
         // the active colour because none is running.
-        if (timeState == Enums.TimeState.Paused)
+        if (timeState == Enums.TimeState.Pause)
         {
             pauseTimeButton.targetGraphic.color = SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed;
             normalTimeButton.targetGraphic.color = activeButtonsColor;

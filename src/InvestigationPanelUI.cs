@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using DG.Tweening;
 using Nodes;
 
 public class InvestigationPanelUI : Singleton<InvestigationPanelUI>, IObserverMinutesTimeInstant

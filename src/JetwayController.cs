@@ -92,7 +92,7 @@ public class JetwayController : MonoBehaviour
             jetwayMotionData[i].isInMotion = true;
             jetwayMotionData[i].isConnected = false;
             // Only index 0 reaches the forward door; every later arm targets the aft door.
-            jetwayMotionData[i].doorPoint = ac.GetDoorPoint(i == 0 ? Enums.VehicleDoorType.StarboardForwardDoor : Enums.VehicleDoorType.StarboardAftDoor);
+            jetwayMotionData[i].doorPoint = ac.GetDoorPoint(i == 0 ? Enums.VehicleDoorType.RightFrontDoor : Enums.VehicleDoorType.RightRearDoor);
         }
         // Sized by length, so the check below covers exactly the arms started here and ignores any
         // arm excluded at either end.

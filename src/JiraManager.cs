@@ -4,7 +4,6 @@ using UnrealByte.EasyJira;
 using EasyJira.Examples;
 using System.IO;
 using UnityEngine.Events;
-using WebGLSupport;
 using System;
 using System.Collections.Generic;
 using Ionic.Zip;

@@ -99,8 +99,8 @@ public class JobTaskContainerUI : MonoBehaviour, IPointerEnterHandler, IPointerE
     }
 
     private void SetJobTaskIcon() {
-        // Maintenance uses sprite 0 and every other task type uses sprite 1.
-        jobTaskIconImage.sprite = currentJobTask.jobTaskType == Enums.JobTaskType.Maintenance ? SingletonNonDestroy<DataPlaceholder>.Instance.jobTaskTypeSprites[0] : SingletonNonDestroy<DataPlaceholder>.Instance.jobTaskTypeSprites[1];
+        // Employee tasks use sprite 0 and every other task type uses sprite 1.
+        jobTaskIconImage.sprite = currentJobTask.jobTaskType == Enums.JobTaskType.Employee ? SingletonNonDestroy<DataPlaceholder>.Instance.jobTaskTypeSprites[0] : SingletonNonDestroy<DataPlaceholder>.Instance.jobTaskTypeSprites[1];
     }
     public void DisplayOptions() {
         containerBackground.color = containerHighlightColor;

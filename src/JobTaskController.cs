@@ -817,18 +817,18 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         closestJobTaskPairs.Clear();
         unassignedJobTaskBacklog.Clear();
 
-        // Employees, except cleaning staff, may only take tasks whose start lies in the same zone
+        // Employees, except janitors, may only take tasks whose start lies in the same zone
         // area as their own floor position.
-        bool checkWithSecureZone = jobTaskType == Enums.JobTaskType.Employee && jobTaskAgentTypeIndex != (int)Enums.EmployeeType.CleaningStaff;
+        bool checkWithSecureZone = jobTaskType == Enums.JobTaskType.Employee && jobTaskAgentTypeIndex != (int)Enums.EmployeeType.Janitor;
 
-        // Terminal matching applies to every employee type except conveyor belt maintenance, and
+        // Terminal matching applies to every employee type except service technicians, and
         // to every vehicle type except the four listed here. Those exempt types may serve any
         // terminal.
         bool checkWithTerminalArea = ((jobTaskType == Enums.JobTaskType.Vehicle && jobTaskAgentTypeIndex != (int)Enums.VehicleType.ThirdPartyToEquipmentManagementVehicle
                                                                                  && jobTaskAgentTypeIndex != (int)Enums.VehicleType.EquipmentManagementVehicle
-                                                                                 && jobTaskAgentTypeIndex != (int)Enums.VehicleType.AirportServiceCar
+                                                                                 && jobTaskAgentTypeIndex != (int)Enums.VehicleType.ServiceCar
                                                                                  && jobTaskAgentTypeIndex != (int)Enums.VehicleType.LostAndFoundVan)
-                                                 || jobTaskType == Enums.JobTaskType.Employee && jobTaskAgentTypeIndex != (int)Enums.EmployeeType.ConveyorBeltMaintenance);
+                                                 || jobTaskType == Enums.JobTaskType.Employee && jobTaskAgentTypeIndex != (int)Enums.EmployeeType.ServiceTechnician);
 
         // Only employees have the fatigue fallback. Vehicles get one matching pass.
         bool canIgnoreFatiguedAgent = jobTaskType == Enums.JobTaskType.Employee;
@@ -1252,7 +1252,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         jobTask.isAvailable = false;
         jobTask.shouldBeRemoved = markForDeletion;
 
-        Singleton<StatisticsRepository>.Instance.ReportStatistic(jobTask.jobTaskType == Enums.JobTaskType.Employee ? Enums.StatisticType.JobTaskEmployeeDispatches : Enums.StatisticType.JobTaskVehicleDispatches);
+        Singleton<StatisticsRepository>.Instance.ReportStatistic(jobTask.jobTaskType == Enums.JobTaskType.Employee ? Enums.StatisticType.ExecutedEmployeeJobTasks : Enums.StatisticType.ExecutedVehicleJobTasks);
     }
 
     public void CompleteAllRelatedBusinessJobTasks(string businessReferenceID)
@@ -1360,7 +1360,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
                 // currentJobTaskObjectReferenceIDIndex must index into jobTaskObjectReferenceIDs.
                 PlaceableObject placeableObject = Singleton<BuildingController>.Instance.GetObjectByReferenceID<PlaceableObject>(jobTask.jobTaskLocationData.jobTaskObjectReferenceIDs[currentJobTaskObjectReferenceIDIndex]);
 
-                if (placeableObject.objectType == Enums.ObjectType.Furniture && !placeableObject.isActivated)
+                if (placeableObject.objectType == Enums.ObjectType.Item && !placeableObject.isActivated)
                 {
                     jobTask.isAvailable = false;
                     jobTask.shouldBeRemoved = true;
@@ -1550,12 +1550,12 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         switch (employee)
         {
             case Enums.EmployeeType.CEO:
-            case Enums.EmployeeType.ChiefSecurityOfficer:
-            case Enums.EmployeeType.Manager:
-            case Enums.EmployeeType.Mascot:
-            case Enums.EmployeeType.PromotionalCoordinator:
-            case Enums.EmployeeType.PmrCoordinator:
-            case Enums.EmployeeType.ChiefPilot:
+            case Enums.EmployeeType.CFO:
+            case Enums.EmployeeType.CIO:
+            case Enums.EmployeeType.COO:
+            case Enums.EmployeeType.HRDirector:
+            case Enums.EmployeeType.ProcurementDirector:
+            case Enums.EmployeeType.StrategyDirector:
                 return Enums.WhiteCollarEmployeeType.Executive;
             case Enums.EmployeeType.Admin:
                 return Enums.WhiteCollarEmployeeType.Admin;
@@ -2318,14 +2318,14 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         Enums.EmployeeType employeeType = jobTaskAgent.EmployeeType;
         Enums.VehicleType vehicleType = jobTaskAgent.VehicleType;
 
-        // An employee type of Unspecified marks the agent as a vehicle, whose vehicle type is used
-        // as the column.
-        int objectTypeIndex = employeeType != Enums.EmployeeType.Unspecified ? (int)employeeType : (int)vehicleType;
+        // An employee type of All marks the agent as a vehicle, whose vehicle type is used as the
+        // column.
+        int objectTypeIndex = employeeType != Enums.EmployeeType.All ? (int)employeeType : (int)vehicleType;
 
         int preferableTerminalNbr = 0;
         int minStat = int.MaxValue;
 
-        int[,] stats = employeeType != Enums.EmployeeType.Unspecified ? GetEmployeeTerminalAssignmentStats() : GetServiceVehicleTerminalAssignmentStats();
+        int[,] stats = employeeType != Enums.EmployeeType.All ? GetEmployeeTerminalAssignmentStats() : GetServiceVehicleTerminalAssignmentStats();
         int nbrAreas = AreaManager<TerminalArea>.GetNbrOfAreas();
 
         // The unclaimed-task check uses the agent's employee type even for vehicles.
@@ -2598,7 +2598,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
     {
         // Terminals Only Exist When There Is More Than One Area To Show A Difference
         int nbrOfTerminals = AreaManager<TerminalArea>.GetNbrOfAreas();
-        Enums.NotificationType notificationType = jobTaskType == Enums.JobTaskType.Employee ? Enums.NotificationType.EmployeeCannotFindJobTasksInLobbyWarning : Enums.NotificationType.VehicleCannotFindJobTasksInLobbyWarning;
+        Enums.NotificationType notificationType = jobTaskType == Enums.JobTaskType.Employee ? Enums.NotificationType.TerminalEmployeeJobTaskAssignmentMismatch : Enums.NotificationType.TerminalVehicleJobTaskAssignmentMismatch;
 
         if (nbrOfTerminals > 1)
         {

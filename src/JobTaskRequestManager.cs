@@ -1,5 +1,4 @@
-using Enums;
-using Newtonsoft.Json;
+using static Enums;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -176,11 +175,11 @@ public static class JobTaskRequestManager
 		{
 			return;
 		}
-		// The vehicle follows the task type: the full task uses a ULD truck, the small task uses a
-		// baggage cart. Aircraft flagged doNotUseULD always get a belt loader on the full task
-		// type, even if they are small.
-		VehicleJobTaskType jobTaskType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? VehicleJobTaskType.TransferAircraftCargo : VehicleJobTaskType.TransferAircraftCargoSmall;
-		VehicleType requestedVehicle = jobTaskType == VehicleJobTaskType.TransferAircraftCargo ? VehicleType.UnitLoadDeviceTruck : VehicleType.BaggageCart;
+		// The vehicle follows the task type: the large task uses a large belt loader, the normal
+		// task a belt loader. Aircraft flagged doNotUseULD always get a belt loader on the normal
+		// task type, even if they are large.
+		VehicleJobTaskType jobTaskType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? VehicleJobTaskType.TransferLargeAircraftCargo : VehicleJobTaskType.TransferAircraftCargo;
+		VehicleType requestedVehicle = jobTaskType == VehicleJobTaskType.TransferLargeAircraftCargo ? VehicleType.LargeBeltLoaderTruck : VehicleType.BeltLoaderTruck;
 
 		if (cfm.Aircraft.doNotUseULD)
 		{
@@ -202,7 +201,7 @@ public static class JobTaskRequestManager
 		// zero passengers still gives 1. The trailer count is capped at 5 when the task is
 		// created.
 		int nbrOfTrailers = Utils.ClampMin(Utils.DivideRoundingUp((int)(cfm.currentTotalNbrOfArrivingPassengers * 0.65f), 40), 1);
-		TrailerType requestedTrailerType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? TrailerType.UnitLoadDevicesCart : TrailerType.BaggageCart;
+		TrailerType requestedTrailerType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? TrailerType.ULDCart : TrailerType.BaggageCart;
 
 		// Without ULDs the trailers are baggage carts, even for large aircraft.
 		if (cfm.Aircraft.doNotUseULD)
@@ -222,7 +221,7 @@ public static class JobTaskRequestManager
 		// Same trailer formula as unloading, but based on departing passengers. For example 200
 		// passengers gives 130, which gives 4 trailers. The task is still capped at 5.
 		int nbrOfTrailers = Utils.ClampMin(Utils.DivideRoundingUp((int)(cfm.currentTotalNbrOfDepartingPassengers * 0.65f), 40), 1);
-		TrailerType requestedTrailerType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? TrailerType.UnitLoadDevicesCart : TrailerType.BaggageCart;
+		TrailerType requestedTrailerType = cfm.Aircraft.am.weightClass == ThreeStepScale.Large ? TrailerType.ULDCart : TrailerType.BaggageCart;
 
 		if (cfm.Aircraft.doNotUseULD)
 			requestedTrailerType = TrailerType.BaggageCart;
@@ -243,8 +242,8 @@ public static class JobTaskRequestManager
 			return;
 		}
 
-		VehicleJobTaskType jobTaskType = fm.Aircraft.am.weightClass == ThreeStepScale.Large ? VehicleJobTaskType.PushbackAircraft : VehicleJobTaskType.PushbackAircraftSmall;
-		VehicleType requestedVehicle = jobTaskType == VehicleJobTaskType.PushbackAircraft ? VehicleType.PushbackTruck : VehicleType.PushbackTractor;
+		VehicleJobTaskType jobTaskType = fm.Aircraft.am.weightClass == ThreeStepScale.Large ? VehicleJobTaskType.PushbackLargeAircraft : VehicleJobTaskType.PushbackAircraft;
+		VehicleType requestedVehicle = jobTaskType == VehicleJobTaskType.PushbackLargeAircraft ? VehicleType.LargePushbackTruck : VehicleType.PushbackTruck;
 
 		if (isPerformingSafteyCheck)
 		{

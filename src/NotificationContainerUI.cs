@@ -269,7 +269,7 @@ public class NotificationContainerUI : MonoBehaviour, IPoolableObject {
     private void SetOnClickListener(Enums.NotificationOnClickAction type) {
         containerButton.onClick.RemoveAllListeners();
         // Clicks pass through the card only when the action type is Nothing.
-        containerBackground.raycastTarget = type == Enums.NotificationOnClickAction.Nothing ? false : true;
+        containerBackground.raycastTarget = type == Enums.NotificationOnClickAction.None ? false : true;
 
         switch (type) {
             case Enums.NotificationOnClickAction.OpenManagementProject:

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// This class stores information about objects from the building controller.

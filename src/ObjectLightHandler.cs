@@ -162,7 +162,7 @@ public class ObjectLightHandler : MonoBehaviour, IObserverOnPlaced, IObserverOnB
         }
 
         // Inactive objects cannot run coroutines, so they always switch instantly.
-        if (lightingMode == Enums.LightingMode.instant || !allowTimedToggle || !gameObject.activeInHierarchy)
+        if (lightingMode == Enums.LightingMode.Instant || !allowTimedToggle || !gameObject.activeInHierarchy)
         {
             for (int i = 0; i < lightsToggleable.Length; i++)
             {

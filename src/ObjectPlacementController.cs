@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Enums;
+using static Enums;
 using UnityEngine;
 
 /// <summary>

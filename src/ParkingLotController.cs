@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 using static Enums;
-using Common.Models;
 
 /// <summary>
 /// Saved state of a parking lot; occupier IDs are kept in parking-space order and restored by index
@@ -49,7 +47,7 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
         get
         {
             if (vehicleClassTypeAllowedToPark == Enums.VehicleClassType.ServiceVehicles ||
-                vehicleClassTypeAllowedToPark == Enums.VehicleClassType.PublicTransportation)
+                vehicleClassTypeAllowedToPark == Enums.VehicleClassType.Buses)
             {
                 return Enums.VehicleParkingObjectType.ServiceVehicleParkingLot;
             }
@@ -157,10 +155,10 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
             parkingSpaces[i].index = i;
         }
 
-        // Service-vehicle lots need a two-lane road and all others a single lane for the
+        // Service-vehicle lots need a service road and all others a public road for the
         // connection check.
         this.roadConnectionValidator = new RoadConnectionValidator(
-            vehicleClassTypeAllowedToPark == Enums.VehicleClassType.ServiceVehicles ? Enums.RoadType.TwoLanes : Enums.RoadType.SingleLane,
+            vehicleClassTypeAllowedToPark == Enums.VehicleClassType.ServiceVehicles ? Enums.RoadType.ServiceRoad : Enums.RoadType.PublicRoad,
             GetFloor,
             this.transform.Find("RoadConnectors")
         );

@@ -267,7 +267,7 @@ public class PassengerController : PersonController
                             PassengerModel.currentActivity = GetRandomWaitActivity(true);
                         }
                     }
-                    else if (PassengerModel.currentGenericZoneType == Enums.GenericZoneType.PublicZone && ActivityNotRecentlyFailed(Enums.PassengerActivity.LeavingAirport))
+                    else if (PassengerModel.currentGenericZoneType == Enums.GenericZoneType.OpenZone && ActivityNotRecentlyFailed(Enums.PassengerActivity.LeavingAirport))
                     {
                         PassengerModel.currentActivity = Enums.PassengerActivity.LeavingAirport;
                     }
@@ -1931,10 +1931,10 @@ public class PassengerController : PersonController
                     }
 
                     Enums.InteractionItemGroup interactionItemGroup = PassengerModel.currentActivity == Enums.PassengerActivity.Resting
-                        ? Enums.InteractionItemGroup.RestingObjectWithStepBackPoints
+                        ? Enums.InteractionItemGroup.Seats
                         : PassengerModel.currentActivity == Enums.PassengerActivity.Snacking
-                            ? Enums.InteractionItemGroup.VendingMachines
-                            : Enums.InteractionItemGroup.GarbageContainers;
+                            ? Enums.InteractionItemGroup.FoodItems
+                            : Enums.InteractionItemGroup.TrashItems;
                     
                     // A resting seat is searched within 35 when the passenger should go to the
                     // gate and within 100 otherwise. Vending machines use 40 and garbage
@@ -1944,7 +1944,7 @@ public class PassengerController : PersonController
                     // When PreferGateSeating holds, gate counter seating is requested instead of a
                     // general rest area.
                     GetInteractionItem(interactionItemGroup, Enums.PersonType.Any, Enums.DistanceType.Nearest, currentRoom != null ? currentRoom : null, 
-                                               GetPreferredRequestPosition(), maxRange, PreferGateSeating ? Enums.ItemType.ResAreaSeatCounter : Enums.ItemType.RestArea);
+                                               GetPreferredRequestPosition(), maxRange, PreferGateSeating ? Enums.ItemType.GateSeating : Enums.ItemType.Hedge);
                 }
                 
                 dependencyObject = currentInteractionItem;
@@ -3016,7 +3016,7 @@ public class PassengerController : PersonController
                     PassengerModel.assignedVehicleParkingSpaceIndex = Utils.ChanceOccured(.5f) ? 0 : 1;
                 }
             }
-            else if (currentFlight.weightClass <= Enums.AircraftWeightClass.Two)
+            else if (currentFlight.weightClass <= Enums.ThreeStepScale.Medium)
             {
                 PassengerModel.assignedVehicleParkingSpaceIndex = 0;
             }

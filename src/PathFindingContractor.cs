@@ -643,7 +643,7 @@ public class PathFindingContractor
             return Octile(dstX, dstY) * D;
         }
 
-        if (heuristic == Enums.AStarHeuristics.DefaultHeuristic)
+        if (heuristic == Enums.AStarHeuristics.Manhattan)
         {
             if (dstX > dstY)
             {

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using Enums = Generic_Enums;
 
 public class PathFindingPersonMultipleFloor
 {

@@ -70,7 +70,7 @@ public class PercentageBar : MonoBehaviour
         DataPlaceholderColors colorPlaceholder = SingletonNonDestroy<DataPlaceholderColors>.Instance;
         switch (sliderValueType)
         {
-            case Enums.SliderValueType.Percetage:
+            case Enums.SliderValueType.Percent:
                 // A value exactly at a quarter of maxValue matches neither branch and keeps
                 // whatever colour the fill already had.
                 if (tempValue < slider.maxValue * 0.25f)

@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 using MEC;
 using Nodes;
 using System;
@@ -2415,7 +2415,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
                     tempTsc.ProcessAssetInXRayScanner(putDowPosition, currentInteractionItem.ReferenceID);
                 }
                 float watAuj = 2f - (currentInteractionItem as DeskController).EmployeeTraitEffect;
-                if (currentInteractionItem.objectSize == Enums.ObjectSize.Small)
+                if (currentInteractionItem.objectSize == Enums.ThreeStepScale.Small)
                 {
                     watAuj += 2f;
                 }
@@ -4085,7 +4085,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
         if (currentRoom != null)
         {
             Gender allowedGenderSetting = currentRoom.allowedGender;
-            if (!currentRoom.isActivated || (allowedGenderSetting != Gender.None && allowedGenderSetting != PersonModel.gender))
+            if (!currentRoom.isActivated || (allowedGenderSetting != Gender.Any && allowedGenderSetting != PersonModel.gender))
             {
                 ResetRoom();
                 return false;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using HandlePathfinding;
 using Nodes;
 
 /// <summary>
@@ -157,7 +156,7 @@ public class PersonModel : ITerminalAreaNumber
     {
         get
         {
-			if(GameSettingManager.UnitSystem == Enums.PeopleUnitWorldTimeSystem.Metric)
+			if(GameSettingManager.UnitSystem == Enums.UnitSystem.Metric)
             {
 				return $"{weight} KG";
             }
@@ -178,7 +177,7 @@ public class PersonModel : ITerminalAreaNumber
     {
         get
         {
-			if (GameSettingManager.UnitSystem == Enums.PeopleUnitWorldTimeSystem.Metric)
+			if (GameSettingManager.UnitSystem == Enums.UnitSystem.Metric)
 			{
 				return $"{height} CM";
 			}

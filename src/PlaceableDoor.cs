@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 
 public class PlaceableDoor : PlaceableItem, INodeInteractable, IVariation {
     public override Variation[] GetVariations() {

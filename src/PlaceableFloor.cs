@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using UnityEngine;
 
 public class PlaceableFloor : PlaceableStructure, ITileSource, ISnapable, ITileType, IPlanable, IWLayer, IQuality {

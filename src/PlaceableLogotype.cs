@@ -176,7 +176,7 @@ public class PlaceableLogotype : PlaceableItem, ISizeable
         this.variationSpriteRenderer.sortingLayerName = this.Floor > 0 ? Utils.GetItemsLayer(this.Floor) : "Ground";
 
         // Loaded logos whose size is not Small are removed right after placement.
-        if (spawnFromSerializable && this.objectSize != ObjectSize.Small)
+        if (spawnFromSerializable && this.objectSize != ThreeStepScale.Small)
         {
             Singleton<DemolitionController>.Instance.DemolishSinglePlaceableObject(this);
         }

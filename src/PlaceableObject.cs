@@ -5,7 +5,6 @@ using System.Collections;
 using System.Linq;
 using System.Text;
 using System;
-using Newtonsoft.Json;
 using TMPro;
 
 public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjectOnBuild, ISubjectOnRemove, ISubjectOnActivate, ISubjectOnDeactivate, ISubjectOnOperate, ISubjectOnInoperate, ISubjectOnShowHide, IGameWorldClickHandler, IRemovableObject, IInvestigatable, INameableObject, IMultipleHighlightInvoker, IColorable, IPosition, IComparable<PlaceableObject>, ITransform, IFloorPosition, IRotation, IReference, IVariation, IFloor, IMultipleFloorObject, IMultipleFloorToggler, IIndexable, IShowOnFloor, IHeapItem<PlaceableObject>, ISnapable, IEqualityComparer<Reference>, ITerminalAreaNumber, ISecureAreaNumber, ICostable, IOperationCostable {
@@ -226,7 +225,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
                 return false;
             }
 
-            return (placementType == Enums.PlacementType.SingleFreeform ||
+            return (placementType == Enums.PlacementType.NonDragable ||
                     objectType == Enums.ObjectType.Room);
         }
     }
@@ -1492,7 +1491,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
                             break;
 
                         case Enums.ThreeStepScale.Medium:
-                        case Enums.ThreeStepScale.Big:
+                        case Enums.ThreeStepScale.Large:
                             audioClip = Enums.AudioClip.LargeStructureBuilt;
                             break;
                     }
@@ -1508,7 +1507,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
 
     public virtual void InvokePlayPowerOnOffAudio(bool status)
     {
-        Singleton<AudioController>.Instance.PlayAudio(status ? Enums.AudioClip.ObjectOn : Enums.AudioClip.ObjectOff, 1f, Position, 250f);
+        Singleton<AudioController>.Instance.PlayAudio(status ? Enums.AudioClip.PowerOnObject : Enums.AudioClip.PowerOffObject, 1f, Position, 250f);
     }
 
     public void ColorObject(Color color)

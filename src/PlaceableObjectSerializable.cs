@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 
 /// <summary>
 /// Base for save records of placed objects; fills the shared position, rotation and floor first,

@@ -338,7 +338,7 @@ public class PlaceableRoad : PlaceableStructure, IFoundation, IPlaceableObjectBu
     /// </summary>
     public override Variation[] GetVariations()
     {
-        if (roadType == Enums.RoadType.Road)
+        if (roadType == Enums.RoadType.PublicRoad)
         {
             List<Variation> variations = new List<Variation>()
            {
@@ -410,7 +410,7 @@ public class PlaceableRoad : PlaceableStructure, IFoundation, IPlaceableObjectBu
     {
         List<RightClickOption> optionsList = new List<RightClickOption>();
 
-        if (roadType == Enums.RoadType.Road)
+        if (roadType == Enums.RoadType.PublicRoad)
         {
 
             optionsList.Add(new RightClickOption(LocalizationManager.GetLocalizedValue("PlaceableRoad.cs.key.0"), ResetAllowedVehicleTypes) { colors = Enums.Colors.green });

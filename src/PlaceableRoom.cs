@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameLogAndAnalytics;
 using UnityEngine.UI;
 using TMPro;
 using System.Linq;
@@ -583,7 +582,7 @@ public class PlaceableRoom : PlaceableObject, IComparable<PlaceableRoom>, IJobTa
 			// HasCreatedJobTasks is set only while the desks checked so far already have tasks.
 			if (!HasCreatedJobTasks || SingletonNonDestroy<BusinessController>.Instance.IsBusinessOpenHours) {
                 for (int i = 0; i < attachedDesksReferenceIDs.Count; i++) {
-                    if (!Singleton<JobTaskController>.Instance.DoesJobTasksByJobTaskObjectAndJobTaskTypeExist(attachedDesksReferenceIDs[i], CurrentBusiness is FranchiseModel ? Enums.EmployeeJobTaskType.FranchiseStaffing : Enums.EmployeeJobTaskType.AirlineLoungeSecurity)) {
+                    if (!Singleton<JobTaskController>.Instance.DoesJobTasksByJobTaskObjectAndJobTaskTypeExist(attachedDesksReferenceIDs[i], CurrentBusiness is FranchiseModel ? Enums.EmployeeJobTaskType.FranchiseStaffing : Enums.EmployeeJobTaskType.AirlineLoungeInformationDesk)) {
                         if(CurrentBusiness is FranchiseModel) {
                             SingletonNonDestroy<BusinessController>.Instance.SpawnFranchiseStaff(this);
                             return;

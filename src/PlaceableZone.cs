@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 
 
 public abstract class PlaceableZone : PlaceableObject, IComparable<PlaceableZone>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 using TMPro;
 using UnityEngine;
 
@@ -148,7 +148,7 @@ public class PlacementUtils
                     { 
                         if (terminalWall.ShouldBuild)
                         {
-                            Singleton<ConstructionController>.Instance.AddTileForConstruction(Singleton<BuildingController>.Instance.PlanningMode ? Enums.ConstructionOperation.Plan : Enums.ConstructionOperation.Construct, vector4, terminalWall.SnapSize, !Singleton<BuildingController>.Instance.PlanningMode);
+                            Singleton<ConstructionController>.Instance.AddTileForConstruction(Singleton<BuildingController>.Instance.PlanningMode ? Enums.ConstructionOperation.Planned : Enums.ConstructionOperation.Construct, vector4, terminalWall.SnapSize, !Singleton<BuildingController>.Instance.PlanningMode);
                         }
                     }
                     return true;
@@ -599,7 +599,7 @@ public class PlacementUtils
         // built sound.
         if (Singleton<ConstructionController>.Instance.simulateConstruction)
         {
-            Singleton<AudioController>.Instance.PlayAudio(plo.objectType == ObjectType.Zone || plo.objectType == ObjectType.Room ? Enums.AudioClip.ZoneConstruct: Enums.AudioClip.Construct);
+            Singleton<AudioController>.Instance.PlayAudio(plo.objectType == ObjectType.Zone || plo.objectType == ObjectType.Room ? Enums.AudioClip.ZoneArea: Enums.AudioClip.PlaceObject);
         }
         else
         {

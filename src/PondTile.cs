@@ -1,4 +1,4 @@
-using Enums;
+using static Enums;
 using UnityEngine;
 
 public class PondTile : Tile
@@ -18,8 +18,8 @@ public class PondTile : Tile
 	{
 		get
 		{
-			WallPieceType pieceType = this.pondBuilder.pieceType;
-			if (pieceType == WallPieceType.Straight)
+			BuilderPieceType pieceType = this.pondBuilder.pieceType;
+			if (pieceType == BuilderPieceType.Straight)
 			{
 				return SingletonNonDestroy<DataPlaceholderStructures>.Instance.GetRotatedStraightPiece(this.pondBuilder.pieceRotation, StructureType.Pond);
 			}

@@ -130,7 +130,7 @@ public class ProcureableProduct
     /// </summary>
     public bool HasPrerequisiteForDisplay()
     {
-        if (completeProjectToDisplay[0] == Enums.SpecificProjectType.Unspecified)        //Default value is 0 and will be set if element is not specified - required for initial boost in application version (Updates Data-Driven_Procurement)
+        if (completeProjectToDisplay[0] == Enums.SpecificProjectType.None)        //Default value is 0 and will be set if element is not specified - required for initial boost in application version (Updates Data-Driven_Procurement)
         {
             return true;
         }

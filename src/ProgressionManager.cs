@@ -37,6 +37,31 @@ public class ProgressionManager : Singleton<ProgressionManager>, IObserverMinute
 
     #region Projects
 
+    /// <summary>
+    /// Builds the project lists and empty slots, then unlocks the starting projects. A loaded game
+    /// replays its completed and started projects on top of this afterwards.
+    /// </summary>
+    public void InitializeProgression()
+    {
+        allAdmins = new List<EmployeeController>();
+        projectObservers = new List<IObserverCompletedProject>();
+        activeProjects = new Project[nbrOfProjects];
+        completedMessage = LocalizationManager.GetLocalizedValue("project.key.completed");
+        // The 12 bonus programs run from UpkeepReduction to UnionRelations.
+        staticEnumStart = (int)Enums.SpecificProjectType.UpkeepReduction;
+
+        allProjects = new List<Project>();
+        GenerateProjects();
+        if (DLCManager.OwnsHelicopterDLC)
+        {
+            AddHelicopterProjects();
+        }
+
+        SetStartingProjects();
+        UpdateCachedProjectModifierValues();
+        Singleton<TimeController>.Instance.Subscribe(this);
+    }
+
     public void StartProject(Enums.SpecificProjectType project)
     {
         StartProject(GetProject(project));

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using TMPro;
-using CI.QuickSave;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Queue marker that keeps its own rotation and scales in fields and pushes them to the sprite and

@@ -35,7 +35,6 @@
 **************************************************/
 
 using UnityEngine;
-using Enums = CYTERIA_Enums.Enums;
 
 /// <summary>
 /// Gives a road piece its own traffic node, creates it on placement and removes it on removal.
@@ -451,11 +450,11 @@ public class RoadNodeAttacher : NodeAttacher, IObserverOnBuild, IObserverOnPlace
 							AddToTravelableNodes(surroundingRightRoadNode, Enums.DirectionNonCompass.Back);
 
 							// A third side is linked only when that neighbour is a
-							// single-to-normal transition, or a one-way point or single straight.
+							// single-to-normal transition, or a one-way end or single straight.
 							if (surroundingFrontRoadNode != null)
 								if ((surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormal
 									|| surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormalFlipped)
-									|| (surroundingFrontRoadNode.isOneWay && (surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.Point || surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
+									|| (surroundingFrontRoadNode.isOneWay && (surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.End || surroundingFrontRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
 									AddToTravelableNodes(surroundingFrontRoadNode, Enums.DirectionNonCompass.Front);
 						}
 						else if (back && !frontLeft && front && backRight)
@@ -466,7 +465,7 @@ public class RoadNodeAttacher : NodeAttacher, IObserverOnBuild, IObserverOnPlace
 							if (surroundingBackLeftRoadNode != null)
 								if ((surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormal
 									|| surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormalFlipped)
-									|| (surroundingBackLeftRoadNode.isOneWay && (surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.Point || surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
+									|| (surroundingBackLeftRoadNode.isOneWay && (surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.End || surroundingBackLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
 									AddToTravelableNodes(surroundingBackLeftRoadNode, Enums.DirectionNonCompass.Right);
 						}
 						else if (back && frontLeft && !front && backRight)
@@ -477,7 +476,7 @@ public class RoadNodeAttacher : NodeAttacher, IObserverOnBuild, IObserverOnPlace
 							if (surroundingLeftRoadNode != null)
 								if ((surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormal
 									|| surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormalFlipped)
-									|| (surroundingLeftRoadNode.isOneWay && (surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.Point || surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
+									|| (surroundingLeftRoadNode.isOneWay && (surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.End || surroundingLeftRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
 									AddToTravelableNodes(surroundingLeftRoadNode, Enums.DirectionNonCompass.Left);
 						}
 						else if (back && frontLeft && front && !backRight)
@@ -488,7 +487,7 @@ public class RoadNodeAttacher : NodeAttacher, IObserverOnBuild, IObserverOnPlace
 							if (surroundingRightRoadNode != null)
 								if ((surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormal
 									|| surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.SingleToNormalFlipped)
-									|| (surroundingRightRoadNode.isOneWay && (surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.Point || surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
+									|| (surroundingRightRoadNode.isOneWay && (surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.End || surroundingRightRoadNode.roadPieceType == Enums.BuilderPieceType.SingleStraight)))
 									AddToTravelableNodes(surroundingRightRoadNode, Enums.DirectionNonCompass.Back);
 						}
 						else

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 using UnityEngine;
 
 public class RoadTunnel : PlaceableStructure, ISubjectOnFoundationChange, IConnectionObserver

@@ -1277,8 +1277,8 @@ public class RunwayModel : PlaceableStructure, IFoundation, IMultiSelectable, IG
 			Singleton<EconomyController>.Instance.CollectRunwayUseageFee<RunwayModel>(weightClass, this);
 		}
 
-		Singleton<AirportRatingManager>.Instance.ReportCostRating(isGA ? Enums.RatingType.RunwayUsageGA : Enums.RatingType.RunwayUsageCom, Enums.RatingEvaluationType.RunwayUsage, weightClass);
-		Singleton<AirportRatingManager>.Instance.ReportQualityRating(isGA ? Enums.RatingType.RunwayConditionGA : Enums.RatingType.RunwayConditionCom, objectQuality, isBroken);
+		Singleton<AirportRatingManager>.Instance.ReportCostRating(isGA ? Enums.RatingType.GAInfraCostRating : Enums.RatingType.AirlineInfraCostRating, Enums.RatingEvaluationType.RunwayUsage, weightClass);
+		Singleton<AirportRatingManager>.Instance.ReportQualityRating(isGA ? Enums.RatingType.GAInfraQualityRating : Enums.RatingType.AirlineInfraQualityRating, objectQuality, isBroken);
 	}
 
 	public float GetGoAroundProbablity()

@@ -15,13 +15,13 @@ public class RunwayPiece : MonoBehaviour
     /// </summary>
     public void Initialize()
     {
-        // Only the Begin piece looks up a RunwayLetter child, so the five-argument SetRunwayPiece
-        // is meant for Begin pieces alone.
-        if (runwayPieceType == Enums.RunwayPieceType.Begin)
+        // Only the End piece looks up a RunwayLetter child, so the five-argument SetRunwayPiece
+        // is meant for End pieces alone.
+        if (runwayPieceType == Enums.RunwayPieceType.End)
             runwayLetter = transform.Find("RunwayLetter").GetComponent<SpriteRenderer>();
 
         // The null-conditional lets a piece without a Foundation child initialize, but
-        // SetRunwayPiece then needs a Foundation unless the surface is Dirt.
+        // SetRunwayPiece then needs a Foundation unless the surface is Grass.
         foundationSprite = transform.Find("Foundation")?.GetComponent<SpriteRenderer>();
         taxiwayNodes = transform.Find("Nodes");
     }
@@ -38,8 +38,8 @@ public class RunwayPiece : MonoBehaviour
         transform.localPosition = localPosition;
         transform.eulerAngles = rotation;
 
-        // Dirt leaves the prefab's own foundation sprite in place.
-        if (foundationType != Enums.FoundationType.Dirt)
+        // Grass leaves the prefab's own foundation sprite in place.
+        if (foundationType != Enums.FoundationType.Grass)
             foundationSprite.sprite = DataPlaceholderMaterials.Instance.GetRunwaySprite(foundationType);
     }
 

@@ -78,12 +78,12 @@ public class SecondTabButtonData {
     public Enums.Colors backgroundColor;
 
     /// <summary>
-    /// With backgroundColor set to none, containerBackgroundColor keeps its serialized value.
+    /// With backgroundColor set to custom, containerBackgroundColor keeps its serialized value.
     /// </summary>
     public void SetColor()
     {
         iconColor = Color.white;
-        if(backgroundColor != Enums.Colors.none)
+        if(backgroundColor != Enums.Colors.custom)
         {
             containerBackgroundColor = SingletonNonDestroy<DataPlaceholderColors>.Instance.GetColorBasedOnEnum(backgroundColor);
         }

@@ -1,4 +1,3 @@
-using Fixtures.Structures;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -18,14 +18,14 @@ public class SelfCheckInDesk : DeskController, IObserverQuartersTime
 
             // Subscribing on placement needs the matching Unsubscribe in Remove, or the time
             // controller keeps notifying a removed desk.
-            Singleton<TimeController>.Instance.Subscribe(this);
+            Singleton<TimeController>.Instance.Subscribe(this as IObserverQuartersTime);
         }
     #endregion INITIALIZATION
 
     #region REMOVAL
         public override void Remove()
         {
-            Singleton<TimeController>.Instance.Unsubscribe(this);
+            Singleton<TimeController>.Instance.Unsubscribe(this as IObserverQuartersTime);
             base.Remove();
         }
     #endregion REMOVAL

@@ -2386,7 +2386,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
                     ResetServiceVehicleJobTask(!IsEmergencyVehicle);
                 }
             }
-            else if (HasAssignedJobTask && vehicleModel.roadType == Enums.RoadType.AirsideRoad)
+            else if (HasAssignedJobTask && vehicleModel.roadType == Enums.RoadType.ServiceRoad)
             {
                 vehicleModel.isAtAirport = false;
                 EvaluateServiceVehicleJobTaskExecution(true);

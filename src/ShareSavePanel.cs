@@ -1,4 +1,3 @@
-using LapinerTools.Steam.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

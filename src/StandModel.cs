@@ -2213,7 +2213,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
         {
             eval = (float)totalChecksCompleted / (float)totalChecks;
         }
-        Singleton<AirportRatingManager>.Instance.ReportGenericRating(manufacturingEval ? Enums.RatingType.ManufacturingThoughtRating : Enums.RatingType.ServicingInNumbersRating, eval);
+        Singleton<AirportRatingManager>.Instance.ReportGenericRating(manufacturingEval ? Enums.RatingType.GAServicesOfferedRating : Enums.RatingType.AirlineServicesOfferedRating, eval);
     }
     /// <summary>
     /// Per-turnaround loop with one-second ticks. It drives boarding retries, cargo completion,
@@ -2817,7 +2817,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
         }
 
         fuelTruck.vehicleModel.goodsTransferInProgress = false;
-        Singleton<AirportRatingManager>.Instance.ReportCostRating((CurrentFlightIsGeneral) ? Enums.RatingType.GeneralAviationGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, CurrentFlight.Aircraft.am.FuelType == Enums.FuelType.Avgas100LL ? Enums.RatingEvaluationType.AviationFuelAvgas100LL : Enums.RatingEvaluationType.AviationFuelJetA1, Enums.ThreeStepScale.Small);
+        Singleton<AirportRatingManager>.Instance.ReportCostRating((CurrentFlightIsGeneral) ? Enums.RatingType.GAGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, CurrentFlight.Aircraft.am.FuelType == Enums.FuelType.Avgas100LL ? Enums.RatingEvaluationType.Avgas100LL : Enums.RatingEvaluationType.JetA1, Enums.ThreeStepScale.Small);
     }
     public void StarAircraftMealRestockingProcess(CateringTruckController cateringTruck, bool status)
     {
@@ -3360,7 +3360,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
                     path.vectorPath.Add(accessPoint.position);
                     break;
                 case Enums.VehicleType.CateringTruck:
-                    Transform cateringMealDoor = CurrentFlight.Aircraft.GetDoorPoint((parkingSpaceIndex == 0) ? Enums.VehicleDoorType.PrimaryInteriorCargoDoor : Enums.VehicleDoorType.SecondaryInteriorCargoDoor);
+                    Transform cateringMealDoor = CurrentFlight.Aircraft.GetDoorPoint((parkingSpaceIndex == 0) ? Enums.VehicleDoorType.PrimaryGalleyDoor : Enums.VehicleDoorType.SecondaryGalleyDoor);
                     Transform cateringPoint = (parkingSpaceIndex == 0) ? primaryCateringTruckPosition : secondaryCateringTruckPosition;
                     cateringPoint.position = cateringMealDoor.position;
                     cateringPoint.eulerAngles = cateringMealDoor.eulerAngles;
@@ -4625,7 +4625,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
                 TransitStructureController tsc = Singleton<BuildingController>.Instance.GetObjectByReferenceID<TransitStructureController>(connectedObjectReferenceID);
                 if (onlyAcceptInternational != (tsc.specificZoneType == Enums.SpecificZoneType.InternationalZone))
                 {
-                    tsc.SetSpecificZoneType(onlyAcceptInternational ? Enums.SpecificZoneType.InternationalZone : Enums.SpecificZoneType.DomesticZone);
+                    tsc.SetSpecificZoneType(onlyAcceptInternational ? Enums.SpecificZoneType.InternationalZone : Enums.SpecificZoneType.None);
                 }
                 break;
         }
@@ -4699,7 +4699,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
     }
     public bool CanConnectArrivalOnlyAirsideShuttleBusStop(TransitStructureController airsideShuttleBusStop)
     {
-        return airsideShuttleBusStop.CanConnectBoardingDesk(onlyAcceptInternational ? Enums.SpecificZoneType.InternationalZone : Enums.SpecificZoneType.DomesticZone);
+        return airsideShuttleBusStop.CanConnectBoardingDesk(onlyAcceptInternational ? Enums.SpecificZoneType.InternationalZone : Enums.SpecificZoneType.None);
     }
     public bool CargoUnloadingIsOngoing()
     {
@@ -4875,8 +4875,8 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             {
                 Singleton<EconomyController>.Instance.CollectStandParkingFee<StandModel>(objectSize, this);
             }
-            Singleton<AirportRatingManager>.Instance.ReportCostRating(gaIsParked ? Enums.RatingType.GeneralAviationGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, Enums.RatingEvaluationType.StandParking, objectSize);
-            Singleton<AirportRatingManager>.Instance.ReportQualityRating(gaIsParked ? Enums.RatingType.GeneralAviationQuality : Enums.RatingType.AirlineQuality, objectQuality, isBroken);
+            Singleton<AirportRatingManager>.Instance.ReportCostRating(gaIsParked ? Enums.RatingType.GAGoodsCostRating : Enums.RatingType.AirlineGoodsCostRating, Enums.RatingEvaluationType.StandParking, objectSize);
+            Singleton<AirportRatingManager>.Instance.ReportQualityRating(gaIsParked ? Enums.RatingType.GAInfraQualityRating : Enums.RatingType.AirlineInfraQualityRating, objectQuality, isBroken);
         }
     }
     /// <summary>

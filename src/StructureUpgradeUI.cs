@@ -141,7 +141,7 @@ public class StructureUpgradeUI : MonoBehaviour
                 if (runway.Foundation == Enums.FoundationType.Concrete)
                 {
                     InstantiateUpdgradeContainer(GetRunwaysUpgradeCost(Enums.FoundationType.Asphalt, runways), LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.9") + " " + LocalizationManager.GetLocalizedValueVariables("StructureUpgradeUI.cs.key.3", new string[] { "-", 0.5f.ToString("P0") }), delegate { runway.UpgradeRunway(Enums.FoundationType.Asphalt); }); // downgrade to asphalt
-                    if (runway.objectSize == Enums.SizeType.Small)
+                    if (runway.objectSize == Enums.ThreeStepScale.Small)
                     {
                         InstantiateUpdgradeContainer(GetRunwaysUpgradeCost(Enums.FoundationType.Grass, runways), LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.11") + " " + LocalizationManager.GetLocalizedValueVariables("StructureUpgradeUI.cs.key.3", new string[] { "-", 0.75f.ToString("P0") }), delegate { runway.UpgradeRunway(Enums.FoundationType.Grass); }); // downgrade to grass
                     }
@@ -174,7 +174,7 @@ public class StructureUpgradeUI : MonoBehaviour
                     }
                     // This branch covers every non-grass, non-concrete foundation. Only small
                     // runways may drop to grass.
-                    if (runway.objectSize == Enums.SizeType.Small)
+                    if (runway.objectSize == Enums.ThreeStepScale.Small)
                     {
                         InstantiateUpdgradeContainer(GetRunwaysUpgradeCost(Enums.FoundationType.Grass, runways), LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.11") + " " + LocalizationManager.GetLocalizedValueVariables("StructureUpgradeUI.cs.key.3", new string[] { "-", 0.5f.ToString("P0") }), delegate { runway.UpgradeRunway(Enums.FoundationType.Grass); }); // downgrade to grass
                     }
@@ -215,7 +215,7 @@ public class StructureUpgradeUI : MonoBehaviour
         // asphalt and concrete, and a large stand on grass gets no foundation option.
         switch (stand.objectSize)
         {
-            case Enums.SizeType.Small:
+            case Enums.ThreeStepScale.Small:
                 switch (stand.Foundation)
                 {
                     case Enums.FoundationType.Grass:
@@ -319,7 +319,7 @@ public class StructureUpgradeUI : MonoBehaviour
                 }
                 break;
             case Enums.QualityType.Medium:
-                if (entrance.objectSize == Enums.SizeType.Small)
+                if (entrance.objectSize == Enums.ThreeStepScale.Small)
                 {
                     InstantiateUpdgradeContainer(entrance.GetEntranceCost(Enums.QualityType.Low), LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.11"), delegate { entrance.UpgradeEntrance(Enums.QualityType.Low); }); // downgrade to low
                 }
@@ -329,7 +329,7 @@ public class StructureUpgradeUI : MonoBehaviour
                 }
                 break;
             default:
-                if (entrance.objectSize == Enums.SizeType.Small)
+                if (entrance.objectSize == Enums.ThreeStepScale.Small)
                 {
                     InstantiateUpdgradeContainer(entrance.GetEntranceCost(Enums.QualityType.Low), LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.11"), delegate { entrance.UpgradeEntrance(Enums.QualityType.Low); }); // downgrade to low
                 }

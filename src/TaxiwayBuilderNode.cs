@@ -1,7 +1,5 @@
-using Controllers;
 using System;
 using UnityEngine;
-using Services;
 
 /// <summary>
 /// Picks edge markings for a tile from which of its eight surrounding tiles hold taxiway builder

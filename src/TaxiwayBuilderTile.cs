@@ -1,6 +1,4 @@
 using UnityEngine;
-using Services;
-using Controllers;
 using static Enums;
 
 public class TaxiwayBuilderTile : TaxiwayBuilderNode, IMultipleFloorObject

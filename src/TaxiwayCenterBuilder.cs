@@ -1,7 +1,5 @@
 using UnityEngine;
 using Nodes;
-using Controllers;
-using Services;
 using static Enums;
 
 [RequireComponent(typeof(TaxiwayNodeModel))]

@@ -22,7 +22,7 @@ public class TearRenderer : MonoBehaviour
         mpb.SetTexture("_MainTex", spriteRenderer.sprite.texture);
         switch (foundation)
         {
-            case Enums.FoundationType.Transparent:
+            case Enums.FoundationType.Grass:
                 spriteRenderer.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.tearTextureTransparent;
                 break;
             default:

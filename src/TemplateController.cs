@@ -338,7 +338,7 @@ public class TemplateController : Singleton<TemplateController>, IDontDestroyOnL
                     nodeType = cbm.ConveyorBeltNode.conveyorBeltNodeType;
                     isHighSpeed = cbm.ConveyorBeltNode.isHighSpeed;
                 }
-                else if (plo is DeskController controller && controller.GetAttachedQueue().queueType == Enums.QueueType.ConventionalQueue)
+                else if (plo is DeskController controller && controller.GetAttachedQueue().queueType == Enums.QueueType.Static)
                 {
                     r = new Reference();
                     controller.queueReference = r;

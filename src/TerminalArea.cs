@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameCreator.Variables;
 using Nodes;
 using UnityEngine;
 
@@ -104,8 +103,8 @@ public class TerminalArea : Area, IMultipleFloorToggler, IIndexable
     }
 
     /// <summary>
-    /// Picks a random walkable node of no zone or of the secure zone, scanning each node at most
-    /// once from a random start; returns null if none fits.
+    /// Picks a random walkable node of the open zone or of the secure zone, scanning each node at
+    /// most once from a random start; returns null if none fits.
     /// </summary>
     public PersonNode GetRandomWalkableNode()
     {
@@ -125,7 +124,7 @@ public class TerminalArea : Area, IMultipleFloorToggler, IIndexable
 
             if (nodes.array[secureIndex].isWalkable)
             {
-                if (nodes.array[secureIndex].GenericZoneType == Enums.GenericZoneType.None ||
+                if (nodes.array[secureIndex].GenericZoneType == Enums.GenericZoneType.OpenZone ||
                     nodes.array[secureIndex].GenericZoneType == Enums.GenericZoneType.SecureZone)
                 {
                     return nodes.array[secureIndex];

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
-using Utilities.Extensions.Collections;
 
 /// <summary>
 /// A single worker that owns its own pathfinder, so searches on different runners keep separate

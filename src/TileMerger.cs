@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 
 public class TileMerger
 {

@@ -22,7 +22,7 @@ public class TileRenderManager : Singleton<TileRenderManager>
         // The marker is lifted to z -0.11 only while floor 2 is the current floor.
         spriteRenderObject.transform.position = Utils.SetZ(buildable.Position, FloorManager.currentFloor == 2 ? -0.11f : 0);
         spriteRenderObject.transform.localScale = Vector3.one * buildable.SnapSize;
-        spriteRenderObject.isPlanned = buildable.BuildStatus == ConstructionType.Planned;
+        spriteRenderObject.isPlanned = buildable.BuildStatus == Enums.ConstructionType.Planned;
         spriteRenderObject.Sprite = spriteRenderObject.isPlanned ? 
                                     SingletonNonDestroy<DataPlaceholder>.Instance.planningOverlaySprite : 
                                     SingletonNonDestroy<DataPlaceholder>.Instance.deconstructionOverlaySprite;
@@ -43,7 +43,7 @@ public class TileRenderManager : Singleton<TileRenderManager>
         else {
             spriteRenderObject.showOnUpperFloors = false;
         }
-        if (buildable.BuildStatus == ConstructionType.ToDemolish) {
+        if (buildable.BuildStatus == Enums.ConstructionType.ToDemolish) {
             spriteRenderObject.Color = SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed;
         }
         else {

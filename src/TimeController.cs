@@ -16,7 +16,6 @@ using PointerEventData = UnityEngine.EventSystems.PointerEventData;
 using Random = UnityEngine.Random;
 using Short = System.Int16;
 using Slider = UnityEngine.UI.Slider;
-using Space = UnityEngine.SpaceAttribute;
 using String = System.String;
 using StringComparison = System.StringComparison;
 using StringSplitOptions = System.StringSplitOptions;

@@ -1,7 +1,5 @@
 using System;
-using DG.Tweening;
 using UnityEngine;
-using Bezier;
 using System.Collections.Generic;
 
 /// <summary>

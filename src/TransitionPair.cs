@@ -1,6 +1,6 @@
 using UnityEngine;
 using Nodes;
-using Enums;
+using static Enums;
 
 /// <summary>
 /// Links a lower and an upper node in both directions for floor changes.

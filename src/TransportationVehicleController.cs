@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using States;
 using System;
-using Delegates;
 using Nodes;
 
 public class TransportationVehicleController : VehicleController, IDeliveryVehicle
@@ -1176,7 +1174,7 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
         }
         else if (vehicleModel.vehicleType == Enums.VehicleType.PersonCar || vehicleModel.vehicleType == Enums.VehicleType.MiniBus)
         {
-            currentTransitStructure = Singleton<AirportController>.Instance.GetAvailableTransitStructure(vehicleModel.vehicleSubType == Enums.VehicleSubType.Taxi ? Enums.StructureType.TaxiParkingLot : Enums.StructureType.PersonCarParkingLot, Enums.QueueableObjectPreferenceType.Cyclic, FloorPosition, null, worldEntranceTunnel);
+            currentTransitStructure = Singleton<AirportController>.Instance.GetAvailableTransitStructure(vehicleModel.vehicleSubType == Enums.VehicleSubType.Taxi ? Enums.StructureType.TaxiStop : Enums.StructureType.PersonCarParkingLot, Enums.QueueableObjectPreferenceType.Cyclic, FloorPosition, null, worldEntranceTunnel);
         }
 
         if (currentTransitStructure != null)

@@ -1,7 +1,5 @@
 using System; 
 using System.Collections.Generic; 
-using DG.Tweening; 
-using Newtonsoft.Json;
 using UnityEngine; 
 using UnityEngine.UI; 
 using static Enums;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
-using DevionGames.UIWidgets;
 
 public class UIController : Singleton<UIController>
 {

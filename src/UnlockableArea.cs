@@ -1,6 +1,3 @@
-using Types;
-using Unlockable = Enums.Unlockable;
-
 /// <summary>
 /// Declares no fields or methods, so instances carry no state.
 /// </summary>

@@ -93,6 +93,11 @@ public static class Utils
     public static readonly WaitForSeconds sixSecondWait = new WaitForSeconds(6);
     public static readonly WaitForSeconds tenSecondWait = new WaitForSeconds(10);
 
+    /// <summary>
+    /// Fade length for UIController.FadeComponentColor, which counts frames, not seconds.
+    /// </summary>
+    public const int fadeTimeLength500 = 500;
+
     private static float[] veryShortWaitingTimes;
     private static float[] shortWaitingTimes;
     private static float[] mediumWaitingTimes;
@@ -407,7 +412,7 @@ public static class Utils
         }
     }
 
-    public static string GetItemsLayer(int floor)
+    public static string GetItemsLayer(this int floor)
     {
         return "Items_F" + floor;
     }
@@ -645,7 +650,7 @@ public static class Utils
         return to.anchoredPosition + localPoint - pivotDerivedOffset;
     }
 
-    public static Transform[] GetTransformsFromParent(Transform parent)
+    public static Transform[] GetTransformsFromParent(this Transform parent)
     {
         Transform[] allChildTransforms = new Transform[parent.childCount];
 
@@ -1240,7 +1245,7 @@ public static class Utils
         return position;
     }
 
-    public static Vector3 GetPositionBehind(Transform referenceTransform, bool oppositeDirection, float distanceSpan, bool generateOffset, int floor)
+    public static Vector3 GetPositionBehind(this Transform referenceTransform, bool oppositeDirection, float distanceSpan, bool generateOffset = false, int floor = 0)
     {
         // The angle is rounded to an integer before the optional 180 is subtracted. The result is
         // then wrapped into 0..359 and snapped to the nearest quarter. For example, 30 becomes
@@ -1521,7 +1526,7 @@ public static class Utils
     /// </summary>
     public static CornerType GetUnlockableCorner(Vector2 position)
     {
-        if (Singleton<AirportController>.Instance.AirportData.worldSizeType == WorldSizeType.Size10x10)
+        if (Singleton<AirportController>.Instance.AirportData.worldSizeType == WorldSize.Normal)
         {
             if (position.x >= 0 && position.x <= 349 && position.y >= 0 && position.y <= 349)
                 return CornerType.Left;
@@ -1542,7 +1547,7 @@ public static class Utils
     /// Normalises a drag rectangle. The start corner becomes the top-right corner (max x, max y)
     /// and the end corner becomes the bottom-left corner (min x, min y).
     /// </summary>
-    public static Vector2 GetAlteredPositionForDrag(Vector2 startPos, Vector2 endPos, bool isStartPos)
+    public static Vector2 GetAlteredPositionForDrag(this Vector2 startPos, Vector2 endPos, bool isStartPos)
     {
         if (isStartPos)
             return new Vector2(Math.Max(startPos.x, endPos.x), Math.Max(startPos.y, endPos.y));
@@ -1610,7 +1615,7 @@ public static class Utils
 
     #region Get random and special INDEX
 
-    public static T RandomItemInCollection<T>(T[] array)
+    public static T RandomItemInCollection<T>(this T[] array)
     {
         return array[RandomIndexInCollection(array)];
     }
@@ -1622,18 +1627,18 @@ public static class Utils
         return dictionary.Values.ElementAt(RandomRangeI(0, dictionary.Count - 1));
     }
 
-    public static T RandomItemInCollection<T>(IList<T> list)
+    public static T RandomItemInCollection<T>(this IList<T> list)
     {
         return list[RandomIndexInCollection(list)];
     }
 
-    public static int RandomIndexInCollection<T>(T[] array)
+    public static int RandomIndexInCollection<T>(this T[] array)
     {
         // The range is inclusive, so Length - 1 is the last valid index.
         return RandomRangeI(0, array.Length - 1);
     }
 
-    public static int RandomIndexInCollectionThreadSafe<T>(T[] array)
+    public static int RandomIndexInCollectionThreadSafe<T>(this T[] array)
     {
         return RandomRangeThreadSafe(0, array.Length - 1);
     }
@@ -1804,7 +1809,7 @@ public static class Utils
         return rotation;
     }
 
-    public static int CorrectNegativeAngleValueAlt(int rotation)
+    public static int CorrectNegativeAngleValueAlt(this int rotation)
     {
         if (rotation < 0)
             rotation = 360 + rotation;
@@ -1818,7 +1823,7 @@ public static class Utils
     /// Snaps down to the quarter below, so 89 gives 0 and 90 gives 90. Values outside 0..359 are
     /// returned unchanged.
     /// </summary>
-    public static int RoundAngleToQuarterValue(int rotation)
+    public static int RoundAngleToQuarterValue(this int rotation)
     {
         if (rotation >= 0 && rotation < 90)
             return 0;
@@ -2063,7 +2068,7 @@ public static class Utils
     public static string GetCorrectedLengthAsStringBasedMeter(float meter)
     {
         // The "N0" format rounds to a whole number and adds the culture's thousands separator.
-        if (GameSettingManager.UnitSystem == GameData.DataUnitType.Metric)
+        if (GameSettingManager.UnitSystem == UnitSystem.Metric)
             return meter.ToString("N0") + " M";
         else
             return ConvertMToFeet(meter).ToString("N0") + " FT";
@@ -2178,6 +2183,16 @@ public static class Utils
         return Math.Abs(a - b) <= threshold;
     }
 
+    public static bool IsApproximate(this float a, float b)
+    {
+        return Mathf.Approximately(a, b);
+    }
+
+    public static void Let<T>(this T obj, Action<T> action)
+    {
+        action(obj);
+    }
+
     public static readonly string noLitLayer = "NonLit";
     public static readonly string defaultLayer = "Default";
     public static readonly string belowObjectsLayer = "BelowObjects";
@@ -2214,7 +2229,7 @@ public static class Utils
 
     public static string VolumeString(float value)
     {
-        if (GameSettingManager.UnitSystem == GameData.DataUnitType.Metric)
+        if (GameSettingManager.UnitSystem == UnitSystem.Metric)
             return value.ToString("N0") + "L";
         else
             return (value * 0.26417205f).ToString("N0") + LocalizationManager.GetLocalizedValue("FuelDepotController.cs.key.31");
@@ -2440,7 +2455,7 @@ public static class Utils
         }
     }
 
-    public static List<T> CombineList<T>(List<T> a, List<T> b)
+    public static List<T> CombineList<T>(this List<T> a, List<T> b)
     {
         List<T> returnList = new List<T>(a);
 
@@ -2452,7 +2467,7 @@ public static class Utils
     #region CheckConditions
 
     //Checks if any value fulfill a condition
-    public static bool CheckCondition<T>(T[] collection, Func<T, bool> condition)
+    public static bool CheckCondition<T>(this T[] collection, Func<T, bool> condition)
     {
         for (int i = 0; i < collection.Length; i++)
             if (condition(collection[i]))
@@ -2702,7 +2717,7 @@ public static class Utils
     /// index 0. Runs of capitals stay together, so "GAAircraftDeparted" becomes "GA Aircraft
     /// Departed". It reuses one static StringBuilder, so it must not run on two threads at once.
     /// </summary>
-    public static string ConvertEnumStringToReadableString(string enumString)
+    public static string ConvertEnumStringToReadableString(this string enumString)
     {
         readableStringBuilder.Clear();
 
@@ -3156,7 +3171,7 @@ public static class Utils
         return returnText.ToString();
     }
 
-    public static string ColoredSingleText(string text, Color color)
+    public static string ColoredSingleText(this string text, Color color)
     {
         StringBuilder returnText = new StringBuilder();
 
@@ -3619,7 +3634,7 @@ public static class Utils
 
     #region DATETIME
 
-    public static DateTime GetDateTimeFromString(string timeString)
+    public static DateTime GetDateTimeFromString(this string timeString)
     {
         if (timeString != null && !timeString.Equals(""))
         {
@@ -3648,7 +3663,7 @@ public static class Utils
             return default(DateTime);
     }
 
-    public static string GetStringFromDateTime(DateTime time)
+    public static string GetStringFromDateTime(this DateTime time)
     {
         try
         {
@@ -3676,7 +3691,7 @@ public static class Utils
     /// <summary>
     /// Non-empty text that TimeSpan cannot parse throws. Null or empty text gives zero.
     /// </summary>
-    public static TimeSpan GetTimeSpanFromString(string timeString)
+    public static TimeSpan GetTimeSpanFromString(this string timeString)
     {
         if(timeString != null && !timeString.Equals(""))
             return TimeSpan.Parse(timeString);
@@ -3684,7 +3699,7 @@ public static class Utils
             return TimeSpan.Zero;
     }
 
-    public static string GetStringFromTimeSpan(TimeSpan time)
+    public static string GetStringFromTimeSpan(this TimeSpan time)
     {
         return time.ToString();
     }
@@ -3850,7 +3865,7 @@ public static class Utils
     /// <summary>
     /// Formats with the currency culture from the game settings. "C0" shows no decimals.
     /// </summary>
-    public static string GetCurrencyFormat(float value, string format = "C0")
+    public static string GetCurrencyFormat(this float value, string format = "C0")
     {
         return value.ToString(format, GameSettingManager.CurrencyCulture);
     }

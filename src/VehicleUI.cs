@@ -1,4 +1,3 @@
-using MyBox;
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -133,7 +132,7 @@ public class VehicleUI : MonoBehaviour, IObjectPanel<VehicleController>, IMultip
 
         // Type
         SpawnTextElement(LocalizationManager.GetLocalizedValue("VehicleUI.cs.key.7"), LocalizationManager.GetGenericKeyFromEnum(vehicleModel.vehicleType) +
-                         (vehicleModel.vehicleSubType != Enums.VehicleSubType.NoneType ? "(" + LocalizationManager.GetGenericKeyFromEnum(vehicleModel.vehicleSubType) + ")" : ""));
+                         (vehicleModel.vehicleSubType != Enums.VehicleSubType.Unspecified ? "(" + LocalizationManager.GetGenericKeyFromEnum(vehicleModel.vehicleSubType) + ")" : ""));
         
         // Vehicle Model
         SpawnTextElement(LocalizationManager.GetLocalizedValue("VehicleUI.cs.key.11"), vehicleModel.vehicleModelName);
@@ -180,7 +179,7 @@ public class VehicleUI : MonoBehaviour, IObjectPanel<VehicleController>, IMultip
 
 
         // Goods Vehicle
-        if ( vehicleModel.vehicleType == Enums.VehicleType.AircraftRefuelingTruck
+        if ( vehicleModel.vehicleType == Enums.VehicleType.FuelTruck
           || vehicleModel.vehicleType == Enums.VehicleType.CargoLoader
           || vehicleModel.vehicleType == Enums.VehicleType.CargoTruck
           || vehicleModel.vehicleType == Enums.VehicleType.DryBulkTruck

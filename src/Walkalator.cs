@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Enums = GameEnums;
-using Nodes = PathfindingLib.NodeSystem.Nodes;
 using UnityEngine;
 
 /// <summary>

@@ -10,7 +10,7 @@ public class WallTile : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileT
 
     public override Enums.TileType TileType => Enums.TileType.Wall;
 
-    public Sprite Sprite => wallBuilder.pieceType == Enums.PieceType.Straight ? SingletonNonDestroy<DataPlaceholderStructures>.Instance.GetRotatedStraightPiece(wallBuilder.pieceRotation, Enums.StructureType.TerminalWall) : SingletonNonDestroy<DataPlaceholderStructures>.Instance.GetGenericPieceTypeByStructure(wallBuilder.pieceType, Enums.StructureType.TerminalWall);
+    public Sprite Sprite => wallBuilder.pieceType == Enums.BuilderPieceType.Straight ? SingletonNonDestroy<DataPlaceholderStructures>.Instance.GetRotatedStraightPiece(wallBuilder.pieceRotation, Enums.StructureType.TerminalWall) : SingletonNonDestroy<DataPlaceholderStructures>.Instance.GetGenericPieceTypeByStructure(wallBuilder.pieceType, Enums.StructureType.TerminalWall);
 
     public Material Material => SingletonNonDestroy<DataPlaceholderMaterials>.Instance.wallTile;
 

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -512,7 +511,7 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 			int weatherCondition = Utils.ChanceOccured(WeatherStation.yearlyAverageWeather.cloudiness) ? 2 : 1;
 			// Day 0 is never windy, never precipitating and never severe, so the first generated
 			// day always starts calm.
-			Enums.WeatherCondition weatherPrecipitationType = ((x == 0 || !Utils.ChanceOccured(0.25f)) ? Enums.WeatherCondition.None : (Utils.ChanceOccured(0.5f) ? Enums.WeatherCondition.Rain : Enums.WeatherCondition.Snow));
+			Enums.WeatherCondition weatherPrecipitationType = ((x == 0 || !Utils.ChanceOccured(0.25f)) ? Enums.WeatherCondition.Average : (Utils.ChanceOccured(0.5f) ? Enums.WeatherCondition.Rain : Enums.WeatherCondition.Snow));
 			bool windy = x != 0 && Utils.ChanceOccured(WeatherStation.yearlyAverageWeather.windChance);
 			float generalWindDirection = Utils.RandomRangeF(0, 359);
 			bool precipitate = x != 0 && Utils.ChanceOccured(WeatherStation.yearlyAverageWeather.precipitationChance);
@@ -618,7 +617,7 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 			Enums.Season currentSeason = Singleton<TimeController>.Instance.GetCurrentSeason();
 			// Fog needs humidity above 0.95, wind below 5 and a late-night or evening day state,
 			// then a 0.5 roll. The day state used is the current one, not the slice's own time.
-			if (weatherData.humidity > 0.95f && weatherData.windSpeed < 5.0f && (currentDayState == Enums.DayState.LateNight || currentDayState == Enums.DayState.Evening) && Utils.ChanceOccured(0.5f))
+			if (weatherData.humidity > 0.95f && weatherData.windSpeed < 5.0f && (currentDayState == Enums.DayState.Night || currentDayState == Enums.DayState.Evening) && Utils.ChanceOccured(0.5f))
 				return isSevere ? Enums.WeatherState.SevereFog : Enums.WeatherState.Fog;
 			// Below -2 gives snow. From -2 to 2 inclusive gives sleet. Above 2 gives rain, or hail
 			// on a 0.5 roll in summer.

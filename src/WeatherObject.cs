@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Newtonsoft.Json;
 
 /// <summary>
 /// Provides JSON Serialiation for Weather Objects

@@ -26,8 +26,8 @@ public class WorkForceStatisticsPanel : PageStatisticsPanel
     {
         base.UpdatePanel();
 
-        // Any job task type other than StaffWork is treated as vehicle work.
-        if (this.jobtaskType == Enums.JobTaskType.StaffWork)
+        // Any job task type other than Employee is treated as vehicle work.
+        if (this.jobtaskType == Enums.JobTaskType.Employee)
         {
             Enums.EmployeeType[] nonExecutiveEmployeeTypes = Utils.nonExecutiveEmployeeTypes;
 

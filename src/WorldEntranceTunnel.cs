@@ -243,8 +243,8 @@ public class WorldEntranceTunnel : PlaceableStructure, IRoad
                             Utils.SetZ(EntryExitPointPair.entryPoint.position, Floor),
                             vehicleAccessable != null ? Utils.SetZ(vehicleAccessable.GetEntryExitPoint(Enums.VehicleType.All, Enums.TravelDirection.Arrival), vehicleAccessable.Floor) : structure.FloorPosition,
                             RoadType,
-                            vehicleAccessable != null ? vehicleAccessable.RequestingVehicleType : Enums.VehicleType.None,
-                            vehicleAccessable != null ? vehicleAccessable.RequestingVehicleSubType : Enums.VehicleSubType.Universal,
+                            vehicleAccessable != null ? vehicleAccessable.RequestingVehicleType : Enums.VehicleType.Unspecified,
+                            vehicleAccessable != null ? vehicleAccessable.RequestingVehicleSubType : Enums.VehicleSubType.Unspecified,
                             OnVehiclePathFound,
                             true);
 

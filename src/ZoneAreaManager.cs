@@ -1,8 +1,7 @@
 using UnityEngine;
-using Enums;
+using static Enums;
 using Nodes;
 using System.Collections.Generic;
-using Patient;
 
 public class ZoneAreaManager : AreaManager<ZoneArea>
 {

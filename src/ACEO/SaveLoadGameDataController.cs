@@ -1,4 +1,3 @@
-namespace ACEO {
     using Serializers;
     using UnityEngine;
     using System;
@@ -221,7 +220,7 @@ namespace ACEO {
 
                     Singleton<EconomyController>.Instance.SetStartFunds(playerProfileData.playerDifficultySetting);
 
-                    Singleton<AirportController>.Instance.AirportData.worldSizeType = playerProfileData.largeWorld ? Enums.WorldSize.Large : Enums.WorldSize.Standard;
+                    Singleton<AirportController>.Instance.AirportData.worldSizeType = playerProfileData.largeWorld ? Enums.WorldSize.Large : Enums.WorldSize.Normal;
                     Singleton<CameraController>.Instance.InitializeCamera();
 
                     StartNewGame(false);
@@ -384,7 +383,7 @@ namespace ACEO {
             // When isLoading is true, grid and environment setup are skipped because
             // LoadGameDataCoroutine performs them itself after reading the saved world size.
             if (!isLoading) {
-                Singleton<AirportController>.Instance.AirportData.worldSize = Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Standard ? GridManager.defaultGrid : GridManager.defaultGridLarge;
+                Singleton<AirportController>.Instance.AirportData.worldSize = Singleton<AirportController>.Instance.AirportData.worldSizeType == Enums.WorldSize.Normal ? GridManager.defaultGrid : GridManager.defaultGridLarge;
                 Singleton<AirportController>.Instance.AirportData.useNewWorldSize = true;
 
                 sw2.Start();
@@ -1196,4 +1195,3 @@ namespace ACEO {
         }
         #endregion
     }
-}

@@ -47,7 +47,7 @@ namespace Nodes
         public byte Security
         {
             get => security;
-            set => security = Utils.Clamp(value, 0, 255);
+            set => security = Utils.Clamp(value, (byte)0, (byte)255);
         }
         public bool IsWalkable
         {
@@ -170,7 +170,7 @@ namespace Nodes
             get => nodeUsage;
             // Usage is kept between 0 and 4, so with a modifier of 1 it adds at most 4 to the
             // movement penalty.
-            set => nodeUsage = Utils.Clamp(value, 0, 4);
+            set => nodeUsage = Utils.Clamp(value, (byte)0, (byte)4);
         }
 
         /// <summary>

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Enums;
 using static Utils;
-using static Constants;
-using static PlacementPreconditions;
 
 namespace PlacementStrategies
 {

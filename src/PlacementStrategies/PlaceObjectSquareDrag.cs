@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Enums;
-using SimpleJSON;
+using static Enums;
 using static Utils;
-using static Constants;
-using static PlacementPreconditions;
 
 namespace PlacementStrategies
 {
@@ -84,8 +81,8 @@ namespace PlacementStrategies
 
                 // The altered corners put the drag in a fixed order; the cells are listed from
                 // half an object inside each corner, so their centres land on grid cells.
-                Vector2 alteredStartPos = GetAlteredPositionForDrag(startPos, endPos, true);
-                Vector2 alteredEndPos = GetAlteredPositionForDrag(startPos, endPos, false);
+                Vector2 alteredStartPos = Utils.GetAlteredPositionForDrag(startPos, endPos, true);
+                Vector2 alteredEndPos = Utils.GetAlteredPositionForDrag(startPos, endPos, false);
 
                 vectorArray = Utils.GetAllPositionsBetween(new Vector2(alteredStartPos.x + placeableObject.objectGridSize.x / 2, alteredStartPos.y + placeableObject.objectGridSize.y / 2),
                                                             new Vector2(alteredEndPos.x - placeableObject.objectGridSize.x / 2, alteredEndPos.y - placeableObject.objectGridSize.y / 2),
@@ -153,8 +150,8 @@ namespace PlacementStrategies
                     steps = new Vector2(startPos.x - endPos.x, startPos.y - endPos.y);
                     currentObject.transform.position = mousePosition.SetZ(currentObject.transform.position.z);
 
-                    alteredStartPos = GetAlteredPositionForDrag(startPos, endPos, true);
-                    alteredEndPos = GetAlteredPositionForDrag(startPos, endPos, false);
+                    alteredStartPos = Utils.GetAlteredPositionForDrag(startPos, endPos, true);
+                    alteredEndPos = Utils.GetAlteredPositionForDrag(startPos, endPos, false);
 
                     vectorArray = GetAllPositionsBetween(new Vector2(alteredStartPos.x + objectSize.x / 2, alteredStartPos.y + objectSize.y / 2),
                                                             new Vector2(alteredEndPos.x - objectSize.x / 2, alteredEndPos.y - objectSize.y / 2), floor);
@@ -268,7 +265,7 @@ namespace PlacementStrategies
                                             // Other tile sources drop a buildable tile at the cell
                                             // only while it is still planned, then remove the tile
                                             // of this type.
-                                            if (Singleton<TiledObjectsManager>.Instance.TryGetBuildableTile(position, out var buildable) && buildable.BuildStatus == ConstructionType.Planned)
+                                            if (Singleton<TiledObjectsManager>.Instance.TryGetBuildableTile(position, out var buildable) && buildable.BuildStatus == Enums.ConstructionType.Planned)
                                             {
                                                 Singleton<TiledObjectsManager>.Instance.RemoveBuildableTile(buildable);
                                             }
@@ -365,9 +362,9 @@ namespace PlacementStrategies
                                 if (newPlaceabelObject is PlaceableRoom placeableRoom)
                                 {
                                     placeableRoom.roomType = (placeableObject as PlaceableRoom).roomType;
-                                    if (placeableRoom.roomType == RoomType.Office)
+                                    if (placeableRoom.roomType == RoomType.StaffRoom)
                                     {
-                                        // Office rooms mark every covered cell as a staff zone;
+                                        // Staff rooms mark every covered cell as a staff zone;
                                         // this loop steps in whole units while the positions step
                                         // by snapSize.
                                         for (int x = 0; x <= Mathf.Abs(steps.x); x++)

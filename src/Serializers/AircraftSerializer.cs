@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Enums;
+using static Enums;
 using System.IO;
 using static Utils;
 
@@ -39,13 +39,13 @@ namespace Serializers
             {
                 var aircraft = aircrafts[i];
 
-                if (aircraft != null && aircraft.aircraftModel != null)
+                if (aircraft != null && aircraft.am != null)
                 {
                     try
                     {
                         // The model must be brought up to date before modelSerialized is read.
                         aircraft.SetAircraftForSerializer();
-                        aircraftModelsSerialized.Add(aircraft.aircraftModel.modelSerialized);
+                        aircraftModelsSerialized.Add(aircraft.am.modelSerialized);
                     }
                     catch (Exception e)
                     {
@@ -115,7 +115,7 @@ namespace Serializers
                 {
                     continue;
                 }
-                else if (flight == null || aircraftGameObject == null || (flight.flightType == FlightType.GeneralAviation && aircraftType.Size != AircraftSize.Small))
+                else if (flight == null || aircraftGameObject == null || (flight.flightType == FlightType.GeneralAviation && aircraftType.Size != Enums.ThreeStepScale.Small))
                 {
                     aircraftGameObject = Singleton<AirTrafficController>.Instance.GetAircraftGameObject("DHC6");
                 }

@@ -2,11 +2,7 @@ using UnityEngine;
 using System;
 using System.IO;
 using TMPro;
-using ECM2;
-using Shapes;
-using Michsky.MUIP;
 using System.Linq;
-using MPAR;
 using MEC;
 using Nodes;
 

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Collections.Generic;
 using Nodes;
-using Timers;
 using UnityEngine;
 using System;
 namespace Serializers

@@ -367,8 +367,8 @@ namespace Serializers
 			List<TrailerController> controllers = new List<TrailerController>();
 			for (int i = 0; i < vehicleModels.trailers.Count; i++)
 			{
-				// Entries with an Empty trailer type or no reference ID are not spawned.
-				if (vehicleModels.trailers[i].trailerType == Enums.TrailerType.Empty || vehicleModels.trailers[i].referenceID.Equals(""))
+				// Entries with an Unspecified trailer type or no reference ID are not spawned.
+				if (vehicleModels.trailers[i].trailerType == Enums.TrailerType.Unspecified || vehicleModels.trailers[i].referenceID.Equals(""))
 					continue;
 				// Trailers restore their saved state before Initialize, the reverse of the vehicle
 				// order above.

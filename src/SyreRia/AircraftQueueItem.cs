@@ -1,8 +1,6 @@
 using System;
 using Object = UnityEngine.Object;
 
-namespace SyreRia
-{
     /// <summary>
     /// Queue entry for runway use; the aircraft itself is found by referenceID rather than held
     /// directly.
@@ -33,4 +31,3 @@ namespace SyreRia
             return !other.referenceID.Equals(referenceID) ? -1 : 0;
         }
     }
-}

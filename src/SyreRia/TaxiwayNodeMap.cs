@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-namespace SyreRia
-{
     [Serializable]
     public class TaxiwayNodeMap
     {
@@ -142,4 +140,3 @@ namespace SyreRia
             buffer?.Dispose();
         }
     }
-}

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace SyreRia
-{
     /// <summary>
     /// Places pooled audio sources on cells of a coarse passenger-density grid, at most one per
     /// cell and floor, and spreads the work over frames.
@@ -201,4 +199,3 @@ namespace SyreRia
             }
         }
     }
-}

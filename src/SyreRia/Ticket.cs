@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-namespace SyreRia
-{
     [Serializable]
     public struct Ticket
     {
@@ -170,4 +168,3 @@ namespace SyreRia
         public string continentCode;
         public string continentName;
     }
-}

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
-using Newtonsoft.Json;
 using System;
 
-namespace SyreRia
-{
     /// <summary>
     /// Static world data loaded once from JSON: continents, countries, one city per airport entry,
     /// and airports indexed by id and passenger size. Also picks route endpoints relative to the
@@ -614,4 +611,3 @@ namespace SyreRia
             return (float)Utils.GetDistanceBetweenCoordinates(route.FromAirport.latitude, route.FromAirport.longitude, route.ToAirport.latitude, route.ToAirport.longitude);
         }
     }
-}

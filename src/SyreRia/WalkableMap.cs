@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace SyreRia
-{
     /// <summary>
     /// Draws an instanced quad on each walkable cell in a default or secure zone on the current
     /// floor.
@@ -97,7 +95,7 @@ namespace SyreRia
                         {
                             if (personNode.isWalkable)
                             {
-                                if (personNode.GenericZoneType == Enums.GenericZoneType.DefaultZone || personNode.GenericZoneType == Enums.GenericZoneType.SecureZone)
+                                if (personNode.GenericZoneType == Enums.GenericZoneType.OpenZone || personNode.GenericZoneType == Enums.GenericZoneType.SecureZone)
                                 {
                                     // Upper floors are lowered by 0.11, matching the layer offset
                                     // applied in UpdateRender.
@@ -110,4 +108,3 @@ namespace SyreRia
             }
         }
     }
-}

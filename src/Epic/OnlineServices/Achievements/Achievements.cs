@@ -1,5 +1,4 @@
 using System;
-using Epic.OnlineServices.Platform;
 
 namespace Epic.OnlineServices.Achievements
 {

@@ -1,0 +1,3 @@
+public interface IMultipleFloorObject : IFloor, IShowOnFloor, IMultipleFloorToggler
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks placeable objects whose size is set by dragging.
+/// </summary>
+public interface ISizeable
+{
+}

@@ -1,0 +1,3 @@
+public interface ITransform : IPosition, IFloorPosition, IRotation
+{
+}
