@@ -12,13 +12,11 @@ public class ApplicationVersionHandler : Singleton<ApplicationVersionHandler>
     #region Fields
 
     /// <summary>
-    /// The version string is given a leading space so that "alpha 1.2-3" becomes " alpha 1.2-3".
-    /// The major part is then the text before the first space, which is empty here.
+    /// The major part is the text before the first space, "alpha" in "alpha 1.2-3".
     /// </summary>
     public string ApplicationMajorVersion { get { return GetApplicationVersionString().Substring(0, GetApplicationVersionString().IndexOf(" ")); } }
     /// <summary>
-    /// Splitting " alpha 1.2-3" on space and dot gives index 1 as "alpha", so int.Parse succeeds
-    /// only if the layout is different from that.
+    /// Splitting "alpha 1.2-3" on space and dot gives index 1 as "1".
     /// </summary>
     public int ApplicationMinorVersion {  get { return int.Parse(GetApplicationVersionString().Split(' ', '.')[1]); } }
     public int ApplicationRevisionVersion {  get { return int.Parse(GetApplicationVersionString().Split('.', '-')[1]); } }
@@ -32,7 +30,7 @@ public class ApplicationVersionHandler : Singleton<ApplicationVersionHandler>
 
     public string GetApplicationVersionString()
     {
-        return " " + Application.version;
+        return Application.version;
     }
 
     public string GetShortApplicationVersionString()
@@ -79,9 +77,10 @@ public class ApplicationVersionHandler : Singleton<ApplicationVersionHandler>
 
         if (flag)
         {
-            // Each part is compared on its own rather than in order, so 2.0-0 does not count as at
-            // least 1.5-9.
-            flag = applicationVersion.minorVersionNumber <= minorVersion && applicationVersion.revisionVersionNumber <= revisionVersion && applicationVersion.buildVersionNumber <= buildVersion;
+            // The parts are compared in order, so 2.0-0 counts as at least 1.5-9.
+            flag = applicationVersion.minorVersionNumber != minorVersion ? applicationVersion.minorVersionNumber < minorVersion
+                : applicationVersion.revisionVersionNumber != revisionVersion ? applicationVersion.revisionVersionNumber < revisionVersion
+                : applicationVersion.buildVersionNumber <= buildVersion;
         }
         return flag;
     }

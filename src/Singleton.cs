@@ -30,9 +30,9 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
         // When no instance is found, initialized stays false, so the next Instance read searches
         // the scene again.
-        if (instance == null && debugLog)
+        if (instance == null)
         {
-            Debug.Log("Check singleton of " + typeof(T));
+            if (debugLog) Debug.Log("Check singleton of " + typeof(T));
             return;
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Application and RuntimePlatform.
 // Folders: a root from the environment variable UNITY_ROOT (default: the working directory);
 // dataPath = root/Data, persistentDataPath = root/PersistentData (created on first use),
-// streamingAssetsPath = dataPath/StreamingAssets. version from UNITY_APP_VERSION (default "1.0-1").
+// streamingAssetsPath = dataPath/StreamingAssets. version from UNITY_APP_VERSION (default "Alpha 1.0-1").
 using System;
 using System.IO;
 
@@ -66,7 +66,7 @@ namespace UnityEngine
             get
             {
                 string version = Environment.GetEnvironmentVariable("UNITY_APP_VERSION");
-                return string.IsNullOrEmpty(version) ? "1.0-1" : version;
+                return string.IsNullOrEmpty(version) ? "Alpha 1.0-1" : version;
             }
         }
 
