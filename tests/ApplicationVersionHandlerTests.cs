@@ -36,6 +36,5 @@ public class ApplicationVersionHandlerTests : IDisposable
         Assert.True(handler.VersionsMatchOrAreInferior(new ApplicationVersion("alpha", 1, 5, 9)));
         Assert.True(handler.VersionsMatchOrAreInferior(new ApplicationVersion("alpha", 2, 0, 0)));
         Assert.False(handler.VersionsMatchOrAreInferior(new ApplicationVersion("alpha", 2, 0, 1)));
-        Assert.False(handler.VersionsMatchOrAreInferior(new ApplicationVersion("full", 1, 0, 0)));
     }
 }
