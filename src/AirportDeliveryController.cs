@@ -380,7 +380,7 @@ public class AirportDeliveryController : Singleton<AirportDeliveryController>
     /// </summary>
     bool AttemptAssignDeliveryNewDeliverySite(Shipment shipment, byte[] previousDeliverySiteReference = null)
     {
-        tempDeliverySite = Singleton<BuildingController>.Instance.GetNearestStructure(Enums.StructureType.DeliverySite, shipment.genericShipmentDestinationPosition, previousDeliverySiteReference: previousDeliverySiteReference);
+        tempDeliverySite = Singleton<BuildingController>.Instance.GetNearestStructure(Enums.StructureType.DeliverySite, shipment.genericShipmentDestinationPosition, previousDeliverySiteToIgnore: previousDeliverySiteReference);
 
         if (tempDeliverySite != null)
         {

@@ -419,7 +419,7 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
     int ReportPassengersLastYear() {
         // The yearly count is the lifetime total minus the stored value, and that result is then
         // stored for next year.
-        var nbrPassengersLastYear = Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalPassengersHandled - Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear;
+        var nbrPassengersLastYear = (int)Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalPassengersHandled - Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear;
         Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear = nbrPassengersLastYear;
 
         return nbrPassengersLastYear;
@@ -427,7 +427,7 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
 
     int ReportAircraftHandledLastYear() {
         // Commercial and GA flights are added together before subtracting the stored value.
-        var nbrAircraftHandledLastYear = Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalCommercialFlightsHandled + Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalGAFlightsHandled - Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear;
+        var nbrAircraftHandledLastYear = (int)(Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalCommercialFlightsHandled + Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalGAFlightsHandled) - Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear;
         Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear = nbrAircraftHandledLastYear;
 
         return nbrAircraftHandledLastYear;

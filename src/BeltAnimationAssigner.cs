@@ -86,7 +86,7 @@ public class BeltAnimationAssigner : MonoBehaviour, IObserverOnPlaced, IObserver
     /// When enableDisableSprite is false only the animation flag changes and the sprite stays
     /// shown.
     /// </summary>
-    public void ToggleBelt(bool value, bool enableDisableSprite)
+    public void ToggleBelt(bool value, bool enableDisableSprite = false)
     {
         for (var i = 0; i < animationPackages.Length; i++)
         {

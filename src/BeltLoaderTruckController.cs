@@ -135,7 +135,7 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
             yield break;
         if (this.CantProceedWithActionJobTask("BL2"))
             yield break;
-        if (this.CantProceedWithActionFlight("BL3", considerIsBypassing: false))
+        if (this.CantProceedWithActionFlight("BL3", false))
             yield break;
 
         StandModel standModel = (currentJobTaskObject as StandModel);
@@ -192,7 +192,7 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                     yield break;
                 if (this.CantProceedWithActionJobTask("BL8"))
                     yield break;
-                if (this.CantProceedWithActionFlight("BL9", considerIsBypassing: false))
+                if (this.CantProceedWithActionFlight("BL9", false))
                     yield break;
 
                 if (CommercialFlight.cargoTransferAssistanceCompleted)
@@ -278,7 +278,7 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
                     this.baggageTransferInProgress = false;
                     yield break;
                 }
-                if(this.CantProceedWithActionFlight("BL9.2", considerIsBypassing: false))
+                if(this.CantProceedWithActionFlight("BL9.2", false))
                 {
                     this.baggageTransferInProgress = false;
                     yield break;

@@ -533,7 +533,7 @@ public class BuildingController : Singleton<BuildingController>
     /// When checkIfActivated is true, only activation is tested and checkIfOperated is ignored.
     /// Operation is checked only when activation is not requested.
     /// </summary>
-    public bool DoesObjectExistByReferenceID(string referenceID, bool checkIfActivated, bool checkIfOperated)
+    public bool DoesObjectExistByReferenceID(string referenceID, bool checkIfActivated = false, bool checkIfOperated = false)
     {
         // Return the object from the big placed dictonary
         if (TryGetObjectByReferenceID(referenceID, out PlaceableObject _plo))
@@ -2304,7 +2304,7 @@ public class BuildingController : Singleton<BuildingController>
     /// After the last object, walls and belts are rebuilt if any were placed, surrounding builders
     /// are refreshed, and the template queue is checked.
     /// </summary>
-    public void VerifyTemplatePlacement(PlaceableObject placedObject)
+    public void VerifyTemplatePlacement(PlaceableObject placedObject = null)
     {
         if (placedObject != null)
         {

@@ -12,7 +12,7 @@ using static Enums;
 /// running game: offers, signed contracts, current suppliers, loans and the global negotiation
 /// points.
 /// </summary>
-public class BusinessController : SingletonNonDestroy<BusinessController>
+public class BusinessController : SingletonNonDestroy<BusinessController>, IObserverHoursTime
 {
     [Header("Opening hours")]
     public int BusinessOpenHour = 6;
@@ -167,10 +167,26 @@ public class BusinessController : SingletonNonDestroy<BusinessController>
         }
 
         SetBusinessOpenHoursState();
+        Singleton<TimeController>.Instance.Subscribe(this);
+    }
+
+    /// <summary>
+    /// Every hour the opening state is refreshed, signed airlines may add flights and depots that
+    /// ran low order a refill.
+    /// </summary>
+    public void NotifyHourHasPassed()
+    {
+        SetBusinessOpenHoursState();
+        GenerateNewFlights();
+        CheckIfAviationFuelShipmentShouldBeGenerated();
+        CheckIfCateringFoodShipmentShouldBeGenerated();
+        CheckIfDeicingFluidShipmentShouldBeGenerated();
     }
 
     public void ResetForMainMenu()
     {
+        if (Singleton<TimeController>.Instance != null)
+            Singleton<TimeController>.Instance.Unsubscribe(this);
         ClearBusinessList();
         globalNegotiationPoints.Clear();
         currentContractorRefID = "";

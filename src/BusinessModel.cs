@@ -740,7 +740,7 @@ public class AirlineModel : BusinessModel
             Debug.Log("Aircraft model doesn't exist");
             return false;
         }
-        Route route = TravelController.GenerateRoute(aircraftModel.rangeKM, b747Enum.Size, aircraftModel.weightClass);
+        Route route = TravelController.GenerateRoute(aircraftModel.rangeKM, b747Enum.size, aircraftModel.weightClass);
         // The copy is made before the null check, so the copy constructor receives whatever
         // GenerateRoute returned, including null.
         Route reverseRoute = new Route(route);

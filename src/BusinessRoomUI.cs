@@ -351,7 +351,7 @@ public class BusinessRoomUI : RoomUI
     {
         if (room != null)
         {
-            Singleton<SelectedContractUI>.Instance.SetContractPanelValues(room.CurrentBusiness);
+            Singleton<SelectedContractUI>.Instance.SetContractPanelValues(room.CurrentBusiness, true, null);
         }
         else
         {

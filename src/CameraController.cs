@@ -452,7 +452,7 @@ public class CameraController : Singleton<CameraController>
     /// <summary>
     /// Runs the screenshot as a coroutine, because it has to wait for the end of the frame.
     /// </summary>
-    public void InvokeCaptureIssueScreenshot(string path, Action onScreenshotCapturedCallback)
+    public void InvokeCaptureIssueScreenshot(string path, Action onScreenshotCapturedCallback = null)
     {
         StartCoroutine(CaptureIssueScreenshot(path, onScreenshotCapturedCallback));
     }

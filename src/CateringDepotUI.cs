@@ -89,7 +89,7 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
         currentOperationalCostText.text = Utils.GetCurrencyFormat(cateringDepot.OperationsCost, "C0");
         // The slider callbacks are passed along with the values. In the multi-selection case those
         // callbacks write to every selected depot, not only the loaded one.
-        resupplySliders.SetSliders(value: cateringDepot.RefillAtPercentage, right: cateringDepot.RefillMaxPercentage, LeftSliderCallback, RightSliderCallback, 100, 10);
+        resupplySliders.SetSliders(cateringDepot.RefillAtPercentage, cateringDepot.RefillMaxPercentage, LeftSliderCallback, RightSliderCallback, 100, 10);
         SetSliderTexts(cateringDepot);
 
         //  SET THE BASE PANEL OBJECT ACTIVE
@@ -246,7 +246,7 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
     //  SHOW INFORMATION ABOUT THE CURRENT CATERING FOOD SUPPLIER CONTRACT
     private void ReviewContract()
     {
-        Singleton<SelectedContractUI>.Instance.SetContractPanelValues(contractedBusiness: SingletonNonDestroy<BusinessController>.Instance.CurrentCateringFoodSupplier, true, null);
+        Singleton<SelectedContractUI>.Instance.SetContractPanelValues(SingletonNonDestroy<BusinessController>.Instance.CurrentCateringFoodSupplier, true, null);
     }
 
     //  OPEN THE MANAGMENT_UI OFFERED CONTRACTS TAB
@@ -258,7 +258,7 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
         //  FIRST CHECK IF THE MANAGEMENT PANEL HAS BEEN LOADED, IF NOT THEN LOAD IT
         if (!ManagementPanelController.Instance.initialLoadPerformed)
         {
-            ManagementPanelController.Instance.LoadPanel();
+            ManagementPanelController.Instance.LoadPanel(false);
         }
 
         //  SET THE PROPER PANEL TO DISPLAY
@@ -271,7 +271,7 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
         {
             //  - IF THE MANAGMENT PANEL IS DEFFERENT THEN DISPLAY THE OFFERED CONTRACTS PANEL
             ManagementPanelController.Instance.DisplayManagementPanel(Enums.ManagementPanelType.Economy, Enums.ManagementSpecificPanelType.OfferedContracts);
-            Singleton<UIController>.Instance.ToggleManagementPanel(status: true);
+            Singleton<UIController>.Instance.ToggleManagementPanel(true);
         }
     }
 

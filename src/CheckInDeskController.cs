@@ -152,8 +152,8 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
 
         if (result)
         {
-            List<GridReference> checkedGridReferences = SingletonNonDestroy<GridController>.Instance.GetGridReferencesArrayFromPositions(positionArray);
-            for (int i = 0; i < checkedGridReferences.Count; i++)
+            GridReference[] checkedGridReferences = SingletonNonDestroy<GridController>.Instance.GetGridReferencesArrayFromPositions(positionArray);
+            for (int i = 0; i < checkedGridReferences.Length; i++)
             {
                 if (checkedGridReferences[i]?.personNode.GenericZoneType == Enums.GenericZoneType.SecureZone)
                 {
@@ -724,7 +724,7 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
             // Automated desks have no job tasks, so this test applies only to manned desks.
             if(!isAutomated)
             {
-                if (!Singleton<JobTaskController>.Instance.CheckIfJobTaskExists(currentFlights[i].referenceID, Enums.EmployeeJobTaskType.CheckInDesk))
+                if (!Singleton<JobTaskController>.Instance.CheckIfJobTaskExists(currentFlights[i].referenceID, Enums.EmployeeJobTaskType.CheckInDesk, false))
                 {
                     currentFlights[i].checkInDeskReferenceIDs.Remove(ReferenceID);
                     RemoveFromCurrentFlights(currentFlights[i]);

@@ -372,7 +372,7 @@ public static class CompletionConditions
         {
             return true;
         }
-        else if(Singleton<ProgressionManager>.Instance.GetActiveProject() != null && Singleton<ProgressionManager>.Instance.GetActiveProject().SpecificProjectType == Enums.SpecificProjectType.CommercialLicense)
+        else if(Singleton<ProgressionManager>.Instance.GetActiveProject(0) != null && Singleton<ProgressionManager>.Instance.GetActiveProject(0).SpecificProjectType == Enums.SpecificProjectType.CommercialLicense)
         {
             return true;
         }

@@ -108,7 +108,7 @@ public class ConnectionManager : Singleton<ConnectionManager>
     /// <summary>
     /// Only All and Generic act; any other type is ignored.
     /// </summary>
-    public void TriggerUpdate(Enums.ConnectionTriggerType triggerType, bool triggerImmediately = false)
+    public void TriggerUpdate(Enums.ConnectionTriggerType triggerType = Enums.ConnectionTriggerType.All, bool triggerImmediately = false)
     {
         switch (triggerType)
         {

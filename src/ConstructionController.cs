@@ -552,7 +552,7 @@ public class ConstructionController : Singleton<ConstructionController>
             ++nbrOfConstructionMaterialToOrder;
     }                                               // END of AddTileToOperationsQueue method
 
-    public void RemoveTileFromConstruction(Vector4 tilePosition, bool alsoRemoveTile, bool updateTile = true)                    // remove tile from tickets - remove tileable tiles if they don't exist at  a higher floor
+    public void RemoveTileFromConstruction(Vector4 tilePosition, bool alsoRemoveTile = false, bool updateTile = true)                    // remove tile from tickets - remove tileable tiles if they don't exist at  a higher floor
     {
         // first, remove the napshot
         Singleton<TiledObjectsManager>.Instance.RemoveBuildableTile(tilePosition);

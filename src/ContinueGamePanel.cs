@@ -61,7 +61,7 @@ public class ContinueGamePanel : MonoBehaviour, IPanel {
     /// <summary>
     /// Initiate the load of the selected game.
     /// </summary>
-    public void InitiateLoadGame(bool isMod){
+    public void InitiateLoadGame(bool isMod = false){
         // With nothing selected, a message is shown instead of launching.
         if (!String.IsNullOrEmpty(this.selectedSave)){
             Singleton<MainMenuWorldController>.Instance.LaunchAirport(Enums.GameLoadSetting.ContinueGame, this.selectedSave, isMod);

@@ -73,7 +73,7 @@ public class ContractGridContainerUI : ContractContainerUI, IPoolableObject, IPo
             }
             else
             {
-                DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValue("selectedcontractui.cs.key.contract-already-signed"), onRight: false, TMPro.TextAlignmentOptions.Center);
+                DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValue("selectedcontractui.cs.key.contract-already-signed"), false, TMPro.TextAlignmentOptions.Center);
             }
         });
 

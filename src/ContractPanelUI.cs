@@ -130,7 +130,7 @@ public class ContractPanelUI : MonoBehaviour
 
     private void UpdateNegotiationPoints()
     {
-        negotiationPointsUI.SetNegotiationPoints(SingletonNonDestroy<BusinessController>.Instance.globalNegotiationPoints, SingletonNonDestroy<BusinessController>.Instance.NegotiationPoints);
+        negotiationPointsUI.SetNegotiationPoints(SingletonNonDestroy<BusinessController>.Instance.globalNegotiationPoints, SingletonNonDestroy<BusinessController>.Instance.NegotiationPoints, true, true);
     }
 
     private void DisplayAcceptedContracts()

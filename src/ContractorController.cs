@@ -435,7 +435,7 @@ public class ContractorController : PersonController
                     if(currentConstructionOrder.displacedCounter > 10)
                     {
                         if(currentConstructionOrder.InvestigateableObject != null)
-                            Singleton<NotificationController>.Instance.SpawnWorldNotification(Enums.NotificationType.ObjectNotReachable, currentConstructionOrder.constructionLocation, false, currentConstructionOrder.InvestigateableObject.ReferenceBytes, LocalizationManager.GetLocalizedValue("ContractorController.cs.key.0"));
+                            Singleton<NotificationController>.Instance.SpawnWorldNotification(Enums.NotificationType.ObjectNotReachable, currentConstructionOrder.constructionLocation, false, currentConstructionOrder.InvestigateableObject.ReferenceBytes, LocalizationManager.GetLocalizedValue("ContractorController.cs.key.0"), currentConstructionOrder.InvestigateableObject);
                     }
                 }
             }

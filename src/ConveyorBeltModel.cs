@@ -186,7 +186,7 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 		if (result && Floor >= 0)
 		{
 			nonLegalTiles = new Enums.TileType[1];
-			if (!IsLegalTiles(positionArray, out errorCount, fullCoveragePossible: false, 0))
+			if (!IsLegalTiles(positionArray, out errorCount, false, 0))
 			{
 				result2 = true;
 			}
@@ -196,12 +196,12 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 			// Wall tiles block the belt, and for escalators the footprint on the target floor is
 			// checked the same way.
 			nonLegalTiles = new Enums.TileType[1] { Enums.TileType.Wall };
-			if (!IsLegalTiles(positionArray, out errorCount, fullCoveragePossible: true, 1))
+			if (!IsLegalTiles(positionArray, out errorCount, true, 1))
 			{
 				helperText = LocalizationManager.GetLocalizedValue("PlaceableOutside.cs.key.10");
 				result = false;
 			}
-			if (result && NodeType == Enums.ConveyorBeltNodeType.Escalator && !IsLegalTiles(positionArray.SetZ(EscalatorFloor), out errorCount, fullCoveragePossible: true, 1))
+			if (result && NodeType == Enums.ConveyorBeltNodeType.Escalator && !IsLegalTiles(positionArray.SetZ(EscalatorFloor), out errorCount, true, 1))
 			{
 				helperText = LocalizationManager.GetLocalizedValue("PlaceableOutside.cs.key.10");
 				result = false;

@@ -167,7 +167,7 @@ public class ConveyorBeltScannerController : PlaceableItem, IVariation
     /// </summary>
     public virtual bool InteractWithAsset(TransportableAssetController asset)
     {
-        UseObject(invokeAudio: true);
+        UseObject(0f, true, false);
         Singleton<AirportController>.Instance.AirportData.nbrBagsScanned++;
         TransportableAssetModel transportableAssetModel = asset.TransportableAssetModel;
         bool showOnFloor = ShouldShowOnFloor(FloorManager.currentFloor);

@@ -52,7 +52,7 @@ public class ConveyorBeltScanningStationController : ConveyorBeltScannerControll
         // A non-short-circuit OR is used here; with plain booleans it behaves the same as ||.
         if (!HasCreatedJobTasks | forceCreation)
         {
-            Singleton<JobTaskController>.Instance.CreateGenericJobTask(Singleton<TimeController>.Instance.GetCurrentContinuousTimeAsTimeSpan(), Enums.JobTaskOccuranceType.Continuous, "", Enums.EmployeeType.SecurityOfficer, employeeJobTaskType: Enums.EmployeeJobTaskType.ConveyorBeltScanningStation, createObjectReferences: new string[] { ReferenceID }, createBackupTimerJobs: false, objectLocation: FlooredEmployeePoint, objectRotation: employeePoint.eulerAngles, zoneType: currentGenericZoneType);
+            Singleton<JobTaskController>.Instance.CreateGenericJobTask(Singleton<TimeController>.Instance.GetCurrentContinuousTimeAsTimeSpan(), Enums.JobTaskOccuranceType.Continuous, "", Enums.EmployeeType.SecurityOfficer, Enums.EmployeeJobTaskType.ConveyorBeltScanningStation, new string[] { ReferenceID }, false, FlooredEmployeePoint, employeePoint.eulerAngles, currentGenericZoneType);
             // The next regeneration time is the current continuous time plus one scanning-station
             // shift length.
             TimeToRegenerateJobTasks = Singleton<TimeController>.Instance.GetCurrentContinuousTime().Add(Singleton<JobTaskController>.Instance.GetEmployeeJobTaskShiftLength(Enums.EmployeeJobTaskType.ConveyorBeltScanningStation));
@@ -89,7 +89,7 @@ public class ConveyorBeltScanningStationController : ConveyorBeltScannerControll
 
     public override bool InteractWithAsset(TransportableAssetController asset)
     {
-        UseObject(invokeAudio: true);
+        UseObject(0f, true, false);
         Singleton<AirportController>.Instance.AirportData.nbrBagsScanned++;
         TransportableAssetModel transportableAssetModel = asset.TransportableAssetModel;
         // With no employee stationed the reveal chance is 50%; otherwise it is the employee's

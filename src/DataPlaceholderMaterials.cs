@@ -282,7 +282,7 @@ public class DataPlaceholderMaterials : SingletonNonDestroy<DataPlaceholderMater
     /// Lit sprites use the external sprite material when forced or when edge smoothing is off and
     /// the setting is honoured; passing useSetting false ignores the setting.
     /// </summary>
-    public Material GetLitNonLitMateral(bool shouldBeLit, bool forceDeffered, bool useSetting = true)
+    public Material GetLitNonLitMateral(bool shouldBeLit, bool forceDeffered = false, bool useSetting = true)
     {
         if (shouldBeLit)
         {

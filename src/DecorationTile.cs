@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Decoration ground tile reporting Tarmac as its type, with a sprite chosen by quality.
 /// </summary>
-public class DecorationTile : Tile
+public class DecorationTile : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileType, IPlanable, IWLayer, ICostable, IOperationCostable, IIndexable, IIndexWrapper
 {
     public override Enums.TileType TileType
     {

@@ -156,7 +156,7 @@ public class DeicingFluidDepotUI : MonoBehaviour, IObjectPanel<DeicingFluidDepot
 	}
 
 	private void ReviewContract() {
-		Singleton<SelectedContractUI>.Instance.SetContractPanelValues(SingletonNonDestroy<BusinessController>.Instance.CurrentDeicingFluidSupplier, headerButtonsActive: true, panelNotifier: null);
+		Singleton<SelectedContractUI>.Instance.SetContractPanelValues(SingletonNonDestroy<BusinessController>.Instance.CurrentDeicingFluidSupplier, true, null);
 	}
 
 	private void OpenContractPanel() {

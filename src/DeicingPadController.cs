@@ -508,7 +508,7 @@ public class DeicingPadController : PlaceableStructure, IVehicleAccessible, IFlo
         {
             // An occupying aircraft more than 20 units from the stand has left it. The stand is
             // freed and reported as not occupied.
-            if (tempAircraft.Position.GetDistance2D(Position) > 20f)
+            if (Utils.GetDistance2D(tempAircraft.Position, Position) > 20f)
             {
                 Unoccupy(currentAircraftReferenceID, true);
                 return false;

@@ -76,7 +76,7 @@ public class DemolitionController : Singleton<DemolitionController>
         }
     }
 
-    public void DemolishListOfObjects(List<PlaceableObject> list, bool allowAllDemolish, bool forceDemolish = false)
+    public void DemolishListOfObjects(List<PlaceableObject> list, bool allowAllDemolish = false, bool forceDemolish = false)
     {
         List<Vector3> areaBorderPositions = new List<Vector3>();
         // Duplicates are removed so no object is queued or destroyed twice.

@@ -356,7 +356,7 @@ public class DeskController : InteractionItemModel, IJobTaskObject, IObserverMin
         return false;
     }
 
-    protected IEnumerator AnalyzeDeskOperationStatus(bool calledFromSerialization)
+    protected IEnumerator AnalyzeDeskOperationStatus(bool calledFromSerialization = false)
     {
         // A fresh shutdown stamps the current time. A restore keeps the deskShutdownTime loaded
         // from the save, so the 20-minute countdown continues instead of restarting.
@@ -515,7 +515,7 @@ public class DeskController : InteractionItemModel, IJobTaskObject, IObserverMin
             // notification from being spawned every minute.
             if (!notStaffedIconSpawned)
             {
-                NotificationController.Instance.SpawnWorldNotification(Enums.NotificationType.ObjectNotStaffed, FloorPosition, false, ReferenceBytes, LocalizationManager.GetLocalizedValue("DeskController.cs.key.0"), sourceNode: this);
+                NotificationController.Instance.SpawnWorldNotification(Enums.NotificationType.ObjectNotStaffed, FloorPosition, false, ReferenceBytes, LocalizationManager.GetLocalizedValue("DeskController.cs.key.0"), this);
                 notStaffedIconSpawned = true;
                 forceRemoveCheckCounter = 0;
             }

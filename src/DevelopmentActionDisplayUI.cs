@@ -159,7 +159,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
                 currentSelectable = debugToggle;
                 // currentSelectable, set just above, tells the shared InvalidateAchievements
                 // callback which control asked. It must be set before the dialog opens.
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -174,7 +174,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             {
                 //invalidate achievements
                 currentSelectable = simulateConstructionToggle;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -188,7 +188,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             {
                 //invalidate achievements
                 currentSelectable = simulateMaterialToggle;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -201,7 +201,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             {
                 //invalidate achievements
                 currentSelectable = unoccupyAllPersonNodesButton;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -214,7 +214,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             {
                 //invalidate achievements
                 currentSelectable = unoccupyAllRoadNodesButton;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -294,7 +294,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             if (AchievementManager.Instance.IsValid == true)
             {
                 currentSelectable = spawnAircraftButton;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -306,7 +306,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             if (AchievementManager.Instance.IsValid == true)
             {
                 currentSelectable = spawnVehicleButton;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -318,7 +318,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
             if (AchievementManager.Instance.IsValid == true)
             {
                 currentSelectable = spawnStaffButton;
-                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, replacePanels: true);
+                DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, invalidationPrompt, forceHide: true);
             }
             else
             {
@@ -361,7 +361,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
                 {
                     //invalidate achievements
                     currentSelectable = sandboxToggle;
-                    DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, LocalizationManager.GetLocalizedValue("DevelopmentActionDisplayUI.cs.key.0"), replacePanels: true);
+                    DialogPanel.Instance.ShowQuestionPanel(InvalidateAchievements, LocalizationManager.GetLocalizedValue("DevelopmentActionDisplayUI.cs.key.0"), forceHide: true);
                 }
                 else
                 {
@@ -568,7 +568,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
 
     private void SpawnAircraftDialog()
     {
-        DialogPanel.Instance.ShowQuestionPanel(SpawnAircraft, "Are you sure you want to sapwn a test aircraft? This could potentially break save.", replacePanels: true);
+        DialogPanel.Instance.ShowQuestionPanel(SpawnAircraft, "Are you sure you want to sapwn a test aircraft? This could potentially break save.", forceHide: true);
     }
 
     /// <summary>

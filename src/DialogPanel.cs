@@ -82,9 +82,9 @@ public class DialogPanel : MonoBehaviour, IPointerClickHandler
         ShowMessagePanel(message, suppressDefaultAudioEmission);
     }
 
-    public void ShowMessagePanel(string message, bool suppressDefaultAudioEmission = false, TextAlignmentOptions textAlignment = TextAlignmentOptions.Center)
+    public void ShowMessagePanel(string message, bool suppressDefaultAudioEmission = false, TextAlignmentOptions alignment = TextAlignmentOptions.Center)
     {
-        InvokeShowMessagePanel(message, suppressDefaultAudioEmission, textAlignment);
+        InvokeShowMessagePanel(message, suppressDefaultAudioEmission, alignment);
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ public class DialogPanel : MonoBehaviour, IPointerClickHandler
         ShowPanel();
     }
 
-    public void ShowQuestionPanel(Action<bool> confirmationAction, string message, bool forceHide, bool showCloseButton = false, bool suppressDefaultAudioEmission = false)
+    public void ShowQuestionPanel(Action<bool> confirmationAction, string message, bool forceHide = true, bool showCloseButton = false, bool suppressDefaultAudioEmission = false)
     {
         InvokeShowQuestionPanel(confirmationAction, message, forceHide, showCloseButton, suppressDefaultAudioEmission);
     }

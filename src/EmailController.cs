@@ -107,7 +107,7 @@ public class EmailController : Singleton<EmailController>, IObserverDaysTime
         email.sentWorldTime = currentWorldTime;
         email.isSent = true;
 
-        NotificationController.Instance.SpawnNotification(Enums.NotificationType.NewEmail, Vector3.zero, false, text: LocalizationManager.GetLocalizedValue("EmailController.cs.key.40") + email.subject, onClickAction: Enums.NotificationOnClickAction.OpenManagementInbox);
+        NotificationController.Instance.SpawnNotification(Enums.NotificationType.NewEmail, Vector3.zero, false, null, text: LocalizationManager.GetLocalizedValue("EmailController.cs.key.40") + email.subject, onClickAction: Enums.NotificationOnClickAction.OpenManagementInbox);
     }
 
     public void InboxEmail(EmailModel email)

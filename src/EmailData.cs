@@ -52,9 +52,9 @@ public class EmailModel
     /// The send time is the current continuous game time plus the delay. For example, a delay of 30
     /// gives a time 30 minutes ahead.
     /// </summary>
-    public EmailModel(int minuteSendDelay = 0)
+    public EmailModel(int minutesDelay = 0)
     {
-        sendContinuousDateTime = Singleton<TimeController>.Instance.GetCurrentContinuousTime().AddMinutes(minuteSendDelay);
+        sendContinuousDateTime = Singleton<TimeController>.Instance.GetCurrentContinuousTime().AddMinutes(minutesDelay);
     }
 
     /// <summary>

@@ -322,7 +322,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         showUnderground = false;
         // The floor subscription has to follow the ground setup, since floor changes call
         // ShowHide, which uses the tunnel and grids.
-        floorManagerIndex = FloorManager.Subscribe(this, logSubscribe: true);
+        floorManagerIndex = FloorManager.Subscribe(this, true);
 
         if (isNewGame)
         {
@@ -659,7 +659,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
                     // Positions are rounded to ints so the exclusion lookups, which also round,
                     // can match them.
                     Vector2 location = new Vector2(startPosition.x + x, startPosition.y + y).RoundVectorToInt();
-                    Singleton<TiledObjectsManager>.Instance.AddTileable(new PondTile(location));
+                    Singleton<TiledObjectsManager>.Instance.AddTileable(new PondTile(location, false));
                     exclusionHashSet.Add(location);
                 }
             }
@@ -710,7 +710,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
                         }
                         else
                         {
-                            Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(position.RoundVectorToInt(), floorIndex: (byte)Utils.RandomRangeI(0, 2)));
+                            Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(position.RoundVectorToInt(), false, (byte)Utils.RandomRangeI(0, 2)));
                         }
                         spawned++;
                     }
@@ -774,7 +774,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
                 }
                 else
                 {
-                    Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(newPosition.RoundVectorToInt(), floorIndex: (byte)Utils.RandomRangeI(0, 2)));
+                    Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(newPosition.RoundVectorToInt(), false, (byte)Utils.RandomRangeI(0, 2)));
                 }
             }
         }
@@ -803,7 +803,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
                 }
                 else
                 {
-                    Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(newPosition.RoundVectorToInt(), floorIndex: (byte)Utils.RandomRangeI(0, 2)));
+                    Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(newPosition.RoundVectorToInt(), false, (byte)Utils.RandomRangeI(0, 2)));
                 }
             }
         }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Fence tile drawn from its fence builder's piece type and rotation, which blocks walking on its
 /// node.
 /// </summary>
-public class FenceTile : Tile
+public class FenceTile : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileType, IPlanable, IWLayer, ICostable, IOperationCostable, IIndexable, IIndexWrapper
 {
     private readonly FenceBuilder fenceBuilder;
     

@@ -39,9 +39,9 @@ public class FireTruckController : ServiceVehicleController {
     }
 
     public override IEnumerator PerformWork() {
-        if (CantProceedWithAction(SetCurrentJobTaskObject, evaluationContext: "SC12")) { yield break; }
-        if (CantProceedWithActionJobTask(evaluationContext: "SC13")) { yield break; }
-        if (CantProceedWithActionFlight(evaluationContext: "SC14")) { yield break; }
+        if (CantProceedWithAction(SetCurrentJobTaskObject, 0, "SC12")) { yield break; }
+        if (CantProceedWithActionJobTask("SC13")) { yield break; }
+        if (CantProceedWithActionFlight("SC14")) { yield break; }
 
         if (currentJobTaskObject is RunwayModel) {
             AircraftController aircraft = AirTrafficController.Instance.GetFlightByReferenceID<FlightModel>(currentJobTask.businessObjectReferenceID)?.Aircraft;
@@ -87,7 +87,7 @@ public class FireTruckController : ServiceVehicleController {
             // Loops use the current agent count, not four, so they follow however many dummy
             // agents are in the list.
             for (int i = 0; i < spawnedDummyAgents.Count; i++) {
-                spawnedDummyAgents[i].Speak(Enums.PersonActivity.Repair);
+                spawnedDummyAgents[i].Speak(Enums.PersonActivity.Repair, true);
             }
             yield return new WaitForSeconds(5f);
             for (int i = 0; i < spawnedDummyAgents.Count; i++) {

@@ -804,7 +804,7 @@ public class FlightModel : System.IComparable<FlightModel>
         return false;
     }
 
-    public bool RequestPushback(bool isPerformingSafteyCheck)
+    public bool RequestPushback(bool isPerformingSafteyCheck = false)
     {
         if (StandIsAssigned)
         {

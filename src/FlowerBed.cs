@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class FlowerBed : Tile
+public class FlowerBed : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileType, IPlanable, IWLayer, ICostable, IOperationCostable, IIndexable, IIndexWrapper
 {
     public override Enums.TileType TileType
     {

@@ -585,7 +585,7 @@ public class FuelTruckController : ServiceVehicleController, IDeliveryVehicle, I
 
         if (CantProceedWithActionJobTask("F10")) yield break;
 
-        if (CantProceedWithActionFlight("F11", performCheckAllowNoFlight: false)) yield break;
+        if (CantProceedWithActionFlight("F11", false)) yield break;
 
 
         // The stand and flight are checked again after parking, because the flight can stop being
@@ -601,7 +601,7 @@ public class FuelTruckController : ServiceVehicleController, IDeliveryVehicle, I
 
         }
 
-        SpawnDummyAgent(doorManager.GetRandomFrontDoorPos(), (currentJobTaskObject as StandModel).GetNearestRampAgentPosition(transform.position));
+        SpawnDummyAgent(doorManager.GetRandomFrontDoorPos(), (currentJobTaskObject as StandModel).GetNearestRampAgentPosition(transform.position), Enums.PersonType.Employee);
 
 
 

@@ -84,7 +84,7 @@ public class GameMessagePanelUI : MonoBehaviour
         }
     }
 
-    public void ShowTextMiddle(string text, Color textColor, bool displayBackground)
+    public void ShowTextMiddle(string text, Color textColor, bool displayBackground = true)
     {
         // Screen.width / 2 is integer division, so an odd width such as 1921 centres at 960.
         rect.position = new Vector2(Screen.width / 2, Screen.height / 2);

@@ -312,7 +312,7 @@ public class GameplaySettingsPanel : MonoBehaviour, IPanel
 
         // Hide all other settings panels too.
         if (Singleton<GameSettingsPanelUI>.Instance != null)
-            Singleton<GameSettingsPanelUI>.Instance.HideAllSettingsPanels(fade: true);
+            Singleton<GameSettingsPanelUI>.Instance.HideAllSettingsPanels(true);
     }
 
     /// <summary> Update panel state. </summary>

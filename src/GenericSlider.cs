@@ -124,7 +124,7 @@ public class GenericSlider : MonoBehaviour, IPointerClickHandler, IDragHandler
     }
 
 
-    public void SetSlider(float value, Action<float> callback, float divisions)
+    public void SetSlider(float value, Action<float> callback, float divisions = 0)
     {
         // This overload sets the value before the callback and divisions are stored, so the
         // listener clamps with the old divisions and invokes the previous callback.

@@ -72,7 +72,7 @@ public class GoodsController : AssetController
     #endregion
 
     #region MOVE
-    public IEnumerator DeliverToTransitObject(Vector3 targetPosition, bool randomizeHeight, bool destroyOnTransitionCompletion)
+    public IEnumerator DeliverToTransitObject(Vector3 targetPosition, bool randomizeHeight, bool destroyOnTransitionCompletion = true)
     {
         // A randomized height gives a z between 0 and -0.5, otherwise 0. The incoming z is always
         // discarded.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant, IVehicleAccessible, IMultiSelectable, IAreaObject
+public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant, IVehicleAccessible, IMultiSelectable, IAreaObject, IConnectionObserver
 {
     public bool requiresPushbackTruck = false;
 
@@ -1129,7 +1129,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
     {
         if (IsHandlingAircraft)
         {
-            Singleton<MultipleSelectionHighlightContoller>.Instance.CreateSelectionHighlighters(Singleton<TrafficController>.Instance.GetVehicleSelectionHighlighterDatas(Singleton<JobTaskController>.Instance.GetVehiclesWorkingWithJobTaskObjectReferenceID(ReferenceID, false)), Enums.InteractableObjectType.Vehicle, this);
+            Singleton<MultipleSelectionHighlightContoller>.Instance.CreateSelectionHighlighters(Singleton<TrafficController>.Instance.GetVehicleSelectionHighlighterDatas<ServiceVehicleController>(Singleton<JobTaskController>.Instance.GetVehiclesWorkingWithJobTaskObjectReferenceID(ReferenceID, false)), Enums.InteractableObjectType.Vehicle, this);
             AircraftController aircraft = CurrentAircraft;
             Singleton<MultipleSelectionHighlightContoller>.Instance.CreateSelectionHighlighter(new(aircraft, aircraft.Reference, aircraft.GetGameWorldClickData().hitboxes[0]), Enums.InteractableObjectType.Aircraft, this);
         }

@@ -39,7 +39,7 @@ public interface IPersonTransportationObject : ITransportationObject
     /// <summary>
     /// Availability depends on both the vehicle type and the business asking.
     /// </summary>
-    bool IsVehicleAvailable(VehicleType vehicleType, string businessObjectReferenceID);
+    bool IsVehicleAvailable(VehicleType vehicleType, string businessObjectReferenceID = "");
 
     /// <summary>
     /// Boarding is requested for one person at one parking space.

@@ -18,7 +18,7 @@ public interface IVariation
     /// <summary>
     /// invokedAtPlacement marks a call made while the object is being placed.
     /// </summary>
-    void SetVariation(ThreeStepScale sizeType, QualityType qualityType, int variationIndex, bool invokedAtPlacement);
+    void SetVariation(ThreeStepScale sizeType, QualityType qualityType, int variationIndex, bool invokedAtPlacement = false);
     /// <summary>
     /// Applies the chosen variation to the object's look.
     /// </summary>

@@ -5,12 +5,10 @@ using UnityEngine;
 /// A structure that vehicles drive to and park at. Parking spaces are addressed by index; an index
 /// of -1 asks for the structure's general entry or exit rather than one space.
 /// </summary>
-public interface IVehicleAccessible
+public interface IVehicleAccessible : IFloor, ITerminalAreaNumber
 {
     string ReferenceID { get; }
     string ObjectName { get; set; }
-    int Floor { get; set; }
-    int TerminalNumber { get; }
 
     Enums.VehicleParkingObjectType ParkingObjectType { get; }
     Enums.VehicleClassType ParkeableVehicleClass { get; }

@@ -304,7 +304,7 @@ public class IncidentController : Singleton<IncidentController>, IObserverMinute
                 // finds the incident again and removes the prompt afterwards.
                 Singleton<NotificationController>.Instance.SpawnDialogNotification(Enums.NotificationType.DialogPrompt, Vector3.zero, true, null,
                                                                                    incident.Text, null, incident.businessObjectReferenceID,
-                                                                                   GetIncidentPromptLength(type), true, TryActivatePromptableIncident, showFastForward: true);
+                                                                                   GetIncidentPromptLength(type), true, TryActivatePromptableIncident);
             }
             return incidentResult;
         }

@@ -559,7 +559,7 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
             }
             else
             {
-                ManagementPanelController.Instance.DisplayManagementPanel(Enums.ManagementPanelType.Dashboard);
+                ManagementPanelController.Instance.DisplayManagementPanel(Enums.ManagementPanelType.Dashboard, Enums.ManagementSpecificPanelType.Unspecified);
                 Singleton<UIController>.Instance.ToggleManagementPanel(true);
             }
         });
@@ -1068,7 +1068,7 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
         // frame where the pointer is over no UI element closes every statistics panel and the
         // ratings panel. The hover that opens them has to keep the pointer over UI, or they shut
         // on the next frame.
-        if (firstUpdated && !Utils.IsMouseOverGameObject(requiresCollider: false))
+        if (firstUpdated && !Utils.IsMouseOverGameObject(false))
         {
             ToggleEmployeeWorkforcePanel(false);
             ToggleVehicleWorkforcePanel(false);

@@ -1210,7 +1210,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
     /// A task is completed once for each matching object ID, so a task listing the same object
     /// twice is completed twice.
     /// </summary>
-    public void CompleteJobTaskByJobTaskObject(string jobTaskObjectReferenceID, bool markForDeletion, bool ignoreStarted = false, string businessReferenceID = "")
+    public void CompleteJobTaskByJobTaskObject(string jobTaskObjectReferenceID, bool markForDeletion = false, bool ignoreStarted = false, string businessReferenceID = "")
     {
         bool hasBusinessReferenceId = !string.IsNullOrEmpty(businessReferenceID);
 
@@ -1242,7 +1242,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
     /// This resets the operator and flags and always reports a dispatch statistic, even for tasks
     /// that were never assigned.
     /// </summary>
-    public void CompleteJobTask(JobTaskModel jobTask, bool markForDeletion)
+    public void CompleteJobTask(JobTaskModel jobTask, bool markForDeletion = false)
     {
         jobTask.isAssigned = false;
         jobTask.jobTaskOperatorReferenceID = "";
@@ -1321,7 +1321,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
     /// for removal. jobTaskAgent may be null only when pathFound is true, or when the task has no
     /// physical object.
     /// </summary>
-    public void ResetJobTask(JobTaskModel jobTask, IJobTaskAgent jobTaskAgent, bool pathFound, int currentJobTaskObjectReferenceIDIndex)
+    public void ResetJobTask(JobTaskModel jobTask, IJobTaskAgent jobTaskAgent, bool pathFound, int currentJobTaskObjectReferenceIDIndex = 0)
     {
         if (jobTask == null)
         {
@@ -1904,7 +1904,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         return vehiclesInTasks;
     }
 
-    public List<string> GetEmployeesWorkingAtJobTaskObjectReferenceID(string jobTaskObjectReferenceID, bool jobTaskMustBeStarted)
+    public List<string> GetEmployeesWorkingAtJobTaskObjectReferenceID(string jobTaskObjectReferenceID, bool jobTaskMustBeStarted = false)
     {
         List<EmployeeController> employeesInTasks = GetEmployeesWorkingAtJobTaskObject(jobTaskObjectReferenceID, jobTaskMustBeStarted);
 

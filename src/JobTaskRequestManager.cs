@@ -384,19 +384,19 @@ public static class JobTaskRequestManager
 		}
 	}
 
-	public static void RequestObjectMaintenance(string objectReferenceID, Vector3 objectPosition, GenericZoneType genericZoneType)
+	public static void RequestObjectMaintenance(string objectReferenceID, Vector3 objectPosition, GenericZoneType genericZoneType = GenericZoneType.GlobalZone)
 	{
 		// Only one maintenance task per object can exist at a time. Repeat requests are ignored
 		// until it is gone.
-		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectReferenceID, EmployeeJobTaskType.ObjectMaintenance))
+		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectReferenceID, EmployeeJobTaskType.ObjectMaintenance, true))
 		{
 			JobTaskController.Instance.CreateGenericJobTask(TimeController.Instance.GetCurrentContinuousTimeAsTimeSpan(), JobTaskOccuranceType.Once, "", EmployeeType.ServiceTechnician, EmployeeJobTaskType.ObjectMaintenance, new string[] { objectReferenceID }, false, objectPosition, Vector3.zero, genericZoneType);
 		}
 	}
 
-	public static void RequestObjectCleaning(string objectReferenceID, Vector3 objectPosition, GenericZoneType genericZoneType)
+	public static void RequestObjectCleaning(string objectReferenceID, Vector3 objectPosition, GenericZoneType genericZoneType = GenericZoneType.GlobalZone)
 	{
-		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectReferenceID, EmployeeJobTaskType.ObjectCleaning))
+		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectReferenceID, EmployeeJobTaskType.ObjectCleaning, true))
 		{
 			JobTaskController.Instance.CreateGenericJobTask(TimeController.Instance.GetCurrentContinuousTimeAsTimeSpan(), JobTaskOccuranceType.Once, "", EmployeeType.Janitor, EmployeeJobTaskType.ObjectCleaning, new string[] { objectReferenceID }, false, objectPosition, Vector3.zero, genericZoneType);
 		}
@@ -407,7 +407,7 @@ public static class JobTaskRequestManager
 		// Floor cleaning is keyed by the position's string form. Two requests that format to the
 		// same text count as one, so a second request for that spot is skipped while a task
 		// exists.
-		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectPosition.ToString(), EmployeeJobTaskType.FloorCleaning))
+		if (!JobTaskController.Instance.CheckIfJobTaskExists(objectPosition.ToString(), EmployeeJobTaskType.FloorCleaning, true))
 		{
 			JobTaskController.Instance.CreateGenericJobTask(TimeController.Instance.GetCurrentContinuousTimeAsTimeSpan(), JobTaskOccuranceType.Once, "", EmployeeType.Janitor, EmployeeJobTaskType.FloorCleaning, new string[] { objectPosition.ToString() }, false, objectPosition, Vector3.zero, genericZoneType);
 		}

@@ -205,7 +205,7 @@ public class MainMenuWorldController : Singleton<MainMenuWorldController>, ISubj
         updateMenuPanel.gameObject.SetActive(true);
     }
 
-    public void LaunchAirport(GameLoadSetting gameLoadSetting, string path, bool isMod)
+    public void LaunchAirport(GameLoadSetting gameLoadSetting, string path, bool isMod = false)
     {
         StartCoroutine(LaunchAirportCoroutine(gameLoadSetting, path, isMod));
     }

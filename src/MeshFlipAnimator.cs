@@ -111,13 +111,13 @@ public class MeshFlipAnimator : MonoBehaviour, IObserverOnPlaced, IObserverOnAct
 
     public void SetRotation(int rotation)
     {
-        transform.eulerAngles = Utils.SetZ(vector: transform.eulerAngles, zValue: rotation);
+        transform.eulerAngles = Utils.SetZ(v: transform.eulerAngles, z: rotation);
     }
 
     public void NotifyOnPlaced()
     {
         Initialize();
-        Singleton<ConveyorBeltSystemController>.Instance.AddToBeltArrowToggleList(observer: this);
+        Singleton<ConveyorBeltSystemController>.Instance.AddToBeltArrowToggleList(obj: this);
     }
 
     public void NotifyOnActivate()
@@ -132,7 +132,7 @@ public class MeshFlipAnimator : MonoBehaviour, IObserverOnPlaced, IObserverOnAct
 
     public void NotifyOnRemove()
     {
-        Singleton<ConveyorBeltSystemController>.Instance.RemoveBeltArrowToggleList(observer: this);
+        Singleton<ConveyorBeltSystemController>.Instance.RemoveBeltArrowToggleList(obj: this);
     }
 
     public void NotifyOnShowHide(bool value, bool forceValue = false)

@@ -25,7 +25,7 @@ public class MultipleSelectionHighlightContoller : Singleton<MultipleSelectionHi
         multipleSelectionHighlightPool = new PoolHandler<MultipleSelectionHighlighterUI>(multipleSelectionHighlightPrefab, poolTransform, 8,true);
     }
 
-    public void CreateSelectionHighlighters(List<SelectionHighlighterData> listOfSelections, InteractableObjectType clickableObjectType, ITransform anchorTransform,bool createMovingLines)
+    public void CreateSelectionHighlighters(List<SelectionHighlighterData> listOfSelections, InteractableObjectType clickableObjectType, ITransform anchorTransform,bool createMovingLines = true)
     {
         for (int i = 0; i < listOfSelections.Count; i++)
         {
@@ -33,7 +33,7 @@ public class MultipleSelectionHighlightContoller : Singleton<MultipleSelectionHi
         }
     }
 
-    public void CreateSelectionHighlighter(SelectionHighlighterData selectionData, InteractableObjectType clickableObjectType, ITransform anchorTransform, bool createMovingLines)
+    public void CreateSelectionHighlighter(SelectionHighlighterData selectionData, InteractableObjectType clickableObjectType, ITransform anchorTransform, bool createMovingLines = true)
     {
         AttachMultipleSelectionHighlighterToObject(selectionData, clickableObjectType, anchorTransform, createMovingLines);
     }

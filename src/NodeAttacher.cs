@@ -38,8 +38,8 @@ public abstract class NodeAttacher : MonoBehaviour, IPosition {
     /// Under that order, Front is the +y cell (4), Right +x (6), Back -y (3) and Left -x (1). Any
     /// other value returns false.
     /// </summary>
-    public bool GetConnectorStatus(Enums.DirectionNonCompass direction) {
-        switch (direction) {
+    public bool GetConnectorStatus(Enums.DirectionNonCompass id) {
+        switch (id) {
             case Enums.DirectionNonCompass.Front:
                 return connectors[4];
             case Enums.DirectionNonCompass.Right:
@@ -56,8 +56,8 @@ public abstract class NodeAttacher : MonoBehaviour, IPosition {
     /// <summary>
     /// Corners: 2 is (-1,+1), 7 is (+1,+1), 5 is (+1,-1), 0 is (-1,-1).
     /// </summary>
-    public bool GetConnectorStatus(Enums.CornerType corner) {
-        switch (corner) {
+    public bool GetConnectorStatus(Enums.CornerType id) {
+        switch (id) {
             case Enums.CornerType.TopLeft:
                 return connectors[2];
             case Enums.CornerType.TopRight:

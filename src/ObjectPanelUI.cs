@@ -417,7 +417,7 @@ public class ObjectPanelUI : GenericObjectPanelUI
                 this.offsetY = 0f;
             }
 
-            this.ShowPanel();
+            this.ShowPanel(true);
 
             // StartCoroutine fails on an inactive GameObject, so the layout check is skipped when
             // the panel is not active in the hierarchy.
@@ -540,7 +540,7 @@ public class ObjectPanelUI : GenericObjectPanelUI
     /// The callback runs after the connection is cleared so the caller can redraw with the updated
     /// state.
     /// </summary>
-    public void RemoveConnectableObjectConnection(string connectedObjectReferenceIDToRemove, IObjectConnectable connectedObject, System.Action callback)
+    public void RemoveConnectableObjectConnection(string connectedObjectReferenceIDToRemove, IObjectConnectable connectedObject, System.Action callback = null)
     {
         connectedObject.ClearConnectedObjectConnection(connectedObjectReferenceIDToRemove);
         callback?.Invoke();

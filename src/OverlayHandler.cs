@@ -104,7 +104,7 @@ public class OverlayHandler : MonoBehaviour {
         // "&&". Runs only when hiding with hideChild set.
         if (!status & hideChild) {
             for (int i = 0; i < mainOverlaySprite.transform.childCount; i++) {
-                Utils.AttemptEnableDisableGameObject(mainOverlaySprite.transform.GetChild(i).gameObject, status: false);
+                Utils.AttemptEnableDisableGameObject(mainOverlaySprite.transform.GetChild(i).gameObject, false);
             }
             // The outline material stays in place after hiding; the next SetPlacementOverlayColor
             // only replaces it when overrideMaterial is passed.

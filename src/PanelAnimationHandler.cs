@@ -98,7 +98,7 @@ public class PanelAnimationHandler : MonoBehaviour
         actualTransitionTime = defaultTransitionTime;
     }
 
-    public void EnableDisableAnimation(bool status, System.Action<bool> animationCompletionCallback, bool emitAudio = false)
+    public void EnableDisableAnimation(bool status, System.Action<bool> animationCompletionCallback = null, bool emitAudio = false)
     {
         // Recomputed on every call, but SetYieldState only ever shortens the duration, so a drop
         // in frame rate keeps it short afterwards.
@@ -106,7 +106,7 @@ public class PanelAnimationHandler : MonoBehaviour
         EnableDisableAnimation(status, actualTransitionTime, -1, animationCompletionCallback, emitAudio);
     }
 
-    public void EnableDisableAnimation(bool status, int transitionTime, int forcedTargetIndex, System.Action<bool> animationCompletionCallback, bool emitAudio = false)
+    public void EnableDisableAnimation(bool status, int transitionTime, int forcedTargetIndex = -1, System.Action<bool> animationCompletionCallback = null, bool emitAudio = false)
     {
         // Stops any running move, fade or highlight so two animations never write the same
         // RectTransform at once.

@@ -467,7 +467,7 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
     /// <summary>
     /// True when any space holds a vehicle, regardless of the type or business ID passed.
     /// </summary>
-    public bool IsVehicleAvailable(Enums.VehicleType vehicleType, string businessObjectReferenceID)
+    public bool IsVehicleAvailable(Enums.VehicleType vehicleType, string businessObjectReferenceID = "")
     {
         for (int i = 0; i < parkingSpaces.Count; i++)
         {
@@ -494,7 +494,7 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
         }
         else
         {
-            person.Pause();
+            person.Pause(true);
         }
 
         if (vehicleParkingSpaceIndex >= 0 && vehicleParkingSpaceIndex < parkingSpaces.Count)
@@ -505,7 +505,7 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
                 Singleton<TrafficController>.Instance.GetVehicleByReferenceID<VehicleController>(parkingSpace.OccupyingVehicleReferenceID) is TransportationVehicleController transportationVehicleController)
             {
                 transportationVehicleController.CurrentQuantityLoadedGoods++;
-                transportationVehicleController.Startup();
+                transportationVehicleController.Startup(true);
             }
         }
     }

@@ -390,7 +390,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
     /// goes to cancellationAction unless allowFailedPath is set. setFloor forces both targets, and
     /// the default vector, onto the given floor.
     /// </summary>
-    public IEnumerator<float> GoToPosition(bool usePath, Vector3 primaryTargetVector, Vector3 secondaryTargetVector, Vector3 rotationVector, bool shouldRotate, bool rotationVectorIsPosition, CoroutineHandle coroutineToPause, IEnumerator<float> coroutineToStart, Action actionToInvoke, bool setFloor = false, int floor = 0, bool secureNode = false, bool allowFailedPath = false)
+    public IEnumerator<float> GoToPosition(bool usePath, Vector3 primaryTargetVector, Vector3 secondaryTargetVector, Vector3 rotationVector, bool shouldRotate, bool rotationVectorIsPosition, CoroutineHandle coroutineToPause, IEnumerator<float> coroutineToStart = null, Action actionToInvoke = null, bool setFloor = false, int floor = 0, bool secureNode = false, bool allowFailedPath = false)
     {
         this.coroutineToPause = coroutineToPause;
         this.coroutineToStart = coroutineToStart;
@@ -1347,7 +1347,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
         return false;
     }
 
-    public void StopCarryingAssetByContainerType(Enums.DeliveryContainerType containerType, bool abandonAsset, bool destroyAsset)
+    public void StopCarryingAssetByContainerType(Enums.DeliveryContainerType containerType, bool abandonAsset, bool destroyAsset = false)
     {
         PersonModel.assetHandler.PutDownAsset(containerType, abandonAsset, destroyAsset, PersonModel.moveData.position);
     }
@@ -3502,7 +3502,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
     /// Reports passenger statistics, releases assets and subscriptions, then destroys the
     /// GameObject. Floor unsubscribe only happens if Launch subscribed.
     /// </summary>
-    public void RemovePersonFromWorld(bool destroyNonCarriedAssets)
+    public void RemovePersonFromWorld(bool destroyNonCarriedAssets = false)
     {
         if (PersonModel.personType == Enums.PersonType.Passenger)
         {
@@ -4049,7 +4049,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
         return FloorPosition;
     }
 
-    protected void GetRoom(Enums.RoomType roomType, Vector3 requestPosition, int requiredTerminalNbr)
+    protected void GetRoom(Enums.RoomType roomType, Vector3 requestPosition, int requiredTerminalNbr = 0)
     {
         currentRoom = Singleton<AirportController>.Instance.GetRoom(roomType, requestPosition, requiredTerminalNbr, PersonModel);
         if (currentRoom != null)
@@ -4099,13 +4099,13 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
     /// <summary>
     /// Default and zero request positions both mean the person's own position.
     /// </summary>
-    protected void GetInteractionItem(Enums.InteractionItemGroup interactionItemGroup, Enums.PersonType preferredPersonType, Enums.DistanceType distanceType, PlaceableRoom currentRoom, Vector3 requestPosition = default(Vector3), int maxRange = 30, Enums.ItemType preferredItem = Enums.ItemType.Hedge)
+    protected void GetInteractionItem(Enums.InteractionItemGroup interactionItemGroup, Enums.PersonType interactionObjectPersonType, Enums.DistanceType interactionObjectDistanceType = Enums.DistanceType.Nearest, PlaceableRoom currentRoom = null, Vector3 sourceFloorPosition = default(Vector3), int maxRange = 30, Enums.ItemType preferredItem = Enums.ItemType.Hedge)
     {
-        if (requestPosition == default(Vector3) || requestPosition == Vector3.zero)
+        if (sourceFloorPosition == default(Vector3) || sourceFloorPosition == Vector3.zero)
         {
-            requestPosition = FloorPosition;
+            sourceFloorPosition = FloorPosition;
         }
-        InteractionItemAndPointPackage interactionItem = Singleton<BuildingController>.Instance.GetInteractionItemByInteractionItemGroup(interactionItemGroup, preferredPersonType, distanceType, maxRange, requestPosition, PersonModel, currentRoom, false, preferredItem);
+        InteractionItemAndPointPackage interactionItem = Singleton<BuildingController>.Instance.GetInteractionItemByInteractionItemGroup(interactionItemGroup, interactionObjectPersonType, interactionObjectDistanceType, maxRange, sourceFloorPosition, PersonModel, currentRoom, false, preferredItem);
         if (interactionItem != null)
         {
             currentInteractionItem = interactionItem.interactionItem;

@@ -77,7 +77,7 @@ public static class PersonProblemHandler
                                 // notification follows.
                                 if (Singleton<AirTrafficController>.Instance.GetFlightByReferenceID(jobTask.businessObjectReferenceID) is CommercialFlightModel flightModel)
                                 {
-                                    Singleton<NotificationController>.Instance.SpawnNotification(NotificationType.AircraftFlightCheckInDeskBlocked, default, screenLocked: true, flightModel.ReferenceBytes, LocalizationManager.GetLocalizedValue("PersonProblemHandler.cs.key.2"), NotificationOnClickAction.None, true);
+                                    Singleton<NotificationController>.Instance.SpawnNotification(NotificationType.AircraftFlightCheckInDeskBlocked, default, true, flightModel.ReferenceBytes, LocalizationManager.GetLocalizedValue("PersonProblemHandler.cs.key.2"), NotificationOnClickAction.None, true);
                                 }
                             }
                             else

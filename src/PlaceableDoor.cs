@@ -54,13 +54,13 @@ public class PlaceableDoor : PlaceableItem, INodeInteractable, IVariation {
                 for (int i = 0; i < cutoutPositions.Length; i++) {
                     // W=1 addresses the wall layer under the door's border positions; fence gates
                     // instead clear the fence on layer 0 and its rendered tile.
-                    Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i].SetW(1), save: true);// Remove tiles on all border positions
+                    Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i].SetW(1), true);// Remove tiles on all border positions
                 }
             }
             else {
                 // Remove fence
 				for (int i = 0; i < cutoutPositions.Length; i++) {
-                    Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i].SetW(0), Enums.TileType.Fence, save: true);
+                    Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i].SetW(0), Enums.TileType.Fence, true);
                     if(Singleton<TiledObjectsManager>.Instance.TryGetBuildableTile(cutoutPositions[i], out IBuildable buildable)) {
                         Singleton<TileRenderManager>.Instance.RemoveBuildableTile(buildable);
                     }
@@ -237,7 +237,7 @@ public class PlaceableDoor : PlaceableItem, INodeInteractable, IVariation {
 			Floor = 0; // Force it onto floor 0
 			Vector3[] cutoutPositions = GetAllBorderPositions();
 			for (int i = 0; i < cutoutPositions.Length; i++) {
-				Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i], Enums.TileType.Fence, save: true);
+				Singleton<TiledObjectsManager>.Instance.RemoveTileable(cutoutPositions[i], Enums.TileType.Fence, true);
 			}
 		}
 	}

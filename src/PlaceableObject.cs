@@ -775,7 +775,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
         return isLegalTile;
     }
 
-    public virtual void ChangeToPlaced(bool setFolder)
+    public virtual void ChangeToPlaced(bool setFolder = false)
     {
         // Subscribing to the floor manager happens first. Remove unsubscribes with this same
         // index.
@@ -1399,7 +1399,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
         }
     }
 
-    public virtual void SetVariation(Enums.ThreeStepScale sizeType, Enums.QualityType qualityType, int variationIndex, bool invokedAtPlacement) { }
+    public virtual void SetVariation(Enums.ThreeStepScale sizeType, Enums.QualityType qualityType, int variationIndex, bool invokedAtPlacement = false) { }
 
     public virtual void SetObjectAppearance() { }
 
@@ -1500,7 +1500,7 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
 
             if(audioClip != Enums.AudioClip.None)
             {
-                Singleton<AudioController>.Instance.PlayAudio(audioClip, 1f, Position, 100f, usesCustomPitch: true);
+                Singleton<AudioController>.Instance.PlayAudio(audioClip, 1f, Position, 100f, true);
             }
         }
     }

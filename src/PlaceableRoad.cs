@@ -156,11 +156,11 @@ public class PlaceableRoad : PlaceableStructure, IFoundation, IPlaceableObjectBu
 
     public override void PrePlacement(TemplateObject t = null)
     {
-        mainSpriteRenderer.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoadMaterial(roadType, Foundation);
+        mainSpriteRenderer.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoadMaterial(roadType, Foundation, isInside);
         base.PrePlacement(t);
     }
 
-    public override void ChangeToPlaced(bool setFolder)
+    public override void ChangeToPlaced(bool setFolder = false)
     {
         base.ChangeToPlaced(setFolder);
 

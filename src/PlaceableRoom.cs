@@ -668,7 +668,7 @@ public class PlaceableRoom : PlaceableObject, IComparable<PlaceableRoom>, IJobTa
 		ToggleSpecificRoomTypeGraphics (status, true);
 	}		
 
-	public void ToggleSpecificRoomTypeGraphics(bool status, bool invokeAudio){
+	public void ToggleSpecificRoomTypeGraphics(bool status, bool invokeAudio = false){
 		if (status) {
 			if (CurrentBusiness is FranchiseModel) {
 				// The effect is shown only the first time shelves are populated.

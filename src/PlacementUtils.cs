@@ -513,7 +513,7 @@ public class PlacementUtils
     /// <summary>
     /// Uses objectOverlayColor, which the call above has just set, to colour the dragger.
     /// </summary>
-    public static void SetPlacementColors(PlaceableObject plo, float cost, ref bool isLegalPosition, Vector2 mousePosition, Vector3[] vectorArray, DraggerManager draggerManager, Vector2 steps, bool updateDragger)
+    public static void SetPlacementColors(PlaceableObject plo, float cost, ref bool isLegalPosition, Vector2 mousePosition, Vector3[] vectorArray, DraggerManager draggerManager, Vector2 steps, bool updateDragger = true)
     {
         SetPlacementColors(plo, cost, ref isLegalPosition, vectorArray);
 

@@ -1,7 +1,7 @@
 using static Enums;
 using UnityEngine;
 
-public class PondTile : Tile
+public class PondTile : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileType, IPlanable, IWLayer, ICostable, IOperationCostable, IIndexable, IIndexWrapper
 {
 	public override TileType TileType
 	{

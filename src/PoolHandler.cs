@@ -20,7 +20,7 @@ public class PoolHandler<T> where T : IPoolableObject
     public int Count => pool.Count;
 
 
-    public PoolHandler(GameObject prefab, Transform poolTransform, int startCount, bool isExpandable = true, int maxSize = 0, Action<T> destroy = null)
+    public PoolHandler(GameObject prefab, Transform poolTransform, int startCount = 0, bool isExpandable = true, int maxSize = 0, Action<T> destroy = null)
     {
         pool = new Queue<T>();
 

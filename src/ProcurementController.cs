@@ -697,10 +697,10 @@ public class ProcurementController : Singleton<ProcurementController>
 			// trucks.
 			serviceVehicleController.vehicleModel.isOwnedByAirport = true;
 			serviceVehicleController.ColorObject(SingletonNonDestroy<DataPlaceholderColors>.Instance.GetDefaultVehicleColor(serviceVehicleController.vehicleModel.vehicleType));
-			Singleton<TrafficController>.Instance.AddVehicleToSpawnQueue(serviceVehicleController, instantSpawn: true);
+			Singleton<TrafficController>.Instance.AddVehicleToSpawnQueue(serviceVehicleController, true);
 			// Each delivered unit raises its own notification at the vehicle's floor position
 			// without moving the camera.
-			Singleton<NotificationController>.Instance.SpawnNotification(NotificationType.NewProcurement, serviceVehicleController.FloorPosition, relocateCameraToNotification: false, serviceVehicleController.ReferenceBytes, LocalizationManager.GetLocalizedValue("ProcurementController.cs.key.176"), NotificationOnClickAction.None, hasDynamicContent: false, serviceVehicleController);
+			Singleton<NotificationController>.Instance.SpawnNotification(NotificationType.NewProcurement, serviceVehicleController.FloorPosition, false, serviceVehicleController.ReferenceBytes, LocalizationManager.GetLocalizedValue("ProcurementController.cs.key.176"), NotificationOnClickAction.None, false, serviceVehicleController);
 		}
 	}
 

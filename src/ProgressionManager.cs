@@ -251,8 +251,8 @@ public class ProgressionManager : Singleton<ProgressionManager>, IObserverMinute
         if (!hideNotifications)
         {
             NotificationController.Instance.SpawnNotification(Enums.NotificationType.ProjectCompleted,
-                new Vector3(), _displayText: completedMessage.ToBold() + "\n" + project.projectTitle,
-                clickType: Enums.NotificationOnClickAction.OpenManagementProject);
+                new Vector3(), false, null, text: completedMessage.ToBold() + "\n" + project.projectTitle,
+                onClickAction: Enums.NotificationOnClickAction.OpenManagementProject);
             // Stands are switched to night flights only when notifications are shown. Hidden
             // completions (save loads, upgrades) skip this.
             if (project.SpecificProjectType == Enums.SpecificProjectType.NightFlights)

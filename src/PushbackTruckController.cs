@@ -128,7 +128,7 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
             yield break;
         }
 
-        if (CantProceedWithActionFlight("P2", increaseJobCancellation: true)) {
+        if (CantProceedWithActionFlight("P2", true)) {
             yield break;
         }
 
@@ -144,7 +144,7 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
             yield break;
         }
 
-        if (CantProceedWithActionFlight("P2.5", increaseJobCancellation: true)) {
+        if (CantProceedWithActionFlight("P2.5", true)) {
             yield break;
         }
 
@@ -212,7 +212,7 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
                     MovementManager.RotateTowards(currentTowBar.transform, aircraftToPushBack.Position, 0.2f);
                     MovementManager.RotateTowards(transform, aircraftToPushBack.towBarPoint.position, 3f);
                 } else {
-                    MovementManager.RotateTowards(transform, towingPoint.position);
+                    MovementManager.RotateTowards(transform, towingPoint.position, 3f);
                 }
 
                 MovementManager.Move(transform, towingPoint.position, aircraftToPushBack.currentPushbackSpeed);
@@ -291,7 +291,7 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
         }
 
         MovementManager.Move(transform, towingPoint.position, 3f);
-        MovementManager.RotateTowards(transform, towingPoint.position);
+        MovementManager.RotateTowards(transform, towingPoint.position, 3f);
         return true;
     }
     #endregion

@@ -487,7 +487,7 @@ public class QueueController : MonoBehaviour
                 for (int i = 0; i < queuePointList.Count; i++)
                 {
                     // Each point checks its own occupancy using its list index.
-                    queuePointList[i].IsInteractionPointOccupied(i, "");
+                    queuePointList[i].IsInteractionPointOccupied(i, "", true);
                 }
             }
         }

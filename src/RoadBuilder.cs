@@ -306,14 +306,14 @@ public class RoadBuilder : MonoBehaviour, IBuilderObject
                 roadRef.CheckIfPlacedInside();
             }
             spriteRenderer.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoadMaterial(
-                    road: roadRef.RoadType,
-                    foundation: roadRef.Foundation,
+                    roadType: roadRef.RoadType,
+                    foundationType: roadRef.Foundation,
                     isInside: roadRef.IsInside
                 );
             spriteRenderer.sprite = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoadSprite(
-                road: roadRef.RoadType,
-                foundation: roadRef.Foundation,
-                type: pieceType
+                roadType: roadRef.RoadType,
+                foundationType: roadRef.Foundation,
+                pieceType: pieceType
             );
         }
         if (nodeAttacher.roadNode != null)
@@ -327,7 +327,7 @@ public class RoadBuilder : MonoBehaviour, IBuilderObject
         //SET PENALTIES
         if (!penaltySet)
         {
-            List<Vector3> borderPositions = roadRef.GetAllBorderPositions();
+            Vector3[] borderPositions = roadRef.GetAllBorderPositions();
             foreach (Vector3 position in borderPositions)
             {
                 GridManager.UpdateGridAndSetPenaltyAtPosition(position: position, penalty: 20);

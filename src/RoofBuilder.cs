@@ -38,23 +38,23 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
         // terminal above.
         if (Floor > 0)
         {
-            var positions = TiledObjectsManager.GetFullGridPositions(rootPosition: Utils.SetZ(vector: Position, zValue: 0f), gridSize: 4);
+            var positions = TiledObjectsManager.GetFullGridPositions(centerPos: Utils.SetZ(v: Position, z: 0f), snapSize: 4);
             foreach (Vector3 position2 in positions)
             {
-                if (GridManager.TryGetPersonNodeFromPosition(nodePosition: position2, node: out Nodes.PersonNode node, isTrue: true))
+                if (GridManager.TryGetPersonNodeFromPosition(position: position2, node: out Nodes.PersonNode node, createIfNull: true))
                 {
                     node.hasTerminalAbove = true;
                 }
             }
         }
         // Roughly 1 tile in 20 gets a random detail decal and a random quarter-turn rotation.
-        renderRoofDetail = Utils.ChanceOccured(value: 0.05f);
+        renderRoofDetail = Utils.ChanceOccured(chancePercentage: 0.05f);
         if (renderRoofDetail)
         {
             // The shared manager block is rewritten each call, and SetPropertyBlock applies it to
             // this renderer at that moment.
             SetMaterialProperties(mpb: TileBuilderManager.roofPropertyBlock);
-            roofTile.transform.rotation = Quaternion.Euler(euler: Utils.SetZ(vector: Vector3.zero, zValue: Utils.GetRandomQuarterAngleValue()));
+            roofTile.transform.rotation = Quaternion.Euler(euler: Utils.SetZ(v: Vector3.zero, z: Utils.GetRandomQuarterAngleValue()));
         }
         floorManagerIndex = FloorManager.Subscribe(this, true);
         // Must come after Position is set, since the neighbour positions are based on it.
@@ -203,7 +203,7 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
                 {
                     continue;
                 }
-                vectorArray[count] = Utils.RoundVectorByValue(vector: new Vector2(x: rootPosition.x + (offset * x), y: rootPosition.y + (offset * y)), value: 0.5f);
+                vectorArray[count] = Utils.RoundVectorByValue(v: new Vector2(x: rootPosition.x + (offset * x), y: rootPosition.y + (offset * y)), roundValue: 0.5f);
                 count++;
             }
         }
@@ -213,7 +213,7 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
     public void SetBuilderPiece(Enums.TaxiwayBuilderType builderPieceType, int rotation)
     {
         builderType = builderPieceType;
-        roofTile.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoofMaterial(builder: builderPieceType);
+        roofTile.material = SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetRoofMaterial(pieceType: builderPieceType);
         if (builderPieceType == Enums.TaxiwayBuilderType.Plain)
         {
             // Plain tiles keep their previous rotation, which preserves the random rotation given
@@ -222,7 +222,7 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
         }
         else
         {
-            roofTile.transform.eulerAngles = Utils.SetZ(vector: Vector3.zero, zValue: rotation);
+            roofTile.transform.eulerAngles = Utils.SetZ(v: Vector3.zero, z: rotation);
             roofTile.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
         }
     }
@@ -232,7 +232,7 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
         // vectorArray is set in Initialize, so this must not run before it.
         for (int i = 0; i < vectorArray.Length; i++)
         {
-            connectors[i] = Singleton<TileBuilderManager>.Instance.ContainsRoof(vector3: Utils.SetZ(vector: vectorArray[i], zValue: Floor));
+            connectors[i] = Singleton<TileBuilderManager>.Instance.ContainsRoof(position: Utils.SetZ(v: vectorArray[i], z: Floor));
         }
     }
 
@@ -245,16 +245,16 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
         // floor directly above.
         if (Floor >= 0 && Floor <= floor - 1 && floor > 0)
         {
-            if (!Singleton<TiledObjectsManager>.Instance.ContainsTileable(position: Utils.SetZ(vector: Utils.RoundVectorToInt(vector: Position), zValue: terminalAboveFloor)))
+            if (!Singleton<TiledObjectsManager>.Instance.ContainsTileable(pos: Utils.SetZ(v: Utils.RoundVectorToInt(v: Position), z: terminalAboveFloor)))
             {
                 roofTileValue = true;
                 // On the top viewable floor, the max-floor roof is moved by 0.01 to separate it
                 // from surfaces at the same depth.
                 float zShift = FloorManager.IsMaxViewableFloor && Floor == FloorManager.MAX_FLOOR ? FloorManager.TERMINAL_FLOOR_SHIFT - 0.01f : FloorManager.TERMINAL_FLOOR_SHIFT;
-                roofTile.transform.localPosition = Utils.SetZ(vector: Vector3.zero, zValue: zShift);
+                roofTile.transform.localPosition = Utils.SetZ(v: Vector3.zero, z: zShift);
             }
         }
-        else if (Floor == floor + 1 && floor < 0 && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(position: Utils.SetZ(vector: Utils.RoundVectorToInt(vector: Position), zValue: Floor - 1)))
+        else if (Floor == floor + 1 && floor < 0 && !Singleton<TiledObjectsManager>.Instance.ContainsTileable(pos: Utils.SetZ(v: Utils.RoundVectorToInt(v: Position), z: Floor - 1)))
         {
             roofTileBelowValue = true;
         }
@@ -280,6 +280,6 @@ public class RoofBuilder : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipl
 
     public void Remove()
     {
-        FloorManager.UnSubscribe(observer: floorManagerIndex);
+        FloorManager.UnSubscribe(indexWrapper: floorManagerIndex);
     }
 }

@@ -57,7 +57,7 @@ public class RunwayEntranceUI : MonoBehaviour, IObjectPanel<RunwayEntrance>, IOb
 		// A runway reference that resolves to no object is shown as a "not connected" warning
 		// instead of a line.
 		if(BuildingController.Instance.TryGetObjectByReferenceID<RunwayModel>(entrance.runwayReference, out RunwayModel runwayModel)){
-			ConnectionLineController.Instance.SpawnStaticConnectionLine(runwayModel.Position, entrance.Position, DataPlaceholderColors.Instance.darkBlue, extraHeight: .5f);
+			ConnectionLineController.Instance.SpawnStaticConnectionLine(runwayModel.Position, entrance.Position, DataPlaceholderColors.Instance.darkBlue, .5f);
         }else{
 			ObjectPanelUI.Instance.SpawnMessageDisplay(LocalizationManager.GetLocalizedValue("generic.key.runway"), LocalizationManager.GetLocalizedValue("generic.key.not-connected"), DataPlaceholderColors.Instance.lightRed);
         }

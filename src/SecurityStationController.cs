@@ -147,7 +147,7 @@ public class SecurityStationController : DeskController, IObserverOnPlaced, IObj
     public override bool IsLegalPosition(Vector3[] positionArray, ref string helperText)
     {
         bool legalPlacement = true;
-        List<Vector3> positions = Utils.GetAllPositionsBetweenPositions(connectorTransform[0].position, connectorTransform[1].position, Floor);
+        Vector3[] positions = Utils.GetAllPositionsBetweenPositions(connectorTransform[0].position, connectorTransform[1].position, Floor);
 
         GridReference[] gridReferences = SingletonNonDestroy<GridController>.Instance.GetGridReferencesArrayFromPositions(positions);
 

@@ -55,7 +55,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
     /// direction ends the job without doing anything.
     /// </summary>
     public override IEnumerator PerformWork() {
-        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC12")) {
+        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC12")) {
             yield break;
         }
 
@@ -87,7 +87,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
             yield break;
         }
 
-        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC29")) {
+        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC29")) {
             yield break;
         }
 
@@ -121,7 +121,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
                 yield break;
             }
 
-            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC32")) {
+            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC32")) {
                 yield break;
             }
 
@@ -141,7 +141,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
             if (terminateBoarding) {
                 vehicleModel.isLoading = false;
 
-                if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC31")) {
+                if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC31")) {
                     yield break;
                 }
 
@@ -184,7 +184,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
             yield break;
         }
 
-        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC33")) {
+        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC33")) {
             yield break;
         }
 
@@ -205,7 +205,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
                 yield break;
             }
 
-            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC36")) {
+            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC36")) {
                 yield break;
             }
 
@@ -214,7 +214,7 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
             }
 
             if (employees[i] != null) {
-                Transform deboardingPoint = doorManager.GetBoardingPoint();
+                Transform deboardingPoint = doorManager.GetBoardingPoint(Enums.VehicleDoorType.RandomAccessDoor);
 
                 employees[i].Position = deboardingPoint.position;
                 employees[i].Rotation = deboardingPoint.rotation;
@@ -235,11 +235,11 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
     }
 
     public IEnumerator BoardEmployeesAtStand() {
-        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC16")) {
+        if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC16")) {
             yield break;
         }
 
-        if (CantProceedWithActionFlight("SC16.2", increaseJobCancellation: false)) {
+        if (CantProceedWithActionFlight("SC16.2", false)) {
             vehicleModel.isLoading = false;
             yield break;
         }
@@ -268,12 +268,12 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
                 yield break;
             }
 
-            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, checkpointID: "SC19.1")) {
+            if (CantProceedWithAction(SetCurrentJobTaskObject, Enums.PlaceableWithAccessSize.S, "SC19.1")) {
                 vehicleModel.isLoading = false;
                 yield break;
             }
 
-            if (CantProceedWithActionFlight("SC19.2", increaseJobCancellation: false)) {
+            if (CantProceedWithActionFlight("SC19.2", false)) {
                 vehicleModel.isLoading = false;
                 yield break;
             }
@@ -360,9 +360,9 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
                     // different order, which matters if Pause reads isOnTransferringVehicle.
                     if (!employee.EmployeeModel.isAtJobTaskLocation) {
                         employee.EmployeeModel.isOnTransferringVehicle = true;
-                        employee.Pause(false, disableAgent: true);
+                        employee.Pause(false, true);
                     } else {
-                        employee.Pause(false, disableAgent: true);
+                        employee.Pause(false, true);
                         employee.EmployeeModel.isOnTransferringVehicle = true;
                     }
                 }

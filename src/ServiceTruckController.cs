@@ -273,7 +273,7 @@ public class ServiceTruckController : ServiceVehicleController, ICombineMaterial
                 yield break;
             }
 
-            if (!baggageBay.IsOccupiedByVehicle(this))
+            if (!baggageBay.IsOccupiedByVehicle(this, false))
             {
                 baggageBay.Occupy(this);
                 break;
@@ -329,7 +329,7 @@ public class ServiceTruckController : ServiceVehicleController, ICombineMaterial
         if (CantProceedWithAction(SetCurrentJobTaskObject, 40, "S6.2")) yield break;
 
         ParkSelf();
-        ForceSpriteMaterialsOnTrailers(SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetLitNonLitMateral(false, false, true));
+        ForceSpriteMaterialsOnTrailers(SingletonNonDestroy<DataPlaceholderMaterials>.Instance.GetLitNonLitMateral(false, false, true), true);
 
         // Refreshes baggage transit state so completion flags match the cargo actually hauled.
         CommercialFlight.ForceCargoTransitUpdateAllBaggageByDirection(currentJobTask.flightJobTaskDirection);

@@ -198,7 +198,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
     /// vehicles do not all decide on the same frame, then re-evaluates once a second while the
     /// vehicle is not occupied.
     /// </summary>
-    protected IEnumerator ActivityDispatcher(System.Action analyzeStateAction)
+    protected IEnumerator ActivityDispatcher(System.Action analyzeStateAction = null)
     {
         while (!SaveLoadGameDataController.loadComplete)
         {
@@ -1242,7 +1242,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
     /// requireAircraftObject also cancels when the flight still exists but its aircraft object is
     /// gone.
     /// </summary>
-    protected bool CantProceedWithActionFlight(string logString, bool breakForFlightCompletion, bool requireAircraftObject = false)
+    protected bool CantProceedWithActionFlight(string logString, bool breakForFlightCompletion = false, bool requireAircraftObject = false)
     {
         if (CurrentFlight == null || (requireAircraftObject && CurrentFlight.Aircraft == null))
         {
@@ -1257,7 +1257,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
         return false;
     }
 
-    protected bool CantProceedWithActionCommercialFlight(string logString, bool breakForFlightCompletion)
+    protected bool CantProceedWithActionCommercialFlight(string logString, bool breakForFlightCompletion = false)
     {
         if (CommercialFlight == null)
         {
@@ -2075,7 +2075,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
         return Enums.VehicleParkingObjectType.AnyNonJobTask;
     }
 
-    protected bool IsZTransformRotationComplete(Transform transformToRotate, float startRotation, float targetRotation, float lerpValue, bool rotateLocally)
+    protected bool IsZTransformRotationComplete(Transform transformToRotate, float startRotation, float targetRotation, float lerpValue, bool rotateLocally = false)
     {
         float rotationZ = Mathf.LerpAngle(startRotation, targetRotation, lerpValue);
         if (rotateLocally)

@@ -1310,8 +1310,8 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             SubscribeToShowHide(taxiwayConnectionValidator.SubscribeToObserver());
         }
         // Border tiles become secure staff zone so that only staff walk the apron edge.
-        List<Vector3> pos = GetAllBorderPositions();
-        for (int i = 0; i < pos.Count; i++)
+        Vector3[] pos = GetAllBorderPositions();
+        for (int i = 0; i < pos.Length; i++)
         {
             if (GridManager.TryGetPersonNodeFromPosition(pos[i], out Nodes.PersonNode node, true))
             {
@@ -1532,8 +1532,8 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
         float cost = GetFoundationUpgradeCost(foundationType);
         if (!Singleton<EconomyController>.Instance.CanAffordObject(cost))
         {
-            GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, boldText: true,
-                                   outlineColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
+            GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, displayBackground: true,
+                                   backgroundColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
             return false;
         }
         return true;
@@ -1591,7 +1591,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
                     }
                     // A teleport transition links the floor-1 jetway door to the floor-0
                     // ramp-agent point, so staff pathing can cross between floors at this stand.
-                    TransitionData = new FloorTransitionData(this, new TransitionPair(Enums.EscalatorDirection.None, GridManager.GetPersonNodeFromPosition(BoardingDoorPosition), GridManager.GetPersonNodeFromPosition(Utils.SetZ(rampAgentTransition.position, 0)), Enums.TransitionType.Teleport, Enums.TransitionItemType.Stand)) { isStand = true, ignoreNodeZoneTransitionWarning = true };
+                    TransitionData = new FloorTransitionData(this, new TransitionPair[] { new TransitionPair(Enums.EscalatorDirection.None, GridManager.GetPersonNodeFromPosition(BoardingDoorPosition), GridManager.GetPersonNodeFromPosition(Utils.SetZ(rampAgentTransition.position, 0)), Enums.TransitionType.Teleport, Enums.TransitionItemType.Stand) }) { isStand = true, ignoreNodeZoneTransitionWarning = true };
                     GenericAreaManager.AddTransitionItem(TransitionData);
                     if (!invokedFromSerialization)
                     {
@@ -1718,8 +1718,8 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             }
             if (!Singleton<EconomyController>.Instance.CanAffordObject(cost))
             {
-                GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, boldText: true,
-                                   outlineColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
+                GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, displayBackground: true,
+                                   backgroundColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
                 return;
             }
             bool desiredJetwayState = hasJetway;
@@ -1744,8 +1744,8 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             float cost = JetwayAlterationCost;
             if (!Singleton<EconomyController>.Instance.CanAffordObject(cost))
             {
-                GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, boldText: true,
-                                   outlineColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
+                GameMessagePanelUI.Instance.ShowTextMiddle(LocalizationManager.GetLocalizedValue("EnvironmentController.cs.key.41"), SingletonNonDestroy<DataPlaceholderColors>.Instance.lightRed, displayBackground: true,
+                                   backgroundColor: SingletonNonDestroy<DataPlaceholderColors>.Instance.softBlack);
                 return;
             }
             if (!HasUpperFoundation)
@@ -2320,7 +2320,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
 
                         if (checkExistingPassengersCounter >= 30)
                         {
-                            if (!commercialFlight.DepartingPassengersInSecurityExistInWorld(commercialFlight.GetRandomBoardingDesk().FloorPosition, true, true))
+                            if (!commercialFlight.DepartingPassengersInSecurityExistInWorld(commercialFlight.GetRandomBoardingDesk(true).FloorPosition, true, true))
                             {
                                 if (!isRemote || !commercialFlight.DepartingPassengersInSecurityExistInWorld(FloorPosition, true, true))
                                 {
@@ -4733,7 +4733,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
     /// stop and matched to the stand's activation, except the ignored desk, which is turned off.
     /// Going remote removes the jetway, and a remote stand with no car stop is closed.
     /// </summary>
-    public void UpdateRemoteStatus(string boardingDeskReferenceIDToIgnore)
+    public void UpdateRemoteStatus(string boardingDeskReferenceIDToIgnore = "")
     {
         List<BoardingDeskController> boardingDesks = BoardingDesks;
         string connectedStopReferenceID = "";

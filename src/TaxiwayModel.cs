@@ -36,7 +36,7 @@ public class TaxiwayModel : PlaceableStructure, IPlaceableObjectBuilderUpdate, I
 
         if (isLegalPosition)
         {
-             isLegalPosition = IsLegalTiles(positionArray, out _, isTaxiway: true);
+             isLegalPosition = IsLegalTiles(positionArray, out _, true);
         }
 
         if (isLegalPosition)

@@ -5,7 +5,7 @@ using static Enums;
 /// <summary>
 /// A 4-unit taxiway tile that owns a builder object and keeps the global taxiway count.
 /// </summary>
-public class TaxiwayTile : Tile
+public class TaxiwayTile : Tile, ITileable, ISnapable, IFloor, IShowOnFloor, ITileType, IPlanable, IWLayer, ICostable, IOperationCostable, IIndexable, IIndexWrapper
 {
     public override TileType TileType => TileType.Taxiway;
     private readonly TaxiwayBuilderTile taxiwayBuilderTile;

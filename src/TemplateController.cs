@@ -655,7 +655,7 @@ public class TemplateController : Singleton<TemplateController>, IDontDestroyOnL
         templates.TryGetValue(name, out Template template);
         foreach (TemplateObject templateObject in template.templateObjects)
         {
-            Variation variation = new Variation(templateObject.size, templateObject.quality, templateObject.variation);
+            Variation variation = new Variation(templateObject.size, templateObject.quality, templateObject.variation, null);
 
 			if (templateObject.type == Enums.ObjectType.Item)
 			{

@@ -323,7 +323,7 @@ public class TiledObjectsManager : Singleton<TiledObjectsManager>
     /// Tiles at illegal positions are skipped. Fences use a separate legality check through the
     /// last argument.
     /// </summary>
-    public void RemoveTileables(List<ITileable> listToRemove, bool forceUpdateTileMerge)
+    public void RemoveTileables(List<ITileable> listToRemove, bool forceUpdateTileMerge = false)
     {
         List<Vector3> posNeedingAreaReset = new List<Vector3>();
         List<Enums.TileType> tileTypeRemoved = new List<Enums.TileType>();

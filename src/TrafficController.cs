@@ -139,7 +139,7 @@ public class TrafficController : Singleton<TrafficController>
     /// Spawned objects start inactive at the origin, and the caller positions and launches them.
     /// Types that are not listed return null.
     /// </summary>
-    public GameObject SpawnVehicleGameObject(Enums.VehicleType vehicleType, Enums.VehicleSubType vehicleSubType, int variationIndex = 0)
+    public GameObject SpawnVehicleGameObject(Enums.VehicleType vehicleType, Enums.VehicleSubType vehicleSubType = Enums.VehicleSubType.Unspecified, int variationIndex = 0)
     {
         tempObjectToSpawn = null;
         Transform folderTransform = FolderController.Instance.GetSceneRootTransform();
@@ -615,7 +615,7 @@ public class TrafficController : Singleton<TrafficController>
         AddVehicleToSpawnQueue(vehicle, false, deliveryContentType, pickUpOnly);
     }
 
-    public void SpawnVehicleInstantly(Enums.VehicleType vehicleType, Enums.VehicleSubType vehicleSubType, Enums.DeliveryContentType deliveryContentType)
+    public void SpawnVehicleInstantly(Enums.VehicleType vehicleType, Enums.VehicleSubType vehicleSubType = Enums.VehicleSubType.Unspecified, Enums.DeliveryContentType deliveryContentType = Enums.DeliveryContentType.Unspecified)
     {
         tempVehicleObject = null;
         Transform folderTransform = FolderController.Instance.GetSceneRootTransform();

@@ -803,7 +803,7 @@ public class TransitStructureController : PlaceableStructure, IObjectConnectable
 		occupyingObjectReferenceID = "";
 	}
 
-	public bool IsVehicleAvailable(Enums.VehicleType vehicleType, string relatedBusinessObjectReferenceID)
+	public bool IsVehicleAvailable(Enums.VehicleType vehicleType, string relatedBusinessObjectReferenceID = "")
 	{
 		if (occupyingObjectReferenceID.Equals(""))
 		{

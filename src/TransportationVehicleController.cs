@@ -1068,7 +1068,7 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
             yield return StartCoroutine(ResetParkingState());
             yield break;
         }
-        currentTransitStructure.EnableDisableDeliveryTransferEffect();
+        currentTransitStructure.EnableDisableDeliveryTransferEffect(-1, true);
 
         SetCurrentShipment();
         if (currentShipment != null)
@@ -1119,7 +1119,7 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
                 yield return timeToWait;
             }
         }
-        currentTransitStructure.EnableDisableDeliveryTransferEffect(false);
+        currentTransitStructure.EnableDisableDeliveryTransferEffect(-1, false);
         yield return Utils.threeSecondWait;
         transportationVehicle.unloadingComplete = true;
         transportationVehicle.isArriving = false;

@@ -895,7 +895,7 @@ public class UIController : Singleton<UIController>
     /// <param name="rooms"></param>
     /// <param name="conveyors"></param>
     /// <param name="taxiways"></param>
-    public void SetupOverlays(bool zones, bool queues, bool rooms, bool conveyors, bool taxiways)
+    public void SetupOverlays(bool zones = false, bool queues = false, bool rooms = false, bool conveyors = false, bool taxiways = false)
     {
         // Show hide overlays as needed
         ShowHideZones(zones);
@@ -1079,7 +1079,7 @@ public class UIController : Singleton<UIController>
     /// <param name="transparencyPercentage"></param>
     /// <param name="timeToFade"></param>
     /// <returns></returns>
-    public IEnumerator FadeCanvasGroup(CanvasGroup canvasGroup, float transparencyPercentage, int timeToFade)
+    public IEnumerator FadeCanvasGroup(CanvasGroup canvasGroup, float transparencyPercentage, int timeToFade = 10)
     {
         // The start alpha is captured once, so each step interpolates from the original value.
         // Example: alpha 1 to 0.25 over 4 frames gives 0.8125, 0.625, 0.4375, 0.25.

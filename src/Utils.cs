@@ -2178,7 +2178,7 @@ public static class Utils
 
     #endregion
 
-    public static bool Approximately(float a, float b, float threshold)
+    public static bool Approximately(float a, float b, float threshold = 0.01f)
     {
         return Math.Abs(a - b) <= threshold;
     }

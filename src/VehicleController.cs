@@ -1181,7 +1181,7 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
     }
 
     /* Shortcuts */
-    protected IEnumerator MoveThroughDirectPath(VehicleNonNodePath vehicleNonNodePath, Enums.PathDirection direction, bool startInReverse = false, bool refinePath = false)
+    protected IEnumerator MoveThroughDirectPath(VehicleNonNodePath vehicleNonNodePath, Enums.PathDirection direction = Enums.PathDirection.Forward, bool startInReverse = false, bool refinePath = false)
     {
         if (vehicleNonNodePath == null || (vehicleNonNodePath.path == null && vehicleNonNodePath.vectorPath == null))
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Service-vehicle depot: each parking space is one bay, and capacity equals the number of bays.
 /// </summary>
-public class VehicleDepotController : PlaceableStructure, IVehicleAccessible, IRoadConnectableObject, IMultiSelectable
+public class VehicleDepotController : PlaceableStructure, IVehicleAccessible, IRoadConnectableObject, IMultiSelectable, IAreaObject, IConnectionObserver
 {
     #region Fields
     [Space, Header("--- Vehicle Depot ---")]

@@ -294,7 +294,7 @@ public class Walkalator : PlaceableItem, IObserverOnBuild
             if (Singleton<TiledObjectsManager>.Instance.ContainsTileable(newPosition, Enums.TileType.Floor))
             {
                 // Step 2: Set penalty on found nodes
-                if (GridManager.TryGetPersonNodeFromPosition(newPosition, out Nodes.PersonNode node, overflowCheck: true))
+                if (GridManager.TryGetPersonNodeFromPosition(newPosition, out Nodes.PersonNode node, true))
                 {
                     setPenalty(node, penalty);
                     listToAdd.Add(node);

@@ -526,6 +526,14 @@ public class AreaData
     private readonly Image backgroundImage;
     private BubbleEffectHandler bubbleEffectHandler;
 
+    public AreaData(Transform areaDataTransform)
+    {
+        toggleObject = (value) => Utils.AttemptEnableDisableGameObject(areaDataTransform.gameObject, value);
+        text = areaDataTransform.GetComponentInChildren<TextMeshProUGUI>(true);
+        backgroundImage = areaDataTransform.GetComponent<Image>();
+        bubbleEffectHandler = areaDataTransform.GetComponentInChildren<BubbleEffectHandler>(true);
+    }
+
     public void SetCounter(int counter)
     {
         text.text = counter.ToString();

@@ -406,7 +406,7 @@
                     sw2.Restart();
                 }
 
-                Singleton<EnvironmentController>.Instance.InitializeEnvironment(Singleton<AirportController>.Instance.AirportData);
+                Singleton<EnvironmentController>.Instance.InitializeEnvironment(Singleton<AirportController>.Instance.AirportData, true);
 
                 if (debugPrints) {
                     if (sw2.ElapsedMilliseconds > 1) {
