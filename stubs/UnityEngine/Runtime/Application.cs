@@ -118,7 +118,7 @@ namespace UnityEngine
             }
             else
             {
-                Console.Error.WriteLine(type + ": " + condition);
+                Console.Error.WriteLine(type + ": " + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
             }
             LogCallback handler = logMessageReceived;
             if (handler == null || s_InLogCallback)
