@@ -689,7 +689,7 @@ public class CommercialFlightModel : FlightModel, ITerminalAreaNumber
             // With no operated desk while boarding, retries once without the operated and
             // activation requirement; the second call, made with isBoarding false, returns null
             // instead of recursing again.
-            return GetRandomBoardingDesk(!isBoarding);
+            return GetRandomBoardingDesk(!isBoarding, false);
         }
         return null;
     }

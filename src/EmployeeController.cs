@@ -3919,18 +3919,16 @@ public class EmployeeController : PersonController, IJobTaskAgent, IFloorPositio
     }
 
     /// <summary>
-    /// trainedIndex is increased before skill and salary change. SkillAfterTrain and
-    /// SalaryAfterTrain read the old values, so the price is charged on the raised salary. Example:
-    /// a salary of 100 becomes 110, so the training costs 5500.
+    /// The price shown before training is charged, then skill and salary are raised. Example: a
+    /// salary of 100 costs 5000 and becomes 110.
     /// </summary>
     public void TrainEmployee()
     {
+        Singleton<EconomyController>.Instance.PayForStaffTraining(TrainingPrice);
         // Each training adds one to trainedIndex, so after three trainings CanTrain is false.
         EmployeeModel.trainedIndex++;
         EmployeeModel.skill = SkillAfterTrain;
         EmployeeModel.salary = SalaryAfterTrain;
-        // Training is paid through the economy controller at the price from the raised salary.
-        Singleton<EconomyController>.Instance.PayForStaffTraining(TrainingPrice);
     }
 
     /// <summary>

@@ -123,9 +123,7 @@ public class GameController : Singleton<GameController> {
         // session load sets it again.
         SaveLoadGameDataController.loadComplete = false;
 
-        // The stopwatch is created but never started here, so the first ElapsedMilliseconds
-        // readings are 0 until the first Restart.
-        Stopwatch sw = new Stopwatch();
+        Stopwatch sw = Stopwatch.StartNew();
 
         // Preinitializing Areas
         GenericAreaManager.InitializeGenericManager();

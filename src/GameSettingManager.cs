@@ -1096,6 +1096,7 @@ public static class GameSettingManager
             k == DoubleTime ||
             k == TripleTime ||
             k == HalfTime ||
+            k == ToggleZones ||
             k == ToggleRooms ||
             k == ToggleQueues ||
             k == ToggleTaxiways ||

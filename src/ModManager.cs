@@ -80,14 +80,13 @@ public static class ModManager {
     }
 
     /// <summary>
-    /// Returns an empty string on systems matching neither check; callers then create and scan that
-    /// path as it is.
+    /// Windows keeps mods in the roaming AppData folder; other systems under Unity's persistent data path.
     /// </summary>
     public static string GetModPath() {
         string path = "";
         if (SystemInfo.operatingSystem.ToLower().Contains("windows")) {
             path = (Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Zalreno Studios/Airport CEO/Mods");
-        } else if (SystemInfo.operatingSystem.ToLower().Contains("mac")) {
+        } else {
             path = Application.persistentDataPath + "/Mods";
         }
         return path;

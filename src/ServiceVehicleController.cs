@@ -1542,9 +1542,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
 
     public override void Startup(bool launchActivityCoroutine, bool suppressAudio = false)
     {
-        // The arguments passed to base are suppressAudio followed by false, not
-        // launchActivityCoroutine, so the caller's launch flag is ignored.
-        base.Startup(suppressAudio, false);
+        base.Startup(launchActivityCoroutine, suppressAudio);
     }
 
     protected override void ShutDown(bool suppressAudio = false)

@@ -691,7 +691,7 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
     /// </summary>
     public override void Startup(bool launchActivityCoroutine, bool suppressAudio = false)
     {
-        base.Startup(suppressAudio);
+        base.Startup(launchActivityCoroutine, suppressAudio);
         if (launchActivityCoroutine)
         {
             if (!vehicleModel.isOccupied)

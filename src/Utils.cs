@@ -1329,17 +1329,17 @@ public static class Utils
         float xw = quaternion.x * quaternion.w;
 
         result.m00 = (1.0f - 2.0f * (yy + zz)) * scale.x;
-        result.m10 = 2.0f * (xy + zw) * scale.y;
-        result.m20 = 2.0f * (zx - yw) * scale.z;
+        result.m10 = 2.0f * (xy + zw) * scale.x;
+        result.m20 = 2.0f * (zx - yw) * scale.x;
         result.m30 = 0;
 
-        result.m01 = 2.0f * (xy - zw) * scale.x;
+        result.m01 = 2.0f * (xy - zw) * scale.y;
         result.m11 = (1.0f - 2.0f * (zz + xx)) * scale.y;
-        result.m21 = 2.0f * (yz + xw) * scale.z;
+        result.m21 = 2.0f * (yz + xw) * scale.y;
         result.m31 = 0;
 
-        result.m02 = 2.0f * (zx + yw) * scale.x;
-        result.m12 = 2.0f * (yz - xw) * scale.y;
+        result.m02 = 2.0f * (zx + yw) * scale.z;
+        result.m12 = 2.0f * (yz - xw) * scale.z;
         result.m22 = (1.0f - 2.0f * (yy + xx)) * scale.z;
         result.m32 = 0;
 
@@ -1363,17 +1363,17 @@ public static class Utils
         float xw = quaternion.x * quaternion.w;
 
         result.m00 = (1.0f - 2.0f * (yy + zz)) * scale.x;
-        result.m10 = 2.0f * (xy + zw) * scale.y;
-        result.m20 = 2.0f * (zx - yw) * scale.z;
+        result.m10 = 2.0f * (xy + zw) * scale.x;
+        result.m20 = 2.0f * (zx - yw) * scale.x;
         result.m30 = 0;
 
-        result.m01 = 2.0f * (xy - zw) * scale.x;
+        result.m01 = 2.0f * (xy - zw) * scale.y;
         result.m11 = (1.0f - 2.0f * (zz + xx)) * scale.y;
-        result.m21 = 2.0f * (yz + xw) * scale.z;
+        result.m21 = 2.0f * (yz + xw) * scale.y;
         result.m31 = 0;
 
-        result.m02 = 2.0f * (zx + yw) * scale.x;
-        result.m12 = 2.0f * (yz - xw) * scale.y;
+        result.m02 = 2.0f * (zx + yw) * scale.z;
+        result.m12 = 2.0f * (yz - xw) * scale.z;
         result.m22 = (1.0f - 2.0f * (yy + xx)) * scale.z;
         result.m32 = 0;
 
@@ -1401,17 +1401,17 @@ public static class Utils
         var xw = quaternion.x * quaternion.w;
 
         result.m00 = (1.0f - 2.0f * (yy + zz)) * scale.x;
-        result.m10 = 2.0f * (xy + zw) * scale.y;
-        result.m20 = 2.0f * (zx - yw) * scale.z;
+        result.m10 = 2.0f * (xy + zw) * scale.x;
+        result.m20 = 2.0f * (zx - yw) * scale.x;
         result.m30 = 0;
 
-        result.m01 = 2.0f * (xy - zw) * scale.x;
+        result.m01 = 2.0f * (xy - zw) * scale.y;
         result.m11 = (1.0f - 2.0f * (zz + xx)) * scale.y;
-        result.m21 = 2.0f * (yz + xw) * scale.z;
+        result.m21 = 2.0f * (yz + xw) * scale.y;
         result.m31 = 0;
 
-        result.m02 = 2.0f * (zx + yw) * scale.x;
-        result.m12 = 2.0f * (yz - xw) * scale.y;
+        result.m02 = 2.0f * (zx + yw) * scale.z;
+        result.m12 = 2.0f * (yz - xw) * scale.z;
         result.m22 = (1.0f - 2.0f * (yy + xx)) * scale.z;
         result.m32 = 0;
 
@@ -3464,14 +3464,11 @@ public static class Utils
 
     public static string GetDefaultAirportCEODataPath()
     {
-        // Windows uses the roaming AppData folder, and macOS uses Unity's persistent data path.
-        // Any other system gets an empty path.
+        // Windows uses the roaming AppData folder; other systems use Unity's persistent data path.
         if (SystemInfo.operatingSystem.ToLower().Contains("windows"))
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Zalreno Studios", "Airport CEO");
-        else if (SystemInfo.operatingSystem.ToLower().Contains("mac"))
-            return Application.persistentDataPath;
         else
-            return "";
+            return Application.persistentDataPath;
     }
 
     public static string GetSpecialGameSettingsFolder()

@@ -300,8 +300,8 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 	}
 
 	/// <summary>
-	/// Every .json in the climate folder is loaded, including ClimateProfiles.json. One failing
-	/// file discards the whole list and the method returns null.
+	/// Every .json in the climate folder except ClimateProfiles.json is loaded as a station. One
+	/// failing file discards the whole list and the method returns null.
 	/// </summary>
 	private static List<WeatherSource[]> GetWeatherSources(string dataPath) {
 		if (!Utils.DirectoryExists(Path.Combine(dataPath, "DataFiles/GameData/JSON/Climate/"))) {
@@ -312,7 +312,8 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 		List<WeatherSource[]> weatherData = new List<WeatherSource[]>();
 		try {
 			for (int x = 0; x < fileNames.Length; x++)
-				weatherData.Add(Utils.LoadDataArray<WeatherSource>(fileNames[x]));
+				if (!Path.GetFileName(fileNames[x]).Equals("ClimateProfiles.json"))
+					weatherData.Add(Utils.LoadDataArray<WeatherSource>(fileNames[x]));
 		} catch (Exception ex) {
 			Debug.LogError("[WEATHER] ERROR: Could not load climate data files! Stack: " + ex.ToString());
 			return null;
@@ -354,7 +355,7 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 		int precipitationEventCount = 0;
 		bool activatesSnowEvent = false;
 		int snowEventCount = 0;
-		double maxTemp = 0.0f, minTemp = 0.0f, maxWindSpeed = 0.0f, maxPrecipitation = 0.0f;
+		double maxTemp = double.MinValue, minTemp = double.MaxValue, maxWindSpeed = 0.0f, maxPrecipitation = 0.0f;
 		for (int x = 0; x < weatherStation.Length; x++) {
 			averageTemp += weatherStation[x].main.temp;
 			averageHumidity += (weatherStation[x].main.humidity / 100f);

@@ -177,10 +177,10 @@
                 userSavedDataSearchPath = Utils.GetDevelopmentSaveDataPath();
             }
 
-            // Only autosave folders sitting directly in the save folder are picked up. The order
-            // GetDirectories returns them in decides which of them is treated as oldest when
-            // AttemptAutoSave rotates.
-            string[] existingAutoSaves = Directory.GetDirectories(userSavedDataSearchPath, "autosave*");
+            // Only autosave folders sitting directly in the save folder are picked up. Their names
+            // start with the date, so sorted by name the first one is the oldest; GetDirectories
+            // itself returns them in no set order.
+            string[] existingAutoSaves = Directory.GetDirectories(userSavedDataSearchPath, "autosave*").OrderBy(d => d, StringComparer.Ordinal).ToArray();
             for (int i = 0; i < existingAutoSaves.Length; i++) {
                 // AddFirst reverses the listing order, so the last directory returned ends up at
                 // the front and the first one returned becomes autosaves.Last, the first one

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Builds the singletons that placing, building and demolishing go through, on a small grid, and
+// collects logged errors and exceptions.
+public sealed class BuildWorld : IDisposable
+{
+    public readonly List<string> Errors = new List<string>();
+    public readonly GameObject Root;
+    public readonly EconomyController Economy;
+
+    public BuildWorld(int size = 40)
+    {
+        EngineLoop.Reset();
+        Application.logMessageReceived += OnLog;
+        Root = new GameObject("GameController");
+        Root.AddComponent<DataPlaceholderUI>();
+        Root.AddComponent<DataPlaceholderColors>();
+        DataPlaceholderPerson person = Root.AddComponent<DataPlaceholderPerson>();
+        person.personSkinColor = person.personShoeColors = person.personHairColors = new[] { Color.white };
+        Root.AddComponent<AudioController>();
+        InteractionPanelUI panel = Root.AddComponent<InteractionPanelUI>();
+        SetField(panel, "hourlyBalanceText", new GameObject("HourlyBalanceText").AddComponent<TextMeshProUGUI>());
+        SetField(panel, "hourlyBalanceImage", new GameObject("HourlyBalanceImage").AddComponent<Image>());
+        panel.enabled = false;
+        Root.AddComponent<TimeController>().InitializeTime();
+        Root.AddComponent<NotificationController>().InitializeNotificationSystem();
+        Root.AddComponent<AirportController>().AirportData.centerUnlocked = true;
+        Root.AddComponent<ConnectionManager>();
+        Root.AddComponent<BuildingController>();
+        Root.AddComponent<ConstructionController>();
+        Root.AddComponent<DemolitionController>();
+        Root.AddComponent<SaveLoadGameDataController>().inputGameLoadSetting = Enums.GameLoadSetting.NewGame;
+        Economy = Root.AddComponent<EconomyController>();
+        Economy.StartEconomySimulationCoroutines();
+        Root.AddComponent<EnvironmentController>().allEarthPatches = new List<EarthPatch>();
+        Root.AddComponent<SelectionController>();
+        Root.AddComponent<TemplateController>();
+        Root.AddComponent<TiledObjectsManager>();
+        Root.AddComponent<GridController>();
+        // Its Awake stops at the missing UI; the instance is still registered and not launched.
+        Root.AddComponent<GameController>();
+        GridManager.CreateCustomSizeGrid(new Vector3(size, size, 5));
+        Errors.Clear();
+    }
+
+    /// <summary>A prefab-like object of type T: a Boundary with a Border from start to end corner around its pivot.</summary>
+    public static T Prefab<T>(int width = 1, int height = 1, float cost = 100f) where T : PlaceableObject
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        GameObject boundary = Child(go, "Boundary", Vector3.zero);
+        GameObject border = Child(boundary, "Border", Vector3.zero);
+        Child(border, "Start", new Vector3(width / 2f, height / 2f, 0f));
+        Child(border, "End", new Vector3(-width / 2f, -height / 2f, 0f));
+        Child(go, "Sprite", Vector3.zero);
+        // The prefab's handler is rebuilt on each copy from the copy's own children.
+        boundary.AddComponent<BoundaryHandler>().border = null;
+        T plo = go.AddComponent<T>();
+        plo.objectGridSize = new Vector2(width, height);
+        plo.objectCost = cost;
+        plo.colorableSprites = new SpriteRenderer[0];
+        plo.nonLegalTiles = new Enums.TileType[0];
+        return plo;
+    }
+
+    private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        child.transform.localPosition = localPosition;
+        return child;
+    }
+
+    private static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    private void OnLog(string condition, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception || type == LogType.Error)
+        {
+            Errors.Add(condition + "\n" + stackTrace);
+        }
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        EngineLoop.Reset();
+    }
+}
