@@ -417,10 +417,10 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
 
     #region Airport Year Log
     int ReportPassengersLastYear() {
-        // The yearly count is the lifetime total minus the stored value, and that result is then
-        // stored for next year.
+        // The yearly count is the lifetime total minus the total stored at the end of last year,
+        // and the stored value is then raised to the current total for next year.
         var nbrPassengersLastYear = (int)Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalPassengersHandled - Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear;
-        Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear = nbrPassengersLastYear;
+        Singleton<AirportController>.Instance.AirportData.nbrPassengersHandledLastYear += nbrPassengersLastYear;
 
         return nbrPassengersLastYear;
     }
@@ -428,7 +428,7 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
     int ReportAircraftHandledLastYear() {
         // Commercial and GA flights are added together before subtracting the stored value.
         var nbrAircraftHandledLastYear = (int)(Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalCommercialFlightsHandled + Singleton<StatisticsRepository>.Instance.statisticData.nbrOfTotalGAFlightsHandled) - Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear;
-        Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear = nbrAircraftHandledLastYear;
+        Singleton<AirportController>.Instance.AirportData.nbrAircraftHandledLastYear += nbrAircraftHandledLastYear;
 
         return nbrAircraftHandledLastYear;
     }

@@ -20,6 +20,7 @@ public sealed class BuildWorld : IDisposable
         Root = new GameObject("GameController");
         Root.AddComponent<DataPlaceholderUI>();
         Root.AddComponent<DataPlaceholderColors>();
+        Root.AddComponent<DataPlaceholderMaterials>();
         DataPlaceholderPerson person = Root.AddComponent<DataPlaceholderPerson>();
         person.personSkinColor = person.personShoeColors = person.personHairColors = new[] { Color.white };
         Root.AddComponent<AudioController>();
@@ -27,6 +28,8 @@ public sealed class BuildWorld : IDisposable
         SetField(panel, "hourlyBalanceText", new GameObject("HourlyBalanceText").AddComponent<TextMeshProUGUI>());
         SetField(panel, "hourlyBalanceImage", new GameObject("HourlyBalanceImage").AddComponent<Image>());
         panel.enabled = false;
+        // No money pop-ups: the panel has no text pool.
+        UIController.showUI = false;
         Root.AddComponent<TimeController>().InitializeTime();
         Root.AddComponent<NotificationController>().InitializeNotificationSystem();
         Root.AddComponent<AirportController>().AirportData.centerUnlocked = true;
@@ -42,6 +45,7 @@ public sealed class BuildWorld : IDisposable
         Root.AddComponent<TemplateController>();
         Root.AddComponent<TiledObjectsManager>();
         Root.AddComponent<GridController>();
+        Root.AddComponent<StatisticsRepository>().InitializeStatisticsSystem();
         // Its Awake stops at the missing UI; the instance is still registered and not launched.
         Root.AddComponent<GameController>();
         GridManager.CreateCustomSizeGrid(new Vector3(size, size, 5));
@@ -49,7 +53,7 @@ public sealed class BuildWorld : IDisposable
     }
 
     /// <summary>A prefab-like object of type T: a Boundary with a Border from start to end corner around its pivot.</summary>
-    public static T Prefab<T>(int width = 1, int height = 1, float cost = 100f) where T : PlaceableObject
+    public static T Prefab<T>(int width = 1, int height = 1, float cost = 100f, bool overlay = false) where T : PlaceableObject
     {
         GameObject go = new GameObject(typeof(T).Name);
         GameObject boundary = Child(go, "Boundary", Vector3.zero);
@@ -62,6 +66,13 @@ public sealed class BuildWorld : IDisposable
         T plo = go.AddComponent<T>();
         plo.objectGridSize = new Vector2(width, height);
         plo.objectCost = cost;
+        if (overlay)
+        {
+            GameObject overlayObject = Child(go, "Overlay", Vector3.zero);
+            Child(overlayObject, "OverlaySprite", Vector3.zero).AddComponent<SpriteRenderer>();
+            overlayObject.AddComponent<OverlayHandler>();
+            plo.hasOverlaySprite = true;
+        }
         plo.colorableSprites = new SpriteRenderer[0];
         plo.nonLegalTiles = new Enums.TileType[0];
         return plo;
@@ -91,6 +102,7 @@ public sealed class BuildWorld : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= OnLog;
+        UIController.showUI = true;
         EngineLoop.Reset();
     }
 }

@@ -85,6 +85,7 @@ public class SimEconomyHourTests : IDisposable
         EconomyController economy = world.AddEconomy();
         world.AddRating();
         world.Root.AddComponent<BusinessController>();
+        world.Root.AddComponent<ConnectionManager>();
         world.Root.AddComponent<BuildingController>();
         world.Root.AddComponent<TrafficController>();
         // The hour took 10000 in runway fees; the running costs of 500 are paid each hour.
