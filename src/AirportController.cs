@@ -55,8 +55,8 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
     /// <summary>
     /// Non-GA movements between these hours pay the restricted-time charge, see RunwayModel.
     /// </summary>
-    private const int restrictedOperationStartHour = 22;
-    private const int restrictedOperationEndHour = 6;
+    public const int restrictedOperationStartHour = 22;
+    public const int restrictedOperationEndHour = 6;
     /// <summary>
     /// Distance a queuer adds to a desk when people choose between desks.
     /// </summary>

@@ -1645,8 +1645,8 @@ public class BuildingController : Singleton<BuildingController>
 
     /// <summary>
     /// The tuple holds (toConstruct, toDemolish, toRemove). Unbuilt, unplanned structures count as
-    /// toConstruct and unbuilt, unplanned items as toDemolish. Built or planned objects marked for
-    /// demolition count as toRemove. Tiled buildables waiting to be built are added to toConstruct.
+    /// toConstruct and unbuilt, unplanned items as toDemolish. Objects marked for demolition count
+    /// as toRemove. Tiled buildables waiting to be built are added to toConstruct.
     /// </summary>
     public Tuple<int, int, int> GetNbrOfObjectsToConstruct()
     {
@@ -1656,7 +1656,7 @@ public class BuildingController : Singleton<BuildingController>
         {
             PlaceableObject currentObject = allObjectsArray.array[i];
 
-            if (currentObject.isBuilt || currentObject.IsPlanned)
+            if (currentObject.isBuilt || currentObject.IsPlanned || currentObject.isMarkedForDemolish)
             {
                 if (currentObject.isMarkedForDemolish)
                 {

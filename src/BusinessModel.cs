@@ -755,6 +755,7 @@ public class AirlineModel : BusinessModel
         // room, for example max 6 with 5 active gives 1.
         int serieNum = isEmergency ? 1 : RandomRangeI(2, 5);
         if (!isEmergency) serieNum = Utils.ClampMax(serieNum, maxFlights - ActiveCount);
+        CommercialFlightModel[] serie = new CommercialFlightModel[serieNum];
 
         for (int i = 0; i < serieNum; i++)
         {
@@ -778,6 +779,20 @@ public class AirlineModel : BusinessModel
             Singleton<AirTrafficController>.Instance.AddToFlightList(flightModel);
             flightList.Add(flightModel.referenceID);
             flightListObjects.Add(flightModel);
+            serie[i] = flightModel;
+        }
+
+        // With the auto planner on, a new series is handed to it to be fitted onto a stand marked
+        // for auto planning, one day after now at the earliest. Emergencies are placed by their
+        // incident instead.
+        if (!isEmergency && Singleton<AirportController>.Instance.AirportData.enableAutoPlanner)
+        {
+            for (int i = 0; i < serieNum; i++) serie[i].BeingAutoPlanned = true;
+            System.DateTime arrival = Singleton<TimeController>.Instance.GetCurrentContinuousTime().AddDays(1);
+            Singleton<AutoPlannerSystem>.Instance.Request(new PlannerRequest { flightModel = serie[0], flightsInSerie = serie, aircraftSize = aircraftModel.weightClass,
+                requestedArrivalTime = arrival, maxDateForAutoPlan = arrival.AddDays(1), turnaroundTime = AirTrafficController.GetTurnaroundTime(aircraftModel.weightClass, false, false),
+                flightSeparator = 15, restrictedTimeStart = AirportController.restrictedOperationStartHour, restrictedTimeEnd = AirportController.restrictedOperationEndHour,
+                hasNightFlightUpgrade = Singleton<AirportController>.Instance.AirportData.HasCompleted(SpecificProjectType.NightFlights) });
         }
 
         return true;

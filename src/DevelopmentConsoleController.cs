@@ -403,9 +403,9 @@ public class DevelopmentConsoleController : MonoBehaviour
             // fixed offsets.
             if (consoleInput.Length == 14)
             {
-                if (int.TryParse(Utils.SafeSubstring(consoleInput, 10, 2), out int year))
+                if (int.TryParse(Utils.SafeSubstring(consoleInput, 9, 2), out int year))
                 {
-                    if (int.TryParse(Utils.SafeSubstring(consoleInput, 13, 2), out int day))
+                    if (int.TryParse(Utils.SafeSubstring(consoleInput, 12, 2), out int day))
                     {
                         // The second value is limited to 1–12 and the first to 1–10000, though two
                         // digits give at most 99.
@@ -519,7 +519,7 @@ public class DevelopmentConsoleController : MonoBehaviour
             }
         }
         // Force-Invoke Special Weather Event
-        else if (consoleFunctionKeyword.Equals("cold weather"))
+        else if (consoleFunctionKeyword.Equals("cold airport"))
         {
             Singleton<WeatherController>.Instance.AttemptInvokeSpecialWeatherDependantBehavior();
 

@@ -130,10 +130,12 @@ public class FilthTile : MonoBehaviour, IMultipleFloorObject, IFloor, IMultipleF
             else if (cleanliness <= 0.4f && cleanliness > 0.2f)
             {
                 currentTrashLevel += 1;
+                spriteRenderer.sprite = DataPlaceholder.Instance.trash[currentTrashLevel - 1];
             }
             else if (cleanliness <= 0.2f)
             {
                 currentTrashLevel += 2;
+                spriteRenderer.sprite = DataPlaceholder.Instance.trash[currentTrashLevel - 1];
             }
             else
             {

@@ -188,24 +188,23 @@ public class StatisticsRepository : Singleton<StatisticsRepository>, IObserverMi
     public void NotifyHalfHourHasPassed()
     {
         // Both values are read once per half hour. The rating is on a 0 to 100 scale, as
-        // UpdateRatingStatistics multiplies it by 100, so the 0.8 bar is cleared by almost any
-        // nonzero rating.
+        // UpdateRatingStatistics multiplies it by 100.
         int nbrPassengers = NbrPassengersAtAirport;
         float piPassenger = GetCurrentStatisticValue(StatisticType.CurrentPassengerRating);
 
         // These tiers are checked independently, so one tick at 5000 or more passengers unlocks
         // all three.
-        if (nbrPassengers >= 500 && piPassenger > .8f)
+        if (nbrPassengers >= 500 && piPassenger > 80f)
         {
             SingletonNonDestroy<AchievementManager>.Instance.UnlockAchievement(AchievementType.NoviceCEO);
         }
 
-        if (nbrPassengers >= 2500 && piPassenger > .8f)
+        if (nbrPassengers >= 2500 && piPassenger > 80f)
         {
             SingletonNonDestroy<AchievementManager>.Instance.UnlockAchievement(AchievementType.InterimCEO);
         }
 
-        if (nbrPassengers >= 5000 && piPassenger > .8f)
+        if (nbrPassengers >= 5000 && piPassenger > 80f)
         {
             SingletonNonDestroy<AchievementManager>.Instance.UnlockAchievement(AchievementType.OrACEO);
         }

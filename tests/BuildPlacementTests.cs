@@ -44,4 +44,92 @@ public class BuildPlacementTests : IDisposable
         Assert.Equal(1, BuildingController.Instance.GetObjectListCount());
         Assert.Empty(world.Errors);
     }
+
+    [Fact]
+    public void DemolishingRefundsHalfWhenBuiltAndAllWhenNotYetStarted()
+    {
+        AirportDecoration prefab = BuildWorld.Prefab<AirportDecoration>(cost: 100f, overlay: true);
+        prefab.objectQuality = Enums.QualityType.High;
+        prefab.operationsCost = 35f;
+        float funds = world.Economy.economyData.funds;
+
+        PlaceableObject built = PlacementUtils.InstantiateObject(prefab, new Vector2(10, 10), 0, 0);
+        Assert.Equal(20f, world.Economy.TotalOperationCost);
+        DemolitionController.Instance.DemolishSinglePlaceableObject(built);
+        Assert.Equal(funds + 100f, world.Economy.economyData.funds);
+        Assert.Equal(100f, world.Economy.HourlyEconomy.refunds);
+        Assert.Equal(0f, world.Economy.TotalOperationCost);
+
+        ConstructionController.Instance.simulateConstruction = true;
+        PlaceableObject queued = PlacementUtils.InstantiateObject(prefab, new Vector2(12, 10), 0, 0);
+        Assert.False(queued.isBuilt);
+        DemolitionController.Instance.DemolishSinglePlaceableObject(queued);
+        Assert.Equal(funds + 300f, world.Economy.economyData.funds);
+        Assert.Equal(0, ConstructionController.Instance.constructionData.Count);
+        Assert.False(BuildingController.Instance.CheckIfObjectExists(queued.ReferenceID));
+        Assert.Empty(world.Errors);
+    }
+
+    [Fact]
+    public void QueuedConstructionIsWorkedOffAndCompletes()
+    {
+        ConstructionController.Instance.simulateConstruction = true;
+        AirportDecoration prefab = BuildWorld.Prefab<AirportDecoration>(overlay: true);
+        prefab.constructionEnergyRequired = 20;
+        prefab.nbrOfContractorsPossible = 2;
+
+        PlaceableObject placed = PlacementUtils.InstantiateObject(prefab, new Vector2(10, 10), 0, 0);
+        ConstructionSimulationData data = ConstructionController.Instance.constructionData;
+        Assert.False(placed.isBuilt);
+        Assert.True(placed.constructionInProgress);
+        Assert.Equal(2, data.GetOrdersByObjectReferenceID(placed.ReferenceID).Count);
+        Assert.Equal(1, BuildingController.Instance.GetNbrOfObjectsToConstruct().Item1);
+
+        // What a contractor does with its order: put work in until complete, then report it.
+        ConstructionOrder order = data.orderQueue[0];
+        placed.ConstructObject(10f, order.operationType);
+        Assert.Equal(0.5f, placed.GetConstructionCompletionPercentage());
+        placed.ConstructObject(10f, order.operationType);
+        ConstructionController.Instance.ReportOperationCompletion(order);
+
+        Assert.True(placed.isBuilt);
+        Assert.False(placed.constructionInProgress);
+        Assert.Equal(0, data.Count);
+        Assert.Equal(0, BuildingController.Instance.GetNbrOfObjectsToConstruct().Item1);
+        Assert.Equal(1f, StatisticsRepository.Instance.GetCurrentStatisticValue(Enums.StatisticType.StructuresBuilt));
+        Assert.Empty(world.Errors);
+    }
+
+    [Fact]
+    public void DemolitionOfBuiltObjectIsQueuedCancellableAndWorkedOff()
+    {
+        AirportDecoration prefab = BuildWorld.Prefab<AirportDecoration>(cost: 100f, overlay: true);
+        prefab.constructionEnergyRequired = 20;
+        PlaceableObject placed = PlacementUtils.InstantiateObject(prefab, new Vector2(10, 10), 0, 0);
+        ConstructionController.Instance.simulateConstruction = true;
+        ConstructionSimulationData data = ConstructionController.Instance.constructionData;
+        float funds = world.Economy.economyData.funds;
+
+        DemolitionController.Instance.DemolishSinglePlaceableObject(placed);
+        Assert.True(placed.isMarkedForDemolish);
+        Assert.Equal(Enums.ConstructionOperation.Deconstruct, data.orderQueue[0].operationType);
+        Assert.Equal(new Tuple<int, int, int>(0, 0, 1), BuildingController.Instance.GetNbrOfObjectsToConstruct());
+
+        // Asking again before any work is done takes it off the queue, still built.
+        DemolitionController.Instance.DemolishSinglePlaceableObject(placed);
+        Assert.True(placed.isBuilt);
+        Assert.False(placed.isMarkedForDemolish);
+        Assert.Equal(0, data.Count);
+
+        DemolitionController.Instance.DemolishSinglePlaceableObject(placed);
+        ConstructionOrder order = data.orderQueue[0];
+        placed.ConstructObject(20f, order.operationType);
+        Assert.Equal(0f, placed.GetConstructionCompletionPercentage());
+        ConstructionController.Instance.ReportOperationCompletion(order);
+
+        Assert.False(BuildingController.Instance.CheckIfObjectExists(placed.ReferenceID));
+        Assert.Equal(0, data.Count);
+        Assert.Equal(funds + 50f, world.Economy.economyData.funds);
+        Assert.Empty(world.Errors);
+    }
 }

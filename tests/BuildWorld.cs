@@ -19,8 +19,9 @@ public sealed class BuildWorld : IDisposable
         Application.logMessageReceived += OnLog;
         Root = new GameObject("GameController");
         Root.AddComponent<DataPlaceholderUI>();
-        Root.AddComponent<DataPlaceholderColors>();
+        Root.AddComponent<DataPlaceholderColors>().dustFilthTileColors = new[] { Color.gray };
         Root.AddComponent<DataPlaceholderMaterials>();
+        Root.AddComponent<DataPlaceholder>();
         DataPlaceholderPerson person = Root.AddComponent<DataPlaceholderPerson>();
         person.personSkinColor = person.personShoeColors = person.personHairColors = new[] { Color.white };
         Root.AddComponent<AudioController>();
@@ -35,12 +36,22 @@ public sealed class BuildWorld : IDisposable
         Root.AddComponent<AirportController>().AirportData.centerUnlocked = true;
         Root.AddComponent<ConnectionManager>();
         Root.AddComponent<BuildingController>();
-        Root.AddComponent<ConstructionController>();
+        // The construction controller builds its effect pool from its prefab when it wakes.
+        GameObject construction = new GameObject("ConstructionController");
+        construction.SetActive(false);
+        GameObject effect = new GameObject("ConstructionEffect");
+        effect.AddComponent<ParticleSystem>();
+        effect.AddComponent<ParticleSystemRenderer>();
+        effect.AddComponent<ConstructionEffect>();
+        construction.AddComponent<ConstructionController>().constructionEffectPrefab = effect;
+        construction.SetActive(true);
         Root.AddComponent<DemolitionController>();
         Root.AddComponent<SaveLoadGameDataController>().inputGameLoadSetting = Enums.GameLoadSetting.NewGame;
         Economy = Root.AddComponent<EconomyController>();
         Economy.StartEconomySimulationCoroutines();
-        Root.AddComponent<EnvironmentController>().allEarthPatches = new List<EarthPatch>();
+        EnvironmentController environment = Root.AddComponent<EnvironmentController>();
+        environment.allEarthPatches = new List<EarthPatch>();
+        SetField(environment, "tempEarthPatchesList", new List<EarthPatch>());
         Root.AddComponent<SelectionController>();
         Root.AddComponent<TemplateController>();
         Root.AddComponent<TiledObjectsManager>();
@@ -48,6 +59,22 @@ public sealed class BuildWorld : IDisposable
         Root.AddComponent<StatisticsRepository>().InitializeStatisticsSystem();
         // Its Awake stops at the missing UI; the instance is still registered and not launched.
         Root.AddComponent<GameController>();
+        GameObject ui = new GameObject("UI");
+        Child(ui, "Panels", Vector3.zero);
+        ui.AddComponent<UIController>();
+        GameObject camera = new GameObject("MainCamera");
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraController>();
+        // The game message panel: the message line with its display under it.
+        GameObject messagePanel = new GameObject("GameMessagePanel");
+        messagePanel.AddComponent<RectTransform>();
+        GameMessagePanelUI messages = messagePanel.AddComponent<GameMessagePanelUI>();
+        messages.panelImage = messagePanel.AddComponent<Image>();
+        messages.textCanvas = messages.panelCanvas = messagePanel.AddComponent<Canvas>();
+        GameObject messageText = Child(messagePanel, "GameMessageText", Vector3.zero);
+        messageText.AddComponent<Text>();
+        Child(messageText, "GameMessageDisplay", Vector3.zero).AddComponent<Image>();
+        messages.InitializePanel();
         GridManager.CreateCustomSizeGrid(new Vector3(size, size, 5));
         Errors.Clear();
     }
@@ -103,6 +130,8 @@ public sealed class BuildWorld : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         UIController.showUI = true;
+        FloorManager.ClearFloorList();
+        GridManager.Clear();
         EngineLoop.Reset();
     }
 }

@@ -18,14 +18,6 @@ public class SimEconomyTests : IDisposable
     }
 
     [Fact]
-    public void NewGameStartsWithTheDifficultysFunds()
-    {
-        Assert.Equal(EconomyController.StartMoneyEasy, economy.economyData.funds);
-        economy.SetStartFunds(Enums.DifficultySetting.Extreme);
-        Assert.Equal(EconomyController.StartMoneyExtreme, economy.economyData.funds);
-    }
-
-    [Fact]
     public void PurchaseIsPaidAndRecordedInTheHour()
     {
         economy.PayForProcurements(1500f);

@@ -1,0 +1,49 @@
+using System;
+using Xunit;
+
+public class SimEmailTests : IDisposable
+{
+    private readonly SimWorld world = new SimWorld();
+    private readonly EmailController email;
+
+    public SimEmailTests()
+    {
+        world.AddProgression();
+        email = world.Root.AddComponent<EmailController>();
+        email.InitializeEmailSystem();
+    }
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    [Fact]
+    public void MailSentAtOnceArrivesUnreadInTheInbox()
+    {
+        email.GenerateBonusEmail();
+
+        EmailModel bonus = Assert.Single(email.GetAllEmails());
+        Assert.True(bonus.isSent);
+        Assert.Equal(Enums.EmailFolder.Inbox, bonus.folder);
+        Assert.Equal(1, email.GetNbrOfUnreadEmails());
+
+        email.AddEmailToSendQueue(new EmailModel(45));
+        Assert.Equal(1, email.GetNbrOfUnreadEmails());
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void InboxKeepsTheNewestHundredMails()
+    {
+        EmailModel first = new EmailModel(0);
+        email.AddEmailToSendQueue(first);
+        for (int i = 0; i < 100; i++)
+        {
+            email.AddEmailToSendQueue(new EmailModel(0));
+        }
+
+        Assert.Equal(100, email.GetAllEmails().Count);
+        Assert.DoesNotContain(first, email.GetAllEmails());
+    }
+}

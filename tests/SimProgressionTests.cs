@@ -1,0 +1,39 @@
+using System;
+using Xunit;
+
+public class SimProgressionTests : IDisposable
+{
+    private readonly SimWorld world = new SimWorld();
+    private readonly ProgressionManager progression;
+    private readonly EmailController email;
+
+    public SimProgressionTests()
+    {
+        progression = world.AddProgression();
+        world.AddEconomy();
+        email = world.Root.AddComponent<EmailController>();
+        email.InitializeEmailSystem();
+        email.AttemptGenerateIntroductoryEmails();
+    }
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    [Fact]
+    public void CompletedLicenceUnlocksTheNextProjectsAndSendsItsMail()
+    {
+        int queued = email.GetAllEmails().Count;
+        Assert.True(progression.GetProjectUnlockStatus(Enums.SpecificProjectType.CommercialLicense));
+        Assert.False(progression.GetProjectUnlockStatus(Enums.SpecificProjectType.MediumAircraft));
+
+        progression.CompleteProject(Enums.SpecificProjectType.CommercialLicense);
+
+        Assert.True(progression.GetProjectCompletionStatus(Enums.SpecificProjectType.CommercialLicense));
+        Assert.True(progression.GetProjectUnlockStatus(Enums.SpecificProjectType.MediumAircraft));
+        Assert.Contains(Enums.SpecificProjectType.CommercialLicense, Singleton<AirportController>.Instance.AirportData.completedProjects);
+        Assert.Equal(queued + 1, email.GetAllEmails().Count);
+        world.AssertNoErrors();
+    }
+}

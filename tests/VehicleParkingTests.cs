@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class VehicleParkingTests : IDisposable
+{
+    private readonly VehicleWorld world = new VehicleWorld();
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    private static void Run(VehicleController vehicle, string step)
+    {
+        IEnumerator routine = (IEnumerator)typeof(VehicleController).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicle, null);
+        bool done = false;
+        vehicle.StartCoroutine(Then(routine, () => done = true));
+        EngineLoop.RunUntil(() => done, 3000);
+        Assert.True(done, step);
+    }
+
+    private static IEnumerator Then(IEnumerator routine, Action after)
+    {
+        yield return routine;
+        after();
+    }
+
+    [Fact]
+    public void DepotHandsOutBaysInOrderAndFreesOneWhenItsVehicleDrivesOut()
+    {
+        VehicleDepotController depot = world.Depot(new Vector2(10, 10), 2);
+        FuelTruckController[] trucks = { world.FuelTruck(), world.FuelTruck(), world.FuelTruck() };
+        foreach (FuelTruckController truck in trucks)
+        {
+            truck.gameObject.SetActive(true);
+            truck.transform.position = new Vector3(9, 7, 0);
+            truck.GetParkingObject(Enums.VehicleParkingObjectType.VehicleDepot, 0, true);
+        }
+
+        Assert.Equal(depot.ReferenceID, trucks[1].vehicleModel.currentParkingObjectReferenceID);
+        Assert.Equal(new[] { 0, 1 }, new[] { trucks[0].vehicleModel.parkingSpaceIndex, trucks[1].vehicleModel.parkingSpaceIndex });
+        Assert.True(string.IsNullOrEmpty(trucks[2].vehicleModel.currentParkingObjectReferenceID));
+        Assert.Equal(0, depot.RemainingCapacity);
+
+        Run(trucks[0], "ParkAtParkingObject");
+        Assert.True(trucks[0].vehicleModel.isParked);
+        Assert.False(trucks[0].IsOperated);
+        Run(trucks[0], "ExitParkingObject");
+        Assert.False(trucks[0].vehicleModel.isParked);
+        Assert.Equal(1, depot.RemainingCapacity);
+
+        trucks[2].GetParkingObject(Enums.VehicleParkingObjectType.VehicleDepot, 0, true);
+        Assert.Equal(0, trucks[2].vehicleModel.parkingSpaceIndex);
+        world.AssertNoErrors();
+    }
+}
