@@ -54,7 +54,7 @@ public class FlightAutoPlanTests : IDisposable
     }
 
     // Builds a large stand, then signs the airline and lets the hours pass until it has created
-    // a series of flights.
+    // a series of flights, all handed to the planner.
     private CommercialFlightModel[] GenerateSeries(bool autoPlan, out StandModel stand)
     {
         GameObject go = new GameObject("Stand");
@@ -77,7 +77,8 @@ public class FlightAutoPlanTests : IDisposable
             SingletonNonDestroy<BusinessController>.Instance.GenerateNewFlights();
         Assert.NotEmpty(airline.flightListObjects);
         Assert.All(airline.flightListObjects, flight => Assert.True(flight.BeingAutoPlanned));
-        return airline.flightListObjects.ToArray();
+        // Signing may already have created two series; the first one is looked at.
+        return airline.flightListObjects.GetRange(0, airline.flightListObjects[0].numberOfFlightsInSerie).ToArray();
     }
 
     [Fact]

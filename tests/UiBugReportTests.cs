@@ -45,7 +45,6 @@ public class UiBugReportTests : IDisposable
     private void BuildScene(string serverUrl)
     {
         Environment.SetEnvironmentVariable("JIRA_URL", serverUrl);
-        Application.logMessageReceived += (c, st, t) => Console.WriteLine("LOG " + t + ": " + c + " " + st);
         GameObject game = new GameObject("GameController");
         game.AddComponent<DataPlaceholderColors>();
         game.AddComponent<ApplicationVersionHandler>();
@@ -55,6 +54,7 @@ public class UiBugReportTests : IDisposable
         panelObject.SetActive(false);
         panelObject.transform.SetParent(new GameObject("Canvas").transform);
         Transform panel = panelObject.transform;
+        UiWorld.Child<Canvas>(panel, "FormPanel");
         Dropdown types = UiWorld.Child<Dropdown>(panel, "FormPanel/IssueTypesDropdown");
         types.image = UiWorld.Child<Image>(panel, "FormPanel/IssueTypesDropdown");
         types.AddOptions(new List<string> { "Bug" });
@@ -65,10 +65,11 @@ public class UiBugReportTests : IDisposable
         }
         UiWorld.Child<Image>(panel, "FormPanel/ScreenshotDisplay/ScreenshotImage");
         UiWorld.Button(panel, "FormPanel/ScreenshotDisplay/CaptureScreenshotButton");
-        UiWorld.Child<Image>(panel, "FormPanel/ErrorDisplay").gameObject.AddComponent<Canvas>();
+        // The error display and the feedback overlay start hidden.
+        UiWorld.Child<Image>(panel, "FormPanel/ErrorDisplay").gameObject.AddComponent<Canvas>().enabled = false;
         UiWorld.Child<Text>(panel, "FormPanel/ErrorDisplay/HeaderText");
         UiWorld.Child<Text>(panel, "FormPanel/ErrorDisplay/DescriptionText");
-        UiWorld.Child<Image>(panel, "FeedbackPanel").gameObject.AddComponent<Canvas>();
+        UiWorld.Child<Image>(panel, "FeedbackPanel").gameObject.AddComponent<Canvas>().enabled = false;
         UiWorld.Child<Text>(panel, "FeedbackPanel/FeedbackText");
         UiWorld.Button(panel, "FeedbackPanel/CloseFeedbackPanelButton");
         UiWorld.Button(panel, "SendButton");
@@ -122,7 +123,8 @@ public class UiBugReportTests : IDisposable
     public void WithNoServerTheReportFailsOnTheFormAndItsTemporaryFilesAreRemoved()
     {
         BuildScene(FreeLocalUrl());
-        EngineLoop.RunFrames(3);
+        panelObject.GetComponent<IssueReportingPanel>().ShowHidePanel(true);
+        Assert.True(RunUntil(() => Feedback.StartsWith("Cannot connect to server...")));
 
         FillAndSend();
 

@@ -17,8 +17,26 @@ internal sealed class VehicleWorld : IDisposable
         build = new BuildWorld();
         Application.logMessageReceived += OnLog;
         Root = new GameObject("VehicleWorld");
+        // The game controller is not launched: its Start, which would start the whole game, stays off.
+        UnityEngine.Object.FindObjectOfType<GameController>().enabled = false;
         Child(Root, "Folders").AddComponent<FolderController>();
+        TerminalAreaManager.InitializeTerminalManager();
+        // The area labels over the grid: none shown.
+        foreach (string displayer in new[] { "textDisplayerZone", "textDisplayerInternational", "textDisplayerTerminal" })
+        {
+            FieldInfo field = typeof(GridController).GetField(displayer, BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(GridController.Instance, Activator.CreateInstance(field.FieldType));
+        }
         Root.AddComponent<BusinessController>();
+        Root.AddComponent<DataPlaceholder>();
+        // Two placeholder sprites per vehicle sprite list, as the scene's lists hold one per variation.
+        DataPlaceholderVehicles sprites = Root.AddComponent<DataPlaceholderVehicles>();
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        foreach (FieldInfo field in typeof(DataPlaceholderVehicles).GetFields())
+        {
+            if (field.FieldType == typeof(Sprite[]))
+                field.SetValue(sprites, new[] { sprite, sprite });
+        }
         // Daylight: the sun the vehicles' lights check is bright.
         Light sun = Child(Root, "Sun").AddComponent<Light>();
         sun.intensity = 1f;
@@ -46,6 +64,7 @@ internal sealed class VehicleWorld : IDisposable
     public static GameObject Prefab<T>() where T : VehicleController
     {
         GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
         GameObject lights = Child(go, "Lights");
         foreach (string light in new[] { "HeadLightRight", "HeadLightLeft", "RearLightRight", "RearLightLeft" })
             Child(lights, light).AddComponent<Light>();
@@ -71,19 +90,32 @@ internal sealed class VehicleWorld : IDisposable
         GameObject sprite = Child(go, "Sprite");
         foreach (string part in new[] { "Chassie", "Windows", "Shadow", "FuelSign", "FuelTypeSign", "MainSprite" })
             Child(sprite, part).AddComponent<SpriteRenderer>();
+        sprite.transform.Find("MainSprite").gameObject.AddComponent<VehicleMaterialSetting>();
         Child(go, "FuelLine").AddComponent<ParticleSystem>();
-        go.AddComponent<T>().colorableParts = new SpriteRenderer[0];
+        GameObject doors = Child(go, "Doors");
+        VehicleDoorManager doorManager = doors.AddComponent<VehicleDoorManager>();
+        doorManager.frontDoorPoints = new List<Transform> { Child(doors, "FrontDoor", 1, 1).transform };
+        doorManager.rearDoorPoints = new List<Transform>();
+        doorManager.cargoDoorPoints = new List<Transform>();
+        doorManager.transformsToHide = new List<Transform>();
+        T vehicle = go.AddComponent<T>();
+        vehicle.colorableParts = new SpriteRenderer[0];
+        vehicle.cargoDoors = new Transform[0];
+        go.SetActive(true);
         return go;
     }
 
-    /// <summary>A fuel truck spawned and queued the way a procured one is.</summary>
-    public FuelTruckController FuelTruck()
+    /// <summary>A Jet A-1 fuel truck spawned and queued the way a procured one is, then launched
+    /// at the given place as the spawn queue launches it.</summary>
+    public FuelTruckController FuelTruck(float x = 5, float y = 5)
     {
         FuelTruckController truck = Traffic.SpawnVehicleGameObject(Enums.VehicleType.FuelTruck).GetComponent<FuelTruckController>();
         truck.Initialize();
         truck.vehicleModel.vehicleType = Enums.VehicleType.FuelTruckJetA1;
         truck.vehicleModel.isOwnedByAirport = true;
         Traffic.AddVehicleToSpawnQueue(truck, true);
+        truck.transform.position = new Vector3(x, y, 0);
+        truck.Launch();
         return truck;
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (internal): Object.Instantiate. A GameObject is copied with its children and
-// components; every instance field of the components (public and private, base classes included) is copied.
+// components; the fields the engine serializes are copied (public or [SerializeField], not [NonSerialized], of a
+// serializable type, base classes included); the others keep what the copy's constructor gives them.
 // References to objects inside the copied tree point at the copies, other engine objects are kept; arrays and
 // lists are copied element by element the same way; [Serializable] plain classes are copied member by member;
 // other plain objects are shared. Delegates (runtime listeners) are not copied.
@@ -185,7 +186,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
+                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)) && IsSerializable(field.FieldType))
                         {
                             list.Add(field);
                         }
@@ -195,6 +196,21 @@ namespace UnityEngine
                 s_Fields[type] = fields;
             }
             return fields;
+        }
+
+        private static bool IsSerializable(Type t)
+        {
+            if (t.IsArray)
+            {
+                return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return IsSerializable(t.GetGenericArguments()[0]);
+            }
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || (t.IsValueType && t.Namespace != null && t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal))
+                || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
         }
 
         private static bool IsEngineBase(Type t)

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// Builds the passenger-facing items (desks with their queues, queue points, belt scanners) with the
+// child objects their Awake looks up, as their prefabs carry them, on a VehicleWorld grid.
+internal static class PaxWorld
+{
+    /// <summary>An interaction item prefab: boundary, sprite, an InteractionPoints folder with one child per
+    /// given person type, the extra children, then the component filled before it wakes.</summary>
+    public static T Item<T>(Enums.ItemType type, Enums.PersonType[] points, Action<GameObject> children, Action<T> fill) where T : InteractionItemModel
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
+        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
+        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
+        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
+        GameObject folder = VehicleWorld.Child(go, "InteractionPoints");
+        for (int i = 0; i < points.Length; i++)
+            VehicleWorld.Child(folder, "Point" + i, i, -1);
+        children(go);
+        T item = go.AddComponent<T>();
+        item.itemType = type;
+        item.objectGridSize = Vector2.one;
+        item.colorableSprites = new SpriteRenderer[0];
+        item.nonLegalTiles = new Enums.TileType[0];
+        item.interactionPointTransforms = new List<Transform>();
+        item.interactionPoints = new InteractionOccupancyData[points.Length];
+        for (int i = 0; i < points.Length; i++)
+            item.interactionPoints[i] = new InteractionOccupancyData { allowedPersonType = points[i] };
+        fill(item);
+        go.SetActive(true);
+        return item;
+    }
+
+    /// <summary>The queue point prefab the building controller hands to static queues.</summary>
+    public static QueuePointModel QueuePointPrefab()
+    {
+        return Item<QueuePointModel>(Enums.ItemType.QueuePoint, new[] { Enums.PersonType.Passenger }, go =>
+        {
+            VehicleWorld.Child(VehicleWorld.Child(go, "QueueOverlay"), "DirectionArrow").AddComponent<SpriteRenderer>();
+            go.transform.Find("QueueOverlay").gameObject.AddComponent<SpriteRenderer>();
+        }, point => { });
+    }
+
+    /// <summary>A queue child as desks carry it: the queue area and the anchor the first point stands on.</summary>
+    public static void Queue(GameObject desk, Enums.QueueType type, float anchorX, float anchorY, int anchorRotation)
+    {
+        GameObject queueObject = VehicleWorld.Child(desk, "Queue");
+        VehicleWorld.Child(queueObject, "QueueAreaTransform");
+        GameObject anchor = VehicleWorld.Child(queueObject, "QueueAnchor", anchorX, anchorY);
+        anchor.transform.eulerAngles = new Vector3(0, 0, anchorRotation);
+        QueueController queue = queueObject.AddComponent<QueueController>();
+        queue.queueType = type;
+        queue.queueAnchorPoint = anchor.transform;
+    }
+}
