@@ -19,7 +19,7 @@ public class AirportLogoManager
         string[] folders;
         try
         {
-            folders = Directory.GetDirectories(Path.Combine(Application.dataPath, "datafiles/airportlogos/default"));
+            folders = Directory.GetDirectories(Path.Combine(Application.dataPath, "DataFiles/AirportLogos/Default"));
         }
         catch
         {
@@ -109,7 +109,7 @@ public class AirportLogoManager
     {
         // Unlike initialization, a missing default folder throws here instead of being caught.
         airportLogos.Clear();
-        AddLogosFromDirectories(Directory.GetDirectories(Path.Combine(Application.dataPath, "datafiles/airportlogos/default")));
+        AddLogosFromDirectories(Directory.GetDirectories(Path.Combine(Application.dataPath, "DataFiles/AirportLogos/Default")));
         GetLogoMods();
     }
 

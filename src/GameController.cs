@@ -859,6 +859,7 @@ public class GameController : Singleton<GameController> {
             // Cleared so the next LaunchGame initializes mods again instead of waiting on the old
             // queue.
             ModManager.ModsQueued = false;
+            ModManager.ResetLoadedMods();
             ResetAllSystems();
             SceneManager.LoadScene("MainMenuWorld");
         }

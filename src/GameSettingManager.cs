@@ -1153,8 +1153,8 @@ public static class GameSettingManager
         if (GameSettings.activatedMods == null)
             GameSettings.activatedMods = new List<string>();
 
-        // List.Remove drops only the first match, so one entry of a duplicated ID remains.
-        GameSettings.activatedMods.Remove(modID);
+        // Every entry of the ID goes, as activating twice stores it twice.
+        GameSettings.activatedMods.RemoveAll(id => id == modID);
         SaveGameSettings();
     }
     #endregion

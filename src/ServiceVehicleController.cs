@@ -1542,7 +1542,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
 
     public override void Startup(bool launchActivityCoroutine, bool suppressAudio = false)
     {
-        base.Startup(suppressAudio, false);
+        base.Startup(launchActivityCoroutine, suppressAudio);
     }
 
     protected override void ShutDown(bool suppressAudio = false)

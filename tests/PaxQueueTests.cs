@@ -4,7 +4,7 @@ using Xunit;
 
 public class PaxQueueTests : IDisposable
 {
-    private readonly VehicleWorld world = new VehicleWorld();
+    private readonly VehicleWorld world = PaxWorld.World();
 
     public void Dispose()
     {

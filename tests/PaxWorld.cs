@@ -6,6 +6,23 @@ using UnityEngine;
 // child objects their Awake looks up, as their prefabs carry them, on a VehicleWorld grid.
 internal static class PaxWorld
 {
+    /// <summary>The vehicle world with the item data holder the interaction items read their rates from.</summary>
+    public static VehicleWorld World()
+    {
+        VehicleWorld world = new VehicleWorld();
+        world.Root.AddComponent<DataPlaceholderItems>();
+        // Notification icons: placeholder sprites and colours, one per category the lists are indexed by.
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        foreach (System.Reflection.FieldInfo field in typeof(DataPlaceholderUI).GetFields())
+        {
+            if (field.FieldType == typeof(Sprite[]))
+                field.SetValue(DataPlaceholderUI.Instance, System.Linq.Enumerable.Repeat(sprite, 64).ToArray());
+            else if (field.FieldType == typeof(Color[]))
+                field.SetValue(DataPlaceholderUI.Instance, System.Linq.Enumerable.Repeat(Color.white, 64).ToArray());
+        }
+        return world;
+    }
+
     /// <summary>An interaction item prefab: boundary, sprite, an InteractionPoints folder with one child per
     /// given person type, the extra children, then the component filled before it wakes.</summary>
     public static T Item<T>(Enums.ItemType type, Enums.PersonType[] points, Action<GameObject> children, Action<T> fill) where T : InteractionItemModel
@@ -55,5 +72,24 @@ internal static class PaxWorld
         QueueController queue = queueObject.AddComponent<QueueController>();
         queue.queueType = type;
         queue.queueAnchorPoint = anchor.transform;
+    }
+
+    /// <summary>A departing commercial flight of a medium airliner, kept in the traffic controller's list.</summary>
+    public static CommercialFlightModel Flight(int passengers)
+    {
+        AirTrafficController atc = AirTrafficController.Instance != null ? AirTrafficController.Instance : new GameObject("ATC").AddComponent<AirTrafficController>();
+        if (atc.aircraftPrefabs == null || atc.aircraftPrefabs.Length == 0)
+        {
+            GameObject aircraft = new GameObject("A320");
+            aircraft.SetActive(false);
+            aircraft.AddComponent<AircraftController>().am = new AircraftModel { aircraftType = "A320", weightClass = Enums.ThreeStepScale.Medium, maxPax = 120, seatRows = 6 };
+            atc.aircraftPrefabs = new[] { aircraft };
+        }
+        AirlineModel airline = new AirlineModel(new Airline { name = "Test Air", flightPrefix = "ta", fleet = new[] { "A320" }, fleetCount = new[] { 1 } });
+        CommercialFlightModel flight = new CommercialFlightModel(airline.referenceID, false, "A320", new Route(1, 1, 500f), new Route(1, 1, 500f));
+        flight.isAllocated = true;
+        flight.currentTotalNbrOfDepartingPassengers = passengers;
+        atc.AddToFlightList(flight);
+        return flight;
     }
 }

@@ -32,13 +32,9 @@ public class VehicleParkingTests : IDisposable
     public void DepotHandsOutBaysInOrderAndFreesOneWhenItsVehicleDrivesOut()
     {
         VehicleDepotController depot = world.Depot(new Vector2(10, 10), 2);
-        FuelTruckController[] trucks = { world.FuelTruck(), world.FuelTruck(), world.FuelTruck() };
+        FuelTruckController[] trucks = { world.FuelTruck(9, 7), world.FuelTruck(9, 7), world.FuelTruck(9, 7) };
         foreach (FuelTruckController truck in trucks)
-        {
-            truck.gameObject.SetActive(true);
-            truck.transform.position = new Vector3(9, 7, 0);
             truck.GetParkingObject(Enums.VehicleParkingObjectType.VehicleDepot, 0, true);
-        }
 
         Assert.Equal(depot.ReferenceID, trucks[1].vehicleModel.currentParkingObjectReferenceID);
         Assert.Equal(new[] { 0, 1 }, new[] { trucks[0].vehicleModel.parkingSpaceIndex, trucks[1].vehicleModel.parkingSpaceIndex });

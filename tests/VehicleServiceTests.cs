@@ -15,7 +15,6 @@ public class VehicleServiceTests : IDisposable
     public void ServiceVehicleStartedSilentlyPlaysNoStartSound()
     {
         FuelTruckController truck = world.FuelTruck();
-        truck.gameObject.SetActive(true);
 
         truck.Startup(false, true);
 
@@ -50,9 +49,7 @@ public class VehicleServiceTests : IDisposable
     public void FuelTruckRefillingAtADepotGetsWhatTheTankGivesUp()
     {
         FuelDepotController depot = world.FuelDepot(new Vector2(10, 10), 5000f);
-        FuelTruckController truck = world.FuelTruck();
-        truck.gameObject.SetActive(true);
-        truck.transform.position = new Vector3(12, 10, 0);
+        FuelTruckController truck = world.FuelTruck(12, 10);
         truck.ServiceVehicleModel.currentFuelDepotReferenceID = depot.ReferenceID;
         truck.vehicleModel.parkingSpaceIndex = 0;
 

@@ -75,7 +75,7 @@ internal sealed class VehicleWorld : IDisposable
         {
             AudioSource audioSource = Child(audio, source).AddComponent<AudioSource>();
             audioSource.clip = (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
-            audioSource.loop = source == "PersistentEngineAudioSource";
+            audioSource.loop = true;
         }
         audio.AddComponent<VehicleAudioManager>();
         GameObject exhaust = Child(go, "Exhaust");

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (internal): Object.Instantiate. A GameObject is copied with its children and
 // components; the fields the engine serializes are copied (public or [SerializeField], not [NonSerialized], of a
-// serializable type, base classes included); the others keep what the copy's constructor gives them.
+// serializable type, base classes included; all settings of the engine's own components); the others keep what
+// the copy's constructor gives them.
 // References to objects inside the copied tree point at the copies, other engine objects are kept; arrays and
 // lists are copied element by element the same way; [Serializable] plain classes are copied member by member;
 // other plain objects are shared. Delegates (runtime listeners) are not copied.
@@ -186,7 +187,9 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)) && IsSerializable(field.FieldType))
+                        // The engine's own components (sources, lights, renderers) keep all their settings.
+                        if (!field.IsInitOnly && (t.Assembly == typeof(Object).Assembly ? !typeof(Delegate).IsAssignableFrom(field.FieldType)
+                            : !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)) && IsSerializable(field.FieldType)))
                         {
                             list.Add(field);
                         }

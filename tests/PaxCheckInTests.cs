@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class PaxCheckInTests : IDisposable
+{
+    private readonly VehicleWorld world = PaxWorld.World();
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    private static CheckInDeskController AutomatedDesk(float x)
+    {
+        CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,
+            new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
+            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90),
+            desk =>
+            {
+                desk.isAutomated = true;
+                desk.objectSize = Enums.ThreeStepScale.Small;
+                desk.doorAnimators = new Animator[0];
+                desk.allSpriteRenderers = new SpriteRenderer[0];
+            });
+        return (CheckInDeskController)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 10), 0, 0);
+    }
+
+    [Fact]
+    public void AutomatedDeskChecksInAFlightAndClosesItOnceEveryPassengerIsIn()
+    {
+        CheckInDeskController desk = AutomatedDesk(10);
+        CommercialFlightModel flight = PaxWorld.Flight(2);
+        flight.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(2);
+
+        desk.AutomatedActivateDeactivateJobTaskObject(true, flight);
+        Assert.True(desk.isOperated);
+        Assert.True(flight.isCheckingIn);
+        Assert.Same(flight, desk.GetFirstFlight());
+
+        flight.NbrOfCheckedInPassengers = 1;
+        EngineLoop.RunFrames(120);
+        Assert.True(flight.isCheckingIn);
+
+        flight.NbrOfCheckedInPassengers = 2;
+        Assert.True(EngineLoop.RunUntil(() => flight.checkinClosed, 300));
+        Assert.False(flight.isCheckingIn);
+        Assert.False(desk.isOperated);
+        Assert.Equal(0, desk.GetFlightCount());
+        Assert.Empty(world.Errors);
+    }
+}
