@@ -125,6 +125,8 @@ public class PlayerInputController : Singleton<PlayerInputController>
         toggleFrontTutorialPanel = GameSettingManager.ToggleFrontTutorialPanel;
         toggleBullozer = GameSettingManager.ToggleBulldozer;
         togglePlanning = GameSettingManager.TogglePlanning;
+        floorUp = GameSettingManager.FloorUp;
+        floorDown = GameSettingManager.FloorDown;
 
         quickSave = KeyCode.F5;
 

@@ -11,8 +11,17 @@ public class PaxCheckInTests : IDisposable
         world.Dispose();
     }
 
+    private static SelfCheckInDesk Kiosk(float x)
+    {
+        SelfCheckInDesk prefab = PaxWorld.Item<SelfCheckInDesk>(Enums.ItemType.SelfCheckInDesk, new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
+            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90), kiosk => kiosk.isAutomated = true);
+        return (SelfCheckInDesk)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 12), 0, 0);
+    }
+
+    // An automated bag-drop desk, next to the self check-in kiosk it needs to switch on.
     private static CheckInDeskController AutomatedDesk(float x)
     {
+        Kiosk(x);
         CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,
             new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
             go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90),
@@ -47,6 +56,32 @@ public class PaxCheckInTests : IDisposable
         Assert.False(flight.isCheckingIn);
         Assert.False(desk.isOperated);
         Assert.Equal(0, desk.GetFlightCount());
+        Assert.Empty(world.Errors);
+    }
+
+    [Fact]
+    public void AutomatedDeskKeepsRunningUntilItsLastFlightCloses()
+    {
+        CheckInDeskController desk = AutomatedDesk(10);
+        CommercialFlightModel early = PaxWorld.Flight(50);
+        CommercialFlightModel late = PaxWorld.Flight(50);
+        early.arrivalTimeDT = late.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(2);
+        desk.AutomatedActivateDeactivateJobTaskObject(true, early);
+        desk.AutomatedActivateDeactivateJobTaskObject(true, late);
+        desk.IncreaseCurrentQueuerCount();
+        Assert.Equal(2, desk.GetFlightCount());
+
+        desk.AutomatedActivateDeactivateJobTaskObject(false, early);
+        Assert.True(early.checkinClosed);
+        Assert.True(desk.isOperated);
+        Assert.True(late.isCheckingIn);
+        Assert.Same(late, desk.GetFirstFlight());
+        Assert.Equal(1, desk.GetCurrentQueuerCount());
+
+        desk.AutomatedActivateDeactivateJobTaskObject(false, late);
+        Assert.False(desk.isOperated);
+        Assert.Equal(0, desk.GetCurrentQueuerCount());
+        Assert.False(desk.queuersShouldWait);
         Assert.Empty(world.Errors);
     }
 }

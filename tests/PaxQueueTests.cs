@@ -31,12 +31,46 @@ public class PaxQueueTests : IDisposable
     }
 
     [Fact]
-    public void Probe()
+    public void StaticQueueStartsAtTheDeskAnchorAndGrowsBackwards()
     {
         CheckInDeskController desk = MannedDesk();
         Assert.Equal(1, desk.GetNbrOfStaticQueuePoints());
         Assert.Equal(new Vector3(10, 8, 0), desk.GetFirstStaticQueuePoint().transform.position);
         Assert.Equal(new Vector3(10, 7, 0), desk.GetStaticQueueEntryPoint());
+
+        QueuePointModel second = UnityEngine.Object.Instantiate(BuildingController.Instance.queuePoint, new Vector3(10, 7, 0), Quaternion.identity).GetComponent<QueuePointModel>();
+        second.SetRotation(90);
+        desk.GetAttachedQueue().AddQueuePointToStaticQueue(second);
+
+        Assert.Equal(new[] { 0, 1 }, Array.ConvertAll(desk.GetArrayOfStaticQueuePoints(), p => p.assignedQueuePointIndex));
+        Assert.Equal(2, desk.GetAttachedQueue().maxQueuers);
+        Assert.Same(second, desk.GetLastStaticQueuePoint());
+        Assert.Equal(new Vector3(10, 6, 0), desk.GetStaticQueueEntryPoint());
         Assert.Empty(world.Errors);
+    }
+
+    [Fact]
+    public void QueuePointIsHeldOnlyByAPassengerStandingOnItAheadInLine()
+    {
+        QueuePointModel point = MannedDesk().GetFirstStaticQueuePoint() as QueuePointModel;
+        PassengerController first = PaxWorld.Passenger(point.transform.position);
+        PassengerController second = PaxWorld.Passenger(new Vector3(10, 7, 0));
+        point.OccupyInteractionPoint(0, first.ReferenceID);
+        first.PersonModel.currentQueuePointIndex = 0;
+
+        Assert.False(point.IsInteractionPointOccupied(0, first.ReferenceID, true));
+        Assert.True(point.IsInteractionPointOccupied(0, second.ReferenceID, true));
+        Assert.True(point.IsInteractionPointOccupied(0, second.ReferenceID, false, 1));
+
+        // The holder is behind the asker in line: the stale claim is dropped.
+        first.PersonModel.currentQueuePointIndex = 2;
+        Assert.False(point.IsInteractionPointOccupied(0, second.ReferenceID, false, 1));
+        Assert.Equal("", point.interactionPoints[0].OccupyingObjectReferenceID);
+
+        // A holder who has walked off the point loses it on the distance check.
+        point.OccupyInteractionPoint(0, first.ReferenceID);
+        first.Position = new Vector3(14, 8, 0);
+        Assert.True(point.IsInteractionPointOccupied(0, second.ReferenceID, false));
+        Assert.False(point.IsInteractionPointOccupied(0, second.ReferenceID, true));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 // Builds the passenger-facing items (desks with their queues, queue points, belt scanners) with the
@@ -11,14 +12,16 @@ internal static class PaxWorld
     {
         VehicleWorld world = new VehicleWorld();
         world.Root.AddComponent<DataPlaceholderItems>();
+        // The zone areas nearest-item searches compare, started as the game controller starts them.
+        ZoneAreaManager.InitializeZoneAreaManager();
         // Notification icons: placeholder sprites and colours, one per category the lists are indexed by.
         Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
         foreach (System.Reflection.FieldInfo field in typeof(DataPlaceholderUI).GetFields())
         {
             if (field.FieldType == typeof(Sprite[]))
-                field.SetValue(DataPlaceholderUI.Instance, System.Linq.Enumerable.Repeat(sprite, 64).ToArray());
+                field.SetValue(DataPlaceholderUI.Instance, Enumerable.Repeat(sprite, 64).ToArray());
             else if (field.FieldType == typeof(Color[]))
-                field.SetValue(DataPlaceholderUI.Instance, System.Linq.Enumerable.Repeat(Color.white, 64).ToArray());
+                field.SetValue(DataPlaceholderUI.Instance, Enumerable.Repeat(Color.white, 64).ToArray());
         }
         return world;
     }
@@ -91,5 +94,15 @@ internal static class PaxWorld
         flight.currentTotalNbrOfDepartingPassengers = passengers;
         atc.AddToFlightList(flight);
         return flight;
+    }
+
+    /// <summary>A passenger known to the airport, standing at the given place.</summary>
+    public static PassengerController Passenger(Vector3 position)
+    {
+        PassengerController passenger = new GameObject("Passenger").AddComponent<PassengerController>();
+        passenger.PersonModel = new PassengerModel { reference = new Reference(), moveData = new MoveData(), currentQueuePointIndex = -1 };
+        passenger.Position = position;
+        AirportController.Instance.AddPersonToList(passenger);
+        return passenger;
     }
 }

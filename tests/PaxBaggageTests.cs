@@ -1,0 +1,93 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class PaxBaggageTests : IDisposable
+{
+    private readonly VehicleWorld world = PaxWorld.World();
+
+    public PaxBaggageTests()
+    {
+        StatisticsRepository.Instance.InitializeStatisticsSystem();
+        world.Root.AddComponent<AirportRatingManager>().InitializeAirportRating();
+    }
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    // A belt scanner with the lights, audio and belt nodes its Awake looks up.
+    private static T Scanner<T>(Enums.ItemType type, Enums.DeliveryContentType content) where T : ConveyorBeltScannerController
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
+        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Child(VehicleWorld.Child(go, "Lights"), "DetectionLight").AddComponent<SpriteRenderer>();
+        GameObject audio = VehicleWorld.Child(go, "Audio");
+        VehicleWorld.Child(audio, "BeepAudioSource").AddComponent<AudioSource>();
+        VehicleWorld.Child(audio, "ConveyorAudioSource").AddComponent<AudioSource>();
+        GameObject sprite = VehicleWorld.Child(go, "Sprite");
+        VehicleWorld.Child(sprite, "Sign").AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(sprite, "Base").AddComponent<SpriteRenderer>();
+        GameObject effect = VehicleWorld.Child(sprite, "DestructionEffect");
+        effect.AddComponent<ParticleSystem>();
+        effect.AddComponent<ParticleSystemRenderer>();
+        foreach (string node in new[] { "InputConveyorBelt", "ScanPoint", "OutputClearedConveyorBelt", "OutputDivertedConveyorBelt" })
+        {
+            GameObject attacher = VehicleWorld.Child(sprite, node);
+            VehicleWorld.SetField(attacher.AddComponent<ConveyorBeltNodeAttacher>(), "connector", attacher.transform);
+        }
+        T scanner = go.AddComponent<T>();
+        scanner.itemType = type;
+        scanner.scannerType = content;
+        scanner.colorableSprites = new SpriteRenderer[0];
+        go.SetActive(true);
+        return scanner;
+    }
+
+    private static BagController Bag(int threatLevel, Enums.DeliveryContentType content = Enums.DeliveryContentType.Unspecified)
+    {
+        BagController bag = new GameObject("Bag").AddComponent<BagController>();
+        bag.AssetModel = new BagModel { threatLevel = threatLevel, contentType = content, maxTierScanned = -1 };
+        return bag;
+    }
+
+    private static int Stat(Enums.StatisticType type)
+    {
+        return (int)StatisticsRepository.Instance.GetStatisticValue(type);
+    }
+
+    [Fact]
+    public void BinaryScannerClearsSafeBagsAndDivertsSuspectOnes()
+    {
+        ConveyorBeltScannerController scanner = Scanner<ConveyorBeltScannerController>(Enums.ItemType.ConveyorBeltScanner, Enums.DeliveryContentType.Unspecified);
+        BagController safe = Bag(0);
+        BagController suspect = Bag(1);
+
+        Assert.True(scanner.InteractWithAsset(safe));
+        Assert.False(scanner.InteractWithAsset(suspect));
+        Assert.False(scanner.InteractWithAsset(suspect));
+
+        Assert.Equal(3, AirportController.Instance.AirportData.nbrBagsScanned);
+        Assert.Equal(0, suspect.AssetModel.maxTierScanned);
+        Assert.Equal(2, Stat(Enums.StatisticType.BaggageCorrectlyScanned));
+        Assert.Empty(world.Errors);
+    }
+
+    [Fact]
+    public void CargoDestroyerCountsDangerousBagsAsCorrectlyDestroyed()
+    {
+        ConveyorBeltCargoDestroyerController destroyer = Scanner<ConveyorBeltCargoDestroyerController>(Enums.ItemType.ConveyorBeltCargoDestroyer, Enums.DeliveryContentType.Unspecified);
+
+        Assert.True(destroyer.InteractWithAsset(Bag(2, Enums.DeliveryContentType.Guns)));
+        Assert.True(destroyer.InteractWithAsset(Bag(0)));
+        Assert.True(destroyer.InteractWithAsset(Bag(1)));
+        EngineLoop.RunFrames(90);
+
+        Assert.Equal(1, Stat(Enums.StatisticType.BaggageCorrectlyDestroyed));
+        Assert.Equal(2, Stat(Enums.StatisticType.BaggageIncorrectlyDestroyed));
+        Assert.Empty(world.Errors);
+    }
+}
