@@ -3444,10 +3444,9 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
                         }
                         else
                         {
-                            // Without a product the base is a random 1 to 5. The passenger share
-                            // is applied again when collecting.
+                            // Without a product the base is a random 1 to 5.
                             float additionalSalesValue = Utils.ClampMin(Utils.RandomRangeF(1f, 5f) * franchiseModel.PassengerSalesPercentage * Singleton<ProgressionManager>.Instance.GetStaticModifier(SpecificProjectType.Marketing), 1f);
-                            franchiseModel.AddSale(Singleton<EconomyController>.Instance.CollectFranchiseSalesCut(additionalSalesValue * franchiseModel.PassengerSalesPercentage, this, franchiseModel.businessRoomTypeRequired));
+                            franchiseModel.AddSale(Singleton<EconomyController>.Instance.CollectFranchiseSalesCut(additionalSalesValue, this, franchiseModel.businessRoomTypeRequired));
                         }
 
                         if (franchiseModel.businessRoomTypeRequired == Enums.RoomType.ShopRoom && PersonModel.personType == Enums.PersonType.Passenger)

@@ -502,8 +502,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
     /// </summary>
     public bool IsMovementKeyPressed()
     {
-        // Escape is counted as a movement key here. Until floorUp and floorDown are assigned they
-        // keep the KeyCode default of None.
+        // Escape is counted as a movement key here.
         return IsKeyPressed(KeyCode.Escape) || IsKeyPressed(KeyCode.UpArrow) || IsKeyPressed(KeyCode.DownArrow)
                || IsKeyPressed(KeyCode.LeftArrow) || IsKeyPressed(KeyCode.RightArrow) || IsKeyPressed(KeyCode.W)
                || IsKeyPressed(KeyCode.A) || IsKeyPressed(KeyCode.S) || IsKeyPressed(KeyCode.D)

@@ -9,6 +9,7 @@ public class PaxBaggageTests : IDisposable
     public PaxBaggageTests()
     {
         StatisticsRepository.Instance.InitializeStatisticsSystem();
+        world.Root.AddComponent<ProgressionManager>().InitializeProgression();
         world.Root.AddComponent<AirportRatingManager>().InitializeAirportRating();
     }
 
@@ -22,7 +23,9 @@ public class PaxBaggageTests : IDisposable
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
+        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
+        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
+        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
         go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
         VehicleWorld.Child(VehicleWorld.Child(go, "Lights"), "DetectionLight").AddComponent<SpriteRenderer>();
         GameObject audio = VehicleWorld.Child(go, "Audio");
@@ -56,13 +59,13 @@ public class PaxBaggageTests : IDisposable
 
     private static int Stat(Enums.StatisticType type)
     {
-        return (int)StatisticsRepository.Instance.GetStatisticValue(type);
+        return (int)StatisticsRepository.Instance.GetCurrentStatisticValue(type);
     }
 
     [Fact]
     public void BinaryScannerClearsSafeBagsAndDivertsSuspectOnes()
     {
-        ConveyorBeltScannerController scanner = Scanner<ConveyorBeltScannerController>(Enums.ItemType.ConveyorBeltScanner, Enums.DeliveryContentType.Unspecified);
+        ConveyorBeltScannerController scanner = Scanner<ConveyorBeltScannerController>(Enums.ItemType.GenericConveyorBeltScanner, Enums.DeliveryContentType.Unspecified);
         BagController safe = Bag(0);
         BagController suspect = Bag(1);
 
@@ -71,7 +74,7 @@ public class PaxBaggageTests : IDisposable
         Assert.False(scanner.InteractWithAsset(suspect));
 
         Assert.Equal(3, AirportController.Instance.AirportData.nbrBagsScanned);
-        Assert.Equal(0, suspect.AssetModel.maxTierScanned);
+        Assert.Equal(0, suspect.TransportableAssetModel.maxTierScanned);
         Assert.Equal(2, Stat(Enums.StatisticType.BaggageCorrectlyScanned));
         Assert.Empty(world.Errors);
     }

@@ -23,12 +23,6 @@ namespace PathCreation
         {
         }
 
-        /// <summary>A path through the given anchor and control points (3n + 1 of them).</summary>
-        public BezierPath(IEnumerable<Vector3> points)
-        {
-            this.points = new List<Vector3>(points);
-        }
-
         public Vector3 Position
         {
             get { return position; }

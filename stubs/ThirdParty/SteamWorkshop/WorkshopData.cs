@@ -45,7 +45,6 @@ namespace LapinerTools.Steam.Data
     public class WorkshopItemListEventArgs : EventArgs
     {
         public bool IsError { get; set; }
-        public string ErrorMessage { get; set; }
         public WorkshopItemList ItemList { get; set; }
     }
 

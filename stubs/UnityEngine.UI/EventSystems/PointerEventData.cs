@@ -7,8 +7,7 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
-            Middle = 2
+            Right = 1
         }
 
         /// <summary>eventSystem is the system the event belongs to; nothing here keeps it.</summary>

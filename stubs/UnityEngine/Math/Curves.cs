@@ -35,20 +35,6 @@ namespace UnityEngine
                 foreach (Keyframe k in keys) AddKey(k);
         }
 
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set
-            {
-                m_Keys.Clear();
-                if (value != null)
-                    foreach (Keyframe k in value) AddKey(k);
-            }
-        }
-
-        public int length { get { return m_Keys.Count; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
         // Returns the index of the new key, or -1 when a key already sits at that time.
         public int AddKey(Keyframe key)
         {
@@ -58,8 +44,6 @@ namespace UnityEngine
             m_Keys.Insert(i, key);
             return i;
         }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
         public float Evaluate(float time)
         {

@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         UsePlayerSettings = -1,
         VertexLit = 0,
-        Forward = 1,
-        DeferredLighting = 2,
         DeferredShading = 3
     }
 

@@ -125,8 +125,6 @@ namespace UnityEngine
         public void SetVectorArray(string name, Vector4[] values) { m_Properties.Set(name, (Vector4[])values.Clone()); }
         public void SetFloatArray(string name, float[] values) { m_Properties.Set(name, (float[])values.Clone()); }
 
-        public void Clear() { m_Properties.values.Clear(); }
-
         internal MaterialPropertyBlock Copy()
         {
             MaterialPropertyBlock copy = new MaterialPropertyBlock();
@@ -139,11 +137,6 @@ namespace UnityEngine
     public enum ComputeBufferType
     {
         Default = 0,
-        Raw = 1,
-        Append = 2,
-        Counter = 4,
-        Constant = 8,
-        Structured = 16,
         DrawIndirect = 256,
         IndirectArguments = 256
     }
@@ -165,8 +158,6 @@ namespace UnityEngine
 
         public int count { get; private set; }
         public int stride { get; private set; }
-
-        public bool IsValid() { return count > 0; }
 
         public void SetData(Array data)
         {

@@ -8,8 +8,7 @@ namespace UnityEngine
     public enum ParticleSystemSimulationSpace
     {
         Local = 0,
-        World = 1,
-        Custom = 2
+        World = 1
     }
 
     public sealed class ParticleSystem : Component
@@ -126,7 +125,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem particleSystem) { m_ParticleSystem = particleSystem; }
 
             public float duration { get { return m_ParticleSystem.m_Duration; } set { m_ParticleSystem.m_Duration = value; } }
-            public bool loop { get { return m_ParticleSystem.m_Loop; } set { m_ParticleSystem.m_Loop = value; } }
             public bool prewarm { get { return m_ParticleSystem.m_Prewarm; } set { m_ParticleSystem.m_Prewarm = value; } }
             public bool playOnAwake { get { return m_ParticleSystem.m_PlayOnAwake; } set { m_ParticleSystem.m_PlayOnAwake = value; } }
             public int maxParticles { get { return m_ParticleSystem.m_MaxParticles; } set { m_ParticleSystem.m_MaxParticles = value; } }
@@ -161,7 +159,6 @@ namespace UnityEngine
 
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }

@@ -81,7 +81,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple = 0,
-        Sliced = 1,
         Tiled = 2
     }
 
@@ -173,9 +172,7 @@ namespace UnityEngine
     public enum LineTextureMode
     {
         Stretch = 0,
-        Tile = 1,
-        DistributePerSegment = 2,
-        RepeatPerSegment = 3
+        Tile = 1
     }
 
     public class LineRenderer : Renderer
@@ -226,8 +223,6 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off = 0,
-        On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3
+        On = 1
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
@@ -15,8 +13,7 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 
     public class Texture : Object
@@ -64,14 +61,6 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = color;
-        }
-
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
@@ -87,15 +76,6 @@ namespace UnityEngine
             if (colors == null) throw new ArgumentNullException("colors");
             if (colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
             Array.Copy(colors, m_Pixels, m_Pixels.Length);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            if (colors == null) throw new ArgumentNullException("colors");
-            if (colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
-            for (int row = 0; row < blockHeight; row++)
-                for (int col = 0; col < blockWidth; col++)
-                    SetPixel(x + col, y + row, colors[row * blockWidth + col]);
         }
 
         // Pixels are already where they are read from; there is no GPU copy to refresh.

@@ -8,8 +8,6 @@ namespace Unity.Collections
     {
         Invalid = 0,
         None = 1,
-        Temp = 2,
-        TempJob = 3,
         Persistent = 4
     }
 
@@ -47,8 +45,6 @@ namespace Unity.Collections
         }
 
         public bool IsCreated { get { return m_Buffer != null; } }
-
-        public int Length { get { return Data.Length; } }
 
         public T this[int index]
         {

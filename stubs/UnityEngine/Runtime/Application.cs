@@ -1,22 +1,12 @@
-// Stand-in for the Unity engine: UnityEngine.Application and RuntimePlatform.
+// Stand-in for the Unity engine: UnityEngine.Application.
 // Folders: a root from the environment variable UNITY_ROOT (default: the working directory);
-// dataPath = root/Data, persistentDataPath = root/PersistentData (created on first use),
-// streamingAssetsPath = dataPath/StreamingAssets. version from UNITY_APP_VERSION (default "Alpha 1.0-1").
+// dataPath = root/Data, persistentDataPath = root/PersistentData (created on first use).
+// version from UNITY_APP_VERSION (default "Alpha 1.0-1").
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -56,11 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return dataPath + "/StreamingAssets"; }
-        }
-
         public static string version
         {
             get
@@ -68,11 +53,6 @@ namespace UnityEngine
                 string version = Environment.GetEnvironmentVariable("UNITY_APP_VERSION");
                 return string.IsNullOrEmpty(version) ? "Alpha 1.0-1" : version;
             }
-        }
-
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.WindowsPlayer; }
         }
 
         /// <summary>True while the frame loop has not been quit.</summary>

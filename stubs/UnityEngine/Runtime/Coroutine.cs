@@ -103,11 +103,6 @@ namespace UnityEngine
     {
         private readonly Func<bool> m_Predicate;
 
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
         public override bool keepWaiting
         {
             get { return !m_Predicate(); }
@@ -117,11 +112,6 @@ namespace UnityEngine
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
 
         public override bool keepWaiting
         {

@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -20,27 +19,12 @@ namespace UnityEngine
             Write(message, LogType.Log);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(message, LogType.Log);
-        }
-
         public static void LogWarning(object message)
         {
             Write(message, LogType.Warning);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(message, LogType.Warning);
-        }
-
         public static void LogError(object message)
-        {
-            Write(message, LogType.Error);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(message, LogType.Error);
         }

@@ -49,11 +49,6 @@ namespace UnityEngine
 
         public static bool IsQuitting { get; private set; }
 
-        public static bool InFrame
-        {
-            get { return s_InFrame; }
-        }
-
         #region Frames
 
         public static void RunFrame()

@@ -32,9 +32,5 @@ namespace UnityEngine
         public UnassignedReferenceException()
         {
         }
-
-        public UnassignedReferenceException(string message) : base(message)
-        {
-        }
     }
 }

@@ -29,8 +29,6 @@ namespace UnityEngine
             return m_InstanceID;
         }
 
-        internal bool IsAlive { get { return !m_Destroyed; } }
-
         public override int GetHashCode()
         {
             return m_InstanceID;
@@ -113,11 +111,6 @@ namespace UnityEngine
             return ObjectCloner.Instantiate(original, null, false, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, false);
-        }
-
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             CheckNullArgument(original);
@@ -144,11 +137,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

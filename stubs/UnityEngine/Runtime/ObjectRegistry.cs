@@ -63,23 +63,6 @@ namespace UnityEngine
             return roots;
         }
 
-        internal static int RootIndex(Transform transform)
-        {
-            int index = 0;
-            foreach (GameObject go in s_GameObjects.Values)
-            {
-                if ((object)go.m_Transform.m_Parent == null)
-                {
-                    if (ReferenceEquals(go.m_Transform, transform))
-                    {
-                        return index;
-                    }
-                    index++;
-                }
-            }
-            return -1;
-        }
-
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
             if (typeof(GameObject).IsAssignableFrom(type))

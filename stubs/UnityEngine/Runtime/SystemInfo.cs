@@ -8,11 +8,7 @@ namespace UnityEngine
 {
     public enum BatteryStatus
     {
-        Unknown = 0,
-        Charging = 1,
-        Discharging = 2,
-        NotCharging = 3,
-        Full = 4
+        Unknown = 0
     }
 
     public static class SystemInfo

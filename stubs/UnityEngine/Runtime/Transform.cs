@@ -18,11 +18,6 @@ namespace UnityEngine
         {
         }
 
-        internal static Transform CreateBare()
-        {
-            return new Transform();
-        }
-
         #region Hierarchy
 
         public Transform parent
@@ -149,11 +144,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return (object)m_Parent != null ? m_Parent.m_Children.IndexOf(this) : ObjectRegistry.RootIndex(this);
         }
 
         public void SetSiblingIndex(int index)
@@ -304,16 +294,6 @@ namespace UnityEngine
             get { return rotation * Vector3.right; }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -336,21 +316,11 @@ namespace UnityEngine
             return (object)m_Parent != null ? m_Parent.TransformPoint(p) : p;
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = (object)m_Parent != null ? m_Parent.InverseTransformPoint(position) : position;
             p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
             return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
-        }
-
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 TransformDirection(Vector3 direction)
