@@ -279,8 +279,6 @@ public class JiraManager : Singleton<JiraManager>
         {
 			int issueTypeId = 10049;
 			string applicationVersionString = Singleton<ApplicationVersionHandler>.Instance.GetApplicationVersionString();
-            // Drops the first character of the version string, for example "v1.2" becomes "1.2".
-            applicationVersionString = applicationVersionString.Substring(1, applicationVersionString.Length - 1);
             Debug.Log("[Bug reporter]: Attaching affect version: " + applicationVersionString);
             
             var hardwareSummary = new StringBuilder();

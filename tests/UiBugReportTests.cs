@@ -151,6 +151,7 @@ public class UiBugReportTests : IDisposable
         string issue = received.Find(r => r.StartsWith("POST /rest/api/2/issue "));
         Assert.Contains("\"summary\":\"Baggage belt stops\"", issue);
         Assert.Contains("\"id\":\"10049\"", issue);
+        Assert.Contains("Application version: Alpha 2.0-0", issue);
         string attachments = received.Find(r => r.StartsWith("POST /rest/api/2/issue/ACE-7/attachments"));
         Assert.Contains("filename=ACEO_issue_log.txt", attachments);
         Assert.Contains("filename=\"My Airport.zip\"", attachments);
