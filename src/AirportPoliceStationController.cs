@@ -132,7 +132,7 @@ public class AirportPoliceStationController : PlaceableStructure, IVehicleAccess
 
     public bool IsMultiCompatible(IMultiSelectable other)
     {
-        return other is DeicingFluidDepotController;
+        return other is AirportPoliceStationController;
     }
 
     public void HighlightSelected(bool status)

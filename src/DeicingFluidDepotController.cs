@@ -265,9 +265,8 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
             this.currentDeicingFluidLevelLiters += num;
             SingletonNonDestroy<BusinessController>.Instance.PayForDeicingFluid<DeicingFluidDepotController>(num, this);
             // Both sides are truncated to whole litres. Once the level reaches the
-            // RefillAtPercentage share, it is set to the full RefillMaxPercentage level and
-            // loading stops.
-            if ((float)((int)(this.GetDepotLoadInPercent() * this.depotCapacityLiters)) >= (float)((int)(this.depotCapacityLiters * this.RefillAtPercentage)))
+            // RefillMaxPercentage share, it is set to exactly that level and loading stops.
+            if ((float)((int)(this.GetDepotLoadInPercent() * this.depotCapacityLiters)) >= (float)((int)(this.depotCapacityLiters * this.RefillMaxPercentage)))
             {
                 this.currentDeicingFluidLevelLiters = (float)((int)(this.depotCapacityLiters * this.RefillMaxPercentage));
                 break;

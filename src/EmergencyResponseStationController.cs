@@ -327,9 +327,9 @@ public class EmergencyResponseStationController : PlaceableStructure, IVehicleAc
     }
 
     /// <summary>
-    /// Only deicing fluid depots can be multi-selected with this station.
+    /// Only other emergency response stations can be multi-selected with this station.
     /// </summary>
-    public bool IsMultiCompatible(IMultiSelectable other) => other as DeicingFluidDepotController is DeicingFluidDepotController;
+    public bool IsMultiCompatible(IMultiSelectable other) => other is EmergencyResponseStationController;
 
     public void HighlightSelected(bool status)
     {

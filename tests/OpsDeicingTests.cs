@@ -54,6 +54,8 @@ public class OpsDeicingTests : IDisposable
         FuelTruckController supply = world.Traffic.SpawnVehicleGameObject(Enums.VehicleType.FuelTruck).GetComponent<FuelTruckController>();
         supply.Initialize();
         supply.vehicleModel.vehicleType = Enums.VehicleType.FluidSupplyTruck;
+        // Loaded as a de-icing fluid shipment loads it: the capacity is the shipment's size.
+        supply.vehicleModel.maxQuantityLoadedGoods = 10000;
         supply.CurrentQuantityLoadedGoods = 10000f;
 
         depot.StartDeicingFluidTransitProcess(supply, 0);

@@ -1,0 +1,134 @@
+using System;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// Rooms dragged out on the grid the way the square-drag placement makes them, with the items
+// placed in them, over the vehicle world (building, grid, folders, businesses).
+public class RoomsRoomTests : IDisposable
+{
+    private readonly VehicleWorld world = PaxWorld.World();
+
+    public RoomsRoomTests()
+    {
+        // Placing a room remerges the zones, which recolours the overlay buttons of the interaction panel.
+        foreach (System.Reflection.FieldInfo field in typeof(InteractionPanelUI).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+        {
+            if (field.FieldType == typeof(UnityEngine.UI.Button) && field.Name.EndsWith("Button") && field.Name.StartsWith("toggle"))
+            {
+                GameObject button = new GameObject(field.Name);
+                button.AddComponent<UnityEngine.UI.Button>().targetGraphic = button.AddComponent<UnityEngine.UI.Image>();
+                field.SetValue(InteractionPanelUI.Instance, button.GetComponent<UnityEngine.UI.Button>());
+            }
+        }
+        // ...and hides the zone context panel of the main interaction panel, the build panel being closed.
+        PeopleWorld.Add<PlaceablePanelUI>();
+        ContextPanelUI context = PeopleWorld.Add<ContextPanelUI>();
+        context.contextContainers = new System.Collections.Generic.List<Transform>();
+        VehicleWorld.SetField(context, "headerText", context.gameObject.AddComponent<TextMeshProUGUI>());
+        VehicleWorld.SetField(PeopleWorld.Add<MainInteractionPanelUI>(), "contextPanel", context);
+    }
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    /// <summary>The room prefab: boundary, sprite, audio, overlay light and name text, as the room prefabs carry them.</summary>
+    private static GameObject RoomPrefab()
+    {
+        GameObject go = new GameObject("Room");
+        go.SetActive(false);
+        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
+        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
+        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
+        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
+        VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(go, "RoomText").AddComponent<TextMeshPro>();
+        PlaceableRoom room = go.AddComponent<PlaceableRoom>();
+        room.objectGridSize = Vector2.one;
+        room.colorableSprites = new SpriteRenderer[0];
+        room.nonLegalTiles = new Enums.TileType[0];
+        go.SetActive(true);
+        return go;
+    }
+
+    /// <summary>A room dragged from the start corner tile to the end corner tile, as PlaceObjectSquareDrag places sizeable objects.</summary>
+    private static PlaceableRoom Room(Enums.RoomType type, Vector2 startPos, Vector2 endPos)
+    {
+        PlaceableRoom room = UnityEngine.Object.Instantiate(RoomPrefab()).GetComponent<PlaceableRoom>();
+        room.Floor = 0;
+        Vector2 steps = startPos - endPos;
+        room.Position = new Vector3(endPos.x + steps.x / 2, endPos.y + steps.y / 2, 0);
+        Vector3 scale = new Vector3(Math.Abs(steps.x) + 1, Math.Abs(steps.y) + 1, 1);
+        room.transform.localScale = scale;
+        room.roomType = type;
+        room.roomSize = scale;
+        room.SetDefaultRoomProperties(startPos, endPos, type);
+        room.ChangeToPlaced(true);
+        return room;
+    }
+
+    private static InteractionItemModel Item(Enums.ItemType type, float x, float y)
+    {
+        InteractionItemModel prefab = PaxWorld.Item<InteractionItemModel>(type, new[] { Enums.PersonType.Any }, go => { }, item => { });
+        return (InteractionItemModel)PlacementUtils.InstantiateObject(prefab, new Vector2(x, y), 0, 0);
+    }
+
+    [Fact]
+    public void BathroomOpensOnlyOnceItHasAToiletAndASink()
+    {
+        PlaceableRoom bathroom = Room(Enums.RoomType.Bathroom, new Vector2(10, 14), new Vector2(13, 11));
+        Assert.False(bathroom.isActivated);
+        Assert.Equal(Enums.PersonType.Any, bathroom.allowedPerson);
+
+        Item(Enums.ItemType.Toilet, 11, 13);
+        bathroom.ToggleActivation(true);
+        Assert.False(bathroom.isActivated);
+
+        Item(Enums.ItemType.Sink, 12, 12);
+        bathroom.ToggleActivation(true);
+
+        Assert.True(bathroom.isActivated);
+        Assert.True(bathroom.isOperated);
+        Assert.True(bathroom.IsAvailable());
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void ShopRoomWorksOnlyWhileAFranchiseIsSignedToItAndThatFranchisePaysRent()
+    {
+        PlaceableRoom shop = Room(Enums.RoomType.ShopRoom, new Vector2(10, 14), new Vector2(14, 10));
+        shop.ToggleActivation(true);
+        Assert.False(shop.isActivated);
+
+        FranchiseModel franchise = new FranchiseModel(new Franchise { name = "Deli", franchiseType = "Shop", products = new string[0] }, Enums.RoomType.ShopRoom);
+        BusinessController.Instance.AddToBusinessList(franchise);
+        BusinessController.Instance.AcceptContract(franchise.referenceID);
+        // The state signing from the room's contract list leaves: room and franchise refer to each other.
+        shop.CurrentBusiness = franchise;
+        franchise.assignedRoomReferenceID = shop.ReferenceID;
+        shop.ToggleActivation(true);
+        Assert.True(shop.isActivated);
+        Assert.True(shop.BusinessesMatch(franchise));
+
+        // The hour's tick books the rent of every signed franchise.
+        PeopleWorld.Add<ProgressionManager>().InitializeProgression();
+        PeopleWorld.Add<AirportRatingManager>().InitializeAirportRating();
+        EconomyController.Instance.NotifyHourHasPassedInstant();
+        Assert.True(franchise.ExpectedHourlyRent > 0);
+        Assert.Equal(franchise.ExpectedHourlyRent, franchise.totalRentRevenue);
+        Assert.Equal(franchise.ExpectedHourlyRent, EconomyController.Instance.HourlyEconomy.franchiseRent);
+
+        // Cancelling ends the franchise's staffing tasks and resets the room.
+        PeopleWorld.Add<JobTaskController>().InitializeJobTaskController();
+        franchise.CancelContract();
+        Assert.False(shop.isActivated);
+        Assert.Equal("", shop.businessReferenceID);
+        shop.ToggleActivation(true);
+        Assert.False(shop.isActivated);
+        world.AssertNoErrors();
+    }
+}
