@@ -3,32 +3,15 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The travel data loads once per process, so every test here shares the one small world below.
+// The travel data loads once per process: every test shares the small world TestSetup loads.
 public class DataTravelTests : IDisposable
 {
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
     private readonly bool oldSchengen;
 
     public DataTravelTests()
     {
         EngineLoop.Reset();
         oldSchengen = GameSettingManager.SchengenRules;
-        string root = Path.Combine(Path.GetTempPath(), "data-travel-" + Guid.NewGuid().ToString("N"));
-        string json = root + "/Data/DataFiles/GameData/JSON/";
-        Directory.CreateDirectory(json);
-        File.WriteAllText(json + "ContinentData.json", "{\"array\":[{\"continentCode\":\"EU\",\"continentName\":\"Europe\"}]}");
-        File.WriteAllText(json + "CountryData.json", "{\"array\":[{\"countryCode\":\"SE\",\"countryName\":\"Sweden\",\"continent\":\"EU\"},"
-            + "{\"countryCode\":\"DK\",\"countryName\":\"Denmark\",\"continent\":\"EU\"}]}");
-        File.WriteAllText(json + "AirportData.json", "{\"array\":["
-            + "{\"id\":2434,\"name\":\"Stockholm Airport\",\"latitude\":59.65,\"longitude\":17.92,\"country\":\"SE\",\"region\":\"Stockholm\",\"iata\":\"ARN\",\"paxSize\":0},"
-            + "{\"id\":20,\"name\":\"Copenhagen Airport\",\"latitude\":55.62,\"longitude\":12.65,\"country\":\"DK\",\"region\":\"Copenhagen\",\"iata\":\"CPH\",\"paxSize\":1},"
-            + "{\"id\":30,\"name\":\"Malmo Airport\",\"latitude\":55.54,\"longitude\":13.37,\"country\":\"SE\",\"region\":\"Malmo\",\"iata\":\"MMX\",\"paxSize\":5}]}");
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
-        bool threading = GameSettingManager.GameSettings.disableThreading;
-        GameSettingManager.GameSettings.disableThreading = true;
-        TravelController.InitializeTravelSystem();
-        GameSettingManager.GameSettings.disableThreading = threading;
-        Directory.Delete(root, true);
 
         new GameObject("Time").AddComponent<TimeController>().InitializeTime();
         GameDataController.SetPlayerSessionProfileData(new NewPlayerSessionProfileData
@@ -41,7 +24,6 @@ public class DataTravelTests : IDisposable
     public void Dispose()
     {
         GameSettingManager.SchengenRules = oldSchengen;
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
         EngineLoop.Reset();
     }
 

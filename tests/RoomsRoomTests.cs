@@ -131,4 +131,28 @@ public class RoomsRoomTests : IDisposable
         Assert.False(shop.isActivated);
         world.AssertNoErrors();
     }
+
+    [Fact]
+    public void LoungeSendsOnlyAdmittedPeopleToItsBathroom()
+    {
+        PlaceableRoom lounge = Room(Enums.RoomType.AirlineLounge, new Vector2(10, 16), new Vector2(16, 10));
+        PlaceableRoom bathroom = Room(Enums.RoomType.Bathroom, new Vector2(10, 16), new Vector2(12, 14));
+        Item(Enums.ItemType.Toilet, 10, 16);
+        Item(Enums.ItemType.Sink, 11, 16);
+        bathroom.ToggleActivation(true);
+        Assert.Equal(new[] { bathroom.ReferenceID }, lounge.attachedChildRoomReferenceIDs);
+
+        bathroom.allowedGender = Enums.Gender.Female;
+        bathroom.allowedPerson = Enums.PersonType.Passenger;
+        PassengerModel woman = new PassengerModel { personType = Enums.PersonType.Passenger, gender = Enums.Gender.Female, wealthClass = Enums.PersonWealthClass.High };
+        PassengerModel man = new PassengerModel { personType = Enums.PersonType.Passenger, gender = Enums.Gender.Male, wealthClass = Enums.PersonWealthClass.High };
+        Assert.Same(bathroom, lounge.GetChildRoom(Enums.RoomType.Bathroom, lounge.Position, woman));
+        Assert.Null(lounge.GetChildRoom(Enums.RoomType.Bathroom, lounge.Position, man));
+
+        // Executives only: a passenger of another class is turned away too.
+        bathroom.allowedWealthClass = Enums.PersonWealthClass.High;
+        woman.wealthClass = Enums.PersonWealthClass.Low;
+        Assert.Null(lounge.GetChildRoom(Enums.RoomType.Bathroom, lounge.Position, woman));
+        world.AssertNoErrors();
+    }
 }

@@ -85,7 +85,10 @@ public class ShopSaleTests : IDisposable
         marketing.AssignedAdmins = 1;
         marketing.Efficiency = 1f;
         SingletonNonDestroy<DataPlaceholder>.Instance.bagColors = new[] { Color.gray };
-        world.Root.AddComponent<MultipleSelectionHighlightContoller>();
+        GameObject highlighter = new GameObject("Highlighter");
+        highlighter.AddComponent<SpriteRenderer>();
+        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
+        PeopleWorld.AddWith<MultipleSelectionHighlightContoller>(h => h.multipleSelectionHighlightPrefab = highlighter);
         // The connection lines with the line renderer and the two line folders its Awake looks up.
         GameObject lines = new GameObject("ConnectionLineController");
         lines.SetActive(false);
@@ -97,7 +100,6 @@ public class ShopSaleTests : IDisposable
         GameObject bag = new GameObject("Bag");
         bag.AddComponent<BagController>();
         world.Root.AddComponent<ObjectPoolController>().assetPrefabs = new ObjectPoolController.AssetPrefabs { bag = bag };
-        //TMPCLEAR
         PassengerController passenger = ShopperIn(Enums.RoomType.ShopRoom, 50f, new[] { "Book" }, out FranchiseModel franchise);
 
         ConsumeService(passenger);
