@@ -508,7 +508,7 @@ public class CargoBayController : PlaceableItem, IJobTaskObject, IVehicleAccessi
                 // The registered truck only counts as occupying while within 15 units; otherwise
                 // its stale reference is cleared and the bay reports free.
                 if (Utils.IsPositionWithinArea(this.Position, 15, tempLoadingVehicle.Position)
-                    && !tempLoadingVehicle.ReferenceID.Equals(currentUnloadingVehicle))
+                    && !tempLoadingVehicle.ReferenceID.Equals(currentUnloadingVehicleReferenceID))
                 {
                     return true;
                 }
@@ -535,7 +535,7 @@ public class CargoBayController : PlaceableItem, IJobTaskObject, IVehicleAccessi
             if (tempUnloadingVehicle != null)
             {
                 if (Utils.IsPositionWithinArea(this.Position, 15, tempUnloadingVehicle.Position)
-                    && !tempUnloadingVehicle.ReferenceID.Equals(currentLoadingVehicle))
+                    && !tempUnloadingVehicle.ReferenceID.Equals(currentLoadingVehicleReferenceID))
                 {
                     return true;
                 }

@@ -500,8 +500,11 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 	/// days ahead, while continuous time starts at the current moment.
 	/// </summary>
 	private void GenerateWeatherDays(int nbrOfDays, bool clearQueuedWeather, WorldTime weatherStartWorldTime = null, DateTime weatherStartCurrentTime = new DateTime()) {
-		if (clearQueuedWeather)
+		if (clearQueuedWeather) {
 			climateData.weatherDays.Clear();
+			if (serializedClimateData != null)
+				serializedClimateData.PurgeWeatherQueue();
+		}
 		if (weatherStartWorldTime == null)
 			weatherStartWorldTime = Singleton<TimeController>.Instance.GetCurrentWorldTime().AddDays(2);
 		if (weatherStartCurrentTime == new DateTime())
