@@ -11,6 +11,8 @@ public class RoomsRoomTests : IDisposable
 
     public RoomsRoomTests()
     {
+        // The opening-hours flags are static and an earlier test's business hours may have set them.
+        AirportController.isPreBusinessWorkingHours = false;
         // Placing a room remerges the zones, which recolours the overlay buttons of the interaction panel.
         foreach (System.Reflection.FieldInfo field in typeof(InteractionPanelUI).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
         {
