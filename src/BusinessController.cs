@@ -409,6 +409,18 @@ public class BusinessController : SingletonNonDestroy<BusinessController>, IObse
                 currentDeicingFluidSupplierRefID = business.referenceID;
                 CheckIfDeicingFluidShipmentShouldBeGenerated();
                 break;
+            case BusinessType.Franchise:
+                // A franchise is signed from the contract list of the room shown in the room panel;
+                // the room is linked and opened as the lounge dropdown does for an airline.
+                if (BusinessRoomUI.Instance != null && BusinessRoomUI.Instance.contractPanelOpen)
+                {
+                    PlaceableRoom room = BusinessRoomUI.Instance.getRoom();
+                    room.CurrentBusiness = business;
+                    (business as FranchiseModel).assignedRoomReferenceID = room.ReferenceID;
+                    room.ToggleDeskDependentActivation(true);
+                    room.RebrandRoom();
+                }
+                break;
         }
     }
 

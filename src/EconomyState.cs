@@ -25,7 +25,9 @@ public class EconomyState
     public void RestoreFromSerialization()
     {
         // Saved entries are walked oldest to newest and each goes to the front, so the linked list
-        // ends newest first. Entries with a null economy are dropped.
+        // ends newest first. Entries with a null economy are dropped. The list is not in the file
+        // and, with no parameterless constructor, a read-back state starts without it.
+        this.historicalEconomy = new LinkedList<HistoricalEconomyData>();
         for (int i = 0; i < this.historicalData.Count; i++)
         {
             if (this.historicalData[i].economy != null)
