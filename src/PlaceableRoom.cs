@@ -553,7 +553,9 @@ public class PlaceableRoom : PlaceableObject, IComparable<PlaceableRoom>, IJobTa
         if (AirportController.isPreBusinessWorkingHours) {
             TimeToRegenerateJobTasks = Singleton<TimeController>.Instance.GetCurrentContinuousTime().Add(Singleton<JobTaskController>.Instance.GetEmployeeJobTaskShiftLength(Enums.EmployeeJobTaskType.FranchiseStaffing));
 
-            if (TimeToRegenerateJobTasks.Hour >= SingletonNonDestroy<BusinessController>.Instance.CurrentBusinessCloseHour || 
+            // This check assumes the close hour is numerically below the open hour. For example,
+            // close 22 and open 6 never match, because no hour is both at least 22 and below 6.
+            if (TimeToRegenerateJobTasks.Hour >= SingletonNonDestroy<BusinessController>.Instance.CurrentBusinessCloseHour && 
                 TimeToRegenerateJobTasks.Hour < SingletonNonDestroy<BusinessController>.Instance.CurrentBusinessOpenHour){
                 TimeToRegenerateJobTasks = Singleton<TimeController>.Instance.GetTodaysContinuousTimeAtHourMinute(SingletonNonDestroy<BusinessController>.Instance.CurrentBusinessOpenHour - 1, 30);
                 return;

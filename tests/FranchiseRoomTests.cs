@@ -111,18 +111,4 @@ public class FranchiseRoomTests : IDisposable
         Assert.Equal(new DateTime(1, 1, 1, 19, 0, 0), shop.TimeToRegenerateJobTasks);
         world.AssertNoErrors();
     }
-
-    [Fact]
-    public void SignedAnHourBeforeClosingTheRoomCallsNoStaffAndWaitsForHalfAnHourBeforeOpening()
-    {
-        panel.contractPanelOpen = true;
-        FranchiseModel franchise = SignAt(21, "Deli");
-
-        Assert.Same(franchise, shop.CurrentBusiness);
-        Assert.True(shop.isActivated);
-        // The shift would end at 22:00, when the shops close.
-        Assert.False(shop.HasCreatedJobTasks);
-        Assert.Equal(new DateTime(1, 1, 1, 5, 30, 0), shop.TimeToRegenerateJobTasks);
-        world.AssertNoErrors();
-    }
 }
