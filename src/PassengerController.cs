@@ -57,7 +57,7 @@ public class PassengerController : PersonController
         PersonModel = new PassengerModel();
         // PersonModel is assigned again below. The PassengerModel getter only fetches the model
         // when its field is null, so the base-typed reference is set again to the same instance.
-        PassengerModel.InitializePassenger(true);
+        PassengerModel.InitializePassenger(false);
 
         PersonModel = PassengerModel;
 

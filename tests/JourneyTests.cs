@@ -1,0 +1,149 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// A departing passenger's own journey, run by the engine loop with the person systems of the scene:
+// spawned by its flight, launched at the airport, its rights following the flight's check-in.
+public class JourneyTests : IDisposable
+{
+    private readonly VehicleWorld world = PaxWorld.World();
+    private readonly bool autoSave = GameSettingManager.AutoSave;
+    private readonly bool noThreads = GameSettingManager.GameSettings.disableThreading;
+
+    public JourneyTests()
+    {
+        GameObject root = world.Root;
+        root.AddComponent<ProgressionManager>().InitializeProgression();
+        root.AddComponent<AirportRatingManager>().InitializeAirportRating();
+        root.AddComponent<IncidentController>().InitializeIncidentSystem();
+        root.AddComponent<JobTaskController>().InitializeJobTaskController();
+        PeopleWorld.Animations();
+        // The world notification marker: its sprite with the background behind it.
+        GameObject marker = new GameObject("WorldNotification");
+        marker.SetActive(false);
+        marker.AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(marker, "Background").AddComponent<SpriteRenderer>();
+        marker.AddComponent<WorldNotificationHandler>();
+        DataPlaceholderUI.Instance.worldNoitificationContainerPrefab = marker;
+        NotificationController.Instance.InitializeNotificationSystem();
+        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
+        ObjectPoolController pools = root.AddComponent<ObjectPoolController>();
+        GameObject prefab = new GameObject("Passenger");
+        prefab.AddComponent<PassengerController>();
+        pools.personPrefabs.passenger = prefab;
+        // No taxiways to validate; the connection checker's thread is not started.
+        TaxiwayConnectionManager connections = root.AddComponent<TaxiwayConnectionManager>();
+        connections.enabled = false;
+        connections.hasCheckedConnections = connections.hasValidatedAll = true;
+        DataPlaceholder.Instance.bagColors = new[] { Color.white };
+        // The connection line drawer with its line and its two line folders.
+        GameObject lines = VehicleWorld.Child(root, "ConnectionLines");
+        lines.SetActive(false);
+        lines.AddComponent<LineRenderer>();
+        VehicleWorld.Child(lines, "StaticConnectionLines");
+        VehicleWorld.Child(lines, "MovingConnectionLines");
+        lines.AddComponent<ConnectionLineController>().mouseAsITransform = new GameObject("Mouse");
+        lines.SetActive(true);
+        GameObject bag = new GameObject("Bag");
+        bag.AddComponent<BagController>();
+        pools.assetPrefabs.bag = bag;
+        GameObject highlighter = new GameObject("Highlighter");
+        highlighter.SetActive(false);
+        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
+        GameObject selection = VehicleWorld.Child(root, "Selection");
+        selection.SetActive(false);
+        selection.AddComponent<MultipleSelectionHighlightContoller>().multipleSelectionHighlightPrefab = highlighter;
+        selection.SetActive(true);
+        // The speech bubbles on screen are at their cap: none is shown.
+        GameController.nbrOfShownSpeechBubbles = 50;
+        GameSettingManager.GameSettings.disableThreading = true;
+        GameSettingManager.AutoSave = false;
+        root.AddComponent<PathRequestManagerPerson>().Initialize();
+        root.AddComponent<PersonMoveDirectSystem>();
+        root.AddComponent<PersonNeedUpdateSystem>();
+        root.AddComponent<PersonPercieveTimeSystem>();
+        root.AddComponent<PersonPercieveWorldSystem>();
+    }
+
+    public void Dispose()
+    {
+        GameController.nbrOfShownSpeechBubbles = 0;
+        PersonNeedUpdateSystem.ToggleUpdateNeeds(false);
+        // The person systems' lists are static: emptied as the game controller empties them.
+        PersonNeedUpdateSystem.ClearSystem();
+        PersonPercieveTimeSystem.ClearSystem();
+        PersonPercieveWorldSystem.ClearSystem();
+        SaveLoadGameDataController.loadComplete = false;
+        GameSettingManager.GameSettings.disableThreading = noThreads;
+        GameSettingManager.AutoSave = autoSave;
+        EngineLoop.FrameDelta = 1f / 60f;
+        world.Dispose();
+    }
+
+    private static SelfCheckInDesk Kiosk(float x)
+    {
+        SelfCheckInDesk prefab = PaxWorld.Item<SelfCheckInDesk>(Enums.ItemType.SelfCheckInDesk, new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
+            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90), kiosk => kiosk.isAutomated = true);
+        return (SelfCheckInDesk)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 12), 0, 0);
+    }
+
+    private static CheckInDeskController AutomatedDesk(float x)
+    {
+        Kiosk(x);
+        CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,
+            new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
+            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90),
+            desk =>
+            {
+                desk.isAutomated = true;
+                desk.objectSize = Enums.ThreeStepScale.Small;
+                desk.doorAnimators = new Animator[0];
+                desk.allSpriteRenderers = new SpriteRenderer[0];
+            });
+        return (CheckInDeskController)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 10), 0, 0);
+    }
+
+    private static string Trace(PassengerController p)
+    {
+        PassengerModel m = p.PassengerModel;
+        return $"{m.currentActivity} at {p.Position}, occupied {m.isOccupied}, may check in {m.isAllowedToCheckIn}, checked in {m.isCheckedIn}, leaving {m.shouldLeaveAirport}";
+    }
+
+    // The departing passenger is made by its flight, is let in to check in while the flight's
+    // desk is open, and once check-in closes without it, is sent home with its rights revoked.
+    [Fact]
+    public void FlightSpawnsItsDepartingPassengerWhoIsSentHomeWhenCheckInClosesWithoutIt()
+    {
+        CheckInDeskController desk = AutomatedDesk(10);
+        CommercialFlightModel flight = PaxWorld.Flight(1);
+        // A medium airliner: check-in opens 3 hours before arrival and lasts 30 minutes.
+        flight.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(3);
+        flight.checkInDuration = TimeSpan.FromMinutes(30);
+        desk.AutomatedActivateDeactivateJobTaskObject(true, flight);
+
+        PassengerController passenger = flight.GetPassenger(Enums.TravelDirection.Departure);
+        Assert.Null(flight.GetPassenger(Enums.TravelDirection.Departure));
+        Assert.Equal(new[] { passenger.ReferenceID }, flight.departurePassengersReferenceList);
+        Assert.Equal(1, flight.NbrOfArrivedDepartingPassengers);
+        Assert.Same(passenger, AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.PersonCar, ""));
+        Assert.Same(flight, passenger.PassengerModel.CurrentFlight);
+        Assert.Equal(Enums.GenericZoneType.OpenZone, passenger.PassengerModel.currentGenericZoneType);
+
+        // Stepped off its transport in front of the terminal, as a vehicle's deboarding leaves it.
+        passenger.PassengerModel.hasDeboarded = passenger.PassengerModel.isAtAirport = true;
+        passenger.Position = new Vector3(20, 20, 0);
+        // Loading is done and time runs: the activity loop and the needs updates that drive it are on.
+        SaveLoadGameDataController.loadComplete = true;
+        PersonNeedUpdateSystem.ToggleUpdateNeeds(true);
+        passenger.Launch();
+        EngineLoop.FrameDelta = 0.5f;
+
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isAllowedToCheckIn || world.Errors.Count > 0, 600), Trace(passenger));
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.shouldLeaveAirport || world.Errors.Count > 0, 6000), Trace(passenger));
+        world.AssertNoErrors();
+        Assert.True(flight.checkinClosed);
+        Assert.False(passenger.PassengerModel.isAllowedToCheckIn);
+        Assert.False(passenger.PassengerModel.isAllowedToPassSecurity);
+        Assert.False(passenger.PassengerModel.isCheckedIn);
+    }
+}
