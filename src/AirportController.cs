@@ -352,7 +352,8 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
     /// A person still to come to the airport: added but neither at the airport nor walking in the
     /// world. Aircraft bring the arriving passengers of the flight, contractor shuttles contractors
     /// and every other vehicle the departing passengers and hired staff. A terminal number above 0
-    /// limits staff to those assigned to that terminal; -1 takes any.
+    /// limits staff to those assigned to that terminal; -1 takes any. When no one waits, a request
+    /// that takes passengers asks the planned flights in turn for a new departing passenger.
     /// </summary>
     public PersonController GetPersonToDeboard(Enums.PersonType personType, Enums.PersonWealthClass wealthClass, Enums.VehicleType vehicleType, string flightReferenceID, int terminalNbr = -1, bool ignoreEmployees = false)
     {
@@ -398,6 +399,17 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
                 if (employee.EmployeeModel.isHired && !employee.EmployeeModel.isFired && employee.EmployeeModel.isWorking
                     && (terminalNbr <= 0 || employee.AssignedTerminalNbr == terminalNbr))
                     return person;
+            }
+        }
+
+        if ((personType == Enums.PersonType.Any || personType == Enums.PersonType.Passenger) && vehicleType != Enums.VehicleType.Aircraft && vehicleType != Enums.VehicleType.ContractorShuttle)
+        {
+            DateTime currentTime = Singleton<TimeController>.Instance.GetCurrentContinuousTime();
+            foreach (CommercialFlightModel flight in Singleton<AirTrafficController>.Instance.GetRelevantFlights())
+            {
+                PassengerController passenger = flight.GetPassengerToDeboard(wealthClass, currentTime);
+                if (passenger != null)
+                    return passenger;
             }
         }
 

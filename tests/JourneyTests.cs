@@ -121,7 +121,8 @@ public class JourneyTests : IDisposable
         flight.checkInDuration = TimeSpan.FromMinutes(30);
         desk.AutomatedActivateDeactivateJobTaskObject(true, flight);
 
-        PassengerController passenger = flight.GetPassenger(Enums.TravelDirection.Departure);
+        // A car at the terminal asks for someone to bring: the flight, its check-in open, makes its passenger.
+        PassengerController passenger = (PassengerController)AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.PersonCar, "");
         Assert.Null(flight.GetPassenger(Enums.TravelDirection.Departure));
         Assert.Equal(new[] { passenger.ReferenceID }, flight.departurePassengersReferenceList);
         Assert.Equal(1, flight.NbrOfArrivedDepartingPassengers);
