@@ -979,6 +979,10 @@ public class AirTrafficController : Singleton<AirTrafficController>
                     flight.ActivateFlight();
                 }
 
+                // An active flight asks for the check-in desks it still lacks until its check-in closes.
+                if (!flight.isCanceled)
+                    ((CommercialFlightModel)flight).AssignCheckinDesk();
+
                 if (flight.isActivated && !flight.isCanceled && !flight.AircraftIsAssigned && string.IsNullOrEmpty(flight.assignedAircraftReferenceID)
                     && now >= flight.arrivalTimeDT.AddMinutes(-aircraftSpawnLeadMinutes))
                 {

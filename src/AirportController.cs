@@ -402,6 +402,11 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
             }
         }
 
+        // An aircraft at its stand deboards its flight's arriving passengers, made as they are asked for.
+        CommercialFlightModel arrivingFlight = vehicleType == Enums.VehicleType.Aircraft ? Singleton<AirTrafficController>.Instance.GetFlightByReferenceIDAndType<CommercialFlightModel>(flightReferenceID) : null;
+        if (arrivingFlight != null && arrivingFlight.HasOccupiedStand)
+            return arrivingFlight.GetPassenger(Enums.TravelDirection.Arrival);
+
         if ((personType == Enums.PersonType.Any || personType == Enums.PersonType.Passenger) && vehicleType != Enums.VehicleType.Aircraft && vehicleType != Enums.VehicleType.ContractorShuttle)
         {
             DateTime currentTime = Singleton<TimeController>.Instance.GetCurrentContinuousTime();
@@ -749,8 +754,6 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
     /// </summary>
     public void AssignAvailableCheckInDesks(CommercialFlightModel flight)
     {
-        int terminalNbr = flight.Stand != null ? flight.Stand.TerminalNumber : 0;
-
         for (int pass = 0; pass < 2 && flight.checkInDeskReferenceIDs.Count < flight.NbrOfRequiredCheckInDesks; pass++)
         {
             DynamicSimpleArray<PlaceableItem> desks = Singleton<BuildingController>.Instance.GetDynamicArrayOfSpecificItemType(Enums.ItemType.CheckInDesk);
@@ -758,10 +761,13 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
             {
                 if (desks.array[i] is CheckInDeskController desk && desk.IsAvailable() && desk.GetFlightCount() == 0
                     && !flight.checkInDeskReferenceIDs.Contains(desk.ReferenceID)
-                    && (pass == 1 || terminalNbr <= 0 || desk.TerminalNumber == terminalNbr))
+                    && (pass == 1 || flight.Stand == null || flight.Stand.TerminalNumber <= 0 || desk.TerminalNumber == flight.Stand.TerminalNumber))
                 {
                     desk.AddToCurrentFlights(flight);
                     flight.checkInDeskReferenceIDs.Add(desk.ReferenceID);
+                    // A manned desk asks for agents to staff it through the flight's check-in.
+                    if (!desk.isAutomated)
+                        JobTaskRequestManager.RequestCheckInService(flight, desk);
                 }
             }
         }

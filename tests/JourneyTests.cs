@@ -109,7 +109,7 @@ public class JourneyTests : IDisposable
         return $"{m.currentActivity} at {p.Position}, occupied {m.isOccupied}, may check in {m.isAllowedToCheckIn}, checked in {m.isCheckedIn}, leaving {m.shouldLeaveAirport}";
     }
 
-    // The departing passenger is made by its flight, is let in to check in while the flight's
+    // The departing passenger is made by its flight, is let in and starts to check in while the flight's
     // desk is open, and once check-in closes without it, is sent home with its rights revoked.
     [Fact]
     public void FlightSpawnsItsDepartingPassengerWhoIsSentHomeWhenCheckInClosesWithoutIt()
@@ -119,7 +119,10 @@ public class JourneyTests : IDisposable
         // A medium airliner: check-in opens 3 hours before arrival and lasts 30 minutes.
         flight.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(3);
         flight.checkInDuration = TimeSpan.FromMinutes(30);
-        desk.AutomatedActivateDeactivateJobTaskObject(true, flight);
+        // Active, the flight is given its check-in desk, as the traffic controller's flight loop gives it.
+        flight.isActivated = true;
+        flight.AssignCheckinDesk();
+        Assert.Equal(new[] { desk.ReferenceID }, flight.checkInDeskReferenceIDs);
 
         // A car at the terminal asks for someone to bring: the flight, its check-in open, makes its passenger.
         PassengerController passenger = (PassengerController)AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.PersonCar, "");
@@ -140,6 +143,8 @@ public class JourneyTests : IDisposable
         EngineLoop.FrameDelta = 0.5f;
 
         Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isAllowedToCheckIn || world.Errors.Count > 0, 600), Trace(passenger));
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isCheckingIn || world.Errors.Count > 0, 600), Trace(passenger));
+        Assert.True(desk.isOperated);
         Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.shouldLeaveAirport || world.Errors.Count > 0, 6000), Trace(passenger));
         world.AssertNoErrors();
         Assert.True(flight.checkinClosed);

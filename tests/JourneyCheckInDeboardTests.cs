@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// An arriving flight's passengers: the aircraft taxis to its stand in the aircraft flow's world, and
+// each passenger the stand asks for as it deboards is made by the flight, until all are off.
+public class JourneyCheckInDeboardTests : IDisposable
+{
+    private readonly AircraftFlowTests flow = new AircraftFlowTests();
+
+    public void Dispose()
+    {
+        flow.Dispose();
+    }
+
+    [Fact]
+    public void AircraftAtItsStandDeboardsTheFlightsNewlyMadeArrivingPassengers()
+    {
+        PeopleWorld.Animations();
+        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
+        GameObject prefab = new GameObject("Passenger");
+        prefab.AddComponent<PassengerController>();
+        ObjectPoolController.Instance.personPrefabs.passenger = prefab;
+        Type type = typeof(AircraftFlowTests);
+        JourneyCheckInTests.Call<RunwayModel>(type, flow, "Runway");
+        StandModel stand = JourneyCheckInTests.Call<StandModel>(type, flow, "Stand");
+        TaxiwayController.Instance.UpdateAllTaxiwayNodes();
+        CommercialFlightModel flight = JourneyCheckInTests.Call<CommercialFlightModel>(type, flow, "Flight", stand);
+        EngineLoop.FrameDelta = 1f / 3f;
+        // Before its aircraft is at the stand, the flight has no one to deboard.
+        Assert.Null(AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.Aircraft, flight.referenceID));
+
+        Assert.True(EngineLoop.RunUntil(() => flight.Aircraft != null && flight.Aircraft.IsShutDown, 3000));
+        Assert.True(flight.HasOccupiedStand);
+        // The stand's deboarding asks for the next passenger as each steps off (StandModel.Deboarding).
+        for (int i = 0; i < flight.currentTotalNbrOfArrivingPassengers; i++)
+        {
+            PassengerController passenger = Assert.IsType<PassengerController>(AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.Aircraft, flight.referenceID));
+            Assert.Equal(Enums.TravelDirection.Arrival, passenger.PassengerModel.travelDirection);
+            Assert.Equal(flight.referenceID, passenger.PassengerModel.flightReferenceID);
+            Assert.Equal(i + 1, flight.nbrOfDeboardedArrivingPassengers);
+            passenger.Launch();
+        }
+        Assert.True(flight.DeboardingComplete);
+        Assert.Equal(flight.currentTotalNbrOfArrivingPassengers, flight.arrivalPassengersReferenceList.Distinct().Count());
+        // Every arriving passenger is off: the aircraft asks for no more.
+        Assert.Null(AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.Aircraft, flight.referenceID));
+        ((VehicleWorld)typeof(AircraftFlowTests).GetField("world", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(flow)).AssertNoErrors();
+    }
+}
