@@ -9,7 +9,7 @@ using Xunit;
 // taxis out, takes off and leaves, with frames run by the engine loop.
 public class AircraftFlowTests : IDisposable
 {
-    private readonly VehicleWorld world = PaxWorld.World();
+    internal readonly VehicleWorld world = PaxWorld.World();
     private readonly AirTrafficController atc;
     private readonly TaxiwayController taxiways;
     private readonly TimeController time;
@@ -26,30 +26,13 @@ public class AircraftFlowTests : IDisposable
         TaxiwayConnectionManager connections = root.AddComponent<TaxiwayConnectionManager>();
         connections.enabled = false;
         connections.hasCheckedConnections = true;
-        // The weather holder with its wind and precipitation children, as the scene carries it.
-        GameObject weather = VehicleWorld.Child(root, "Weather");
-        weather.SetActive(false);
-        VehicleWorld.Child(VehicleWorld.Child(weather, "WindPlatform"), "Wind").AddComponent<WindZone>();
-        foreach (string precipitation in new[] { "Rain", "Hail", "Sleet", "Snow", "Fog", "Ash" })
-        {
-            GameObject emitter = VehicleWorld.Child(weather, precipitation);
-            emitter.AddComponent<ParticleSystem>();
-            emitter.AddComponent<ParticleSystemRenderer>();
-        }
-        weather.AddComponent<WeatherController>();
-        weather.SetActive(true);
+        SimWorld.Weather();
         root.AddComponent<IncidentController>().InitializeIncidentSystem();
         // The overlay maps are not drawn.
         HeatMapManager heatMaps = root.AddComponent<HeatMapManager>();
         heatMaps.taxiwayNodeMap = new TaxiwayNodeMap();
         heatMaps.enabled = false;
-        GameObject highlighter = new GameObject("Highlighter");
-        highlighter.SetActive(false);
-        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
-        GameObject selection = VehicleWorld.Child(root, "Selection");
-        selection.SetActive(false);
-        selection.AddComponent<MultipleSelectionHighlightContoller>().multipleSelectionHighlightPrefab = highlighter;
-        selection.SetActive(true);
+        PaxWorld.Selection(root);
         ObjectPoolController pools = root.AddComponent<ObjectPoolController>();
         pools.genericSpawnPoint = VehicleWorld.Child(root, "GenericSpawnPoint", -500, -500).transform;
         // No animals on the field.
@@ -157,7 +140,7 @@ public class AircraftFlowTests : IDisposable
 
     // A small runway along +x: approach from x = -60, touchdown at x = -40, one two-way entrance
     // at x = 140 whose stop node leads to the taxiway, takeoff from x = 100.
-    private RunwayModel Runway()
+    internal RunwayModel Runway()
     {
         RunwayModel runway = VehicleWorld.Structure<RunwayModel>(Enums.StructureType.Runway, go =>
         {
@@ -192,7 +175,7 @@ public class AircraftFlowTests : IDisposable
 
     // A small stand north of the taxiway, its entry node on the taxiway at (120, 20), its parking
     // path running north onto the stand and its pushback path back out.
-    private StandModel Stand()
+    internal StandModel Stand()
     {
         GameObject go = new GameObject("Stand");
         go.SetActive(false);
@@ -217,7 +200,7 @@ public class AircraftFlowTests : IDisposable
         return stand;
     }
 
-    private CommercialFlightModel Flight(StandModel stand)
+    internal CommercialFlightModel Flight(StandModel stand)
     {
         AirlineModel airline = new AirlineModel(new Airline { name = "Test Air", flightPrefix = "ta", fleet = new[] { "SMALLJET" }, fleetCount = new[] { 1 } });
         CommercialFlightModel flight = new CommercialFlightModel(airline.referenceID, false, "SMALLJET", new Route(1, 1, 500f), new Route(1, 1, 500f));

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,12 +23,8 @@ public sealed class BuildWorld : IDisposable
         DataPlaceholderPerson person = Root.AddComponent<DataPlaceholderPerson>();
         person.personSkinColor = person.personShoeColors = person.personHairColors = new[] { Color.white };
         Root.AddComponent<AudioController>();
-        InteractionPanelUI panel = Root.AddComponent<InteractionPanelUI>();
-        SetField(panel, "hourlyBalanceText", new GameObject("HourlyBalanceText").AddComponent<TextMeshProUGUI>());
-        SetField(panel, "hourlyBalanceImage", new GameObject("HourlyBalanceImage").AddComponent<Image>());
-        panel.enabled = false;
         // No money pop-ups: the panel has no text pool.
-        UIController.showUI = false;
+        SimWorld.BalanceDisplay(Root.AddComponent<InteractionPanelUI>());
         Root.AddComponent<TimeController>().InitializeTime();
         Root.AddComponent<NotificationController>().InitializeNotificationSystem();
         Root.AddComponent<AirportController>().AirportData.centerUnlocked = true;
@@ -51,7 +45,7 @@ public sealed class BuildWorld : IDisposable
         Economy.StartEconomySimulationCoroutines();
         EnvironmentController environment = Root.AddComponent<EnvironmentController>();
         environment.allEarthPatches = new List<EarthPatch>();
-        SetField(environment, "tempEarthPatchesList", new List<EarthPatch>());
+        VehicleWorld.SetField(environment, "tempEarthPatchesList", new List<EarthPatch>());
         Root.AddComponent<SelectionController>();
         Root.AddComponent<TemplateController>();
         Root.AddComponent<TiledObjectsManager>();
@@ -111,11 +105,6 @@ public sealed class BuildWorld : IDisposable
         child.transform.SetParent(parent.transform);
         child.transform.localPosition = localPosition;
         return child;
-    }
-
-    private static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
     private void OnLog(string condition, string stackTrace, LogType type)

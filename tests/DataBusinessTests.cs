@@ -6,27 +6,16 @@ using Xunit;
 
 public class DataBusinessTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "data-business-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
-
-    public DataBusinessTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
-    }
+    private readonly DataRoot data = new DataRoot("data-business");
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     private void Write(string relativePath, string json)
     {
-        string path = Path.Combine(root, "Data/DataFiles", relativePath);
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, json);
+        DataRoot.Write(Path.Combine(data.Root, "Data/DataFiles", relativePath), json);
     }
 
     [Fact]
@@ -46,7 +35,7 @@ public class DataBusinessTests : IDisposable
 
         Airline airline = controller.GetAirline("Sky Test");
         Assert.Equal(new[] { 1, 1 }, airline.fleetCount);
-        Assert.Equal(root + "/Data/DataFiles/Companies/Airlines/Sky Test/logo.png", airline.logoPath);
+        Assert.Equal(data.Root + "/Data/DataFiles/Companies/Airlines/Sky Test/logo.png", airline.logoPath);
         Assert.Null(controller.GetAirline("GA"));
         Assert.Equal(new Color32(10, 20, 30, 255), (Color32)controller.GetBackgroundColor("Test Bank"));
         Product snack = ProductListManager.GetProduct("DataTestSnack", Enums.BusinessClass.Small);

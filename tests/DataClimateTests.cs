@@ -7,23 +7,18 @@ using Xunit;
 
 public class DataClimateTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "data-climate-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
+    private readonly DataRoot data = new DataRoot("data-climate");
     private readonly string climateFolder;
 
     public DataClimateTests()
     {
-        EngineLoop.Reset();
-        climateFolder = root + "/Data/DataFiles/GameData/JSON/Climate/";
+        climateFolder = data.Root + "/Data/DataFiles/GameData/JSON/Climate/";
         Directory.CreateDirectory(climateFolder);
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
     }
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     // One entry per hour; windyHour (if >= 0) blows at 8 m/s, the rest at 2 m/s.
@@ -75,7 +70,7 @@ public class DataClimateTests : IDisposable
             playerAirportLocation = new Vector2(55.6f, 13.4f), playerAirportName = "Test Field", playerAirportIATACode = "tst",
             playerAppearance = new PersonAppearance(), logoSettings = new LogoSettings()
         });
-        WeatherController weather = CreateWeatherController();
+        WeatherController weather = SimWorld.Weather();
 
         weather.InitializeGameWorldClimate();
 
@@ -88,7 +83,7 @@ public class DataClimateTests : IDisposable
     [Fact]
     public void WeatherStateFollowsWindCloudAndTemperatureBands()
     {
-        WeatherController weather = CreateWeatherController();
+        WeatherController weather = SimWorld.Weather();
         WeatherType calm = new WeatherType(Enums.WeatherCondition.Clear, Enums.WeatherCondition.Average, false, 0, false, false);
         WeatherType windy = new WeatherType(Enums.WeatherCondition.Clear, Enums.WeatherCondition.Average, true, 0, false, false);
         WeatherType severeWind = new WeatherType(Enums.WeatherCondition.Clear, Enums.WeatherCondition.Average, true, 0, false, true);
@@ -99,23 +94,5 @@ public class DataClimateTests : IDisposable
         Assert.Equal(Enums.WeatherState.Cloudy, weather.GetWeatherState(calm, new WeatherData { cloudiness = 0.6f, temperature = 25 }));
         Assert.Equal(Enums.WeatherState.Warm, weather.GetWeatherState(calm, new WeatherData { temperature = 25 }));
         Assert.Equal(Enums.WeatherState.Cold, weather.GetWeatherState(calm, new WeatherData { temperature = -10 }));
-    }
-
-    private static WeatherController CreateWeatherController()
-    {
-        GameObject go = new GameObject("Weather");
-        GameObject platform = new GameObject("WindPlatform");
-        platform.transform.SetParent(go.transform);
-        GameObject wind = new GameObject("Wind");
-        wind.transform.SetParent(platform.transform);
-        wind.AddComponent<WindZone>();
-        foreach (string name in new[] { "Rain", "Hail", "Sleet", "Snow", "Fog", "Ash" })
-        {
-            GameObject emitter = new GameObject(name);
-            emitter.transform.SetParent(go.transform);
-            emitter.AddComponent<ParticleSystem>();
-            emitter.AddComponent<ParticleSystemRenderer>();
-        }
-        return go.AddComponent<WeatherController>();
     }
 }

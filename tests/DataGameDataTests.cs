@@ -5,27 +5,16 @@ using Xunit;
 
 public class DataGameDataTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "data-game-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
-
-    public DataGameDataTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
-    }
+    private readonly DataRoot data = new DataRoot("data-game");
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     private void Write(string relativePath, string json)
     {
-        string path = Path.Combine(root, "Data", relativePath);
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, json);
+        DataRoot.Write(Path.Combine(data.Root, "Data", relativePath), json);
     }
 
     [Fact]

@@ -5,25 +5,19 @@ using Xunit;
 
 public class DataLocalizationTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "data-loc-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
+    private readonly DataRoot data = new DataRoot("data-loc");
 
     public DataLocalizationTests()
     {
-        EngineLoop.Reset();
-        Directory.CreateDirectory(root + "/Data/DataFiles/Languages");
-        File.WriteAllText(root + "/Data/DataFiles/Languages/en.json",
+        DataRoot.Write(data.Root + "/Data/DataFiles/Languages/en.json",
             "{\"hud.day\": \"Day {0}, year {1}\", \"generic.key.security-officer\": \"Security Officer\", \"hud.quit\": \"Quit\"}");
-        File.WriteAllText(root + "/Data/DataFiles/Languages/sv.json", "{\"hud.day\": \"Dag {0}, år {1}\"}");
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
+        File.WriteAllText(data.Root + "/Data/DataFiles/Languages/sv.json", "{\"hud.day\": \"Dag {0}, år {1}\"}");
     }
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
+        data.Dispose();
         LocalizationManager.LoadLocalizedText("en", false);
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
     }
 
     [Fact]
@@ -55,7 +49,7 @@ public class DataLocalizationTests : IDisposable
     [Fact]
     public void AnUnreadableLanguageFallsBackToTheDefaultAndIsReported()
     {
-        File.WriteAllText(root + "/Data/DataFiles/Languages/de.json", "{ not json");
+        File.WriteAllText(data.Root + "/Data/DataFiles/Languages/de.json", "{ not json");
 
         LocalizationManager.LoadLocalizedText("de", false);
         Assert.True(LocalizationManager.languageError);

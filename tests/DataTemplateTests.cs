@@ -6,20 +6,11 @@ using Xunit;
 
 public class DataTemplateTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "data-template-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
-
-    public DataTemplateTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
-    }
+    private readonly DataRoot data = new DataRoot("data-template");
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     [Fact]

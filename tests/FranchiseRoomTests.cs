@@ -1,5 +1,4 @@
 using System;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -15,26 +14,11 @@ public class FranchiseRoomTests : IDisposable
 
     public FranchiseRoomTests()
     {
-        // Placing a room remerges the zones, which recolours the interaction panel's overlay buttons
-        // and hides the main panel's zone context panel.
-        foreach (System.Reflection.FieldInfo field in typeof(InteractionPanelUI).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-        {
-            if (field.FieldType == typeof(UnityEngine.UI.Button) && field.Name.EndsWith("Button") && field.Name.StartsWith("toggle"))
-            {
-                GameObject button = new GameObject(field.Name);
-                button.AddComponent<UnityEngine.UI.Button>().targetGraphic = button.AddComponent<UnityEngine.UI.Image>();
-                field.SetValue(InteractionPanelUI.Instance, button.GetComponent<UnityEngine.UI.Button>());
-            }
-        }
-        PeopleWorld.Add<PlaceablePanelUI>();
-        ContextPanelUI context = PeopleWorld.Add<ContextPanelUI>();
-        context.contextContainers = new System.Collections.Generic.List<Transform>();
-        VehicleWorld.SetField(context, "headerText", context.gameObject.AddComponent<TextMeshProUGUI>());
-        VehicleWorld.SetField(PeopleWorld.Add<MainInteractionPanelUI>(), "contextPanel", context);
+        RoomsRoomTests.RoomPanels();
         PeopleWorld.Add<ProgressionManager>().InitializeProgression();
         PeopleWorld.Add<JobTaskController>().InitializeJobTaskController();
 
-        shop = Room(Enums.RoomType.ShopRoom, new Vector2(10, 14), new Vector2(14, 10));
+        shop = RoomsRoomTests.Room(Enums.RoomType.ShopRoom, new Vector2(10, 14), new Vector2(14, 10));
         // The room panel showing the shop; the contract list is opened by its contract button.
         panel = PeopleWorld.Add<BusinessRoomUI>();
         BusinessRoomUI.Instance = panel;
@@ -47,37 +31,6 @@ public class FranchiseRoomTests : IDisposable
         AirportController.isBusinessOpenHours = wasOpenHours;
         AirportController.isPreBusinessWorkingHours = wasPreOpenHours;
         world.Dispose();
-    }
-
-    private static PlaceableRoom Room(Enums.RoomType type, Vector2 startPos, Vector2 endPos)
-    {
-        GameObject go = new GameObject("Room");
-        go.SetActive(false);
-        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
-        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
-        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
-        VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
-        VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(go, "RoomText").AddComponent<TextMeshPro>();
-        PlaceableRoom prefab = go.AddComponent<PlaceableRoom>();
-        prefab.objectGridSize = Vector2.one;
-        prefab.colorableSprites = new SpriteRenderer[0];
-        prefab.nonLegalTiles = new Enums.TileType[0];
-        go.SetActive(true);
-
-        PlaceableRoom room = UnityEngine.Object.Instantiate(go).GetComponent<PlaceableRoom>();
-        room.Floor = 0;
-        Vector2 steps = startPos - endPos;
-        room.Position = new Vector3(endPos.x + steps.x / 2, endPos.y + steps.y / 2, 0);
-        Vector3 scale = new Vector3(Math.Abs(steps.x) + 1, Math.Abs(steps.y) + 1, 1);
-        room.transform.localScale = scale;
-        room.roomType = type;
-        room.roomSize = scale;
-        room.SetDefaultRoomProperties(startPos, endPos, type);
-        room.ChangeToPlaced(true);
-        return room;
     }
 
     /// <summary>Signs a new shop franchise at the given hour as the contract's sign button does.</summary>

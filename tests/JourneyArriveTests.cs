@@ -10,11 +10,7 @@ public class JourneyArriveTests : IDisposable
 
     public JourneyArriveTests()
     {
-        PeopleWorld.Animations();
-        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
-        GameObject prefab = new GameObject("Passenger");
-        prefab.AddComponent<PassengerController>();
-        world.Root.AddComponent<ObjectPoolController>().personPrefabs.passenger = prefab;
+        PaxWorld.PassengerPrefab(world.Root.AddComponent<ObjectPoolController>());
     }
 
     public void Dispose()

@@ -17,16 +17,11 @@ public class JourneyCheckInDeboardTests : IDisposable
     [Fact]
     public void AircraftAtItsStandDeboardsTheFlightsNewlyMadeArrivingPassengers()
     {
-        PeopleWorld.Animations();
-        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
-        GameObject prefab = new GameObject("Passenger");
-        prefab.AddComponent<PassengerController>();
-        ObjectPoolController.Instance.personPrefabs.passenger = prefab;
-        Type type = typeof(AircraftFlowTests);
-        JourneyCheckInTests.Call<RunwayModel>(type, flow, "Runway");
-        StandModel stand = JourneyCheckInTests.Call<StandModel>(type, flow, "Stand");
+        PaxWorld.PassengerPrefab(ObjectPoolController.Instance);
+        flow.Runway();
+        StandModel stand = flow.Stand();
         TaxiwayController.Instance.UpdateAllTaxiwayNodes();
-        CommercialFlightModel flight = JourneyCheckInTests.Call<CommercialFlightModel>(type, flow, "Flight", stand);
+        CommercialFlightModel flight = flow.Flight(stand);
         EngineLoop.FrameDelta = 1f / 3f;
         // Before its aircraft is at the stand, the flight has no one to deboard.
         Assert.Null(AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.Aircraft, flight.referenceID));
@@ -46,6 +41,6 @@ public class JourneyCheckInDeboardTests : IDisposable
         Assert.Equal(flight.currentTotalNbrOfArrivingPassengers, flight.arrivalPassengersReferenceList.Distinct().Count());
         // Every arriving passenger is off: the aircraft asks for no more.
         Assert.Null(AirportController.Instance.GetPersonToDeboard(Enums.PersonType.Any, Enums.PersonWealthClass.Any, Enums.VehicleType.Aircraft, flight.referenceID));
-        ((VehicleWorld)typeof(AircraftFlowTests).GetField("world", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(flow)).AssertNoErrors();
+        flow.world.AssertNoErrors();
     }
 }

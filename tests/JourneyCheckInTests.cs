@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,12 +22,6 @@ public class JourneyCheckInTests : IDisposable
     {
         SaveLoadGameDataController.loadComplete = false;
         world.Dispose();
-    }
-
-    // Desks and worlds are built by the other tests' own builders.
-    internal static T Call<T>(Type type, object target, string name, params object[] args)
-    {
-        return (T)type.GetMethod(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).Invoke(target, args);
     }
 
     // A medium airliner's flight allocated to a stand on the grid, its check-in opening in the given
@@ -54,7 +47,7 @@ public class JourneyCheckInTests : IDisposable
     [Fact]
     public void ActiveFlightGetsItsAutomatedDeskWhichOpensAtCheckInTime()
     {
-        CheckInDeskController desk = Call<CheckInDeskController>(typeof(JourneyTests), null, "AutomatedDesk", 10f);
+        CheckInDeskController desk = PaxCheckInTests.AutomatedDesk(10);
         CommercialFlightModel flight = Flight(0);
 
         Assert.True(EngineLoop.RunUntil(() => flight.isCheckingIn || world.Errors.Count > 0, 600));
@@ -69,7 +62,7 @@ public class JourneyCheckInTests : IDisposable
     [Fact]
     public void ActiveFlightsMannedDeskAsksForAnAgentForTheCheckInHoursAndStaysShutUntilThen()
     {
-        CheckInDeskController desk = Call<CheckInDeskController>(typeof(PaxQueueTests), System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(PaxQueueTests)), "MannedDesk");
+        CheckInDeskController desk = PaxQueueTests.MannedDesk();
         CommercialFlightModel flight = Flight(1);
 
         Assert.True(EngineLoop.RunUntil(() => flight.checkInDeskReferenceIDs.Count > 0 || world.Errors.Count > 0, 600));

@@ -17,7 +17,6 @@ public class JourneyTests : IDisposable
         root.AddComponent<AirportRatingManager>().InitializeAirportRating();
         root.AddComponent<IncidentController>().InitializeIncidentSystem();
         root.AddComponent<JobTaskController>().InitializeJobTaskController();
-        PeopleWorld.Animations();
         // The world notification marker: its sprite with the background behind it.
         GameObject marker = new GameObject("WorldNotification");
         marker.SetActive(false);
@@ -26,34 +25,18 @@ public class JourneyTests : IDisposable
         marker.AddComponent<WorldNotificationHandler>();
         DataPlaceholderUI.Instance.worldNoitificationContainerPrefab = marker;
         NotificationController.Instance.InitializeNotificationSystem();
-        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
         ObjectPoolController pools = root.AddComponent<ObjectPoolController>();
-        GameObject prefab = new GameObject("Passenger");
-        prefab.AddComponent<PassengerController>();
-        pools.personPrefabs.passenger = prefab;
+        PaxWorld.PassengerPrefab(pools);
         // No taxiways to validate; the connection checker's thread is not started.
         TaxiwayConnectionManager connections = root.AddComponent<TaxiwayConnectionManager>();
         connections.enabled = false;
         connections.hasCheckedConnections = connections.hasValidatedAll = true;
         DataPlaceholder.Instance.bagColors = new[] { Color.white };
-        // The connection line drawer with its line and its two line folders.
-        GameObject lines = VehicleWorld.Child(root, "ConnectionLines");
-        lines.SetActive(false);
-        lines.AddComponent<LineRenderer>();
-        VehicleWorld.Child(lines, "StaticConnectionLines");
-        VehicleWorld.Child(lines, "MovingConnectionLines");
-        lines.AddComponent<ConnectionLineController>().mouseAsITransform = new GameObject("Mouse");
-        lines.SetActive(true);
+        PaxWorld.ConnectionLines();
         GameObject bag = new GameObject("Bag");
         bag.AddComponent<BagController>();
         pools.assetPrefabs.bag = bag;
-        GameObject highlighter = new GameObject("Highlighter");
-        highlighter.SetActive(false);
-        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
-        GameObject selection = VehicleWorld.Child(root, "Selection");
-        selection.SetActive(false);
-        selection.AddComponent<MultipleSelectionHighlightContoller>().multipleSelectionHighlightPrefab = highlighter;
-        selection.SetActive(true);
+        PaxWorld.Selection(root);
         // The speech bubbles on screen are at their cap: none is shown.
         GameController.nbrOfShownSpeechBubbles = 50;
         GameSettingManager.GameSettings.disableThreading = true;
@@ -80,29 +63,6 @@ public class JourneyTests : IDisposable
         world.Dispose();
     }
 
-    private static SelfCheckInDesk Kiosk(float x)
-    {
-        SelfCheckInDesk prefab = PaxWorld.Item<SelfCheckInDesk>(Enums.ItemType.SelfCheckInDesk, new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
-            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90), kiosk => kiosk.isAutomated = true);
-        return (SelfCheckInDesk)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 12), 0, 0);
-    }
-
-    private static CheckInDeskController AutomatedDesk(float x)
-    {
-        Kiosk(x);
-        CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,
-            new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
-            go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90),
-            desk =>
-            {
-                desk.isAutomated = true;
-                desk.objectSize = Enums.ThreeStepScale.Small;
-                desk.doorAnimators = new Animator[0];
-                desk.allSpriteRenderers = new SpriteRenderer[0];
-            });
-        return (CheckInDeskController)PlacementUtils.InstantiateObject(prefab, new Vector2(x, 10), 0, 0);
-    }
-
     private static string Trace(PassengerController p)
     {
         PassengerModel m = p.PassengerModel;
@@ -114,7 +74,7 @@ public class JourneyTests : IDisposable
     [Fact]
     public void FlightSpawnsItsDepartingPassengerWhoIsSentHomeWhenCheckInClosesWithoutIt()
     {
-        CheckInDeskController desk = AutomatedDesk(10);
+        CheckInDeskController desk = PaxCheckInTests.AutomatedDesk(10);
         CommercialFlightModel flight = PaxWorld.Flight(1);
         // A medium airliner: check-in opens 3 hours before arrival and lasts 30 minutes.
         flight.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(3);

@@ -8,13 +8,10 @@ using Xunit;
 
 public class ModTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "mod-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
+    private readonly DataRoot data = new DataRoot("mod");
 
     public ModTests()
     {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
         GameSettingManager.GameSettings = null;
         ModManager.ModsQueued = false;
         ModManager.ResetLoadedMods();
@@ -22,26 +19,17 @@ public class ModTests : IDisposable
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
+        data.Dispose();
         GameSettingManager.GameSettings = null;
         ModManager.ModsQueued = false;
         ModManager.ResetLoadedMods();
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
-    }
-
-    private static string Write(string path, string text)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, text);
-        return path;
     }
 
     /// <summary>A mod folder in the local mods folder; activated when asked.</summary>
     private static string Mod(string folder, string id, bool activated)
     {
         string path = Path.Combine(ModManager.GetModPath(), folder);
-        Write(Path.Combine(path, "ModData.json"), id == null ? "{\"name\":\"" + folder + "\"}" : "{\"id\":\"" + id + "\",\"name\":\"" + folder + "\"}");
+        DataRoot.Write(Path.Combine(path, "ModData.json"), id == null ? "{\"name\":\"" + folder + "\"}" : "{\"id\":\"" + id + "\",\"name\":\"" + folder + "\"}");
         if (activated) ModManager.ActivateMod(id);
         return path;
     }
@@ -73,11 +61,11 @@ public class ModTests : IDisposable
     public void AnActivatedLocalModHasItsAirlineProductsAndTemplateLoaded()
     {
         string mod = Mod("Mod Air Pack", "mod-air", true);
-        Write(Path.Combine(mod, "Companies/Airlines/Mod Air/air.json"), "{\"name\":\"Mod Air\",\"description\":\"Flies\",\"logoPath\":\"logo.png\",\"fleet\":[\"A1\"]}");
-        Write(Path.Combine(mod, "Products/snacks.json"), "{\"array\":[{\"productType\":\"ModTestSnack\",\"quality\":1,\"pricePerUnit\":2.3,\"imagePath\":\"snack.png\",\"isCustom\":true}]}");
-        Write(Path.Combine(mod, "Templates/Mod Gate/Mod Gate.json"), "{\"name\":\"Mod Gate\",\"description\":\"A gate\",\"tags\":[],\"templateObjects\":[]}");
+        DataRoot.Write(Path.Combine(mod, "Companies/Airlines/Mod Air/air.json"), "{\"name\":\"Mod Air\",\"description\":\"Flies\",\"logoPath\":\"logo.png\",\"fleet\":[\"A1\"]}");
+        DataRoot.Write(Path.Combine(mod, "Products/snacks.json"), "{\"array\":[{\"productType\":\"ModTestSnack\",\"quality\":1,\"pricePerUnit\":2.3,\"imagePath\":\"snack.png\",\"isCustom\":true}]}");
+        DataRoot.Write(Path.Combine(mod, "Templates/Mod Gate/Mod Gate.json"), "{\"name\":\"Mod Gate\",\"description\":\"A gate\",\"tags\":[],\"templateObjects\":[]}");
         string off = Mod("Off Pack", "off", false);
-        Write(Path.Combine(off, "Companies/Airlines/Off Air/air.json"), "{\"name\":\"Off Air\",\"description\":\"Flies\",\"fleet\":[\"A1\"]}");
+        DataRoot.Write(Path.Combine(off, "Companies/Airlines/Off Air/air.json"), "{\"name\":\"Off Air\",\"description\":\"Flies\",\"fleet\":[\"A1\"]}");
 
         (BusinessController businesses, TemplateController templates) = Launch();
 
@@ -93,7 +81,7 @@ public class ModTests : IDisposable
     [Fact]
     public void AfterQuittingToTheMenuTheNextGameLoadsTheModsAgain()
     {
-        Write(Path.Combine(Mod("Again Pack", "again", true), "Companies/Airlines/Again Air/air.json"), "{\"name\":\"Again Air\",\"description\":\"Flies\",\"fleet\":[\"A1\"]}");
+        DataRoot.Write(Path.Combine(Mod("Again Pack", "again", true), "Companies/Airlines/Again Air/air.json"), "{\"name\":\"Again Air\",\"description\":\"Flies\",\"fleet\":[\"A1\"]}");
         Launch();
         // The quit to the menu, with the panels it goes through.
         GameObject world = new GameObject("World");
@@ -134,7 +122,7 @@ public class ModTests : IDisposable
         liveries.aircraftLiveries = new[] { new LiveryController.AircraftLiveries { aircraftType = "A320", liveries = new[] { white } } };
         string mod = Mod("Paint Pack", "paint", true);
         string airline = Path.Combine(mod, "Companies/Airlines/Paint Air");
-        Write(Path.Combine(airline, "air.json"), "{\"name\":\"Paint Air\",\"description\":\"Flies\",\"fleet\":[\"A320\"],\"isCustom\":true}");
+        DataRoot.Write(Path.Combine(airline, "air.json"), "{\"name\":\"Paint Air\",\"description\":\"Flies\",\"fleet\":[\"A320\"],\"isCustom\":true}");
         Png(Path.Combine(airline, "Liveries/A320.png"), Color.red);
         Png(Path.Combine(airline, "Liveries/B999.png"), Color.blue);
 
@@ -189,10 +177,10 @@ public class ModTests : IDisposable
     [Fact]
     public void DefaultAndActivatedModAirportLogosAreListedOnce()
     {
-        Write(Path.Combine(Application.dataPath, "DataFiles/AirportLogos/Default/Plain/plain.json"), "{\"logoName\":\"Plain\",\"logoPath\":\"plain.png\"}");
+        DataRoot.Write(Path.Combine(Application.dataPath, "DataFiles/AirportLogos/Default/Plain/plain.json"), "{\"logoName\":\"Plain\",\"logoPath\":\"plain.png\"}");
         string mod = Mod("Logo Pack", "logos", true);
-        Write(Path.Combine(mod, "AirportLogos/Star/star.json"), "{\"logoName\":\"Star\",\"logoPath\":\"star.png\",\"shouldShowIATA\":true}");
-        Write(Path.Combine(Mod("Off Logos", "off-logos", false), "AirportLogos/Moon/moon.json"), "{\"logoName\":\"Moon\",\"logoPath\":\"moon.png\"}");
+        DataRoot.Write(Path.Combine(mod, "AirportLogos/Star/star.json"), "{\"logoName\":\"Star\",\"logoPath\":\"star.png\",\"shouldShowIATA\":true}");
+        DataRoot.Write(Path.Combine(Mod("Off Logos", "off-logos", false), "AirportLogos/Moon/moon.json"), "{\"logoName\":\"Moon\",\"logoPath\":\"moon.png\"}");
 
         AirportLogoManager.InitializeAirportLogoManager();
         Assert.Equal(new[] { "Plain" }, AirportLogoManager.airportLogos.Select(logo => logo.logoName));

@@ -33,18 +33,15 @@ public class OpsDeicingTests : IDisposable
     /// <summary>A de-icing truck as the traffic controller spawns it, with its crane parts, known to traffic.</summary>
     private DeicingTruckController DeicingTruck()
     {
-        GameObject prefab = VehicleWorld.Prefab<DeicingTruckController>();
-        GameObject cabin = VehicleWorld.Child(VehicleWorld.Child(VehicleWorld.Child(VehicleWorld.Child(prefab.transform.Find("Sprite").gameObject, "CraneBase"), "CabinExtensionBase"), "CabinExtension"), "Cabin");
-        GameObject soaker = VehicleWorld.Child(cabin, "SuperSoaker");
-        soaker.AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(soaker, "Spray").AddComponent<ParticleSystem>();
-        VehicleWorld.Child(cabin, "SpotLight").AddComponent<Light>();
-        world.Traffic.deicingTruckPrefab = prefab;
-        DeicingTruckController truck = world.Traffic.SpawnVehicleGameObject(Enums.VehicleType.DeicingTruck).GetComponent<DeicingTruckController>();
-        truck.Initialize();
-        truck.vehicleModel.isOwnedByAirport = true;
-        world.Traffic.AddVehicleToList(truck);
-        return truck;
+        return world.Truck<DeicingTruckController>(Enums.VehicleType.DeicingTruck, prefab =>
+        {
+            GameObject cabin = VehicleWorld.Child(VehicleWorld.Child(VehicleWorld.Child(VehicleWorld.Child(prefab.transform.Find("Sprite").gameObject, "CraneBase"), "CabinExtensionBase"), "CabinExtension"), "Cabin");
+            GameObject soaker = VehicleWorld.Child(cabin, "SuperSoaker");
+            soaker.AddComponent<SpriteRenderer>();
+            VehicleWorld.Child(soaker, "Spray").AddComponent<ParticleSystem>();
+            VehicleWorld.Child(cabin, "SpotLight").AddComponent<Light>();
+            world.Traffic.deicingTruckPrefab = prefab;
+        });
     }
 
     [Fact]

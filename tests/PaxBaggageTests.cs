@@ -23,10 +23,7 @@ public class PaxBaggageTests : IDisposable
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
-        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
-        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Boundary(go, 0.5f);
         VehicleWorld.Child(VehicleWorld.Child(go, "Lights"), "DetectionLight").AddComponent<SpriteRenderer>();
         GameObject audio = VehicleWorld.Child(go, "Audio");
         VehicleWorld.Child(audio, "BeepAudioSource").AddComponent<AudioSource>();

@@ -11,7 +11,7 @@ public class PaxCheckInTests : IDisposable
         world.Dispose();
     }
 
-    private static SelfCheckInDesk Kiosk(float x)
+    internal static SelfCheckInDesk Kiosk(float x)
     {
         SelfCheckInDesk prefab = PaxWorld.Item<SelfCheckInDesk>(Enums.ItemType.SelfCheckInDesk, new[] { Enums.PersonType.Employee, Enums.PersonType.Passenger },
             go => PaxWorld.Queue(go, Enums.QueueType.Dynamic, 0, -2, 90), kiosk => kiosk.isAutomated = true);
@@ -19,7 +19,7 @@ public class PaxCheckInTests : IDisposable
     }
 
     // An automated bag-drop desk, next to the self check-in kiosk it needs to switch on.
-    private static CheckInDeskController AutomatedDesk(float x)
+    internal static CheckInDeskController AutomatedDesk(float x)
     {
         Kiosk(x);
         CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,

@@ -11,7 +11,7 @@ public class PaxQueueTests : IDisposable
         world.Dispose();
     }
 
-    private CheckInDeskController MannedDesk()
+    internal static CheckInDeskController MannedDesk()
     {
         BuildingController.Instance.queuePoint = PaxWorld.QueuePointPrefab().gameObject;
         CheckInDeskController prefab = PaxWorld.Item<CheckInDeskController>(Enums.ItemType.CheckInDesk,

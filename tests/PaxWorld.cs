@@ -32,10 +32,7 @@ internal static class PaxWorld
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
-        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
-        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Boundary(go, 0.5f);
         VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
         GameObject folder = VehicleWorld.Child(go, "InteractionPoints");
         for (int i = 0; i < points.Length; i++)
@@ -94,6 +91,40 @@ internal static class PaxWorld
         flight.currentTotalNbrOfDepartingPassengers = passengers;
         atc.AddToFlightList(flight);
         return flight;
+    }
+
+    /// <summary>The passenger prefab the pool makes new passengers from, with the animations and person colours they take.</summary>
+    public static void PassengerPrefab(ObjectPoolController pool)
+    {
+        PeopleWorld.Animations();
+        PeopleWorld.FillArrays(UnityEngine.Object.FindObjectOfType<DataPlaceholderPerson>());
+        GameObject prefab = new GameObject("Passenger");
+        prefab.AddComponent<PassengerController>();
+        pool.personPrefabs.passenger = prefab;
+    }
+
+    /// <summary>The selection highlights under root, with the highlighter prefab they copy.</summary>
+    public static void Selection(GameObject root)
+    {
+        GameObject highlighter = new GameObject("Highlighter");
+        highlighter.SetActive(false);
+        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
+        GameObject selection = VehicleWorld.Child(root, "Selection");
+        selection.SetActive(false);
+        selection.AddComponent<MultipleSelectionHighlightContoller>().multipleSelectionHighlightPrefab = highlighter;
+        selection.SetActive(true);
+    }
+
+    /// <summary>The connection line drawer with the line renderer and the two line folders its Awake looks up.</summary>
+    public static void ConnectionLines()
+    {
+        GameObject lines = new GameObject("ConnectionLines");
+        lines.SetActive(false);
+        lines.AddComponent<LineRenderer>();
+        VehicleWorld.Child(lines, "StaticConnectionLines");
+        VehicleWorld.Child(lines, "MovingConnectionLines");
+        lines.AddComponent<ConnectionLineController>().mouseAsITransform = new GameObject("Mouse");
+        lines.SetActive(true);
     }
 
     /// <summary>A passenger known to the airport, standing at the given place.</summary>

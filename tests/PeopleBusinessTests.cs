@@ -6,28 +6,16 @@ using static Enums;
 
 public class PeopleBusinessTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "people-business-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
-
-    public PeopleBusinessTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
-    }
+    private readonly DataRoot data = new DataRoot("people-business");
 
     public void Dispose()
     {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
-        if (Directory.Exists(root))
-            Directory.Delete(root, true);
+        data.Dispose();
     }
 
     private void WriteContractor(string name)
     {
-        string folder = Path.Combine(root, "Data", "DataFiles", "Companies", "contractors", name);
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "business.json"), "{ \"name\": \"" + name + "\", \"description\": \"Builds\", \"businessType\": " + (int)BusinessType.Contractor + ", \"businessClass\": " + (int)BusinessClass.Medium + " }");
+        DataRoot.Write(Path.Combine(data.Root, "Data", "DataFiles", "Companies", "contractors", name, "business.json"), "{ \"name\": \"" + name + "\", \"description\": \"Builds\", \"businessType\": " + (int)BusinessType.Contractor + ", \"businessClass\": " + (int)BusinessClass.Medium + " }");
     }
 
     private static BusinessController LoadBusinesses()

@@ -22,6 +22,15 @@ public class PeopleStaffTests : IDisposable
         return Singleton<AirportController>.Instance.allEmployees.FirstOrDefault(e => e.EmployeeModel.employeeType == type && !e.EmployeeModel.isHired);
     }
 
+    /// <summary>A started candidate pool and a fresh applicant of the given type in it.</summary>
+    private static EmployeeController Applicant(EmployeeType type, out CandidateController candidates)
+    {
+        candidates = PeopleWorld.Add<CandidateController>();
+        candidates.InitializeCandidateSystem();
+        candidates.GenerateCandidate(type);
+        return FirstApplicant(type);
+    }
+
     [Fact]
     public void ApplicantIsHiredAsEmployeeWithSalary()
     {
@@ -43,10 +52,7 @@ public class PeopleStaffTests : IDisposable
     public void ExecutivePostIsFilledOnceAndFreedByFiring()
     {
         PeopleWorld.Staff();
-        CandidateController candidates = PeopleWorld.Add<CandidateController>();
-        candidates.InitializeCandidateSystem();
-        candidates.GenerateCandidate(EmployeeType.CFO);
-        EmployeeController cfo = FirstApplicant(EmployeeType.CFO);
+        EmployeeController cfo = Applicant(EmployeeType.CFO, out CandidateController candidates);
 
         Assert.True(candidates.HireEmployee(cfo));
         Assert.False(candidates.CanHireEmployee(EmployeeType.CFO));
@@ -65,10 +71,7 @@ public class PeopleStaffTests : IDisposable
         jobs.JobTaskData.SetWorkingHours(EmployeeType.Admin, 9 * 60, 17 * 60);
         Singleton<TimeController>.Instance.ForceSetWorldTime(1, 1, 1, 20, 0, 0);
         jobs.NotifyMinuteHasPassedInstant();
-        CandidateController candidates = PeopleWorld.Add<CandidateController>();
-        candidates.InitializeCandidateSystem();
-        candidates.GenerateCandidate(EmployeeType.Admin);
-        EmployeeController admin = FirstApplicant(EmployeeType.Admin);
+        EmployeeController admin = Applicant(EmployeeType.Admin, out CandidateController candidates);
 
         Assert.True(candidates.HireEmployee(admin));
         Assert.False(admin.EmployeeModel.isWorking);
@@ -83,10 +86,7 @@ public class PeopleStaffTests : IDisposable
     {
         PeopleWorld.Staff();
         EconomyController economy = PeopleWorld.Economy(100000f);
-        CandidateController candidates = PeopleWorld.Add<CandidateController>();
-        candidates.InitializeCandidateSystem();
-        candidates.GenerateCandidate(EmployeeType.RampAgent);
-        EmployeeController agent = FirstApplicant(EmployeeType.RampAgent);
+        EmployeeController agent = Applicant(EmployeeType.RampAgent, out CandidateController candidates);
         agent.EmployeeModel.salary = 100f;
         float shownPrice = agent.TrainingPrice;
 

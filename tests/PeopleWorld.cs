@@ -62,14 +62,7 @@ internal static class PeopleWorld
     /// floating texts are off (the caller restores UIController.showUI).</summary>
     public static EconomyController Economy(float funds)
     {
-        AddWith<InteractionPanelUI>(panel =>
-        {
-            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            typeof(InteractionPanelUI).GetField("hourlyBalanceText", flags).SetValue(panel, new GameObject("Balance").AddComponent<TMPro.TextMeshProUGUI>());
-            typeof(InteractionPanelUI).GetField("hourlyBalanceImage", flags).SetValue(panel, new GameObject("BalanceImage").AddComponent<UnityEngine.UI.Image>());
-            panel.enabled = false;
-        });
-        UIController.showUI = false;
+        AddWith<InteractionPanelUI>(SimWorld.BalanceDisplay);
         EconomyController economy = Add<EconomyController>();
         EconomyData data = new EconomyData();
         data.funds = funds;

@@ -13,7 +13,12 @@ public class RoomsRoomTests : IDisposable
     {
         // The opening-hours flags are static and an earlier test's business hours may have set them.
         AirportController.isPreBusinessWorkingHours = false;
-        // Placing a room remerges the zones, which recolours the overlay buttons of the interaction panel.
+        RoomPanels();
+    }
+
+    // Placing a room remerges the zones, which recolours the overlay buttons of the interaction panel...
+    internal static void RoomPanels()
+    {
         foreach (System.Reflection.FieldInfo field in typeof(InteractionPanelUI).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
         {
             if (field.FieldType == typeof(UnityEngine.UI.Button) && field.Name.EndsWith("Button") && field.Name.StartsWith("toggle"))
@@ -41,10 +46,7 @@ public class RoomsRoomTests : IDisposable
     {
         GameObject go = new GameObject("Room");
         go.SetActive(false);
-        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
-        VehicleWorld.Child(border, "Start", 0.5f, 0.5f);
-        VehicleWorld.Child(border, "End", -0.5f, -0.5f);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Boundary(go, 0.5f);
         VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
         VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
         VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
@@ -58,7 +60,7 @@ public class RoomsRoomTests : IDisposable
     }
 
     /// <summary>A room dragged from the start corner tile to the end corner tile, as PlaceObjectSquareDrag places sizeable objects.</summary>
-    private static PlaceableRoom Room(Enums.RoomType type, Vector2 startPos, Vector2 endPos)
+    internal static PlaceableRoom Room(Enums.RoomType type, Vector2 startPos, Vector2 endPos)
     {
         PlaceableRoom room = UnityEngine.Object.Instantiate(RoomPrefab()).GetComponent<PlaceableRoom>();
         room.Floor = 0;

@@ -89,14 +89,7 @@ public class ShopSaleTests : IDisposable
         highlighter.AddComponent<SpriteRenderer>();
         highlighter.AddComponent<MultipleSelectionHighlighterUI>();
         PeopleWorld.AddWith<MultipleSelectionHighlightContoller>(h => h.multipleSelectionHighlightPrefab = highlighter);
-        // The connection lines with the line renderer and the two line folders its Awake looks up.
-        GameObject lines = new GameObject("ConnectionLineController");
-        lines.SetActive(false);
-        lines.AddComponent<LineRenderer>();
-        VehicleWorld.Child(lines, "StaticConnectionLines");
-        VehicleWorld.Child(lines, "MovingConnectionLines");
-        lines.AddComponent<ConnectionLineController>().mouseAsITransform = new GameObject("Mouse");
-        lines.SetActive(true);
+        PaxWorld.ConnectionLines();
         GameObject bag = new GameObject("Bag");
         bag.AddComponent<BagController>();
         world.Root.AddComponent<ObjectPoolController>().assetPrefabs = new ObjectPoolController.AssetPrefabs { bag = bag };

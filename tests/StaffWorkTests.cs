@@ -50,13 +50,7 @@ public class StaffWorkTests : IDisposable
         pool.personPrefabs.interactionEffect = effect;
         // The selection highlights, the flight list the statistics count, and the taxiway checker,
         // which is not started (no stands here), as the scene carries them.
-        GameObject highlighter = new GameObject("Highlighter");
-        highlighter.SetActive(false);
-        highlighter.AddComponent<MultipleSelectionHighlighterUI>();
-        GameObject selection = VehicleWorld.Child(root, "Selection");
-        selection.SetActive(false);
-        selection.AddComponent<MultipleSelectionHighlightContoller>().multipleSelectionHighlightPrefab = highlighter;
-        selection.SetActive(true);
+        PaxWorld.Selection(root);
         root.AddComponent<AirTrafficController>();
         root.AddComponent<TaxiwayConnectionManager>().enabled = false;
         // People's needs are ticked by the need system, which calls back into their activity choice.

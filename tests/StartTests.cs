@@ -6,24 +6,19 @@ using Xunit;
 
 public class StartTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
+    private readonly DataRoot data = new DataRoot("start");
 
     public StartTests()
     {
-        EngineLoop.Reset();
-        Directory.CreateDirectory(root);
+        Directory.CreateDirectory(data.Root);
         // The shipped data, as the start program sees it next to itself.
-        Directory.CreateSymbolicLink(Path.Combine(root, "Data"), Path.Combine(AppContext.BaseDirectory, "Data"));
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
+        Directory.CreateSymbolicLink(Path.Combine(data.Root, "Data"), Path.Combine(AppContext.BaseDirectory, "Data"));
     }
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
         ModManager.ModsQueued = false;
-        EngineLoop.Reset();
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     // The start program in its own process, as it is run: the game keeps its loaded data once per process.
@@ -33,7 +28,7 @@ public class StartTests : IDisposable
         ProcessStartInfo info = new ProcessStartInfo(dotnet) { RedirectStandardOutput = true, RedirectStandardError = true };
         info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
         info.ArgumentList.Add(frames.ToString());
-        info.Environment["UNITY_ROOT"] = root;
+        info.Environment["UNITY_ROOT"] = data.Root;
         using (Process host = Process.Start(info))
         {
             System.Threading.Tasks.Task<string> error = host.StandardError.ReadToEndAsync();
@@ -48,9 +43,9 @@ public class StartTests : IDisposable
     public void TheStartCreatesTheSettingsAndSaveFolderAndLoadsTheShippedData()
     {
         Assert.Contains("Scene MainMenuWorld after 30 frames", RunHost(30));
-        string settingsFile = Path.Combine(root, "PersistentData", "GameSetting.json");
+        string settingsFile = Path.Combine(data.Root, "PersistentData", "GameSetting.json");
         Assert.True(File.Exists(settingsFile));
-        Assert.True(Directory.Exists(Path.Combine(root, "PersistentData", "Saves")));
+        Assert.True(Directory.Exists(Path.Combine(data.Root, "PersistentData", "Saves")));
 
         // With threading off in the settings the data loads within the start, so its errors show.
         GameSetting settings = JsonUtility.FromJson<GameSetting>(File.ReadAllText(settingsFile));
@@ -74,6 +69,6 @@ public class StartTests : IDisposable
         ModManager.InitializeMods();
 
         Assert.True(ModManager.ModsQueued);
-        Assert.True(Directory.Exists(Path.Combine(root, "PersistentData", "Mods")));
+        Assert.True(Directory.Exists(Path.Combine(data.Root, "PersistentData", "Mods")));
     }
 }

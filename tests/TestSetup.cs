@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in keeps one world per process: tests run one at a time.
@@ -31,5 +32,36 @@ internal static class TestSetup
         GameSettingManager.GameSettings.disableThreading = threading;
         Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
         Directory.Delete(root, true);
+    }
+}
+
+// A fresh folder the game takes for its root (UNITY_ROOT) while a test runs, with the engine loop reset
+// around the test; afterwards the old root is put back and the folder removed.
+internal sealed class DataRoot : IDisposable
+{
+    public readonly string Root;
+    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
+
+    public DataRoot(string name)
+    {
+        Root = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+        EngineLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_ROOT", Root);
+    }
+
+    /// <summary>Writes the text to the file at path, making its folders; returns the path.</summary>
+    public static string Write(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
+        EngineLoop.Reset();
+        if (Directory.Exists(Root))
+            Directory.Delete(Root, true);
     }
 }

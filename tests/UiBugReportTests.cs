@@ -14,7 +14,7 @@ using Xunit;
 // and the report goes to the issue tracker set by JIRA_URL, whose answer is shown on the form.
 public class UiBugReportTests : IDisposable
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "UiBugReportTests-" + Guid.NewGuid().ToString("N"));
+    private readonly DataRoot data = new DataRoot("UiBugReportTests");
     private readonly string logsFolder;
     private HttpListener server;
     private readonly List<string> received = new List<string>();
@@ -23,8 +23,6 @@ public class UiBugReportTests : IDisposable
 
     public UiBugReportTests()
     {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_ROOT", root);
         Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "Alpha 2.0-0");
         logsFolder = Path.Combine(Application.persistentDataPath, "Logs", "My Airport");
         Directory.CreateDirectory(logsFolder);
@@ -34,11 +32,9 @@ public class UiBugReportTests : IDisposable
     public void Dispose()
     {
         server?.Close();
-        EngineLoop.Reset();
         Environment.SetEnvironmentVariable("JIRA_URL", null);
         Environment.SetEnvironmentVariable("UNITY_APP_VERSION", null);
-        Environment.SetEnvironmentVariable("UNITY_ROOT", null);
-        Directory.Delete(root, true);
+        data.Dispose();
     }
 
     /// <summary>The report form and the manager as the game scene holds them, started as the game starts them.</summary>

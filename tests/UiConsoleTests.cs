@@ -17,16 +17,7 @@ public class UiConsoleTests : IDisposable
     public UiConsoleTests()
     {
         // Setting the clock regenerates the weather and the continuous job tasks.
-        PeopleWorld.Add<IncidentController>().InitializeIncidentSystem();
-        PeopleWorld.AddWith<EnvironmentController>(e =>
-        {
-            e.springLayover = e.summerLayover = e.autumLayover = e.winterLayover = new AnimationCurve();
-            e.environmentOverlay = new GameObject("Overlay").AddComponent<MeshRenderer>();
-            e.environmentOverlay.material = new Material((Shader)null);
-        });
-        world.AddProgression();
-        PeopleWorld.Add<LightController>();
-        WeatherController weather = world.AddWeather(Enums.Climate.Temperate);
+        WeatherController weather = world.AddClimate();
         WeatherData[][] table = new WeatherData[12][];
         for (int month = 0; month < 12; month++)
             table[month] = Enumerable.Repeat(new WeatherData { temperature = 15f, humidity = 0.5f, pressure = 1013f }, 24).ToArray();

@@ -7,7 +7,6 @@ using UnityEngine;
 // as their prefabs carry them, over the traffic controller, on a BuildWorld grid.
 internal sealed class VehicleWorld : IDisposable
 {
-    public readonly List<string> Errors = new List<string>();
     public readonly GameObject Root;
     public readonly TrafficController Traffic;
     private readonly BuildWorld build;
@@ -15,7 +14,6 @@ internal sealed class VehicleWorld : IDisposable
     public VehicleWorld()
     {
         build = new BuildWorld();
-        Application.logMessageReceived += OnLog;
         Root = new GameObject("VehicleWorld");
         // The game controller is not launched: its Start, which would start the whole game, stays off.
         UnityEngine.Object.FindObjectOfType<GameController>().enabled = false;
@@ -53,6 +51,16 @@ internal sealed class VehicleWorld : IDisposable
         child.transform.SetParent(parent.transform);
         child.transform.localPosition = new Vector3(x, y, 0);
         return child;
+    }
+
+    /// <summary>A prefab's Boundary with its Border from the start corner to the end corner around the pivot;
+    /// the handler is rebuilt on each copy from the copy's own children.</summary>
+    public static void Boundary(GameObject go, float corner)
+    {
+        GameObject border = Child(Child(go, "Boundary"), "Border");
+        Child(border, "Start", corner, corner);
+        Child(border, "End", -corner, -corner);
+        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
     }
 
     public static void SetField(object target, string name, object value)
@@ -119,18 +127,27 @@ internal sealed class VehicleWorld : IDisposable
         return truck;
     }
 
+    /// <summary>A truck of type T spawned by the traffic controller from the prefab handed to setPrefab,
+    /// owned by the airport and known to traffic.</summary>
+    public T Truck<T>(Enums.VehicleType type, Action<GameObject> setPrefab) where T : VehicleController
+    {
+        setPrefab(Prefab<T>());
+        T truck = Traffic.SpawnVehicleGameObject(type).GetComponent<T>();
+        truck.Initialize();
+        truck.vehicleModel.isOwnedByAirport = true;
+        Traffic.AddVehicleToList(truck);
+        return truck;
+    }
+
     /// <summary>A structure prefab: the BuildWorld boundary and sprite, the named children, then the
     /// component filled by the caller before it wakes.</summary>
     public static T Structure<T>(Enums.StructureType type, Action<GameObject> children, Action<T> fill) where T : PlaceableStructure
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        GameObject border = Child(Child(go, "Boundary"), "Border");
-        Child(border, "Start", 1, 1);
-        Child(border, "End", -1, -1);
+        Boundary(go, 1);
         Child(go, "Sprite");
         children(go);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
         T structure = go.AddComponent<T>();
         structure.structureType = type;
         structure.objectGridSize = new Vector2(2, 2);
@@ -210,20 +227,16 @@ internal sealed class VehicleWorld : IDisposable
         return vehicle.transform.Find("Audio/" + name).GetComponent<AudioSource>();
     }
 
+    /// <summary>The errors and exceptions logged, as the BuildWorld under it collects them.</summary>
+    public List<string> Errors => build.Errors;
+
     public void AssertNoErrors()
     {
         Xunit.Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
     }
 
-    private void OnLog(string condition, string stackTrace, LogType type)
-    {
-        if (type == LogType.Exception || type == LogType.Error)
-            Errors.Add(condition + "\n" + stackTrace);
-    }
-
     public void Dispose()
     {
-        Application.logMessageReceived -= OnLog;
         build.Dispose();
     }
 }

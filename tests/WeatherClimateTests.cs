@@ -14,16 +14,7 @@ public class WeatherClimateTests : IDisposable
 
     public WeatherClimateTests()
     {
-        PeopleWorld.Add<IncidentController>().InitializeIncidentSystem();
-        PeopleWorld.AddWith<EnvironmentController>(e =>
-        {
-            e.springLayover = e.summerLayover = e.autumLayover = e.winterLayover = new AnimationCurve();
-            e.environmentOverlay = new GameObject("Overlay").AddComponent<MeshRenderer>();
-            e.environmentOverlay.material = new Material((Shader)null);
-        });
-        world.AddProgression();
-        PeopleWorld.Add<LightController>();
-        weather = world.AddWeather(Enums.Climate.Temperate);
+        weather = world.AddClimate();
         world.Time.ForceSetWorldTime(1, 1, 1, 10, 0, 0);
     }
 

@@ -39,16 +39,6 @@ public class WeatherDepotTests : IDisposable
         return depot;
     }
 
-    private T Truck<T>(Enums.VehicleType type, Action<GameObject> setPrefab) where T : VehicleController
-    {
-        setPrefab(VehicleWorld.Prefab<T>());
-        T truck = world.Traffic.SpawnVehicleGameObject(type).GetComponent<T>();
-        truck.Initialize();
-        truck.vehicleModel.isOwnedByAirport = true;
-        world.Traffic.AddVehicleToList(truck);
-        return truck;
-    }
-
     [Fact]
     public void FoodDeliveriesAreStoredUpToTheRefillCapAndRefusedWholePastIt()
     {
@@ -70,7 +60,7 @@ public class WeatherDepotTests : IDisposable
     {
         CateringDepotController depot = CateringDepot();
         depot.StoredMeals = 100;
-        CateringTruckController truck = Truck<CateringTruckController>(Enums.VehicleType.CateringTruck, p => world.Traffic.cateringTruckPrefab = p);
+        CateringTruckController truck = world.Truck<CateringTruckController>(Enums.VehicleType.CateringTruck, p => world.Traffic.cateringTruckPrefab = p);
         Transform door = depot.transform.Find("Sprite/Doors/Door1");
 
         depot.StartMealLoadingProcess(truck, 1, 31);
@@ -91,7 +81,7 @@ public class WeatherDepotTests : IDisposable
         List<Transform> doors = (List<Transform>)typeof(WasteDepotController).GetField("wasteOffloadingDoors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(depot);
         doors.Add(VehicleWorld.Child(depot.gameObject, "Door0").transform);
         doors.Add(VehicleWorld.Child(depot.gameObject, "Door1").transform);
-        AircraftCabinCleaningTruckController truck = Truck<AircraftCabinCleaningTruckController>(Enums.VehicleType.AircraftCabinCleaningTruck, p => world.Traffic.aircraftCabinCleaningTruck = p);
+        AircraftCabinCleaningTruckController truck = world.Truck<AircraftCabinCleaningTruckController>(Enums.VehicleType.AircraftCabinCleaningTruck, p => world.Traffic.aircraftCabinCleaningTruck = p);
         truck.vehicleModel.currentQuantityLoadedGoods = 30;
 
         depot.StartWasteOffloadingProcess(truck, 1, 30);
@@ -128,10 +118,7 @@ public class WeatherCargoBayTests : IDisposable
     {
         GameObject go = new GameObject("CargoBay");
         go.SetActive(false);
-        GameObject border = VehicleWorld.Child(VehicleWorld.Child(go, "Boundary"), "Border");
-        VehicleWorld.Child(border, "Start", 1, 1);
-        VehicleWorld.Child(border, "End", -1, -1);
-        go.transform.Find("Boundary").gameObject.AddComponent<BoundaryHandler>().border = null;
+        VehicleWorld.Boundary(go, 1);
         GameObject belts = VehicleWorld.Child(VehicleWorld.Child(go, "Sprite"), "AttachedConveyorBelts");
         foreach (string end in new[] { "Input", "Output" })
         {
