@@ -398,32 +398,32 @@ public static class GameSettingManager
         // This setter and the similar ones below write the backing field directly, not
         // GameSettings. If nothing has been read yet, gameSettings is still null and the
         // assignment throws NullReferenceException.
-        set { gameSettings.realisticInternationalStands = value; }
+        set { GameSettings.realisticInternationalStands = value; }
     }
 
     public static bool SchengenRules
     {
         get { return GameSettings.schengenRules; }
-        set { gameSettings.schengenRules = value; }
+        set { GameSettings.schengenRules = value; }
     }
 
     public static bool AlternativeDrag
     {
         get { return GameSettings.alternativeDrag; }
-        set { gameSettings.alternativeDrag = value; }
+        set { GameSettings.alternativeDrag = value; }
     }
 
     public static bool EnableTutorialWindowPopOutOnSegmentCompletion
     {
         get { return GameSettings.enableTutorialWindowPopOutOnSegmentCompletion; }
-        set { gameSettings.enableTutorialWindowPopOutOnSegmentCompletion = value; }
+        set { GameSettings.enableTutorialWindowPopOutOnSegmentCompletion = value; }
     }
 
 
     public static string GameLanguage
     {
         get { return GameSettings.gameLanguagePath; }
-        set { gameSettings.gameLanguagePath = value; }
+        set { GameSettings.gameLanguagePath = value; }
     }
 
     static GameSetting gameSettings;
@@ -563,13 +563,13 @@ public static class GameSettingManager
     public static bool NormalTimeOnIncident
     {
         get { return GameSettings.normalTimeOnIncident; }
-        set { gameSettings.normalTimeOnIncident = value; }
+        set { GameSettings.normalTimeOnIncident = value; }
     }
 
     public static bool AutoConnectBoardingDeskToStand
     {
         get { return GameSettings.autoConnectBoardingDesksToStand; }
-        set { gameSettings.autoConnectBoardingDesksToStand = value; }
+        set { GameSettings.autoConnectBoardingDesksToStand = value; }
     }
 
     public static bool PauseOnStart

@@ -50,6 +50,18 @@ public class SaveLoadSettingsTests : IDisposable
         Assert.Equal(("Beta", 1, 4, 17), (launched.majorVersionType, launched.minorVersionNumber, launched.revisionVersionNumber, launched.buildVersionNumber));
     }
 
+    [Fact]
+    public void ASettingChangedBeforeAnyReadLoadsTheSettingsFirst()
+    {
+        using (new DataRoot("SaveLoadSettingsTests"))
+        {
+            GameSettingManager.SchengenRules = true;
+
+            Assert.True(GameSettingManager.SchengenRules);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "GameSetting.json")));
+        }
+    }
+
     [Theory]
     [InlineData("")]
     [InlineData("{ \"autoSave\": tru")]
