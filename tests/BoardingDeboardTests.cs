@@ -9,7 +9,7 @@ using Xunit;
 // arriving passengers off one by one.
 public class BoardingDeboardTests : IDisposable
 {
-    private readonly AircraftFlowTests flow = new AircraftFlowTests();
+    internal readonly AircraftFlowTests flow = new AircraftFlowTests();
 
     public void Dispose()
     {
@@ -48,7 +48,7 @@ public class BoardingDeboardTests : IDisposable
 
     // The flow's stand, woken with its prefab parts and placed as the loader places a saved stand
     // (the loader rebuilds the zone areas for the whole map), then the load is marked done.
-    private StandModel PlacedStand()
+    internal StandModel PlacedStand()
     {
         PaxWorld.PassengerPrefab(ObjectPoolController.Instance);
         flow.world.Root.AddComponent<DataPlaceholderMaterials>();
