@@ -120,6 +120,7 @@ public sealed class BuildWorld : IDisposable
         Application.logMessageReceived -= OnLog;
         UIController.showUI = true;
         FloorManager.ClearFloorList();
+        TileMerger.ClearMergedTiles();
         GridManager.Clear();
         EngineLoop.Reset();
     }

@@ -51,6 +51,8 @@ namespace UnrealByte.EasyJira
         public IEnumerator APIDownloadProjectIssueTypes(JiraSettings settings, string projectKey, bool logResult, Action<List<JIssueType>> callback)
         {
             Task<List<JIssueType>> request = DownloadIssueTypes(settings, projectKey);
+            // An engine web request answers on a later frame, never inside the call that starts it.
+            yield return null;
             while (!request.IsCompleted)
             {
                 yield return null;
@@ -87,6 +89,7 @@ namespace UnrealByte.EasyJira
             AddAttachment(attachments, originalSaveZipPath, null);
 
             Task<string> request = SendIssue(settings, issue, attachments);
+            yield return null;
             while (!request.IsCompleted)
             {
                 yield return null;
