@@ -83,9 +83,8 @@ public class AirportCreationMenuUI : MonoBehaviour
 
       // I had to do a silly trick to get the map to play nice on load. Previously it wasn't playing the animations correctly
       Utils.AttemptEnableDisableGameObject(setAirportLocationPanel, true);
-      Utils.AttemptEnableDisableGameObject(setAirportLocationPanel, false);
-
       mapController = setAirportLocationPanel.GetComponentInChildren<MapController>();
+      Utils.AttemptEnableDisableGameObject(setAirportLocationPanel, false);
 
       continueButton = transform.Find("ContinueButton").GetComponent<Button>();
       continueButtonText = continueButton.GetComponentInChildren<TextMeshProUGUI>();
@@ -115,7 +114,6 @@ public class AirportCreationMenuUI : MonoBehaviour
       sandboxButton.interactable = false;
       sandboxButton.onClick.AddListener(delegate { OpenCloseSandboxSettings(true); });
       sandboxSettingsPanel = transform.Find("SandboxSettingsPanel");
-      Utils.AttemptEnableDisableGameObject(sandboxSettingsPanel.gameObject, false);
 
       unlimitedFundsToggle        = sandboxSettingsPanel.Find("UnlimitedFunds").GetComponentInChildren<SwitchManager>();
       unlimitedFundsToggle.toggleEvent = SetUnlimitedFunds;
@@ -133,6 +131,7 @@ public class AirportCreationMenuUI : MonoBehaviour
       emergenciesDisabledToggle.toggleEvent = SetDisableEmergencies;
       animalsDisabledToggle       = sandboxSettingsPanel.Find("AnimalsDisabled").GetComponentInChildren<SwitchManager>();
       animalsDisabledToggle.toggleEvent = SetDisableAnimals;
+      Utils.AttemptEnableDisableGameObject(sandboxSettingsPanel.gameObject, false);
 
       panelAnimationHandler = transform.GetComponent<PanelAnimationHandler>();
 

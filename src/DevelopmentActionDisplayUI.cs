@@ -128,7 +128,7 @@ public class DevelopmentActionDisplayUI : MonoBehaviour
         windToggle = weatherGroup.Find("WindToggle").GetComponent<Toggle>() as Toggle;
         triggerLightningStikeButton = weatherGroup.Find("TriggerLightningStikeButton").GetComponent<Button>() as Button;
         // The slider sits under a child object, so it is found with GetComponentInChildren.
-        precipitationIntensitySlider = weatherGroup.Find("PrecipitationIntensitySlider").GetComponentInChildren<Slider>() as Slider;
+        precipitationIntensitySlider = weatherGroup.Find("PrecipitationIntensitySlider").GetComponentInChildren<Slider>(true) as Slider;
 
         aircraftTypeDropdown = spawnAircraftsGroup.Find("AircraftTypeDropdown").GetComponent<Dropdown>() as Dropdown;
         airlineLiveryInputField = spawnAircraftsGroup.Find("AirlineLiveryInputField").GetComponent<InputField>() as InputField;

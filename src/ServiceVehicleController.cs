@@ -2384,7 +2384,7 @@ public class ServiceVehicleController : VehicleController, IJobTaskAgent, IFloor
                     ResetServiceVehicleJobTask(!IsEmergencyVehicle);
                 }
             }
-            else if (HasAssignedJobTask && vehicleModel.roadType == Enums.RoadType.ServiceRoad)
+            else if (HasAssignedJobTask && vehicleModel.roadType == Enums.RoadType.PublicRoad)
             {
                 vehicleModel.isAtAirport = false;
                 EvaluateServiceVehicleJobTaskExecution(true);

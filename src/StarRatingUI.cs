@@ -20,7 +20,7 @@ public class StarRatingUI : MonoBehaviour
         {
             if(stars == null)
             {
-                stars = transform.Find("Stars").GetComponentsInChildren<Image>();
+                stars = transform.Find("Stars").GetComponentsInChildren<Image>(true);
             }
             return stars;
         }

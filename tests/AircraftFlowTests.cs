@@ -115,7 +115,7 @@ public class AircraftFlowTests : IDisposable
         VehicleWorld.Child(go, "Doors").AddComponent<AircraftDoorManager>();
         VehicleWorld.Child(go, "ServicePaths").AddComponent<AircraftServiceVehiclePathManager>();
         AircraftController aircraft = go.AddComponent<AircraftController>();
-        aircraft.am = new AircraftModel { aircraftType = "SMALLJET", weightClass = Enums.ThreeStepScale.Small, maxPax = 60, seatRows = 4, rangeKM = 2000, fuelTankCapacityLiters = 5000, modelSerialized = new AircraftModelSerialized() };
+        aircraft.am = new AircraftModel { aircraftType = "SMALLJET", weightClass = Enums.ThreeStepScale.Small, maxPax = 60, seatRows = 4, rangeKM = 2000, fuelTankCapacityLiters = 5000, fuelType = Enums.FuelType.JetA1, modelSerialized = new AircraftModelSerialized() };
         aircraft.turnPosition = VehicleWorld.Child(go, "TurnPosition", 2, 0).transform;
         // Active, as prefab assets are: a copy wakes as it is made.
         go.SetActive(true);
@@ -191,7 +191,8 @@ public class AircraftFlowTests : IDisposable
         VehicleWorld.SetField(stand, "taxiwayNode", entry);
         TaxiwayConnectionValidator connection = new TaxiwayConnectionValidator(Enums.StructureType.Taxiway, () => 0, VehicleWorld.Child(go, "TaxiwayConnector", 124, 20));
         VehicleWorld.SetField(stand, "taxiwayConnectionValidator", connection);
-        stand.overlay = VehicleWorld.Child(go, "Overlay").AddComponent<OverlayHandler>();
+        // The overlay stands for the stand's own place (its Position), on the stand.
+        stand.overlay = VehicleWorld.Child(go, "Overlay", 120, 26).AddComponent<OverlayHandler>();
         VehicleWorld.SetField(stand, "aircraftParkingPath", new[] { VehicleWorld.Child(go, "Park0", 120, 24).transform, VehicleWorld.Child(go, "Park1", 120, 30).transform });
         stand.pushbackPositions = new[] { VehicleWorld.Child(go, "Push0", 120, 24).transform, VehicleWorld.Child(go, "Push1", 120, 20).transform };
         BuildingController.Instance.AddToObjectsList(stand);

@@ -8,11 +8,12 @@ using Xunit;
 
 // General aviation: the traffic controller generates a GA flight to a free GA stand while the
 // airport is open, its aircraft lands, parks for its parking time and leaves; helicopters only
-// come with the helicopter add-on. Built on the aircraft flow world.
+// come with the helicopter add-on. Built on the aircraft flow world and its placed stand.
 public class AviationGeneralTests : IDisposable
 {
     private static readonly uint HelicopterDlc = (uint)typeof(DLCManager).GetField("HelicopterDLCAppID", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 
+    private readonly BoardingDeboardTests deboard;
     private readonly AircraftFlowTests flow;
     private readonly AirTrafficController atc;
 
@@ -26,7 +27,8 @@ public class AviationGeneralTests : IDisposable
         File.WriteAllText(Path.Combine(types, "Types.json"), "{\"array\":[{\"id\":\"SMALLJET\",\"size\":0}]}");
         CustomEnums.LoadAircraftTypes(types);
         Directory.Delete(types, true);
-        flow = new AircraftFlowTests();
+        deboard = new BoardingDeboardTests();
+        flow = deboard.flow;
         atc = AirTrafficController.Instance;
         // The achievement manager lives on from the main menu.
         flow.world.Root.AddComponent(typeof(DataPlaceholderUI).Assembly.GetType("AchievementManager"));
@@ -36,7 +38,7 @@ public class AviationGeneralTests : IDisposable
     public void Dispose()
     {
         SteamApps.SetDlcInstalledForTest(new AppId_t(HelicopterDlc), false);
-        flow.Dispose();
+        deboard.Dispose();
     }
 
     private StandModel GaStand()
@@ -54,10 +56,11 @@ public class AviationGeneralTests : IDisposable
     [Fact]
     public void AGeneratedGaFlightLandsParksForItsTimeAndLeaves()
     {
-        RunwayModel runway = flow.Runway();
+        // The stand as the game places it: its occupancy watch runs the turnaround and the GA hold.
+        StandModel stand = deboard.PlacedStand();
+        stand.acceptGA = true;
+        RunwayModel runway = UnityEngine.Object.FindObjectOfType<RunwayModel>();
         runway.acceptGA = true;
-        StandModel stand = GaStand();
-        Singleton<TaxiwayController>.Instance.UpdateAllTaxiwayNodes();
         DateTime now = TimeController.Instance.GetCurrentContinuousTime();
 
         Assert.True(atc.TrySpawnGA(false));
@@ -78,10 +81,13 @@ public class AviationGeneralTests : IDisposable
         Assert.True(Vector2.Distance(aircraft.Position, new Vector2(120, 30)) < 2f, Trace(aircraft));
         Assert.True(flight.turnaroundInProgress);
 
-        // The stand's hold (not built in this world) ends the parking: the turnaround is done.
-        flight.CompleteAllTurnaroundActivities();
-        aircraft.StartUpAircraft();
-        EngineLoop.FrameDelta = 1f / 3f;
+        // The stand holds it, charging parking by the quarter hour, until 30 minutes before departure.
+        float funds = EconomyController.Instance.economyData.funds;
+        EngineLoop.RunFrames(120);
+        Assert.True(stand.gaIsParked && EconomyController.Instance.economyData.funds > funds);
+        DateTime release = flight.departureTimeDT.AddMinutes(-29);
+        TimeController.Instance.ForceSetWorldTime(release.Year, release.Month, release.Day, release.Hour, release.Minute, 0);
+        Assert.True(EngineLoop.RunUntil(() => !stand.gaIsParked, 5));
         Assert.True(EngineLoop.RunUntil(() => aircraft == null || flow.world.Errors.Count > 0, 3000), aircraft != null ? Trace(aircraft) : "");
         flow.world.AssertNoErrors();
         Assert.Equal(1, runway.nbrOfTakeoffs);

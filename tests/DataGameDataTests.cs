@@ -1,31 +1,22 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class DataGameDataTests : IDisposable
 {
-    private readonly DataRoot data = new DataRoot("data-game");
+    private readonly string oldRoot = Environment.GetEnvironmentVariable("UNITY_ROOT");
 
     public void Dispose()
     {
-        data.Dispose();
+        Environment.SetEnvironmentVariable("UNITY_ROOT", oldRoot);
     }
 
-    private void Write(string relativePath, string json)
-    {
-        DataRoot.Write(Path.Combine(data.Root, "Data", relativePath), json);
-    }
-
+    // The names and custom enums load once per process, whichever start comes first, so this reads
+    // the files shipped beside the build as every start does.
     [Fact]
     public void NamesFranchiseAndAircraftTypesLoadForTheGame()
     {
-        Write("Resources/GameData/JSON/PersonNames.json", "{\"array\":[{\"firstName\":\"Erik\",\"gender\":2,\"lastName\":\"Svensson\",\"countryCode\":\"SE\"},"
-            + "{\"firstName\":\"Anna\",\"gender\":1,\"lastName\":\"Berg\",\"countryCode\":\"SE\"}]}");
-        Write("Resources/GameData/JSON/UniqueNames.json", "{\"array\":[{\"firstName\":\"Erik\",\"gender\":2,\"lastName\":\"Berg\",\"countryCode\":\"SE\"}]}");
-        Write("DataFiles/CustomEnums/FranchiseTypes/base.json", "{\"array\":[\"DataCoffee\",\"DataBurgers\"]}");
-        Write("DataFiles/CustomEnums/FranchiseTypes/mod.json", "{\"array\":[\"DataCoffee\",\"DataBooks\"]}");
-        Write("DataFiles/CustomEnums/AircraftTypes/types.json", "{\"array\":[{\"id\":\"DataJet\",\"size\":3}]}");
+        Environment.SetEnvironmentVariable("UNITY_ROOT", AppContext.BaseDirectory);
         bool threading = GameSettingManager.GameSettings.disableThreading;
         GameSettingManager.GameSettings.disableThreading = true;
 
@@ -34,12 +25,13 @@ public class DataGameDataTests : IDisposable
 
         Assert.True(GameDataController.HasLoadedGameData);
         PersonName person = GameDataController.GetRandomPersonByGender(Enums.Gender.Male);
-        Assert.Equal(("Erik", "SE"), (person.firstName, person.countryCode));
-        Assert.Contains(person.lastName, new[] { "Svensson", "Berg" });
-        Assert.Single(CustomEnums.GetFranchiseArray(), "DataCoffee");
-        Assert.Equal("DataBooks", CustomEnums.FranchiseType("DataBooks"));
-        Assert.Equal("", CustomEnums.FranchiseType("databooks"));
-        Assert.True(CustomEnums.TryGetAircraftType("DataJet", out AircraftType jet));
+        Assert.Equal(("John", "Doe", "SE"), (person.firstName, person.lastName, person.countryCode));
+        Assert.Single(CustomEnums.GetFranchiseArray(), "Cafe");
+        Assert.Equal("Cafe", CustomEnums.FranchiseType("Cafe"));
+        Assert.Equal("", CustomEnums.FranchiseType("cafe"));
+        Assert.True(CustomEnums.TryGetAircraftType("MEDIUMJET", out AircraftType jet));
         Assert.Equal(Enums.ThreeStepScale.Medium, jet.Size);
+        Assert.True(CustomEnums.TryGetAircraftType("CONCORDE", out AircraftType concorde));
+        Assert.Equal(Enums.ThreeStepScale.Large, concorde.Size);
     }
 }

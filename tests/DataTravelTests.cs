@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The travel data loads once per process: every test shares the small world TestSetup loads.
+// The travel data loads once per process: every test shares the shipped world TestSetup loads.
 public class DataTravelTests : IDisposable
 {
     private readonly bool oldSchengen;
@@ -32,14 +32,15 @@ public class DataTravelTests : IDisposable
     {
         Airport player = GameDataController.GetUpdatedPlayerSessionProfileData().playerAirport;
         Assert.Equal("Sweden", player.CountryName);
-        Assert.Equal("Malmo", player.city.cityName);
-        Assert.Equal("Copenhagen Airport", TravelController.GetAirportById(20).airportName);
+        Assert.Equal("Lund", player.city.cityName);
+        Assert.Equal("Kestrel Bay International", TravelController.GetAirportById(102).airportName);
 
-        Route route = TravelController.GenerateRoute(1000f, Enums.GenericSize.Gigantic, Enums.ThreeStepScale.Large);
+        PeopleWorld.Add<AirportController>();
+        Route route = TravelController.GenerateRoute(690f, Enums.GenericSize.Gigantic, Enums.ThreeStepScale.Large);
 
-        Assert.Equal(2434, route.fromAirport);
+        Assert.Equal(102, route.fromAirport);
         Assert.Equal(1, route.toAirport);
-        Assert.InRange(route.routeDistance, 500f, 560f);
+        Assert.InRange(route.routeDistance, 660f, 690f);
         Assert.Equal(route.routeDistance, TravelController.GetRouteDistance(route), 1);
     }
 
@@ -50,12 +51,12 @@ public class DataTravelTests : IDisposable
 
         GameSettingManager.SchengenRules = true;
         TravelController.GenerateDomesticAirports();
-        Assert.Equal(3, TravelController.GetNbrDomesticAirportsInCountry(sweden));
-        Assert.InRange(TravelController.GetClosestDomesticAirport(out string closest), 15, 25);
-        Assert.Equal("Malmo Airport", closest);
+        Assert.Equal(5, TravelController.GetNbrDomesticAirportsInCountry(sweden));
+        Assert.InRange(TravelController.GetClosestDomesticAirport(out string closest), 3, 7);
+        Assert.Equal("Lund International", closest);
 
         GameSettingManager.SchengenRules = false;
-        Assert.Equal(2, TravelController.GetNbrDomesticAirportsInCountry(sweden));
-        Assert.False(TravelController.IsDomesticAirport(TravelController.GetAirportById(20), GameDataController.GetUpdatedPlayerSessionProfileData().playerAirport));
+        Assert.Equal(4, TravelController.GetNbrDomesticAirportsInCountry(sweden));
+        Assert.False(TravelController.IsDomesticAirport(TravelController.GetAirportById(103), GameDataController.GetUpdatedPlayerSessionProfileData().playerAirport));
     }
 }

@@ -33,10 +33,7 @@ public class EmergencyIncidentTests : IDisposable
         }
         root.AddComponent<StatisticsRepository>().InitializeStatisticsSystem();
         NotificationController.Instance.InitializeNotificationSystem();
-        // The notifications panel is open, with no container free: notifications are only listed.
-        NotificationsPanelUI notificationsPanel = root.AddComponent<NotificationsPanelUI>();
-        notificationsPanel.IsDisplayed = true;
-        VehicleWorld.SetField(notificationsPanel, "overviewPool", new PoolHandler<NotificationContainerUI>(null, null, 0, false));
+        NotificationsPanel(root);
         root.AddComponent<JobTaskController>().InitializeJobTaskController();
         root.AddComponent<AirTrafficController>();
         // What the hourly accounts and the emergency checks look through.
@@ -65,8 +62,16 @@ public class EmergencyIncidentTests : IDisposable
         world.Dispose();
     }
 
+    /// <summary>The notifications panel, open, with no container free: notifications are only listed.</summary>
+    internal static void NotificationsPanel(GameObject root)
+    {
+        NotificationsPanelUI notificationsPanel = root.AddComponent<NotificationsPanelUI>();
+        notificationsPanel.IsDisplayed = true;
+        VehicleWorld.SetField(notificationsPanel, "overviewPool", new PoolHandler<NotificationContainerUI>(null, null, 0, false));
+    }
+
     /// <summary>The investigation panel as the scene carries it, with the given number of incident containers.</summary>
-    private static IncidentContainerUI[] InvestigationPanel(GameObject root, int containerCount)
+    internal static IncidentContainerUI[] InvestigationPanel(GameObject root, int containerCount)
     {
         GameObject go = new GameObject("InvestigationPanel");
         go.SetActive(false);

@@ -13,7 +13,7 @@ public class OpsStationTests : IDisposable
         world.Dispose();
     }
 
-    private static EmergencyResponseStationController FireStation()
+    internal static EmergencyResponseStationController FireStation()
     {
         return VehicleWorld.Structure<EmergencyResponseStationController>(Enums.StructureType.EmergencyResponseStation, go =>
         {

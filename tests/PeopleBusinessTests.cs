@@ -18,7 +18,7 @@ public class PeopleBusinessTests : IDisposable
         DataRoot.Write(Path.Combine(data.Root, "Data", "DataFiles", "Companies", "contractors", name, "business.json"), "{ \"name\": \"" + name + "\", \"description\": \"Builds\", \"businessType\": " + (int)BusinessType.Contractor + ", \"businessClass\": " + (int)BusinessClass.Medium + " }");
     }
 
-    private static BusinessController LoadBusinesses()
+    internal static BusinessController LoadBusinesses()
     {
         PeopleWorld.Staff(10);
         BusinessController businesses = PeopleWorld.Add<BusinessController>();

@@ -26,12 +26,17 @@ internal static class UiWorld
         return component != null ? component : current.gameObject.AddComponent<T>();
     }
 
-    /// <summary>A button whose tinted graphic is an image on the same object.</summary>
+    /// <summary>A control (button, input field...) whose tinted graphic is an image on the same object.</summary>
+    public static T Control<T>(Transform parent, string path) where T : Selectable
+    {
+        T control = Child<T>(parent, path);
+        control.image = Child<Image>(parent, path);
+        return control;
+    }
+
     public static Button Button(Transform parent, string path)
     {
-        Button button = Child<Button>(parent, path);
-        button.image = Child<Image>(parent, path);
-        return button;
+        return Control<Button>(parent, path);
     }
 
     public static void Click(Selectable control)

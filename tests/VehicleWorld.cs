@@ -214,6 +214,25 @@ internal sealed class VehicleWorld : IDisposable
             Traffic.CreateNewNode(connector.position, Enums.RoadType.ServiceRoad, false, false, null, 0).activated = true;
     }
 
+    /// <summary>A straight service road from one road node place to another (nodes 4 apart, at 4k + 0.5),
+    /// activated and linked both ways as its placed pieces link them.</summary>
+    public void Road(Vector2 from, Vector2 to)
+    {
+        Nodes.RoadNode last = null;
+        int steps = (int)(Vector2.Distance(from, to) / 4);
+        for (int i = 0; i <= steps; i++)
+        {
+            Nodes.RoadNode node = Traffic.CreateNewNode(Vector2.Lerp(from, to, (float)i / steps), Enums.RoadType.ServiceRoad, false, false, null, 0);
+            node.activated = true;
+            if (last != null)
+            {
+                last.frontNode = node;
+                node.backNode = last;
+            }
+            last = node;
+        }
+    }
+
     public static List<ParkingSpace> Spaces(int count, Enums.VehicleType type = Enums.VehicleType.Unspecified)
     {
         List<ParkingSpace> spaces = new List<ParkingSpace>();

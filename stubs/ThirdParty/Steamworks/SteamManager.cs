@@ -1,6 +1,6 @@
 // Stand-in for the SteamManager script that comes with Steamworks.NET (global namespace), with the
 // game's isNonSteamVersion field. It never connects: there is no Steam client here, so Initialized
-// stays false.
+// stays false unless a test's own call of StartSignedInForTest starts it.
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour
@@ -31,10 +31,19 @@ public class SteamManager : MonoBehaviour
         }
     }
 
-    /// <summary>Whether the Steam API is up. Always false: no Steam client to connect to.</summary>
+    /// <summary>Whether the Steam API is up. False unless a test started it: no Steam client to connect to.</summary>
     public static bool Initialized
     {
         get { return s_instance != null && s_instance.m_bInitialized; }
+    }
+
+    /// <summary>
+    /// Test hook only: the manager runs as a client signed in to the store until it is destroyed (the
+    /// engine loop's reset does that). DLC ownership is left as it is. Nothing in the game may call this.
+    /// </summary>
+    public static void StartSignedInForTest()
+    {
+        Instance.m_bInitialized = true;
     }
 
     private void Awake()

@@ -84,7 +84,7 @@ namespace UnityEngine
 
         public void Compress(bool highQuality) { }
 
-        // Copies from the active RenderTexture (or the screen, which is black here) into this texture at destX/destY.
+        // Copies from the active RenderTexture (or the screen: EngineLoop.ScreenColor) into this texture at destX/destY.
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
 
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -102,7 +102,7 @@ namespace UnityEngine
                 {
                     int sx = srcX + col, dx = destX + col;
                     if (sx < 0 || sx >= srcWidth || dx < 0 || dx >= m_Width) continue;
-                    m_Pixels[dy * m_Width + dx] = rt != null ? rt.GetPixel(sx, sy) : Color.black;
+                    m_Pixels[dy * m_Width + dx] = rt != null ? rt.GetPixel(sx, sy) : EngineLoop.ScreenColor;
                 }
             }
         }

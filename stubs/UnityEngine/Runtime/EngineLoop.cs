@@ -3,10 +3,12 @@
 //
 //   EngineLoop.RunFrame() / RunFrames(n) / RunUntil(condition, maxFrames)   run frames
 //   EngineLoop.FrameDelta                    simulated seconds per frame (default 1/60)
-//   EngineLoop.Reset()                       destroys everything, resets Time, Input, scene and quit state
+//   EngineLoop.Reset()                       destroys everything, resets Time, Input, screen colour, scene and quit state
 //   EngineLoop.Quit() / IsQuitting           Application.Quit(): sends OnApplicationQuit, frames stop running
 //   EngineLoop.SetKey/SetMouseButton/SetMousePosition/SetMouseScrollDelta/SetAxis   input seen by Input
 //   EngineLoop.SetFocus(bool)                Application.isFocused + OnApplicationFocus(bool)
+//   EngineLoop.ScreenColor                   what the screen shows where it is read back (Texture2D.ReadPixels with no
+//                                            render texture): nothing is drawn, so black unless the host sets it
 //   EngineLoop.SceneLoader                   Action<string> the host registers; SceneManager.LoadScene calls it
 //                                            with the scene name to build the scene's objects
 //   EngineLoop.BeforeUpdate / AfterUpdate / AfterLateUpdate
@@ -48,6 +50,8 @@ namespace UnityEngine
         }
 
         public static bool IsQuitting { get; private set; }
+
+        public static Color ScreenColor { get; set; } = Color.black;
 
         #region Frames
 
@@ -362,7 +366,7 @@ namespace UnityEngine
 
         #endregion
 
-        /// <summary>Destroys every object (OnDisable/OnDestroy are sent) and resets time, input, scene and quit state.</summary>
+        /// <summary>Destroys every object (OnDisable/OnDestroy are sent) and resets time, input, screen colour, scene and quit state.</summary>
         public static void Reset()
         {
             IsQuitting = false;
@@ -386,6 +390,7 @@ namespace UnityEngine
             s_TimedDestroys.Clear();
             s_FixedAccumulator = 0f;
             s_FrameDelta = 1f / 60f;
+            ScreenColor = Color.black;
             Time.Reset();
             Input.Reset();
             Application.Reset();
