@@ -444,7 +444,7 @@ public class AirportController : Singleton<AirportController>, IObserverHoursTim
                 PassengerModel passengerModel = passenger.PassengerModel;
                 if (passengerModel.flightReferenceID == flightReferenceID && passengerModel.travelDirection == Enums.TravelDirection.Departure
                     && passengerModel.isAtAirport && !passengerModel.isPaused && passengerModel.hasPassedSecurity
-                    && !passengerModel.hasBoarded && !passengerModel.isLeaving && passengerModel.SecurityAreaNumber == secureAreaNbr)
+                    && !passengerModel.hasBoarded && !passengerModel.isLeaving && (secureAreaNbr == -1 || passengerModel.SecurityAreaNumber == secureAreaNbr))
                 {
                     return true;
                 }

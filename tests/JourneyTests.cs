@@ -7,8 +7,7 @@ using Xunit;
 public class JourneyTests : IDisposable
 {
     private readonly VehicleWorld world = PaxWorld.World();
-    private readonly bool autoSave = GameSettingManager.AutoSave;
-    private readonly bool noThreads = GameSettingManager.GameSettings.disableThreading;
+    private readonly Action clear;
 
     public JourneyTests()
     {
@@ -25,48 +24,19 @@ public class JourneyTests : IDisposable
         marker.AddComponent<WorldNotificationHandler>();
         DataPlaceholderUI.Instance.worldNoitificationContainerPrefab = marker;
         NotificationController.Instance.InitializeNotificationSystem();
-        ObjectPoolController pools = root.AddComponent<ObjectPoolController>();
-        PaxWorld.PassengerPrefab(pools);
+        PaxWorld.PassengerPrefab(root.AddComponent<ObjectPoolController>());
         // No taxiways to validate; the connection checker's thread is not started.
         TaxiwayConnectionManager connections = root.AddComponent<TaxiwayConnectionManager>();
         connections.enabled = false;
         connections.hasCheckedConnections = connections.hasValidatedAll = true;
-        DataPlaceholder.Instance.bagColors = new[] { Color.white };
-        PaxWorld.ConnectionLines();
-        GameObject bag = new GameObject("Bag");
-        bag.AddComponent<BagController>();
-        pools.assetPrefabs.bag = bag;
         PaxWorld.Selection(root);
-        // The speech bubbles on screen are at their cap: none is shown.
-        GameController.nbrOfShownSpeechBubbles = 50;
-        GameSettingManager.GameSettings.disableThreading = true;
-        GameSettingManager.AutoSave = false;
-        root.AddComponent<PathRequestManagerPerson>().Initialize();
-        root.AddComponent<PersonMoveDirectSystem>();
-        root.AddComponent<PersonNeedUpdateSystem>();
-        root.AddComponent<PersonPercieveTimeSystem>();
-        root.AddComponent<PersonPercieveWorldSystem>();
+        clear = PaxWorld.People(root);
     }
 
     public void Dispose()
     {
-        GameController.nbrOfShownSpeechBubbles = 0;
-        PersonNeedUpdateSystem.ToggleUpdateNeeds(false);
-        // The person systems' lists are static: emptied as the game controller empties them.
-        PersonNeedUpdateSystem.ClearSystem();
-        PersonPercieveTimeSystem.ClearSystem();
-        PersonPercieveWorldSystem.ClearSystem();
-        SaveLoadGameDataController.loadComplete = false;
-        GameSettingManager.GameSettings.disableThreading = noThreads;
-        GameSettingManager.AutoSave = autoSave;
-        EngineLoop.FrameDelta = 1f / 60f;
+        clear();
         world.Dispose();
-    }
-
-    private static string Trace(PassengerController p)
-    {
-        PassengerModel m = p.PassengerModel;
-        return $"{m.currentActivity} at {p.Position}, occupied {m.isOccupied}, may check in {m.isAllowedToCheckIn}, checked in {m.isCheckedIn}, leaving {m.shouldLeaveAirport}";
     }
 
     // The departing passenger is made by its flight, is let in and starts to check in while the flight's
@@ -93,19 +63,13 @@ public class JourneyTests : IDisposable
         Assert.Same(flight, passenger.PassengerModel.CurrentFlight);
         Assert.Equal(Enums.GenericZoneType.OpenZone, passenger.PassengerModel.currentGenericZoneType);
 
-        // Stepped off its transport in front of the terminal, as a vehicle's deboarding leaves it.
-        passenger.PassengerModel.hasDeboarded = passenger.PassengerModel.isAtAirport = true;
-        passenger.Position = new Vector3(20, 20, 0);
-        // Loading is done and time runs: the activity loop and the needs updates that drive it are on.
-        SaveLoadGameDataController.loadComplete = true;
-        PersonNeedUpdateSystem.ToggleUpdateNeeds(true);
-        passenger.Launch();
+        PaxWorld.StepOff(passenger, new Vector3(20, 20, 0));
         EngineLoop.FrameDelta = 0.5f;
 
-        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isAllowedToCheckIn || world.Errors.Count > 0, 600), Trace(passenger));
-        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isCheckingIn || world.Errors.Count > 0, 600), Trace(passenger));
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isAllowedToCheckIn || world.Errors.Count > 0, 600), PaxWorld.Trace(passenger));
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.isCheckingIn || world.Errors.Count > 0, 600), PaxWorld.Trace(passenger));
         Assert.True(desk.isOperated);
-        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.shouldLeaveAirport || world.Errors.Count > 0, 6000), Trace(passenger));
+        Assert.True(EngineLoop.RunUntil(() => passenger.PassengerModel.shouldLeaveAirport || world.Errors.Count > 0, 6000), PaxWorld.Trace(passenger));
         world.AssertNoErrors();
         Assert.True(flight.checkinClosed);
         Assert.False(passenger.PassengerModel.isAllowedToCheckIn);
