@@ -69,36 +69,46 @@ public class DataShippedTests : IDisposable
     }
 
     [Fact]
-    public void ALoanFromTheShippedBankIsPaidIntoTheFunds()
+    public void ALoanFromTheShippedBankIsTakenFromTheLoansPanelShowingItsStarsAndRaisingTheFunds()
     {
         BankModel bank = NewGame().GetListOfAllBusinessesByType<BankModel>().Single();
         EconomyController economy = PeopleWorld.Economy(1000f);
-        // The loan panel's row for one bank, with the texts, logo, stars and button it looks up.
-        Transform row = PeopleWorld.Add<LoanContainerUI>().transform;
+        // The loans panel of the economy screen, its rows built from a row prefab with the texts, logo, stars and button a row looks up.
+        Transform panel = new GameObject("LoansPanel").transform, list = UiWorld.Child<Transform>(panel, "LoansList"), row = new GameObject("LoanContainer").transform;
+        UiWorld.Child<TextMeshProUGUI>(panel, "ConnectionDisplay/Text");
         foreach (string text in "AmountText AmountValueText PaymentDaysLeftText PaymentDaysLeftValueText InterestPercentageValueText PaymentPlanValueText DailyCostValueText TotalCostValueText".Split(' '))
             UiWorld.Child<TextMeshProUGUI>(row, "LoanDisplay/LoanInformationContainer/" + text);
         UiWorld.Child<TextMeshProUGUI>(row, "LoanDisplay/BankNameText");
         UiWorld.Child<Image>(row, "BankLogo");
+        UiWorld.Child<StarRatingUI>(row, "Stars").fadedColor = Color.gray;
         for (int i = 0; i < 5; i++)
             UiWorld.Child<Image>(row, "Stars/Stars/Star" + i);
-        UiWorld.Child<StarRatingUI>(row, "Stars");
-        Button button = UiWorld.Button(row, "LoanInteractionButton");
-        UiWorld.Child<TextMeshProUGUI>(button.transform, "Text");
-        LoanContainerUI loan = row.GetComponent<LoanContainerUI>();
-        loan.InitializeContainer();
-        loan.SetContainerValues(bank);
+        UiWorld.Child<TextMeshProUGUI>(UiWorld.Button(row, "LoanInteractionButton").transform, "Text");
+        LoansPanelUI loans = panel.gameObject.AddComponent<LoansPanelUI>();
+        loans.loanContainerPrefab = row.gameObject.AddComponent<LoanContainerUI>().gameObject;
+        loans.InitializePanel();
 
-        UiWorld.Click(button);
+        // Opened as the economy screen's loans tab does; the list shows once the connection text has run.
+        loans.isDisplayed = true;
+        loans.LoadPanel();
+        Assert.True(EngineLoop.RunUntil(() => list.gameObject.activeSelf, 600));
+        row = list.GetChild(0);
+        UiWorld.Click(row.Find("LoanInteractionButton").GetComponent<Button>());
 
         Assert.True(bank.isActive);
         Assert.InRange(bank.amount, 100000f, 300000f);
         Assert.Equal(1000f + bank.amount, economy.economyData.funds);
+        // A small bank: the last of the five stars filled.
+        Color[] stars = row.Find("Stars/Stars").GetComponentsInChildren<Image>().Select(star => star.color).ToArray();
+        Assert.Equal(new[] { Color.gray, Color.gray, Color.gray, Color.gray }, stars.Take(4));
+        Assert.NotEqual(Color.gray, stars[4]);
     }
 
     [Fact]
     public void TheGameWorldLoadsTheShippedClimateStationNearestThePlayerAirport()
     {
         PeopleWorld.Time();
+        PeopleWorld.AddWith<DataPlaceholderPerson>(PeopleWorld.FillArrays);
         WeatherController weather = SimWorld.Weather();
 
         weather.InitializeGameWorldClimate();
