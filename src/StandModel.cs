@@ -1975,6 +1975,10 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             {
                 commercialFlight.RequestRampAgentService(RequiredRampAgents, isRemote, true);
             }
+            else if (!Singleton<AirportController>.Instance.AirportData.rampAgentServiceRoundEnabled && !commercialFlight.rampAgentServiceCompleted)
+            {
+                commercialFlight.rampAgentServiceRequested = false;
+            }
             if (!commercialFlight.Stand.hasJetway && commercialFlight.stairAccessServiceRequested)
             {
                 if (!commercialFlight.stairAccessServiceCompleted || !commercialFlight.deboardingCompleted)

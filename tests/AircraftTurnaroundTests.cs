@@ -35,14 +35,15 @@ public class AircraftTurnaroundTests : IDisposable
         bubbleSprite.AddComponent<Animator>();
         VehicleWorld.Child(bubbleSprite, "SpeechBubbleIcon").AddComponent<SpriteRenderer>();
         ObjectPoolController.Instance.speechBubblesPool = new PoolHandler<SpeechBubbleUI>(bubble.AddComponent<SpeechBubbleUI>().gameObject, null, 1, false);
+        // The airport refuels Jet A-1 and, having no ramp agents, runs no ramp agent round.
         AirportController.Instance.AirportData.jetA1RefuelingServiceEnabled = true;
+        AirportController.Instance.AirportData.rampAgentServiceRoundEnabled = false;
         CommercialFlightModel flight = deboard.flow.Flight(stand);
-        // No one departs on it and no ramp agent round is asked for (this world has neither
-        // terminal nor staff): besides deboarding, refuelling is its only service.
+        // No one departs on it (this world has no terminal): besides deboarding, refuelling is
+        // its only service.
         flight.ResetDeparingPassengers();
         EngineLoop.FrameDelta = 1f / 3f;
         Assert.True(EngineLoop.RunUntil(() => flight.Aircraft != null, 50));
-        flight.rampAgentServiceRequested = false;
         AircraftController aircraft = flight.Aircraft;
         AircraftModel model = aircraft.am;
         float fuel = model.CurrentFuelTankLevelLiters;

@@ -41,9 +41,8 @@ public class BoardingGateTests : IDisposable
 
         Assert.True(EngineLoop.RunUntil(() => flight.currentTravelDirection == Enums.TravelDirection.Departure || flow.world.Errors.Count > 0, 9000));
         flow.world.AssertNoErrors();
-        // The desk follows its stand's activation; the turned flight asks for boarding and ramp service.
+        // The desk follows its stand's activation; the turned flight asks for boarding.
         Assert.True(desk.isActivated);
         Assert.True(flight.boardingRequested);
-        Assert.True(flight.rampAgentServiceRequested);
     }
 }
