@@ -304,9 +304,8 @@ public static class JobTaskRequestManager
 		}
 
 		bool commercialFlight = fm.flightType == FlightType.Commercial;
-		// The fire truck spawns at the aircraft's floor position with zero rotation, not at the
-		// stand entry point.
-		JobTaskController.Instance.CreateGenericFlightJobTask(TimeController.Instance.GetCurrentContinuousTimeAsTimeSpan(), fm.TurnaroundTime, fm.referenceID, TravelDirection.Arrival, VehicleType.FireTruck, VehicleJobTaskType.ExtinguishFire, commercialFlight ? new string[] { runway.ReferenceID, stand.ReferenceID } : new string[] { runway.ReferenceID }, true, fm.Aircraft.FloorPosition, new Vector3(), true, false, TrailerType.Unspecified, 0);
+		// The task starts at the runway with zero rotation, not at the stand entry point.
+		JobTaskController.Instance.CreateGenericFlightJobTask(TimeController.Instance.GetCurrentContinuousTimeAsTimeSpan(), fm.TurnaroundTime, fm.referenceID, TravelDirection.Arrival, VehicleType.FireTruck, VehicleJobTaskType.ExtinguishFire, commercialFlight ? new string[] { runway.ReferenceID, stand.ReferenceID } : new string[] { runway.ReferenceID }, true, runway.FloorPosition, new Vector3(), true, false, TrailerType.Unspecified, 0);
 	}
 
 	public static bool RequestRampAgentService(CommercialFlightModel cfm, StandModel stand, int numberOfAgents, bool isPerformingSafteyCheck)
