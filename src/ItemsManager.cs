@@ -252,8 +252,8 @@ public class ItemsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Finds an exit from the person's secure area, skipping exits in the failed set; guests only
-	/// use exits with a specific zone.
+	/// Finds an exit from the person's secure area, skipping exits in the failed set; guests do not
+	/// use exits in a staff zone.
 	/// </summary>
 	public static SecurityAreaExitController GetSecureZoneExit(PersonType personType, Vector3 personPosition, HashSet<byte[]> failedSecureZoneExitReferenceIDs)
 	{
@@ -282,7 +282,7 @@ public class ItemsManager : MonoBehaviour
 
 			if (allSecureZoneExits[index] is SecurityAreaExitController securityController && securityController.IsAvailable())
 			{
-				if (securityController.currentSpecificZoneType != SpecificZoneType.None || personType == PersonType.Employee)
+				if (securityController.currentSpecificZoneType != SpecificZoneType.StaffZone || personType == PersonType.Employee)
 				{
 					if (!containsFailedSecureZoneExitReferenceIDs || !failedSecureZoneExitReferenceIDs.Contains(securityController.ReferenceBytes))
 					{

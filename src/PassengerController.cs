@@ -2438,10 +2438,10 @@ public class PassengerController : PersonController
         
         PassengerModel.isSelfCheckedIn = true;
 
-        // Without the baggage handling system, or without checked bags, self check-in completes
-        // the whole check-in. Otherwise the persistent counter becomes the interaction item for
-        // the bag drop steps.
-        if (!Singleton<AirportController>.Instance.AirportData.baggageHandlingSystemEnabled || !AssetHandler.IsCarryingAsset(Enums.DeliveryContainerType.CheckedInBaggage))
+        // Without checked bags, self check-in completes the whole check-in. Otherwise the
+        // persistent counter becomes the interaction item for the bag drop steps, which complete
+        // and count it whether or not the desk takes the bags.
+        if (!AssetHandler.IsCarryingAsset(Enums.DeliveryContainerType.CheckedInBaggage))
         {
             PassengerModel.isCheckedIn = true;
             PassengerModel.CurrentFlight.NbrOfCheckedInPassengers++;

@@ -7,7 +7,7 @@ using Xunit;
 // flight's aircraft parks at, and on board once the automated gate opens.
 public class JourneyDepartureTests : IDisposable
 {
-    private readonly BoardingDeboardTests arrival = new BoardingDeboardTests();
+    public readonly BoardingDeboardTests arrival = new BoardingDeboardTests();
     private Action clear = () => { };
 
     public void Dispose()
@@ -16,8 +16,8 @@ public class JourneyDepartureTests : IDisposable
         arrival.Dispose();
     }
 
-    [Fact]
-    public void DepartingPassengerChecksInPassesSecurityReachesTheGateAndBoards()
+    // The airport the departing passengers go through, its flight's aircraft on the way to the stand.
+    public CommercialFlightModel Airport()
     {
         VehicleWorld world = arrival.flow.world;
         // The person grid reaches the flow's stand, on the far side of the terminal.
@@ -38,7 +38,14 @@ public class JourneyDepartureTests : IDisposable
         // Open ground from the kerb to the checkpoint; past it the secure zone, up to the gate door.
         PaxWorld.Ground(new Vector2(60, 4), new Vector2(118, 20), false);
         PaxWorld.Ground(new Vector2(84, 21), new Vector2(118, 36), true);
-        CommercialFlightModel flight = arrival.flow.Flight(stand);
+        return arrival.flow.Flight(stand);
+    }
+
+    [Fact]
+    public void DepartingPassengerChecksInPassesSecurityReachesTheGateAndBoards()
+    {
+        VehicleWorld world = arrival.flow.world;
+        CommercialFlightModel flight = Airport();
         // Its one departing passenger: check-in closes once it is in.
         flight.currentTotalNbrOfDepartingPassengers = 1;
         EngineLoop.FrameDelta = 1f / 3f;
