@@ -21,7 +21,7 @@ public class JourneyCheckInCountTests : IDisposable
     {
         VehicleWorld world = departure.arrival.flow.world;
         // The airport as JourneyDepartureTests lays it out: kiosk and bag drop, checkpoint, automated gate.
-        CommercialFlightModel flight = departure.Airport();
+        CommercialFlightModel flight = departure.arrival.flow.Flight(departure.Airport(() => PaxCheckInTests.AutomatedDesk(70)));
         flight.currentTotalNbrOfDepartingPassengers = 3;
         Assert.False(AirportController.Instance.AirportData.baggageHandlingSystemEnabled);
         EngineLoop.FrameDelta = 1f / 3f;

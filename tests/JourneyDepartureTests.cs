@@ -16,8 +16,8 @@ public class JourneyDepartureTests : IDisposable
         arrival.Dispose();
     }
 
-    // The airport the departing passengers go through, its flight's aircraft on the way to the stand.
-    public CommercialFlightModel Airport()
+    // The airport the departing passengers go through, its check-in placed by the given call; its stand.
+    public StandModel Airport(Action checkIn)
     {
         VehicleWorld world = arrival.flow.world;
         // The person grid reaches the flow's stand, on the far side of the terminal.
@@ -26,10 +26,10 @@ public class JourneyDepartureTests : IDisposable
         clear = PaxWorld.People(world.Root);
         // The achievements the departed passengers are counted in.
         world.Root.AddComponent(typeof(DataPlaceholderUI).Assembly.GetType("AchievementManager"));
-        // Placed as a saved airport's items are, before its load completes: the kiosk and bag drop, the
-        // checkpoint (open to passengers, its officer at the post) and the automated gate.
+        // Placed as a saved airport's items are, before its load completes: the check-in, the checkpoint
+        // (open to passengers, its officer at the post) and the automated gate.
         SaveLoadGameDataController.loadComplete = false;
-        PaxCheckInTests.AutomatedDesk(70);
+        checkIn();
         SecurityStationController station = SecurityStationTests.Station(Enums.ThreeStepScale.Small, 90, 20);
         station.acceptPAX = true;
         station.OccupyInteractionPoint(0, "officer");
@@ -38,14 +38,15 @@ public class JourneyDepartureTests : IDisposable
         // Open ground from the kerb to the checkpoint; past it the secure zone, up to the gate door.
         PaxWorld.Ground(new Vector2(60, 4), new Vector2(118, 20), false);
         PaxWorld.Ground(new Vector2(84, 21), new Vector2(118, 36), true);
-        return arrival.flow.Flight(stand);
+        return stand;
     }
 
     [Fact]
     public void DepartingPassengerChecksInPassesSecurityReachesTheGateAndBoards()
     {
         VehicleWorld world = arrival.flow.world;
-        CommercialFlightModel flight = Airport();
+        // The kiosk and bag drop; the flight's aircraft on the way to the stand.
+        CommercialFlightModel flight = arrival.flow.Flight(Airport(() => PaxCheckInTests.AutomatedDesk(70)));
         // Its one departing passenger: check-in closes once it is in.
         flight.currentTotalNbrOfDepartingPassengers = 1;
         EngineLoop.FrameDelta = 1f / 3f;

@@ -18,35 +18,6 @@ public class PaxBaggageTests : IDisposable
         world.Dispose();
     }
 
-    // A belt scanner with the lights, audio and belt nodes its Awake looks up.
-    private static T Scanner<T>(Enums.ItemType type, Enums.DeliveryContentType content) where T : ConveyorBeltScannerController
-    {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        VehicleWorld.Boundary(go, 0.5f);
-        VehicleWorld.Child(VehicleWorld.Child(go, "Lights"), "DetectionLight").AddComponent<SpriteRenderer>();
-        GameObject audio = VehicleWorld.Child(go, "Audio");
-        VehicleWorld.Child(audio, "BeepAudioSource").AddComponent<AudioSource>();
-        VehicleWorld.Child(audio, "ConveyorAudioSource").AddComponent<AudioSource>();
-        GameObject sprite = VehicleWorld.Child(go, "Sprite");
-        VehicleWorld.Child(sprite, "Sign").AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(sprite, "Base").AddComponent<SpriteRenderer>();
-        GameObject effect = VehicleWorld.Child(sprite, "DestructionEffect");
-        effect.AddComponent<ParticleSystem>();
-        effect.AddComponent<ParticleSystemRenderer>();
-        foreach (string node in new[] { "InputConveyorBelt", "ScanPoint", "OutputClearedConveyorBelt", "OutputDivertedConveyorBelt" })
-        {
-            GameObject attacher = VehicleWorld.Child(sprite, node);
-            VehicleWorld.SetField(attacher.AddComponent<ConveyorBeltNodeAttacher>(), "connector", attacher.transform);
-        }
-        T scanner = go.AddComponent<T>();
-        scanner.itemType = type;
-        scanner.scannerType = content;
-        scanner.colorableSprites = new SpriteRenderer[0];
-        go.SetActive(true);
-        return scanner;
-    }
-
     private static BagController Bag(int threatLevel, Enums.DeliveryContentType content = Enums.DeliveryContentType.Unspecified)
     {
         BagController bag = new GameObject("Bag").AddComponent<BagController>();
@@ -62,7 +33,7 @@ public class PaxBaggageTests : IDisposable
     [Fact]
     public void BinaryScannerClearsSafeBagsAndDivertsSuspectOnes()
     {
-        ConveyorBeltScannerController scanner = Scanner<ConveyorBeltScannerController>(Enums.ItemType.GenericConveyorBeltScanner, Enums.DeliveryContentType.Unspecified);
+        ConveyorBeltScannerController scanner = BaggageWorld.Scanner<ConveyorBeltScannerController>(Enums.ItemType.GenericConveyorBeltScanner, Enums.DeliveryContentType.Unspecified);
         BagController safe = Bag(0);
         BagController suspect = Bag(1);
 
@@ -79,7 +50,7 @@ public class PaxBaggageTests : IDisposable
     [Fact]
     public void CargoDestroyerCountsDangerousBagsAsCorrectlyDestroyed()
     {
-        ConveyorBeltCargoDestroyerController destroyer = Scanner<ConveyorBeltCargoDestroyerController>(Enums.ItemType.ConveyorBeltCargoDestroyer, Enums.DeliveryContentType.Unspecified);
+        ConveyorBeltCargoDestroyerController destroyer = BaggageWorld.Scanner<ConveyorBeltCargoDestroyerController>(Enums.ItemType.ConveyorBeltCargoDestroyer, Enums.DeliveryContentType.Unspecified);
 
         Assert.True(destroyer.InteractWithAsset(Bag(2, Enums.DeliveryContentType.Guns)));
         Assert.True(destroyer.InteractWithAsset(Bag(0)));
