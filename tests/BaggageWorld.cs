@@ -148,6 +148,8 @@ internal static class BaggageWorld
         bay.colorableSprites = new SpriteRenderer[0];
         bay.nonLegalTiles = new Enums.TileType[0];
         bay.parkingSpaces = VehicleWorld.Spaces(2, Enums.VehicleType.ServiceTruck);
+        // The bay's truck and flight references, empty as the engine serializes a prefab's strings.
+        bay.currentLoadingVehicleReferenceID = bay.currentUnloadingVehicleReferenceID = bay.currentLoadingFlightReferenceID = bay.currentUnloadingFlightReferenceID = "";
         input.plo = output.plo = bay;
         go.SetActive(true);
         return (CargoBayController)PlacementUtils.InstantiateObject(bay, position, rotation, 0);

@@ -19,7 +19,7 @@ public class JourneyExitTests : IDisposable
 
     /// <summary>The secure-area exit prefab: its door animators, the open-zone span and connector it
     /// checks on placement, one lane with its entry point on the secure side and exit point on the open side.</summary>
-    private static SecurityAreaExitController ExitPrefab()
+    internal static SecurityAreaExitController ExitPrefab()
     {
         GameObject go = new GameObject("SecurityAreaExit");
         go.SetActive(false);
@@ -50,7 +50,7 @@ public class JourneyExitTests : IDisposable
     }
 
     /// <summary>A subway entrance as its prefab carries it: its boarding and deboarding points, no road side.</summary>
-    private static TransitStructureController SubwayPrefab()
+    internal static TransitStructureController SubwayPrefab()
     {
         return VehicleWorld.Structure<TransitStructureController>(Enums.StructureType.SubwayEntrance, go =>
         {

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// The arriving side of the baggage handling system, on the placed stand of the deboarding world: the
+// arriving passengers' checked bags wait in the hold; the stand's ramp agent carries them to the baggage
+// cart of a service truck, which tows them along the service road to the arrival cargo bay; the bay's
+// ramp agent puts them on the belt that runs to the carousel of the baggage claim area, where their
+// owners pick them up before they leave the secure zone and the airport.
+public class BaggageArrivalTests : IDisposable
+{
+    private readonly BoardingDeboardTests arrival = new BoardingDeboardTests();
+    private Action clear = () => { };
+
+    public void Dispose()
+    {
+        clear();
+        arrival.Dispose();
+    }
+
+    /// <summary>The baggage claim area prefab: boundary, sprite, audio, overlay light and name text, as the
+    /// room prefabs carry them.</summary>
+    private static BaggageClaimRoom ClaimRoomPrefab()
+    {
+        GameObject go = new GameObject("BaggageClaimArea");
+        go.SetActive(false);
+        VehicleWorld.Boundary(go, 0.5f);
+        VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
+        VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(go, "RoomText").AddComponent<TextMeshPro>();
+        BaggageClaimRoom room = go.AddComponent<BaggageClaimRoom>();
+        room.objectGridSize = Vector2.one;
+        room.colorableSprites = new SpriteRenderer[0];
+        room.nonLegalTiles = new Enums.TileType[0];
+        go.SetActive(true);
+        return room;
+    }
+
+    /// <summary>A baggage claim area dragged from one corner tile to the other, as PlaceObjectSquareDrag places it.</summary>
+    private static BaggageClaimRoom ClaimRoom(Vector2 startPos, Vector2 endPos)
+    {
+        BaggageClaimRoom room = UnityEngine.Object.Instantiate(ClaimRoomPrefab().gameObject).GetComponent<BaggageClaimRoom>();
+        room.Floor = 0;
+        Vector2 steps = startPos - endPos;
+        room.Position = new Vector3(endPos.x + steps.x / 2, endPos.y + steps.y / 2, 0);
+        Vector3 scale = new Vector3(Math.Abs(steps.x) + 1, Math.Abs(steps.y) + 1, 1);
+        room.transform.localScale = scale;
+        room.roomType = Enums.RoomType.BaggageClaimArea;
+        room.roomSize = scale;
+        room.SetDefaultRoomProperties(startPos, endPos, Enums.RoomType.BaggageClaimArea);
+        room.ChangeToPlaced(true);
+        return room;
+    }
+
+    /// <summary>The baggage cart prefab the traffic controller hitches to service trucks: its chassis, the
+    /// slots bags ride in, its hitch points and the points bags are handed on and off at; with the link
+    /// prefab a cart is towed by.</summary>
+    private static void BaggageCartPrefab(VehicleWorld world)
+    {
+        GameObject go = new GameObject("BaggageCart");
+        go.SetActive(false);
+        VehicleWorld.Child(VehicleWorld.Child(go, "Sprite"), "Chassie").AddComponent<SpriteRenderer>();
+        GameObject slots = VehicleWorld.Child(go, "CargoStoragePositions");
+        for (int i = 0; i < 8; i++)
+            VehicleWorld.Child(slots, "Slot" + i, -0.5f + (i % 2), -0.75f + (i / 2) * 0.5f);
+        VehicleWorld.Child(go, "RearTrailerAttachmentPosition", -1.2f, 0);
+        VehicleWorld.Child(go, "FrontTrailerPosition", 1.2f, 0);
+        VehicleWorld.Child(go, "TrailerResetPosition", -2.4f, 0);
+        VehicleWorld.Child(go, "InteractionLoadingPosition", 0, 1.5f);
+        VehicleWorld.Child(go, "InteractionUnloadingPosition", 0, -1.5f);
+        go.AddComponent<TrailerController>();
+        world.Traffic.baggageCartPrefab = go;
+        GameObject link = new GameObject("TrailerLink");
+        link.SetActive(false);
+        link.AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(link, "AttachmentPoint", -0.5f, 0);
+        DataPlaceholderVehicles.Instance.trailerLink = link;
+    }
+
+    /// <summary>A ramp agent hired from the applicants and arrived at the airport at the given place.</summary>
+    private static void RampAgent(Vector3 position)
+    {
+        CandidateController candidates = CandidateController.Instance;
+        if (candidates == null)
+        {
+            candidates = new GameObject("Candidates").AddComponent<CandidateController>();
+            candidates.InitializeCandidateSystem();
+        }
+        candidates.GenerateCandidate(Enums.EmployeeType.RampAgent);
+        EmployeeController employee = AirportController.Instance.allEmployees.Last();
+        Assert.True(candidates.HireEmployee(employee));
+        employee.EmployeeModel.isAtAirport = true;
+        employee.EmployeeModel.hasDeboarded = true;
+        employee.Position = position;
+        employee.Launch();
+    }
+
+    private static string Trace(ServiceTruckController truck, IEnumerable<BagController> bags)
+    {
+        return $"truck {truck.ServiceVehicleModel.currentActivity} at {truck.Position}; bags: " + string.Join(", ", bags.Select(b => $"{b.TransportableAssetModel.assetAction} at {b.Position}"));
+    }
+
+    [Fact]
+    public void ArrivingFlightsCheckedBagsReachTheClaimAreaAndTheirOwnersPickThemUpAndLeave()
+    {
+        VehicleWorld world = arrival.flow.world;
+        // The map's grid reaches over the stand, the terminal side and the service road; vehicles ask for their paths.
+        GridManager.CreateCustomSizeGrid(new Vector3(160, 60, 5));
+        world.Root.AddComponent<PathRequestManagerVehicle>().Initialize();
+        StandModel stand = arrival.PlacedStand();
+        clear = PaxWorld.People(world.Root);
+        // The movement system runs its jobs at once in its Update, so a bag's belt coroutine, which
+        // resumes after Update, reads the distance to the target it set the frame before.
+        world.Root.GetComponent<PersonMoveDirectSystem>().runInstantly = true;
+        BaggageWorld.BeltSystem(world.Root);
+        RoomsRoomTests.RoomPanels();
+        // The employee prefab the pool makes hired staff from.
+        ObjectPoolController.Instance.personPrefabs.employee = new GameObject("Employee", typeof(EmployeeController));
+        BaggageCartPrefab(world);
+        ServiceTruckController truck = world.Truck<ServiceTruckController>(Enums.VehicleType.ServiceTruck, prefab =>
+        {
+            VehicleWorld.Child(prefab.transform.Find("Sprite").gameObject, "Operator").AddComponent<SpriteRenderer>();
+            world.Traffic.serviceTruckPrefab = prefab;
+        });
+        // The airliner's cargo door, behind its wing.
+        AircraftDoorManager doors = AirTrafficController.Instance.aircraftPrefabs[0].GetComponentInChildren<AircraftDoorManager>();
+        doors.cargoDoors = new[] { VehicleWorld.Child(doors.gameObject, "CargoDoor0", 1, -1).transform };
+        // The player runs the baggage system and the ramp agents' service round, and has late flights wait.
+        AirportData airport = AirportController.Instance.AirportData;
+        airport.baggageHandlingSystemEnabled = true;
+        airport.rampAgentServiceRoundEnabled = true;
+        airport.delayActionType = Enums.DelayActionType.AlwaysDelay;
+
+        // The secure zone from the stand's gate door down to its exit on the zone's edge at y = 21, the
+        // subway on the open ground below it.
+        PaxWorld.Ground(new Vector2(60, 4), new Vector2(118, 20), false);
+        PaxWorld.Ground(new Vector2(84, 21), new Vector2(118, 42), true);
+        PlacementUtils.InstantiateObject(JourneyExitTests.ExitPrefab(), new Vector2(100, 21), 0, 0);
+        PlacementUtils.InstantiateObject(JourneyExitTests.SubwayPrefab(), new Vector2(70, 10), 0, 0);
+        // The baggage system, as a saved airport's is restored: the cargo bay at the service road, its
+        // arrival belt running south into the carousel, a loop turning anticlockwise inside the claim area.
+        SaveLoadGameDataController.loadComplete = false;
+        CargoBayController bay = BaggageWorld.CargoBay(new Vector2(93, 40));
+        world.Road(new Vector2(128.5f, 32.5f), new Vector2(128.5f, 44.5f));
+        world.Road(new Vector2(128.5f, 44.5f), new Vector2(92.5f, 44.5f));
+        BaggageClaimRoom room = ClaimRoom(new Vector2(88, 29), new Vector2(98, 22));
+        // The claim belt: a passenger waits for a bag beside each piece.
+        ConveyorBeltModel belt = BaggageWorld.BeltPrefab();
+        VehicleWorld.Child(belt.transform.Find("InteractionPoints").gameObject, "Point0", 0, -1);
+        belt.interactionPoints = new[] { new InteractionOccupancyData { allowedPersonType = Enums.PersonType.Passenger, oppositeInteractionPointTransformIndex = -1 } };
+        BaggageWorld.BeltLine(belt, new Vector2(94, 37), new Vector2(94, 29));
+        BaggageWorld.BeltLine(belt, new Vector2(91, 24), new Vector2(95, 24));
+        BaggageWorld.BeltLine(belt, new Vector2(95, 25), new Vector2(95, 28));
+        BaggageWorld.BeltLine(belt, new Vector2(94, 28), new Vector2(91, 28));
+        BaggageWorld.BeltLine(belt, new Vector2(91, 27), new Vector2(91, 25));
+        // The player links the claim area and the stand to the bay, stations one agent at it per
+        // direction and switches bay and claim area on.
+        room.ConnectObject(bay.ReferenceID, Enums.ConnectableObjectType.BaggageBay);
+        stand.ConnectObject(bay.ReferenceID, Enums.ConnectableObjectType.BaggageBay);
+        bay.NbrOfStationedEmployees = 1;
+        bay.ToggleActivation(true, false, true);
+        room.ToggleActivation(true);
+        SaveLoadGameDataController.loadComplete = true;
+        // Time runs.
+        PersonNeedUpdateSystem.ToggleUpdateNeeds(true);
+        Assert.True(bay.isActivated);
+        Assert.True(room.isActivated);
+        world.AssertNoErrors();
+
+        // An airport service truck on its way along the service road; the four ramp agents the baggage
+        // system asks for, by the bay.
+        truck.transform.position = new Vector3(128.5f, 40.5f, 0);
+        truck.vehicleModel.isAtAirport = true;
+        truck.vehicleModel.roadType = Enums.RoadType.ServiceRoad;
+        truck.Launch();
+        for (int i = 0; i < 4; i++)
+            RampAgent(new Vector3(100 + i, 38, 0));
+        // Six arrive on the flight, each with a carry-on and a checked bag; no one departs on it.
+        int[] bagCount = Utils.bagCount;
+        Action clearPeople = clear;
+        clear = () => { Utils.bagCount = bagCount; clearPeople(); };
+        Utils.bagCount = new[] { 2 };
+        CommercialFlightModel flight = arrival.flow.Flight(stand);
+        flight.currentTotalNbrOfArrivingPassengers = 6;
+        flight.ResetDeparingPassengers();
+        float handled = StatisticsRepository.Instance.GetCurrentStatisticValue(Enums.StatisticType.PassengersHandled);
+        EngineLoop.FrameDelta = 1f / 3f;
+
+        Assert.True(EngineLoop.RunUntil(() => flight.deboardingCompleted || world.Errors.Count > 0, 6000), flight.nbrOfDeboardedArrivingPassengers + " of " + flight.currentTotalNbrOfArrivingPassengers);
+        world.AssertNoErrors();
+        PassengerController[] passengers = flight.arrivalPassengersReferenceList.Select(id => AirportController.Instance.GetPersonByReferenceID<PassengerController>(id)).ToArray();
+        List<BagController> bags = AirportController.Instance.GetAssetListByReferenceIDs<BagController>(flight.arrivalBaggageReferenceList);
+        // Their checked bags stay in the hold, to be claimed in the claim area the bay serves.
+        Assert.Equal(6, bags.Count);
+        Assert.All(bags, b => Assert.True(b.AssetModel.isOnAircraft && b.BagModel.containerType == Enums.DeliveryContainerType.CheckedInBaggage));
+        Assert.All(passengers, p => Assert.True(p.PassengerModel.hasBaggageToClaim));
+        Assert.Same(room, flight.BaggageClaimArea);
+
+        // The bags are loaded onto the truck's cart at the stand, and the truck parks at the bay with them.
+        Assert.True(EngineLoop.RunUntil(() => bay.currentUnloadingVehicleReferenceID == truck.ReferenceID || world.Errors.Count > 0, 3000), Trace(truck, bags));
+        world.AssertNoErrors();
+        Assert.True(flight.cargoUnloadingFromAircraftCompleted);
+        Assert.All(bags, b => Assert.True(b.AssetModel.isOnTrailer));
+        // The bay's agent puts them on the belt; they ride to the claim area, where each owner takes
+        // its own bag off the carousel as it comes by.
+        HashSet<BagController> claimed = new HashSet<BagController>();
+        Func<bool> claiming = () =>
+        {
+            claimed.UnionWith(bags.Where(b => b.BagModel.isBeingHandledByOwner));
+            return world.Errors.Count > 0;
+        };
+        Assert.True(EngineLoop.RunUntil(() => claiming() || bags.All(b => b.TransportableAssetModel.hasArrivedToCargoClaimArea), 3000), Trace(truck, bags));
+        world.AssertNoErrors();
+        Assert.True(flight.cargoUnloadingToCargoBayCompleted);
+        Assert.True(flight.cargoHasArrivedToCargoClaimArea);
+        Assert.True(EngineLoop.RunUntil(() => claiming() || claimed.Count == bags.Count, 3000), Trace(truck, bags) + "\n" + string.Join("\n", passengers.Where(p => p != null).Select(PaxWorld.Trace)));
+        world.AssertNoErrors();
+        // Then they leave through the secure zone's exit and take the subway, bags and all.
+        Assert.True(EngineLoop.RunUntil(() => passengers.All(p => p == null) || world.Errors.Count > 0, 3000),
+            string.Join("\n", passengers.Where(p => p != null).Select(PaxWorld.Trace)));
+        world.AssertNoErrors();
+        Assert.Equal(handled + passengers.Length, StatisticsRepository.Instance.GetCurrentStatisticValue(Enums.StatisticType.PassengersHandled));
+    }
+}
