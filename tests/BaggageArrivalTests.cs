@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -19,41 +18,6 @@ public class BaggageArrivalTests : IDisposable
     {
         clear();
         arrival.Dispose();
-    }
-
-    /// <summary>The baggage claim area prefab: boundary, sprite, audio, overlay light and name text, as the
-    /// room prefabs carry them.</summary>
-    private static BaggageClaimRoom ClaimRoomPrefab()
-    {
-        GameObject go = new GameObject("BaggageClaimArea");
-        go.SetActive(false);
-        VehicleWorld.Boundary(go, 0.5f);
-        VehicleWorld.Child(go, "Sprite").AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
-        VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(go, "RoomText").AddComponent<TextMeshPro>();
-        BaggageClaimRoom room = go.AddComponent<BaggageClaimRoom>();
-        room.objectGridSize = Vector2.one;
-        room.colorableSprites = new SpriteRenderer[0];
-        room.nonLegalTiles = new Enums.TileType[0];
-        go.SetActive(true);
-        return room;
-    }
-
-    /// <summary>A baggage claim area dragged from one corner tile to the other, as PlaceObjectSquareDrag places it.</summary>
-    private static BaggageClaimRoom ClaimRoom(Vector2 startPos, Vector2 endPos)
-    {
-        BaggageClaimRoom room = UnityEngine.Object.Instantiate(ClaimRoomPrefab().gameObject).GetComponent<BaggageClaimRoom>();
-        room.Floor = 0;
-        Vector2 steps = startPos - endPos;
-        room.Position = new Vector3(endPos.x + steps.x / 2, endPos.y + steps.y / 2, 0);
-        Vector3 scale = new Vector3(Math.Abs(steps.x) + 1, Math.Abs(steps.y) + 1, 1);
-        room.transform.localScale = scale;
-        room.roomType = Enums.RoomType.BaggageClaimArea;
-        room.roomSize = scale;
-        room.SetDefaultRoomProperties(startPos, endPos, Enums.RoomType.BaggageClaimArea);
-        room.ChangeToPlaced(true);
-        return room;
     }
 
     /// <summary>The baggage cart prefab the traffic controller hitches to service trucks: its chassis, the
@@ -79,24 +43,6 @@ public class BaggageArrivalTests : IDisposable
         link.AddComponent<SpriteRenderer>();
         VehicleWorld.Child(link, "AttachmentPoint", -0.5f, 0);
         DataPlaceholderVehicles.Instance.trailerLink = link;
-    }
-
-    /// <summary>A ramp agent hired from the applicants and arrived at the airport at the given place.</summary>
-    private static void RampAgent(Vector3 position)
-    {
-        CandidateController candidates = CandidateController.Instance;
-        if (candidates == null)
-        {
-            candidates = new GameObject("Candidates").AddComponent<CandidateController>();
-            candidates.InitializeCandidateSystem();
-        }
-        candidates.GenerateCandidate(Enums.EmployeeType.RampAgent);
-        EmployeeController employee = AirportController.Instance.allEmployees.Last();
-        Assert.True(candidates.HireEmployee(employee));
-        employee.EmployeeModel.isAtAirport = true;
-        employee.EmployeeModel.hasDeboarded = true;
-        employee.Position = position;
-        employee.Launch();
     }
 
     private static string Trace(ServiceTruckController truck, IEnumerable<BagController> bags)
@@ -147,7 +93,7 @@ public class BaggageArrivalTests : IDisposable
         CargoBayController bay = BaggageWorld.CargoBay(new Vector2(93, 40));
         world.Road(new Vector2(128.5f, 32.5f), new Vector2(128.5f, 44.5f));
         world.Road(new Vector2(128.5f, 44.5f), new Vector2(92.5f, 44.5f));
-        BaggageClaimRoom room = ClaimRoom(new Vector2(88, 29), new Vector2(98, 22));
+        BaggageClaimRoom room = RoomsRoomTests.Room<BaggageClaimRoom>(Enums.RoomType.BaggageClaimArea, new Vector2(88, 29), new Vector2(98, 22));
         // The claim belt: a passenger waits for a bag beside each piece.
         ConveyorBeltModel belt = BaggageWorld.BeltPrefab();
         VehicleWorld.Child(belt.transform.Find("InteractionPoints").gameObject, "Point0", 0, -1);
@@ -178,7 +124,7 @@ public class BaggageArrivalTests : IDisposable
         truck.vehicleModel.roadType = Enums.RoadType.ServiceRoad;
         truck.Launch();
         for (int i = 0; i < 4; i++)
-            RampAgent(new Vector3(100 + i, 38, 0));
+            StaffWorkTests.Hired(Enums.EmployeeType.RampAgent, new Vector3(100 + i, 38, 0));
         // Six arrive on the flight, each with a carry-on and a checked bag; no one departs on it.
         int[] bagCount = Utils.bagCount;
         Action clearPeople = clear;

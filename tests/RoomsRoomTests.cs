@@ -42,7 +42,7 @@ public class RoomsRoomTests : IDisposable
     }
 
     /// <summary>The room prefab: boundary, sprite, audio, overlay light and name text, as the room prefabs carry them.</summary>
-    private static GameObject RoomPrefab()
+    private static GameObject RoomPrefab<T>() where T : PlaceableRoom
     {
         GameObject go = new GameObject("Room");
         go.SetActive(false);
@@ -51,7 +51,7 @@ public class RoomsRoomTests : IDisposable
         VehicleWorld.Child(go, "Audio").AddComponent<AudioSource>();
         VehicleWorld.Child(go, "OverlayLight").AddComponent<SpriteRenderer>();
         VehicleWorld.Child(go, "RoomText").AddComponent<TextMeshPro>();
-        PlaceableRoom room = go.AddComponent<PlaceableRoom>();
+        T room = go.AddComponent<T>();
         room.objectGridSize = Vector2.one;
         room.colorableSprites = new SpriteRenderer[0];
         room.nonLegalTiles = new Enums.TileType[0];
@@ -62,7 +62,12 @@ public class RoomsRoomTests : IDisposable
     /// <summary>A room dragged from the start corner tile to the end corner tile, as PlaceObjectSquareDrag places sizeable objects.</summary>
     internal static PlaceableRoom Room(Enums.RoomType type, Vector2 startPos, Vector2 endPos)
     {
-        PlaceableRoom room = UnityEngine.Object.Instantiate(RoomPrefab()).GetComponent<PlaceableRoom>();
+        return Room<PlaceableRoom>(type, startPos, endPos);
+    }
+
+    internal static T Room<T>(Enums.RoomType type, Vector2 startPos, Vector2 endPos) where T : PlaceableRoom
+    {
+        T room = UnityEngine.Object.Instantiate(RoomPrefab<T>()).GetComponent<T>();
         room.Floor = 0;
         Vector2 steps = startPos - endPos;
         room.Position = new Vector3(endPos.x + steps.x / 2, endPos.y + steps.y / 2, 0);

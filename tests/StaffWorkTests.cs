@@ -93,7 +93,7 @@ public class StaffWorkTests : IDisposable
     }
 
     /// <summary>An employee of the type hired from the applicants and arrived at the airport at the given place.</summary>
-    private static EmployeeController Hired(EmployeeType type, Vector3 position)
+    internal static EmployeeController Hired(EmployeeType type, Vector3 position)
     {
         CandidateController candidates = CandidateController.Instance;
         if (candidates == null)
