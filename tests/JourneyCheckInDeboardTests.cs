@@ -11,6 +11,10 @@ public class JourneyCheckInDeboardTests : IDisposable
 
     public void Dispose()
     {
+        // The person systems' lists are static: emptied of the passengers this test launched.
+        PersonNeedUpdateSystem.ClearSystem();
+        PersonPercieveTimeSystem.ClearSystem();
+        PersonPercieveWorldSystem.ClearSystem();
         flow.Dispose();
     }
 
