@@ -3195,7 +3195,12 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
             case Enums.TravelDirection.Departure:
                 if (CurrentServiceTruckIsParked)
                 {
-                    asset = CurrentServiceTruck.AttemptUnloadAsset();
+                    // The cart gives up its last loaded bag; it is taken off only if the agent has a free place for it.
+                    TrailerController cart = CurrentServiceTruck.GetAttachedTrailers()?.Find(t => t.UnloadingPossible());
+                    if (cart == null || Singleton<AirportController>.Instance.GetAssetByReferenceID(cart.TrailerModel.currentlyLoadedObjectReferenceIDs.Last())?.IsCarryingPossible(requestedCarryingTypes) != false)
+                    {
+                        asset = CurrentServiceTruck.AttemptUnloadAsset();
+                    }
                 }
                 break;
         }

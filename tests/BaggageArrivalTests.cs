@@ -20,43 +20,12 @@ public class BaggageArrivalTests : IDisposable
         arrival.Dispose();
     }
 
-    /// <summary>The baggage cart prefab the traffic controller hitches to service trucks: its chassis, the
-    /// slots bags ride in, its hitch points and the points bags are handed on and off at; with the link
-    /// prefab a cart is towed by.</summary>
-    private static void BaggageCartPrefab(VehicleWorld world)
-    {
-        GameObject go = new GameObject("BaggageCart");
-        go.SetActive(false);
-        VehicleWorld.Child(VehicleWorld.Child(go, "Sprite"), "Chassie").AddComponent<SpriteRenderer>();
-        GameObject slots = VehicleWorld.Child(go, "CargoStoragePositions");
-        for (int i = 0; i < 8; i++)
-            VehicleWorld.Child(slots, "Slot" + i, -0.5f + (i % 2), -0.75f + (i / 2) * 0.5f);
-        VehicleWorld.Child(go, "RearTrailerAttachmentPosition", -1.2f, 0);
-        VehicleWorld.Child(go, "FrontTrailerPosition", 1.2f, 0);
-        VehicleWorld.Child(go, "TrailerResetPosition", -2.4f, 0);
-        VehicleWorld.Child(go, "InteractionLoadingPosition", 0, 1.5f);
-        VehicleWorld.Child(go, "InteractionUnloadingPosition", 0, -1.5f);
-        go.AddComponent<TrailerController>();
-        world.Traffic.baggageCartPrefab = go;
-        GameObject link = new GameObject("TrailerLink");
-        link.SetActive(false);
-        link.AddComponent<SpriteRenderer>();
-        VehicleWorld.Child(link, "AttachmentPoint", -0.5f, 0);
-        DataPlaceholderVehicles.Instance.trailerLink = link;
-    }
-
-    private static string Trace(ServiceTruckController truck, IEnumerable<BagController> bags)
-    {
-        return $"truck {truck.ServiceVehicleModel.currentActivity} at {truck.Position}; bags: " + string.Join(", ", bags.Select(b => $"{b.TransportableAssetModel.assetAction} at {b.Position}"));
-    }
-
     [Fact]
     public void ArrivingFlightsCheckedBagsReachTheClaimAreaAndTheirOwnersPickThemUpAndLeave()
     {
         VehicleWorld world = arrival.flow.world;
-        // The map's grid reaches over the stand, the terminal side and the service road; vehicles ask for their paths.
+        // The map's grid reaches over the stand, the terminal side and the service road.
         GridManager.CreateCustomSizeGrid(new Vector3(160, 60, 5));
-        world.Root.AddComponent<PathRequestManagerVehicle>().Initialize();
         StandModel stand = arrival.PlacedStand();
         clear = PaxWorld.People(world.Root);
         // The movement system runs its jobs at once in its Update, so a bag's belt coroutine, which
@@ -64,21 +33,10 @@ public class BaggageArrivalTests : IDisposable
         world.Root.GetComponent<PersonMoveDirectSystem>().runInstantly = true;
         BaggageWorld.BeltSystem(world.Root);
         RoomsRoomTests.RoomPanels();
-        // The employee prefab the pool makes hired staff from.
-        ObjectPoolController.Instance.personPrefabs.employee = new GameObject("Employee", typeof(EmployeeController));
-        BaggageCartPrefab(world);
-        ServiceTruckController truck = world.Truck<ServiceTruckController>(Enums.VehicleType.ServiceTruck, prefab =>
-        {
-            VehicleWorld.Child(prefab.transform.Find("Sprite").gameObject, "Operator").AddComponent<SpriteRenderer>();
-            world.Traffic.serviceTruckPrefab = prefab;
-        });
-        // The airliner's cargo door, behind its wing.
-        AircraftDoorManager doors = AirTrafficController.Instance.aircraftPrefabs[0].GetComponentInChildren<AircraftDoorManager>();
-        doors.cargoDoors = new[] { VehicleWorld.Child(doors.gameObject, "CargoDoor0", 1, -1).transform };
-        // The player runs the baggage system and the ramp agents' service round, and has late flights wait.
+        ServiceTruckController truck = BaggageWorld.Ramp(world);
+        // The player runs the baggage system and has late flights wait.
         AirportData airport = AirportController.Instance.AirportData;
         airport.baggageHandlingSystemEnabled = true;
-        airport.rampAgentServiceRoundEnabled = true;
         airport.delayActionType = Enums.DelayActionType.AlwaysDelay;
 
         // The secure zone from the stand's gate door down to its exit on the zone's edge at y = 21, the
@@ -117,14 +75,8 @@ public class BaggageArrivalTests : IDisposable
         Assert.True(room.isActivated);
         world.AssertNoErrors();
 
-        // An airport service truck on its way along the service road; the four ramp agents the baggage
-        // system asks for, by the bay.
-        truck.transform.position = new Vector3(128.5f, 40.5f, 0);
-        truck.vehicleModel.isAtAirport = true;
-        truck.vehicleModel.roadType = Enums.RoadType.ServiceRoad;
-        truck.Launch();
-        for (int i = 0; i < 4; i++)
-            StaffWorkTests.Hired(Enums.EmployeeType.RampAgent, new Vector3(100 + i, 38, 0));
+        // The truck on its way along the service road; the ramp agents by the bay.
+        BaggageWorld.Crew(truck, new Vector3(128.5f, 40.5f, 0), new Vector3(100, 38, 0));
         // Six arrive on the flight, each with a carry-on and a checked bag; no one departs on it.
         int[] bagCount = Utils.bagCount;
         Action clearPeople = clear;
@@ -147,7 +99,7 @@ public class BaggageArrivalTests : IDisposable
         Assert.Same(room, flight.BaggageClaimArea);
 
         // The bags are loaded onto the truck's cart at the stand, and the truck parks at the bay with them.
-        Assert.True(EngineLoop.RunUntil(() => bay.currentUnloadingVehicleReferenceID == truck.ReferenceID || world.Errors.Count > 0, 3000), Trace(truck, bags));
+        Assert.True(EngineLoop.RunUntil(() => bay.currentUnloadingVehicleReferenceID == truck.ReferenceID || world.Errors.Count > 0, 3000), BaggageWorld.Trace(truck, bags));
         world.AssertNoErrors();
         Assert.True(flight.cargoUnloadingFromAircraftCompleted);
         Assert.All(bags, b => Assert.True(b.AssetModel.isOnTrailer));
@@ -159,11 +111,11 @@ public class BaggageArrivalTests : IDisposable
             claimed.UnionWith(bags.Where(b => b.BagModel.isBeingHandledByOwner));
             return world.Errors.Count > 0;
         };
-        Assert.True(EngineLoop.RunUntil(() => claiming() || bags.All(b => b.TransportableAssetModel.hasArrivedToCargoClaimArea), 3000), Trace(truck, bags));
+        Assert.True(EngineLoop.RunUntil(() => claiming() || bags.All(b => b.TransportableAssetModel.hasArrivedToCargoClaimArea), 3000), BaggageWorld.Trace(truck, bags));
         world.AssertNoErrors();
         Assert.True(flight.cargoUnloadingToCargoBayCompleted);
         Assert.True(flight.cargoHasArrivedToCargoClaimArea);
-        Assert.True(EngineLoop.RunUntil(() => claiming() || claimed.Count == bags.Count, 3000), Trace(truck, bags) + "\n" + string.Join("\n", passengers.Where(p => p != null).Select(PaxWorld.Trace)));
+        Assert.True(EngineLoop.RunUntil(() => claiming() || claimed.Count == bags.Count, 3000), BaggageWorld.Trace(truck, bags) + "\n" + string.Join("\n", passengers.Where(p => p != null).Select(PaxWorld.Trace)));
         world.AssertNoErrors();
         // Then they leave through the secure zone's exit and take the subway, bags and all.
         Assert.True(EngineLoop.RunUntil(() => passengers.All(p => p == null) || world.Errors.Count > 0, 3000),

@@ -1,14 +1,17 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 // Builds the baggage handling system's pieces with the child objects their Awake looks up, as their
 // prefabs carry them, and places them as the player does: belt lines dragged cell by cell, a cargo bay,
-// a bag-drop check-in desk and belt scanners. Belt nodes sit one unit apart on whole positions; a belt
-// node's rotation is its heading (0 east, 90 north, 180 west, 270 south).
+// a bag-drop check-in desk and belt scanners; and the service truck with its baggage cart and the ramp
+// agents that move bags between a cargo bay and an aircraft. Belt nodes sit one unit apart on whole
+// positions; a belt node's rotation is its heading (0 east, 90 north, 180 west, 270 south).
 internal static class BaggageWorld
 {
     /// <summary>The scene's belt node registry and belt path requester (one request a frame, no thread),
-    /// and the vehicle path requester a cargo bay asks for its trucks' routes, if the scene has none yet.</summary>
+    /// and the vehicle path requester the trucks ask for their routes (with the person systems in place,
+    /// threads are off: a path comes in the frame it is asked for), if the scene has none yet.</summary>
     public static void BeltSystem(GameObject root)
     {
         root.AddComponent<ConveyorBeltSystemController>();
@@ -23,6 +26,67 @@ internal static class BaggageWorld
         GameObject overlay = VehicleWorld.Child(go, "Overlay");
         VehicleWorld.Child(overlay, "OverlaySprite").AddComponent<SpriteRenderer>();
         overlay.AddComponent<OverlayHandler>();
+    }
+
+    /// <summary>The baggage cart prefab the traffic controller hitches to service trucks: its chassis, the
+    /// slots bags ride in, its hitch points and the points bags are handed on and off at; with the link
+    /// prefab a cart is towed by.</summary>
+    private static void BaggageCartPrefab(VehicleWorld world)
+    {
+        GameObject go = new GameObject("BaggageCart");
+        go.SetActive(false);
+        VehicleWorld.Child(VehicleWorld.Child(go, "Sprite"), "Chassie").AddComponent<SpriteRenderer>();
+        GameObject slots = VehicleWorld.Child(go, "CargoStoragePositions");
+        for (int i = 0; i < 8; i++)
+            VehicleWorld.Child(slots, "Slot" + i, -0.5f + (i % 2), -0.75f + (i / 2) * 0.5f);
+        VehicleWorld.Child(go, "RearTrailerAttachmentPosition", -1.2f, 0);
+        VehicleWorld.Child(go, "FrontTrailerPosition", 1.2f, 0);
+        VehicleWorld.Child(go, "TrailerResetPosition", -2.4f, 0);
+        VehicleWorld.Child(go, "InteractionLoadingPosition", 0, 1.5f);
+        VehicleWorld.Child(go, "InteractionUnloadingPosition", 0, -1.5f);
+        go.AddComponent<TrailerController>();
+        world.Traffic.baggageCartPrefab = go;
+        GameObject link = new GameObject("TrailerLink");
+        link.SetActive(false);
+        link.AddComponent<SpriteRenderer>();
+        VehicleWorld.Child(link, "AttachmentPoint", -0.5f, 0);
+        DataPlaceholderVehicles.Instance.trailerLink = link;
+    }
+
+    /// <summary>What moves bags between a cargo bay and an aircraft: the employee prefab the pool makes
+    /// hired staff from, the baggage cart prefab, an airport service truck with its operator, the
+    /// airliner's cargo door behind its wing; the player runs the ramp agents' service round.</summary>
+    public static ServiceTruckController Ramp(VehicleWorld world)
+    {
+        ObjectPoolController.Instance.personPrefabs.employee = new GameObject("Employee", typeof(EmployeeController));
+        BaggageCartPrefab(world);
+        ServiceTruckController truck = world.Truck<ServiceTruckController>(Enums.VehicleType.ServiceTruck, prefab =>
+        {
+            VehicleWorld.Child(prefab.transform.Find("Sprite").gameObject, "Operator").AddComponent<SpriteRenderer>();
+            world.Traffic.serviceTruckPrefab = prefab;
+        });
+        AircraftDoorManager doors = AirTrafficController.Instance.aircraftPrefabs[0].GetComponentInChildren<AircraftDoorManager>();
+        doors.cargoDoors = new[] { VehicleWorld.Child(doors.gameObject, "CargoDoor0", 1, -1).transform };
+        AirportController.Instance.AirportData.rampAgentServiceRoundEnabled = true;
+        return truck;
+    }
+
+    /// <summary>The truck on its way along the service road at the given place, and the four ramp agents
+    /// the baggage system asks for, arrived side by side from the other place.</summary>
+    public static void Crew(ServiceTruckController truck, Vector3 truckAt, Vector3 agentsAt)
+    {
+        truck.transform.position = truckAt;
+        truck.vehicleModel.isAtAirport = true;
+        truck.vehicleModel.roadType = Enums.RoadType.ServiceRoad;
+        truck.Launch();
+        for (int i = 0; i < 4; i++)
+            StaffWorkTests.Hired(Enums.EmployeeType.RampAgent, agentsAt + Vector3.right * i);
+    }
+
+    /// <summary>What the truck is doing and where, and where its bags are, for failure messages.</summary>
+    public static string Trace(ServiceTruckController truck, IEnumerable<BagController> bags)
+    {
+        return $"truck {truck.ServiceVehicleModel.currentActivity} at {truck.Position}; bags: " + string.Join(", ", bags.Select(b => $"{b.TransportableAssetModel.assetAction} at {b.Position}, on cart {b.AssetModel.isOnTrailer}, on aircraft {b.AssetModel.isOnAircraft}"));
     }
 
     /// <summary>A belt node attacher on its own child (its connector), owned by the item it belongs to.</summary>
