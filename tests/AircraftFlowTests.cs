@@ -201,12 +201,12 @@ public class AircraftFlowTests : IDisposable
         return stand;
     }
 
-    internal CommercialFlightModel Flight(StandModel stand)
+    internal CommercialFlightModel Flight(StandModel stand, int minutesToArrival = 20)
     {
         AirlineModel airline = new AirlineModel(new Airline { name = "Test Air", flightPrefix = "ta", fleet = new[] { "SMALLJET" }, fleetCount = new[] { 1 } });
         CommercialFlightModel flight = new CommercialFlightModel(airline.referenceID, false, "SMALLJET", new Route(1, 1, 500f), new Route(1, 1, 500f));
         atc.AddToFlightList(flight);
-        DateTime arrival = time.GetCurrentContinuousTime().AddMinutes(20);
+        DateTime arrival = time.GetCurrentContinuousTime().AddMinutes(minutesToArrival);
         flight.AllocateFlight(arrival, arrival.AddHours(1), stand);
         return flight;
     }

@@ -21,7 +21,9 @@ public class JourneyCheckInCountTests : IDisposable
     {
         VehicleWorld world = departure.arrival.flow.world;
         // The airport as JourneyDepartureTests lays it out: kiosk and bag drop, checkpoint, automated gate.
-        CommercialFlightModel flight = departure.arrival.flow.Flight(departure.Airport(() => PaxCheckInTests.AutomatedDesk(70)));
+        // The aircraft is due in 40 minutes, so the gate opens after the last of the three is through
+        // security: it closes once no passenger through security is left waiting.
+        CommercialFlightModel flight = departure.arrival.flow.Flight(departure.Airport(() => PaxCheckInTests.AutomatedDesk(70)), 40);
         flight.currentTotalNbrOfDepartingPassengers = 3;
         Assert.False(AirportController.Instance.AirportData.baggageHandlingSystemEnabled);
         EngineLoop.FrameDelta = 1f / 3f;
