@@ -567,9 +567,10 @@
                 }
 
                 // If the temp folder could not be created, the pass waits a single frame and
-                // retries. If this happens on the final attempt, the loop simply ends without
-                // setting exceptionOccurredDuringSaving.
+                // retries. If this happens on the final attempt, the loop ends with
+                // exceptionOccurredDuringSaving set.
                 if (!savedSuccessfully) {
+                    exceptionOccurredDuringSaving = true;
                     yield return null;
                     continue;
                 }
