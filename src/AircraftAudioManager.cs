@@ -61,10 +61,16 @@ public class AircraftAudioManager : MonoBehaviour
         // Index 0 is idle and index 1 is full power; lowRev and highRev add indices 2 and 3.
         int engineCount = 2;
 
-        if (audioPackage.lowRev != null) engineCount++;
-        if (audioPackage.highRev != null) engineCount++;
+        if (audioPackage.lowRev != null || audioPackage.highRev != null) engineCount += 2;
 
-        // New sources are instantiated on every call without removing the ones made before.
+        // Sources made by a previous call are removed before new ones are instantiated.
+        if (engineAudioEffects != null)
+        {
+            foreach (var oldSource in engineAudioEffects)
+            {
+                if (oldSource != null) Destroy(oldSource.gameObject);
+            }
+        }
         engineAudioEffects = new AudioSource[engineCount];
         for (int i = 0; i < engineCount; i++)
         {
@@ -84,8 +90,8 @@ public class AircraftAudioManager : MonoBehaviour
 
         engineAudioEffects[0].clip = audioPackage.idle;
         engineAudioEffects[1].clip = audioPackage.fullPower;
-        // This assumes lowRev and highRev are either both present or both missing, since exactly
-        // indices 2 and 3 are filled.
+        // Indices 2 and 3 are created together when either lowRev or highRev is present; a missing
+        // clip leaves its source empty.
         if (engineCount > 2)
         {
             engineAudioEffects[2].clip = audioPackage.lowRev;
