@@ -40,6 +40,7 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
     protected bool startupInitiated;
     private bool pathPreOccupied;
     private int runwayAssignmentCount;
+    private Coroutine activityCoroutine;
 
     private const float TAXI_SAFETY_DISTANCE = 10f;
     #endregion
@@ -530,7 +531,10 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
     public void RunStatusSanityCheck()
     {
         if (FlightModel == null)
+        {
             OnRemoveAircraft();
+            return;
+        }
 
         var shouldStartUp = false;
         // A shut-down aircraft whose stand no longer serves this aircraft's turnaround is started
@@ -560,10 +564,10 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
         switch (am.AircraftAction)
         {
             case Enums.AircraftAction.Landing:
-                StartCoroutine(Landing());
+                activityCoroutine = StartCoroutine(Landing());
                 break;
             case Enums.AircraftAction.VacateRunway:
-                StartCoroutine(VacateRunway());
+                activityCoroutine = StartCoroutine(VacateRunway());
                 break;
             case Enums.AircraftAction.TaxiingToStand:
                 StartCoroutine(TaxiToStand());
@@ -1810,9 +1814,9 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
         am.hasAttemptedDeicing = true;
         bool deicingStandHasBeenOccupied = false;
         int timeoutCount = 0;
-        // The aircraft waits for the pad in veryShortWait steps, up to 100 times. The extra
+        // The aircraft waits for the pad in veryShortWait steps, up to 300 times. The extra
         // 5-second wait after a wait lets the previous aircraft clear the pad.
-        while (timeoutCount < 100)
+        while (true)
         {
             // Losing the pad, or the weather no longer needing deicing, abandons deicing and
             // reroutes to the runway.
@@ -3229,14 +3233,16 @@ public class AircraftController : MonoBehaviour, IGameWorldClickHandler, System.
             // An aircraft sent away before touchdown lifts off again, and after touchdown it taxis
             // back to the runway.
             case Enums.AircraftAction.Landing:
-                StopCoroutine(Landing());
+                if (activityCoroutine != null)
+                    StopCoroutine(activityCoroutine);
                 if (!am.touchDown)
                     SetNextActivity(Enums.AircraftAction.Liftoff);
                 else
                     SetNextActivity(Enums.AircraftAction.TaxiingToRunway);
                 break;
             case Enums.AircraftAction.VacateRunway:
-                StopCoroutine(VacateRunway());
+                if (activityCoroutine != null)
+                    StopCoroutine(activityCoroutine);
                 SetNextActivity(Enums.AircraftAction.TaxiingToRunway);
                 break;
             case Enums.AircraftAction.TaxiingToStand:
