@@ -32,8 +32,8 @@ public class AircraftDoorManager : MonoBehaviour
             case Enums.VehicleDoorType.RightFrontDoor:
                 return rightFrontDoor;
             case Enums.VehicleDoorType.LeftFrontDoor:
-                // LeftFrontDoor returns rightFrontDoor.
-                return rightFrontDoor;
+                // LeftFrontDoor returns leftFrontDoor.
+                return leftFrontDoor;
             case Enums.VehicleDoorType.RightRearDoor:
                 return rightRearDoor;
             case Enums.VehicleDoorType.LeftRearDoor:
@@ -56,26 +56,30 @@ public class AircraftDoorManager : MonoBehaviour
                 return cargoDoors[0];
             case Enums.VehicleDoorType.SecondaryCargoDoor:
                 if (cargoDoors.Length == 0) return null; // For aircraft without assigned doors
-                // Unlike the access doors, the secondary entries in these groups have no
-                // one-element fallback, so a group with a single entry throws here.
+                // Like the access doors, the secondary entries in these groups fall back to
+                // the single entry when a group has only one.
+                if (cargoDoors.Length == 1) return cargoDoors[0]; // For aircraft with only one designated door
                 return cargoDoors[1];
             case Enums.VehicleDoorType.PrimaryGalleyDoor:
                 if (galleyDoors.Length == 0) return null; // For aircraft without assigned doors
                 return galleyDoors[0];
             case Enums.VehicleDoorType.SecondaryGalleyDoor:
                 if (galleyDoors.Length == 0) return null; // For aircraft without assigned doors
+                if (galleyDoors.Length == 1) return galleyDoors[0]; // For aircraft with only one designated door
                 return galleyDoors[1];
             case Enums.VehicleDoorType.PrimaryCabinCleaningDoor:
                 if (cleaningDoors.Length == 0) return null; // For aircraft without assigned doors
                 return cleaningDoors[0];
             case Enums.VehicleDoorType.SecondaryCabinCleaningDoor:
                 if (cleaningDoors.Length == 0) return null; // For aircraft without assigned doors
+                if (cleaningDoors.Length == 1) return cleaningDoors[0]; // For aircraft with only one designated door
                 return cleaningDoors[1];
             case Enums.VehicleDoorType.PrimarySepticTankAccessDoor:
                 if (wasteAcceessDoors.Length == 0) return null; // For aircraft without assigned doors
                 return wasteAcceessDoors[0];
             case Enums.VehicleDoorType.SecondarySepticTankAccessDoor:
                 if (wasteAcceessDoors.Length == 0) return null; // For aircraft without assigned doors
+                if (wasteAcceessDoors.Length == 1) return wasteAcceessDoors[0]; // For aircraft with only one designated door
                 return wasteAcceessDoors[1];
         }
 
