@@ -277,10 +277,13 @@ public class AircraftEffectsManager : MonoBehaviour
 
     private void DestroyAircraftEngineEffect()
     {
-        // Only the particle objects of the current variant are destroyed; the spawned parent
-        // object is just dereferenced.
+        // The particle objects of the current variant and the spawned parent object are destroyed.
         for (var i = 0; i < engineStateEffects.Length; i++) 
             Destroy(engineStateEffects[i].gameObject);
+        if (audioSource != null)
+            audioSource.Stop();
+        if (engineStateEffectObject != null)
+            Destroy(engineStateEffectObject);
         engineStateEffects = null;
         engineStateEffectObject = null;
         aircraftEngineSmokeSpanwed = false;
