@@ -154,6 +154,11 @@ public class AirsideShuttleBusController : ServiceVehicleController, ICombineMat
             {
                 if (vehicleModel.onboardPersonReferenceIDs.Count == 0)
                 {
+                    vehicleModel.isLoading = false;
+                    if (vehicleModel.doorsOpen)
+                    {
+                        yield return StartCoroutine(CloseDoors((currentTransitStructure != null && currentTransitStructure.UseAlternativeEntry)));
+                    }
                     cancellationAction(true, "no pax boarded");
                     break;
                 }
@@ -404,7 +409,7 @@ public class AirsideShuttleBusController : ServiceVehicleController, ICombineMat
         yield return Utils.fiveSecondWait;
 
         // Remote boarding is only marked complete when every boarded departure came by remote bus.
-        if (CommercialFlight.nbrOfBoardedDepartingPassengers == CommercialFlight.nbrOfRemoteBoardedDepartingPassengers)
+        if (CommercialFlight != null && CommercialFlight.nbrOfBoardedDepartingPassengers == CommercialFlight.nbrOfRemoteBoardedDepartingPassengers)
         {
             CommercialFlight.remoteBoardingInProgress = false;
             CommercialFlight.remoteBoardingCompleted = true;
