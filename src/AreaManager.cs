@@ -216,7 +216,11 @@ public abstract class AreaManager<T> where T : Area
             // area empties.
             if (currentArea is TerminalArea terminalArea) JobTaskController.Instance.UnassignJobTaskAgentTerminalAssignment(currentArea.nbr);
         }
-        else if (currentArea is TerminalArea terminalArea) JobTaskController.Instance.SplitJobTaskAgentTerminalAssignment(currentArea.nbr, newArea.nbr);
+        else
+        {
+            if (currentArea is TerminalArea terminalArea) JobTaskController.Instance.SplitJobTaskAgentTerminalAssignment(currentArea.nbr, newArea.nbr);
+            ValidateArea(currentArea);
+        }
     }
 
     private static void AddAreasToValidate(List<T> areas)
@@ -441,6 +445,7 @@ public abstract class AreaManager<T> where T : Area
     {
         areasByID.Clear();
         areasList.Clear();
+        areasToValidate.Clear();
     }
 
     public static void ClearAllAreaObjects()
