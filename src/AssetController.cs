@@ -321,6 +321,8 @@ public class AssetController : MonoBehaviour, IGameWorldClickHandler, IComparabl
     /// </summary>
     public void ReleaseAsset(Vector3 putDownPosition, bool abandonAsset)
     {
+        bool heldByOwner = abandonAsset && AssetModel.owningParentReferenceID.Equals(AssetModel.holdingParentReferenceID);
+
         if (AssetModel.isBeingHandled)
         {
             PutDownAsset(putDownPosition);
@@ -330,7 +332,7 @@ public class AssetController : MonoBehaviour, IGameWorldClickHandler, IComparabl
         {
             AssetModel.isClaimed = false;
 
-            if (AssetModel.owningParentReferenceID.Equals(AssetModel.holdingParentReferenceID))
+            if (heldByOwner)
             {
                 SetOwningParentReferenceID("");
             }
