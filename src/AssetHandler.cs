@@ -181,6 +181,7 @@ public class AssetHandler
 
             if (isCarryingAssetFront)
             {
+                Utils.MultiplyQuaterions(ref rotation, ref personRotation, ref newRotation);
                 carriedAssetFront.moveData.rotation.eulerAngles = rotation.eulerAngles;
                 CalculateAssetPosSubtract(carriedAssetFront.moveData, personPosition, personRotation, Utils.vectorLeft, 0.3f);
             }
@@ -295,9 +296,10 @@ public class AssetHandler
     /// </summary>
     public void StartCarryAllNonCheckedInAssets(string parentReferenceID, MoveData parentMoveData)
     {
-        for (int i = 0; i < ownedAssetsList.Count; i++)
+        var ownedAssets = ownedAssetsList.ToArray();
+        for (int i = 0; i < ownedAssets.Length; i++)
         {
-            var tempAsset = ownedAssetsList[i];
+            var tempAsset = ownedAssets[i];
             if (tempAsset != null && tempAsset.GetModel<TransportableAssetModel>().hasBeenCheckedIn == false)
                 StartCarryAsset(tempAsset, parentReferenceID, tempAsset.Floor);
         }
@@ -480,7 +482,8 @@ public class AssetHandler
     public void PutDownAsset(string assetReferenceID, Vector3 putDownPosition)
     {
         var assetFound = Singleton<AirportController>.Instance.GetAssetByReferenceID(assetReferenceID);
-        assetFound.PutDownAsset(putDownPosition);
+        if (assetFound != null)
+            assetFound.PutDownAsset(putDownPosition);
     }
 
     public void PutDownAsset(Enums.DeliveryContentType contentType, bool abandonAsset, bool destroyAsset, Vector3 putDownPosition)
@@ -513,6 +516,12 @@ public class AssetHandler
     /// </summary>
     public void PutDownAsset(AssetController asset, bool abandonAsset, bool destroyAsset, Vector3 putDownPosition)
     {
+        if (asset == null)
+        {
+            RemoveOwnedAsset(asset);
+            return;
+        }
+
         if (asset.ReferenceID.Equals(carriedAssetRightHandReferenceID))
         {
             carriedAssetRightHandReferenceID = "";
@@ -543,12 +552,6 @@ public class AssetHandler
             carriedAssetBack = null;
             isCarryingAssetBack = false;
             carriedAssets[3] = null;
-        }
-
-        if (asset == null)
-        {
-            RemoveOwnedAsset(asset);
-            return;
         }
 
         // Abandoning ends ownership before release. Without abandoning, the person still owns the
