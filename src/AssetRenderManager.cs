@@ -668,8 +668,8 @@ public class AssetRenderManager : MonoBehaviour
             if (counter > 0)
             {
                 // This is the only place the buffer is allocated, so its size must cover the whole
-                // upload. In Normal mode SetData sends the full array, whose length is
-                // instanceCount.
+                // upload. In Normal mode SetData sends only the first counter entries of the
+                // array.
                 this.renderBuffer = new ComputeBuffer(passMaxInstancedCount ? instanceCount : counter, 16 * sizeof(float));
                 if (arrayType == ArrayType.Dynamic)
                 {
@@ -677,7 +677,7 @@ public class AssetRenderManager : MonoBehaviour
                 }
                 else
                 {
-                    this.renderBuffer.SetData(this.renderBufferData);
+                    this.renderBuffer.SetData(this.renderBufferData, 0, 0, counter);
                 }
                 material.SetBuffer("renderBufferData", this.renderBuffer);
                 // args is shared with the lit draw below. SetData copies it now, so overwriting
@@ -699,7 +699,7 @@ public class AssetRenderManager : MonoBehaviour
                 }
                 else
                 {
-                    this.renderBufferDiffuse.SetData(this.renderBufferDataDiffuse);
+                    this.renderBufferDiffuse.SetData(this.renderBufferDataDiffuse, 0, 0, diffuseCounter);
                 }
                 materialLit.SetBuffer("renderBufferData", this.renderBufferDiffuse);
                 this.args[1] = (uint) diffuseCounter;
@@ -915,6 +915,21 @@ public class AssetRenderManager : MonoBehaviour
             rotationBuffer = new ComputeBuffer(counter, 4 * sizeof(float));
             scaleBuffer = new ComputeBuffer(counter, 4 * sizeof(float));
             colorBuffer = new ComputeBuffer(counter, 4 * sizeof(float));
+        }
+
+        if (ReferenceEquals(argsBuffer, this.argsBuffer))
+        {
+            this.positionBuffer = positionBuffer;
+            this.rotationBuffer = rotationBuffer;
+            this.scaleBuffer = scaleBuffer;
+            this.colorBuffer = colorBuffer;
+        }
+        else
+        {
+            this.positionBufferDiffuse = positionBuffer;
+            this.rotationBufferDiffuse = rotationBuffer;
+            this.scaleBufferDiffuse = scaleBuffer;
+            this.colorBufferDiffuse = colorBuffer;
         }
 
         positionBuffer.SetData(positions);
