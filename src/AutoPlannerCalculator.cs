@@ -162,9 +162,16 @@ public class AutoPlannerCalculator
         }
         catch (Exception ex)
         {
-            // Exceptions are only logged. In that case the callback is never invoked for this
-            // request.
+            // Exceptions are logged and the request is reported as failed through the callback.
             UnityEngine.Debug.LogError("Error in auto planner: " + ex + ex.StackTrace);
+            try
+            {
+                CallbackFailed(request.flightsInSerie, callback, request.aircraftSize);
+            }
+            catch (Exception callbackEx)
+            {
+                UnityEngine.Debug.LogError("Error in auto planner: " + callbackEx + callbackEx.StackTrace);
+            }
         }
     }
 
@@ -222,6 +229,8 @@ public class AutoPlannerCalculator
             return false;
         }
 
+
+        suitableStandExists[i] = true;
 
         if (!currentStand.acceptNightFlights)
         {
@@ -291,6 +300,14 @@ public class AutoPlannerCalculator
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     private bool CanAllocateFlightSerie(DateTime[] times, TimeSpan turnaroundTime, Reference standReference, int flightSeparation, CommercialFlightModel[] flights)
     {
+        for (int j = 0; j < times.Length; j++)
+        {
+            if (!Singleton<AirTrafficController>.Instance.CanATCTHandleMoreFlights(times[j].DayOfWeek))
+            {
+                return false;
+            }
+        }
+
         // Check every flight and calculate open slots
         for (int i = 0; i < flights.Length; i++)
         {
@@ -307,7 +324,7 @@ public class AutoPlannerCalculator
                 for (int j = 0; j < times.Length; j++)
                 {
                     // If any date in the series falls on a day ATC cannot handle, the whole series
-                    // fails. This check runs only when the stand has at least one live flight.
+                    // fails.
                     if(!Singleton<AirTrafficController>.Instance.CanATCTHandleMoreFlights(times[j].DayOfWeek))
                     {
                         return false;
