@@ -153,9 +153,16 @@ public class AutoPlannerSystem : Singleton<AutoPlannerSystem>, IThreadableTask<P
                 var request = plannerRequests.Take(TaskManager.Token);
                 planner.StartAutoPlanner(request, FinishedProcessingTask, TaskManager.Token, Singleton<AirTrafficController>.Instance.GetCommercialFlights(), Singleton<BuildingController>.Instance.buildingArrayManager.GetStructuresCombinaionArrayByType(Enums.StructureType.AllStandTypes));
 
-                if (!Singleton<AirportController>.Instance.AirportData.enableAutoPlanner && plannerResults.Count > 0)
+                lock (plannerResults)
                 {
-                    plannerResults.Clear();
+                    if (!Singleton<AirportController>.Instance.AirportData.enableAutoPlanner && plannerResults.Count > 0)
+                    {
+                        foreach (PlannerResultPackage pending in plannerResults)
+                        {
+                            pending.flightModel.BeingAutoPlanned = false;
+                        }
+                        plannerResults.Clear();
+                    }
                 }
             }
         }
@@ -176,11 +183,11 @@ public class AutoPlannerSystem : Singleton<AutoPlannerSystem>, IThreadableTask<P
     {
         lock (plannerRequests)
         {
-            while (plannerRequests.Count > 0)
+            while (plannerRequests.TryTake(out PlannerRequest request))
             {
                 // Each dropped request is applied as a failure. Plan then clears the flight's
                 // BeingAutoPlanned flag.
-                var result = new PlannerResultPackage { flightModel = plannerRequests.Take().flightModel, success = false };
+                var result = new PlannerResultPackage { flightModel = request.flightModel, success = false };
                 result.Plan();
             }
         }
@@ -199,7 +206,7 @@ public class AutoPlannerSystem : Singleton<AutoPlannerSystem>, IThreadableTask<P
             int max = plannerRequests.Count;
             for (int i = 0; i < max; i++)
             {
-                PlannerRequest request = plannerRequests.Take();
+                if (!plannerRequests.TryTake(out PlannerRequest request)) { break; }
                 if (request.aircraftSize != aircraftSize)
                 {
                     plannerRequests.Add(request);
