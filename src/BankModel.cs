@@ -142,9 +142,9 @@ public class BankModel : BusinessModel
             interestPercentage /= 100;
         }
 
-        // Hours still needed to repay at the interest rate, compared with the hours left until the
-        // due time.
-        int calculatedLoanDaysLeft = (int)(PaybackLeft / HourlyCostWithInterest);
+        // Hours still needed to repay at the hourly principal payment, compared with the hours left
+        // until the due time.
+        int calculatedLoanDaysLeft = (int)(PaybackLeft / HourlyCost);
         int savedLoanDaysLeft = Mathf.Abs((int)LoanDaysLeft.TotalHours);
         if (Mathf.Abs(calculatedLoanDaysLeft - savedLoanDaysLeft) > 0)
         {
