@@ -954,10 +954,11 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
     {
         base.SetVehicleForSerialization();
 
+        this.BeltLoaderTruckModel.currentlyHandlingBaggage.Clear();
+
         for (int i = 0; i < this.assetsOnBelt.Count; i++)
         {
-            // Belt bags are only added here, never removed, so references saved earlier stay in
-            // the list across saves.
+            // The list is rebuilt on each save from the bags currently on the belt.
             if (!this.BeltLoaderTruckModel.currentlyHandlingBaggage.Contains(this.assetsOnBelt[i].ReferenceID))
             {
                 this.BeltLoaderTruckModel.currentlyHandlingBaggage.Add(this.assetsOnBelt[i].ReferenceID);
