@@ -13,6 +13,7 @@ public class BirdStrikePreventionController : PlaceableStructure, IMultiSelectab
     private Transform headTransform;
     private LineRenderer animatedRadius;
     private bool animatingRadius = false;
+    private Coroutine radiusRoutine;
     private Transform areaObject;
 
     public bool radius2d;
@@ -93,7 +94,12 @@ public class BirdStrikePreventionController : PlaceableStructure, IMultiSelectab
     {
         Singleton<ConnectionLineController>.Instance.SpawnRadius(Position, SingletonNonDestroy<DataPlaceholderColors>.Instance.blue, Radius, 35, 3f);
 
-        StartCoroutine(AnimateRadius());
+        if (radiusRoutine != null)
+        {
+            StopCoroutine(radiusRoutine);
+        }
+
+        radiusRoutine = StartCoroutine(AnimateRadius());
     }
 
     /// <summary>
