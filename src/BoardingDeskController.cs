@@ -261,7 +261,7 @@ public class BoardingDeskController : DeskController, IObjectConnectable, IJobTa
         {
             while (true)
             {
-                if (currentFlight == null)
+                if (CurrentFlight != currentFlight)
                 {
                     CloseBoarding(true);
                     yield break;
@@ -287,7 +287,7 @@ public class BoardingDeskController : DeskController, IObjectConnectable, IJobTa
 
             while (true)
             {
-                if (currentFlight == null)
+                if (CurrentFlight != currentFlight)
                 {
                     CloseBoarding(true);
                     yield break;
