@@ -314,9 +314,9 @@ public class BoardingDeskUI : DeskUI, IObjectPanel<BoardingDeskController>
             departureTimeText.text = Utils.GetTimeBasedOnUnitSystem(nextFlight.departureTimeDT, GameSettingManager.AmPM);
             classText.text = LocalizationManager.GetLocalizedValue("DataPlaceholderAudio.cs.key.5");
 
-            // IsBoarding is a bool, so one of the first two branches always runs and the
-            // boarding-closed branch is never reached.
-            if(nextFlight.IsBoarding == false)
+            // A flight that is not boarding shows its opening time unless boarding has already
+            // closed, in which case the boarding-closed branch runs.
+            if(nextFlight.IsBoarding == false && nextFlight.boardingClosed == false)
             {
                 statusText.text = LocalizationManager.GetLocalizedValueVariables("BoardingDeskUI.cs.key.48", new string[] { Utils.GetTimeBasedOnUnitSystem(nextFlight.BoardingOpenTime, GameSettingManager.AmPM) });
             }else if(nextFlight.IsBoarding == true)
