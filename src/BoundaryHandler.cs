@@ -235,12 +235,17 @@ public class BoundaryHandler : MonoBehaviour
                 // The flags are overwritten on each tagged boundary, so the merge after the loop
                 // uses the last tagged one.
                 hasGenericZone = Utils.TryParseToGenericZone(boundaryList.array[i].gameObject.tag, out _);
-                hasSpecificZone = Utils.TryParseToSpecificZone(boundaryList.array[i].gameObject.tag, out _);
+                hasSpecificZone = Utils.TryParseToSpecificZone(boundaryList.array[i].gameObject.tag, out specific);
 
                 GridReference[] refArray = GridController.Instance.GetGridReferencesArrayFromPositions(Utils.GetAllPositionsBetweenPositions(boundaryList.array[i].startPos.position, boundaryList.array[i].endPos.position, floor));
                 
                 for (int j = 0; j < refArray.Length; j++)
                 {
+                    if (refArray[j] == null)
+                    {
+                        continue;
+                    }
+
                     if (!hasSpecificZone)
                     {
                         // Kinds the tag no longer carries are reset to the defaults, None and
@@ -261,7 +266,7 @@ public class BoundaryHandler : MonoBehaviour
             TileMerger.MergeSecureZone();
         }
 
-        // specific is never assigned from its None start, so this specific merge does not run.
+        // specific holds the zone parsed from the last tagged boundary.
         if (hasSpecificZone && specific != Enums.SpecificZoneType.None)
         {
             TileMerger.MergeSpecificZones(specific);
