@@ -73,16 +73,16 @@ public class CEOPanelUI : ManagementPanelUI
         LogoSettings logoSettings = GameDataController.GetUpdatedPlayerSessionProfileData().playerAirportLogoSettings;
         airportLogo.sprite = SingletonNonDestroy<DataPlaceholder>.Instance.GetAirportLogo();
 
-        // Hiding the IATA code returns early, so additional logo texts are neither rebuilt nor
-        // cleared in that case and earlier ones stay on the logo.
+        // Hiding the IATA code only disables its text; additional logo texts are still rebuilt
+        // below in that case.
         if (!logoSettings.shouldShowIATA)
         {
             Utils.AttemptEnableDisableGameObject(logoIATACode.gameObject, false);
-            return;
         }
 
         else
         {
+            Utils.AttemptEnableDisableGameObject(logoIATACode.gameObject, true);
             logoIATACode.text = GameDataController.GetUpdatedPlayerSessionProfileData().playerAirport.airportIATACode;
             logoIATACode.font = logoSettings.textSettingsIATA.TextFont;
             logoIATACode.fontSize = logoSettings.textSettingsIATA.fontSize;
