@@ -465,9 +465,9 @@ public class CameraController : Singleton<CameraController>
         yield return new WaitForEndOfFrame();
         RenderTexture.active = screenShotCamera.targetTexture;
         Texture2D image = new Texture2D(THUMBNAIL_WIDTH, THUMBNAIL_HEIGHT);
-        // Copies from the active RenderTexture into an 800x500 image, but the source rect uses the
-        // screen size.
-        image.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        // Copies from the active RenderTexture into an 800x500 image, and the source rect uses the
+        // same size.
+        image.ReadPixels(new Rect(0, 0, THUMBNAIL_WIDTH, THUMBNAIL_HEIGHT), 0, 0);
         image.Apply();
         var bytes = image.EncodeToJPG(100);
         System.IO.File.WriteAllBytes(path, bytes);
