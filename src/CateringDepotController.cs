@@ -452,9 +452,8 @@ public class CateringDepotController : PlaceableStructure, IVehicleAccessible, I
 				switch (vehicleType)
 				{
 					case Enums.VehicleType.DeliveryTruck: return deliveryTruckExitPathList[deliveryTruckExitPathList.Count - 1].position;
-					// Catering trucks always leave via the first point of bay 0's exit path,
-					// whichever bay they used.
-					case Enums.VehicleType.CateringTruck: return cateringTruckExitPaths[0][0].position;
+					// Catering trucks leave via the last point of their own bay's exit path.
+					case Enums.VehicleType.CateringTruck: return cateringTruckExitPaths[parkingSpaceIndex][cateringTruckExitPaths[parkingSpaceIndex].Count - 1].position;
 					default: return transform.position;
 				}
 			default: return transform.position;
@@ -887,9 +886,8 @@ public class CateringDepotController : PlaceableStructure, IVehicleAccessible, I
 
 	public bool IsIncomingShipmentStillDesired()
 	{
-		// Only a completely full store refuses shipments; RefillMaxPercentage is not considered
-		// here.
-		return GetTotalFoodStorageLoadInPercent() < 1f;
+		// Shipments are refused once the store reaches the RefillMaxPercentage cap.
+		return GetTotalFoodStorageLoadInPercent() < RefillMaxPercentage;
 	}
 	#endregion
 

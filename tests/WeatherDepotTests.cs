@@ -52,7 +52,7 @@ public class WeatherDepotTests : IDisposable
         Assert.False(depot.AttemptUnloadObject(Enums.DeliveryContainerType.MealCart, Enums.DeliveryContentType.Food, 10));
         Assert.Equal(5000, depot.StoredFood);
         Assert.Equal("5,000", depot.CustomMaxStoredFood);
-        Assert.True(depot.IsIncomingShipmentStillDesired());
+        Assert.False(depot.IsIncomingShipmentStillDesired());
     }
 
     [Fact]
