@@ -84,11 +84,12 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
         LoadButtonsAndMessages(cateringDepot);
 
         //  DATA DISPLAY
-        productionTempoModifierSlider.value = cateringDepot.ProductionTempo;
+        productionTempoModifierSlider.SetValueWithoutNotify(cateringDepot.ProductionTempo);
         productionTempoModifierSliderText.text = cateringDepot.ProductionTempo.ToString("F0") + "x";
         currentOperationalCostText.text = Utils.GetCurrencyFormat(cateringDepot.OperationsCost, "C0");
-        // The slider callbacks are passed along with the values. In the multi-selection case those
-        // callbacks write to every selected depot, not only the loaded one.
+        // The values are set without callbacks first, so passing them again with the callbacks
+        // changes nothing and no selected depot is written to.
+        resupplySliders.SetSliderValues(cateringDepot.RefillAtPercentage, cateringDepot.RefillMaxPercentage, true);
         resupplySliders.SetSliders(cateringDepot.RefillAtPercentage, cateringDepot.RefillMaxPercentage, LeftSliderCallback, RightSliderCallback, 100, 10);
         SetSliderTexts(cateringDepot);
 
@@ -124,6 +125,7 @@ public class CateringDepotUI : MonoBehaviour, IObjectPanel<CateringDepotControll
         if (!ObjectExistsInWorld())
         {
             HidePanel();
+            return;
         }
 
         //  SET THE MULTIPLE CATERING DEPOTS UI IF THE USER HAS MULTIPLE SELECTED

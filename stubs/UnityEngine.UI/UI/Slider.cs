@@ -69,7 +69,13 @@ namespace UnityEngine.UI
             }
         }
 
-        private void Set(float input)
+        /// <summary>Sets value as the setter does, without raising onValueChanged.</summary>
+        public void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private void Set(float input, bool notify = true)
         {
             float newValue = input < min ? min : (input > max ? max : input);
             if (whole)
@@ -77,7 +83,8 @@ namespace UnityEngine.UI
             if (current == newValue)
                 return;
             current = newValue;
-            onValueChanged.Invoke(current);
+            if (notify)
+                onValueChanged.Invoke(current);
         }
     }
 }
