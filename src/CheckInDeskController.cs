@@ -168,8 +168,8 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
     }
 
     /// <summary>
-    /// Demolition is refused while the first flight is still open for check-in. Otherwise the list
-    /// is reset and then re-checked, and any flight still left also blocks demolition.
+    /// Demolition is refused while the first flight is still open for check-in. Otherwise old flights
+    /// are cleared and the list re-checked, and any flight still left also blocks demolition.
     /// </summary>
     public override bool CanDemolish()
     {
@@ -183,7 +183,6 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
                     DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValue("CheckInDeskController.cs.key.20"), false, TMPro.TextAlignmentOptions.Center);
                     return false;
                 }
-                ResetCurrentFlights();
             }
             else
             {
@@ -557,8 +556,8 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
 
         Singleton<NotificationController>.Instance.RemoveNotification(Enums.NotificationType.AircraftFlightCheckInDeskBlocked, currentFlight.ReferenceBytes);
 
-        // Runs once per second until the desk stops operating. The flight passed in at the start
-        // is the only one this loop checks.
+        // Runs once per second until the desk stops operating. On an automated desk, once the
+        // watched flight completes, the loop moves on to the next flight the desk still holds.
         while (true)
         {
             if(currentFlight == null)
@@ -592,6 +591,7 @@ public class CheckInDeskController : DeskController, IObserverOnPlaced, IObjectC
                 else
                 {
                     AutomatedActivateDeactivateJobTaskObject(false, currentFlight);
+                    currentFlight = GetFirstFlight();
                 }
             }
 
