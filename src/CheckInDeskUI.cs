@@ -436,7 +436,7 @@ public class CheckInDeskUI : DeskUI, IObjectPanel<CheckInDeskController>
         CommercialFlightModel[] candidates = checkInDesk.currentFlights.ToArray();
 
         // Sort by hour, then by minute
-        candidates = candidates.OrderBy((f) => f.departureTimeDT.Hour).ThenBy((f) => f.departureTimeDT.Minute).ToArray();
+        candidates = candidates.OrderBy((f) => f == null ? int.MaxValue : f.departureTimeDT.Hour).ThenBy((f) => f == null ? 0 : f.departureTimeDT.Minute).ToArray();
 
         // Only the first five sorted flights are looked at, and the filter below runs after this
         // cut. If some of those five are filtered out, fewer than five rows show even when later
