@@ -286,6 +286,7 @@ public class CheckPointGateController : PlaceableStructure, IRoadConnectableObje
                 this.gateIsOpen = false;
                 this.SetGoStopLightStatus(false);
                 yield return Utils.halfSecondWait;
+                yield break;
             }
         }
         yield break;
