@@ -325,15 +325,16 @@ public class WeatherStation
             }
             case Enums.WeatherCondition.Warm:
             {
-                // Warm days add 5 to 10 degrees, but the added amount is capped near
-                // maxTemperature, up to 10 percent above it.
-                atmosphere.x += (Utils.RandomRangeF(5f, 10f)).ClampMax(maxTemperature * Utils.RandomRangeF(1f, 1.1f));
+                // Warm days add 5 to 10 degrees, but the resulting temperature is capped near
+                // maxTemperature, up to 10 percent above it, and never falls below the forecast.
+                atmosphere.x = Mathf.Max(atmosphere.x, (atmosphere.x + Utils.RandomRangeF(5f, 10f)).ClampMax(maxTemperature * Utils.RandomRangeF(1f, 1.1f)));
                 break;
             }
             case Enums.WeatherCondition.Cold:
             {
-                // Cold days subtract 5 to 10 degrees, but the offset is floored at minTemperature.
-                atmosphere.x += (Utils.RandomRangeF(-5f, -10f)).ClampMin(minTemperature);
+                // Cold days subtract 5 to 10 degrees, but the resulting temperature is floored at
+                // minTemperature and never rises above the forecast.
+                atmosphere.x = Mathf.Min(atmosphere.x, (atmosphere.x + Utils.RandomRangeF(-5f, -10f)).ClampMin(minTemperature));
                 break;
             }
         }
