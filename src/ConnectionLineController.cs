@@ -201,8 +201,8 @@ public class ConnectionLineController : Singleton<ConnectionLineController>
         this.ConnectionAttempted = true;
         GameObject spawnedObject = GameObject.Instantiate(this.connectionLinePrefab, this.movingConnectionLinesTransform);
 
-        // Reordering siblings here moves this line to index while its anchor pair is still
-        // appended at the end, so the two lists can disagree when index is used.
+        // Reordering siblings here moves this line to index; its anchor pair is inserted at the
+        // same index below so the two lists agree.
         if (index != -1)
         {
             spawnedObject.transform.SetSiblingIndex(index);
@@ -220,7 +220,14 @@ public class ConnectionLineController : Singleton<ConnectionLineController>
 
         // Null first entry marks a fixed start point; the update loop only moves position 1 for
         // it.
-        this.movingConnectionLinesAnchorPoints.Add(new ITransform[] { null, targetPoint });
+        if (index != -1)
+        {
+            this.movingConnectionLinesAnchorPoints.Insert(Mathf.Min(index, this.movingConnectionLinesAnchorPoints.Count), new ITransform[] { null, targetPoint });
+        }
+        else
+        {
+            this.movingConnectionLinesAnchorPoints.Add(new ITransform[] { null, targetPoint });
+        }
     }
 
     public void SpawnMouseMovingConnectionDirectionLineWithStaticAnchorPoint(Vector3 anchorPoint, Color color, float lineThickness, int index = -1, bool useDirectionArrowMaterial = false)
@@ -256,7 +263,14 @@ public class ConnectionLineController : Singleton<ConnectionLineController>
 
         // The mouse object is repositioned each frame by UpdateMovingConnectionsLines, so this end
         // follows the cursor.
-        this.movingConnectionLinesAnchorPoints.Add(new ITransform[] { null, mouseAsITransform.GetComponent<ObjectAsITransform>() });
+        if (index != -1)
+        {
+            this.movingConnectionLinesAnchorPoints.Insert(Mathf.Min(index, this.movingConnectionLinesAnchorPoints.Count), new ITransform[] { null, mouseAsITransform.GetComponent<ObjectAsITransform>() });
+        }
+        else
+        {
+            this.movingConnectionLinesAnchorPoints.Add(new ITransform[] { null, mouseAsITransform.GetComponent<ObjectAsITransform>() });
+        }
     }
 
     public void SetStaticLineColorByIndex(int index, Color color)
@@ -280,9 +294,13 @@ public class ConnectionLineController : Singleton<ConnectionLineController>
             }
             if (movingConnectionLinesAnchorPoints[i][0] == anchoredTransform || movingConnectionLinesAnchorPoints[i][1] == anchoredTransform)
             {
-                // Destroy is deferred to end of frame, so childCount and indices do not shift
-                // during this loop, but the anchor pair stays in the list.
-                GameObject.Destroy(movingConnectionLinesTransform.GetChild(i).gameObject);
+                // The line is detached before its deferred destroy, so child indices shift in step
+                // with the anchor pair removed here.
+                GameObject lineObject = movingConnectionLinesTransform.GetChild(i).gameObject;
+                lineObject.transform.SetParent(null);
+                GameObject.Destroy(lineObject);
+                movingConnectionLinesAnchorPoints.RemoveAt(i);
+                i--;
             }
         }
     }
@@ -393,10 +411,21 @@ public class ConnectionLineController : Singleton<ConnectionLineController>
                 yield return null;
                 foreach (var item in movingConnectionLinesToDestroy)
                 {
-                    // Removing by ascending key shifts later entries down, so with two or more
-                    // queued the later keys point one slot too far.
-                    movingConnectionLinesAnchorPoints.RemoveAt(item.Key);
-                    Destroy(item.Value);
+                    // Each pair is found by its line's current sibling index and the line is
+                    // detached, so later entries stay in step.
+                    if (item.Value != null && item.Value.transform.parent == movingConnectionLinesTransform)
+                    {
+                        int currentIndex = item.Value.transform.GetSiblingIndex();
+                        if (currentIndex < movingConnectionLinesAnchorPoints.Count)
+                        {
+                            movingConnectionLinesAnchorPoints.RemoveAt(currentIndex);
+                        }
+                        item.Value.transform.SetParent(null);
+                    }
+                    if (item.Value != null)
+                    {
+                        Destroy(item.Value);
+                    }
                 }
                 movingConnectionLinesToDestroy.Clear();
             }

@@ -158,6 +158,11 @@ namespace UnityEngine
             siblings.Insert(index, this);
         }
 
+        public int GetSiblingIndex()
+        {
+            return (object)m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0;
+        }
+
         public void SetAsFirstSibling()
         {
             SetSiblingIndex(0);
@@ -301,6 +306,11 @@ namespace UnityEngine
                 Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
                 return (object)m_Parent != null ? m_Parent.localToWorldMatrix * local : local;
             }
+        }
+
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get { return localToWorldMatrix.inverse; }
         }
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
