@@ -236,7 +236,14 @@ public class ConnectionManager : Singleton<ConnectionManager>
         yield return new WaitForSecondsRealtime(0.5f);
         
         // One immediate sweep of stands and runways before the spaced loop starts.
-        CheckStandsAndRunways();
+        try
+        {
+            CheckStandsAndRunways();
+        }
+        catch (Exception)
+        {
+            // Ignored
+        }
         
         while (true)
         {
