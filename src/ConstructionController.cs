@@ -183,10 +183,10 @@ public class ConstructionController : Singleton<ConstructionController>
             if (constructionData.nbrOfDeployedContractors > 0 && Singleton<TrafficController>.Instance.GetNbrOfVehiclesInWorldByType(Enums.VehicleType.ContractorShuttle) == 0
                                                               && Singleton<TrafficController>.Instance.GetNbrOfVehiclesInQueueByType(Enums.VehicleType.ContractorShuttle) == 0)
             {
-                // With nobody present, all recorded contractors are spawned again through
-                // DeployContractors, which also plays the summon sound.
+                // With nobody present, all recorded contractors are spawned again without
+                // being counted a second time.
                 if (ContractorsExistInWorld() == false)                 // if nobody exists in the world, use the spawn method to create new contractors (or in any case, all contractors should now exist)
-                    DeployContractors(constructionData.nbrOfDeployedContractors);
+                    SpawnContractors(constructionData.nbrOfDeployedContractors, true);
                 else if (constructionData.nbrOfDeployedContractors > constructionData.NbrOfDeployedContractors)     // if more exist in data, but there is more in the model than in the world, cheat in the ones that don't exist
                 {
                     PersonController[] allPeople = Singleton<AirportController>.Instance.GetAllPersons();
