@@ -62,6 +62,7 @@ public class ConveyorBeltBuilder : Builder, IBuilderObject
         if (nodeAttacher.plo.isPlaced)
         {
             this.pieceType = pieceType;
+            if (pieceType != BuilderPieceType.Turn) flip = false;
             meshFlipArrowAnimator.SetLocalScale(Vector2.one);
             if (!nodeAttacher.isHighSpeed) meshFlipBeltAnimator.SetLocalScale(Vector2.one);
             SetBeltAndArrowValues(rotation);
