@@ -10,6 +10,8 @@ public class ConveyorBeltCargoDestroyerController : ConveyorBeltScannerControlle
 {
 	private SpriteRenderer baseSprite;
 
+	private Vector3 originalSpritePos;
+
 	private ParticleSystem destructionEffect;
 
 	private bool shouldAnimate;
@@ -18,6 +20,7 @@ public class ConveyorBeltCargoDestroyerController : ConveyorBeltScannerControlle
 	{
 		base.Awake();
 		baseSprite = spriteTransform.Find("Base").GetComponent<SpriteRenderer>();
+		originalSpritePos = baseSprite.transform.localPosition;
 		// Starts dark; the light is only switched on while a destruction plays on the visible
 		// floor.
 		detectionLight.enabled = false;
@@ -68,7 +71,6 @@ public class ConveyorBeltCargoDestroyerController : ConveyorBeltScannerControlle
 			detectionLight.enabled = true;
 			beepAudioSource.Play();
 		}
-		Vector3 originalSpritePos = spriteTransform.transform.localPosition;
 		while (shouldAnimate)
 		{
 			// While time state is 0 the shake stops moving but the loop keeps waiting, so the
@@ -91,7 +93,7 @@ public class ConveyorBeltCargoDestroyerController : ConveyorBeltScannerControlle
 		}
 		if (!(this == null))
 		{
-			spriteTransform.transform.localPosition = originalSpritePos;
+			baseSprite.transform.localPosition = originalSpritePos;
 			detectionLight.transform.localPosition = originalDetectionLigthPosition;
 			detectionLight.enabled = false;
 			beepAudioSource.Stop();
