@@ -315,9 +315,9 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 
 	public void SetRotation(int rotation)
 	{
-		// Snaps to a multiple of 90; rotation / 90 is integer division, so e.g. 179 gives 90 and
-		// -100 gives -90 before the negative-angle correction.
-		rotation = (int)Mathf.Round(rotation / 90) * 90;
+		// Snaps to the nearest multiple of 90, so e.g. 179 gives 180 and -100 gives -90 before
+		// the negative-angle correction.
+		rotation = (int)Mathf.Round(rotation / 90f) * 90;
 		rotation = Utils.CorrectNegativeAngleValue(rotation);
 		ConveyorBeltNode.rotation = rotation;
 		if (NodeType == Enums.ConveyorBeltNodeType.Escalator)
