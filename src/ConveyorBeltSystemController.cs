@@ -55,7 +55,7 @@ public class ConveyorBeltSystemController : Singleton<ConveyorBeltSystemControll
         }
 
         // call the same function again, but with checkFloor off so it can find a BeltNode on another floor
-        if (bestNode == null)
+        if (bestNode == null && checkFloor)
         {
             return GetAbsoluteNearestConveyorBeltWithFloor(position, floor, false);
         }
