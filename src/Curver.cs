@@ -21,7 +21,7 @@ public class Curver : MonoBehaviour {
         // For example, 4 points at smoothness 3 give curvedLength 11, so 12 samples from t=0 to
         // t=1. An empty input yields an empty array.
         curvedLength = (pointsLength * Mathf.RoundToInt(smoothness)) - 1;
-        var curvedPoints = new List<Vector2>(curvedLength);
+        var curvedPoints = new List<Vector2>(curvedLength + 1);
         var t = 0.0f;
 
 
