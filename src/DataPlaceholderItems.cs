@@ -614,14 +614,10 @@ public class DataPlaceholderItems : SingletonNonDestroy<DataPlaceholderItems>
             case Enums.ItemType.SmallLogotype:
             case Enums.ItemType.MediumLogotype:
             case Enums.ItemType.LargeLogotype:
-                // Low quality gives the rendered airport logo. Any other quality indexes only the
-                // active airlines, and there is no bounds check, so an index of at least the
-                // airline count throws. GetLogotypeFromBusinessName also counts franchises, so the
-                // same index can point to a different business there.
-                return qualityType == Enums.QualityType.Low
-                    ? DataPlaceholder.Instance.GetRenderedAirportLogo()
-                    : BusinessController.Instance.GetListOfActiveBusinessesByType<AirlineModel>()[variationIndex]
-                        .BusinessLogo;
+                // Uses the same lookup as GetLogotypeFromBusinessName. Low gives the rendered
+                // airport logo, Medium indexes airlines then franchises, and other qualities give
+                // a sticker.
+                return GetLogotypeFromBusinessName(qualityType, variationIndex, out _);
             
             case Enums.ItemType.BusShelter:
                 switch (sizeType)
