@@ -47,6 +47,7 @@ public class DeicingPadController : PlaceableStructure, IVehicleAccessible, IFlo
 
     public TearRenderer tearRenderer;
     private bool weatherStationFound;
+    private int nbrOfTries;
 
     public AircraftController CurrentAircraft
     {
@@ -619,7 +620,6 @@ public class DeicingPadController : PlaceableStructure, IVehicleAccessible, IFlo
 
     public void CheckConnections()
     {
-        var nbrOfTries = 0;
         taxiwayConnectionValidator.CheckIfConnected(shouldBeVisible);
         roadConnectionValidator.CheckIfConnected(shouldBeVisible);
 
@@ -641,7 +641,10 @@ public class DeicingPadController : PlaceableStructure, IVehicleAccessible, IFlo
             {
                 nbrOfTries++;
                 if (nbrOfTries >= 5)
+                {
+                    nbrOfTries = 0;
                     HasCreatedJobTasks = JobTaskController.Instance.DoesJobTasksByJobTaskObjectAndJobTaskTypeExist(ReferenceID, Enums.VehicleJobTaskType.DeiceAircraft);
+                }
             }
         }
         else
