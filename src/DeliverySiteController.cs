@@ -41,9 +41,8 @@ public class DeliverySiteController : TransitStructureController
         }
 
 
-        // The |= also writes the combined type back into the entry node's roadType, so the entry
-        // node is changed as a side effect, not only read.
-        Enums.RoadType roadConnectionCheckType = entryRoadNode.roadType |= exitRoadNode.roadType;
+        // The combined type is computed from both nodes; the entry node's roadType is only read.
+        Enums.RoadType roadConnectionCheckType = entryRoadNode.roadType | exitRoadNode.roadType;
         // The validator's road type is only updated when the combined type differs, avoiding
         // redundant reassignment.
         if (roadConnectionCheckType != connectingRoadType)
