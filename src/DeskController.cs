@@ -211,7 +211,7 @@ public class DeskController : InteractionItemModel, IJobTaskObject, IObserverMin
         }
         attachedQueue.RemoveQueue();
 
-        TimeController.Instance.Unsubscribe(this as IObserverMinutesTime);
+        TimeController.Instance.Unsubscribe((IObserverMinutesTimeInstant)this);
         base.Remove();
     }
 
@@ -597,7 +597,7 @@ public class DeskController : InteractionItemModel, IJobTaskObject, IObserverMin
         if (count == 0)
             return null;
         else
-            return attachedQueue.queuePointList[Utils.Clamp(index, 0, count)];
+            return attachedQueue.queuePointList[Utils.Clamp(index, 0, count - 1)];
     }
 
     public int GetNbrOfStaticQueuePoints()
