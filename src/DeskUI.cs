@@ -43,9 +43,10 @@ public class DeskUI : MonoBehaviour, IObjectPanel<DeskController>, IObserverOnAc
 		SpawnQueueButton();
 		SpawnToggleButton(desk);
 
-		// This runs on every rebuild, so the queue button is always hidden and the spawned panel
-		// children are destroyed again right after being created.
-		SetMultipleSelectionUI();
+		// Only a multiple selection hides the queue button and clears the spawned panel children.
+		if (Singleton<SelectionController>.Instance.TryGetMultipleSelectedOfType<DeskController>(out _)) {
+			SetMultipleSelectionUI();
+		}
 	}
 
 	protected void SpawnQueueButton() {
@@ -68,6 +69,7 @@ public class DeskUI : MonoBehaviour, IObjectPanel<DeskController>, IObserverOnAc
 	/// </summary>
 	public virtual void HidePanel() {
 		Singleton<ConnectionLineController>.Instance.ResetConnectionLine();
+		desk.ActivateDeactivateStaticQueueOverlay(false);
 
 		desk.UnsubscribeFromActivate(this);
 		desk.UnsubscribeFromDeactivate(this);
