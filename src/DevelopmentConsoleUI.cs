@@ -100,8 +100,8 @@ public class DevelopmentConsoleUI : MonoBehaviour {
     }
 
     public void ProcessConsoleInput(string consoleInputMessage) {
-        // The placeholder text replaces the field contents before the command runs.
-        consoleInputField.text = "Enter command... (press ESC to escape focus)";
+        // The field contents are cleared before the command runs.
+        consoleInputField.text = "";
         DevelopmentConsoleController.Instance.ProcessConsoleInput(consoleInputMessage);
 
         logEntryHistory.Add(consoleInputMessage);
