@@ -168,6 +168,8 @@ public class DualSlider : MonoBehaviour
         leftSlider.value = leftValue;
         // Right value is given as a track position and stored inverted.
         rightSlider.value = 1 - rightValue;
+        // Reapply the left value so it is clamped against the new right value.
+        leftSlider.value = leftValue;
         this.divisions = divisions;
         minimumUnitsDistance = distance;
         this.leftCallback = leftCallback;
