@@ -85,6 +85,7 @@ public class DynamicArray<T> where T : IComparable<T>
     {
         // Shifts items up one slot from the end, growing as needed, so the item at index and those
         // after it move right by one.
+        TryExpand(Length);
         for (int i = Length; i > index; i--)
         {
             TryExpand(i);
@@ -417,7 +418,7 @@ public class DynamicSimpleArray<T> where T : IIndexable
             return;
         }
 
-        if (indexWrapper.Index > Length)
+        if (indexWrapper.Index >= Length)
         {
             return;
         }
