@@ -97,14 +97,8 @@ public class EconomyController : Singleton<EconomyController>, IObserverHoursTim
             return;
         }
         
-        CollectParkingLotFees();
-        CollectFranchiseRent();
-        PayObjectOperationsCosts();
-        PayContractorCosts();
-        PaySalaries();
-        PayVehicleOperationsCosts();
-        PayLoansPayback();
-        PayLoansInterest();
+        CalculateHourlyIncome();
+        CalculateHourlyExpenses(0);
     }
 
     /// <summary>
