@@ -33,9 +33,9 @@ public class EconomyState
             if (this.historicalData[i].economy != null)
                 this.historicalEconomy.AddFirst(this.historicalData[i]);
         }
-        // Rebuilds the list in linked-list order, so historicalData ends up newest first after a
-        // load while live archiving appends newest last.
-        this.historicalData = this.historicalEconomy.ToList();
+        // Rebuilds the list in reverse linked-list order, so historicalData stays oldest first after a
+        // load, matching live archiving which appends newest last.
+        this.historicalData = this.historicalEconomy.Reverse().ToList();
     }
 
     // time should represent the currentTime
