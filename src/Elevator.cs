@@ -97,6 +97,7 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
             GenericAreaManager.RemoveTransitionItem(transitionData[i]);
         }
         ResetTransitionNodes();
+        System.Array.Clear(elevatorTypes, 0, elevatorTypes.Length);
         // The loop visits all five floor slots, including ones the elevator never used.
         for (int i = 0; i < elevatorTypes.Length; i++)
         {
@@ -451,16 +452,14 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
                 {
                     if (elevatorTypes[nextIndex] == ElevatorType.Elevator)
                     {
-                        // The updateFloor argument is replaced by the start floor of the last link
-                        // that was set, so the zone refresh below runs on that floor rather than
-                        // on the one passed in.
-                        updateFloor = SetElevatorFloorTransitionNodes(i, nextIndex, transitionPointA);
+                        // The updateFloor argument is kept, so the zone refresh below runs on the
+                        // floor passed in.
+                        SetElevatorFloorTransitionNodes(i, nextIndex, transitionPointA);
                     }
                 }
             }
         }
-        // The loop stops at i > 0 and links only when nextIndex > 0, so a stop at index 0 (floor
-        // -2) is never the target of a downward link.
+        // The loop stops at i > 0, since a stop at index 0 (floor -2) has no stop below it.
         for (int i = elevatorTypes.Length-1; i > 0; i--)
         {
             if (elevatorTypes[i] == ElevatorType.Elevator)
@@ -469,16 +468,16 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
                 while (elevatorTypes[nextIndex] != ElevatorType.Elevator)
                 {
                     nextIndex--;
-                    if (nextIndex <= 0)
+                    if (nextIndex < 0)
                     {
                         break;
                     }
                 }
-                if (nextIndex > 0)
+                if (nextIndex >= 0)
                 {
                     if (elevatorTypes[nextIndex] == ElevatorType.Elevator)
                     {
-                        updateFloor = SetElevatorFloorTransitionNodes(i, nextIndex, transitionPointB);
+                        SetElevatorFloorTransitionNodes(i, nextIndex, transitionPointB);
                     }
                 }
             }
