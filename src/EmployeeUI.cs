@@ -107,6 +107,7 @@ public class EmployeeUI : PersonUI
         else
         {
             headerValueText.text = "";
+            Utils.AttemptEnableDisableGameObject(mindControlButton.gameObject, false);
             if (BusinessController.Instance.CurrentContractor != null)
             {
                 // The business name is cut to 20 characters, and the localized prefix is expected
