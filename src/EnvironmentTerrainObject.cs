@@ -390,6 +390,8 @@ public class EnvironmentTerrainObject : PlaceableStructure, IObserverSeasonChang
         {
             //loading appearance
             terrainObjectSpriteIndex = etos.terrainObjectSpriteIndex;
+            //fills the per-season colour indices for trees, since they are not saved
+            GetObjectColor(terrainObjectType);
             // The saved colour is restored first. For a tree, SetColor then recomputes it from the
             // season values.
             currentColor = etos.terrainObjectColor;
