@@ -588,12 +588,12 @@ public class FlightModel : System.IComparable<FlightModel>
         isCanceled = false;
         isDismissed = false;
         isAllocated = false;
-        // The aircraft and stand links are cleared, but the cached stand field is kept. Stand may
-        // still return it until it is reassigned.
+        // The aircraft and stand links are cleared, including the cached stand field.
         assignedAircraftReferenceID = "";
         this.Aircraft = null;
         assignedStandReference = null;
         assignedStandReferenceID = "";
+        stand = null;
 
         // The reset flight is treated as arriving again, so deboarding and cargo unloading are
         // re-requested while every other service starts unrequested.
@@ -754,13 +754,13 @@ public class FlightModel : System.IComparable<FlightModel>
 
     public int CompareTo(FlightModel other)
     {
-        // Only equality is meaningful here. Any two different flights return 1 both ways, so this
-        // cannot give a consistent sort order.
+        // Flights with the same reference ID are equal. Others are ordered by reference ID so the
+        // sort order is consistent.
         if (other.referenceID.Equals(this.referenceID))
         {
             return 0;
         }
-        return 1;
+        return string.CompareOrdinal(this.referenceID, other.referenceID);
     }
 
     // Boarding ////////////////////////////////////////////////////////////////
