@@ -191,7 +191,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
                 lineBGColor = defaultBGColor;
             else if (flight.cargoLoadingCompleted)
                 lineBGColor = bgSuccessColor;
-            else if (unloaded > 0)
+            else if (loaded > 0)
                 lineBGColor = bgWarningColor;
             else if (turnaroundTimeLeft < tenMinutes)
                 lineBGColor = bgErrorColor;
