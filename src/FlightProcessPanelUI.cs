@@ -400,7 +400,7 @@ public class FlightProcessPanelUI : MonoBehaviour, IObserverQuartersTime
 
         for (int i = 0; i < flightProcessContainers.Length; i++)
         {
-            if (i < flights.Length)
+            if (i + scrollIndex < flights.Length)
             {
                 // Row i shows flight i + scrollIndex. HidePanel is passed so that a row action can
                 // close the panel.
