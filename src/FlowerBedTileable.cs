@@ -32,9 +32,13 @@ public class FlowerBedTileable : PlaceableOutside, ITileSource
         if (legalPosition)
         {
             int wrongTileCount;
-            // Tile checks run only after the object check passed, so the later message replaces
-            // the first.
+            // Tile checks run only after the object check passed, so each message describes
+            // its own failure.
             legalPosition = this.IsLegalTiles(positionArray, out wrongTileCount, true, 0);
+            if (!legalPosition)
+            {
+                helperText = LocalizationManager.GetLocalizedValue("PlaceableOutside.cs.key.11");
+            }
         }
 
         if (legalPosition)
@@ -43,7 +47,6 @@ public class FlowerBedTileable : PlaceableOutside, ITileSource
         }
         else
         {
-            helperText = LocalizationManager.GetLocalizedValue("PlaceableOutside.cs.key.11");
             return false;
         }
     }
