@@ -94,7 +94,7 @@ public class FranchiseModel : BusinessModel
             // squareMeterConversion factor. The stored values stay metric.
             if (GameSettingManager.UnitSystem == Enums.UnitSystem.Imperial)
             {
-                return Utils.GetCurrencyFormat(offeredRentPerSqrMeter * Utils.squareMeterConversion, "C0") + "/" + LocalizationManager.GetLocalizedValue(Utils.squareFeetTextKey);
+                return Utils.GetCurrencyFormat(offeredRentPerSqrMeter / Utils.squareMeterConversion, "C2") + "/" + LocalizationManager.GetLocalizedValue(Utils.squareFeetTextKey);
             }
             else
             {
