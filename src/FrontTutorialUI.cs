@@ -288,6 +288,7 @@ public class FrontTutorialUI : MonoBehaviour, IObserverMinutesTimeInstant, IObse
         Utils.AttemptEnableDisableGameObject(disablePopButton.gameObject, false);
 
         showNextTutorialIntro = false;
+        if (tutorialToShowIndex < 0) tutorialToShowIndex = 0;
         frontTutorialPanel.color = tutorialBlue;
         ToggleCloseButton(true);
         ToggleCheckListButton(true);
