@@ -633,8 +633,9 @@ public class FuelDepotController : PlaceableStructure, IVehicleAccessible, IFloo
 
     public bool IsIncomingShipmentStillDesired()
     {
-        // New shipments are wanted until the depot, including attached tanks, is completely full.
-        return GetTotalFuelDepotLoadInPercent() < 1f;
+        // New shipments are wanted until the depot, including attached tanks, is filled to the
+        // refill maximum.
+        return GetTotalFuelDepotLoadInPercent() < RefillMaxPercentage;
     }
 
     public bool IsMultiCompatible(IMultiSelectable other)
