@@ -811,10 +811,11 @@ public class GameController : Singleton<GameController> {
                 Utils.CreateFolderIfNotExist(logFolderPath);
 
                 // Deletes the oldest files until fewer than LOGS_TO_SAVE remain, so that after the
-                // new file is written at most 16 are kept. If deleting fails without throwing, the
-                // file count never drops and this loop does not end.
+                // new file is written at most 16 are kept. If a deletion does not lower the file
+                // count, the loop stops and the extra files are kept.
                 while (Directory.GetFiles(logFolderPath).Length >= LOGS_TO_SAVE)
                 {
+                    int fileCount = Directory.GetFiles(logFolderPath).Length;
                     var fi = new DirectoryInfo(logFolderPath).GetFileSystemInfos().OrderBy(info => info.CreationTime).First();
 
                     try
@@ -822,6 +823,11 @@ public class GameController : Singleton<GameController> {
                         Utils.TryDeleteFile(fi.FullName, "");
                     }
                     catch (System.Exception ex) { Debug.LogError("Couldn't delete log file " + fi.FullName + ": " + ex + ", " + ex.StackTrace); }
+
+                    if (Directory.GetFiles(logFolderPath).Length >= fileCount)
+                    {
+                        break;
+                    }
                 }
 
                 // The timestamp has one-second resolution, so two quits within the same second
