@@ -129,11 +129,11 @@ public class GenericCounter
             {
                 increase10Btn = increase10Trans.GetComponent<Button>();
                 increase10Btn.onClick
-                    .AddListener(() => { Increase(this.Max, animator, increase); });
+                    .AddListener(() => { Increase(10, animator, increase); });
 
                 decrease10Btn = decrease10Trans.GetComponent<Button>();
                 decrease10Btn.onClick
-                    .AddListener(() => { Decrease(this.Max, animator, decrease); });
+                    .AddListener(() => { Decrease(10, animator, decrease); });
             }
             Utils.AttemptEnableDisableGameObject(increase10Trans.gameObject, use10Step);
             Utils.AttemptEnableDisableGameObject(decrease10Trans.gameObject, use10Step);
