@@ -71,7 +71,10 @@ public class GenericSlider : MonoBehaviour, IPointerClickHandler, IDragHandler
         slider.onValueChanged.AddListener((value)=> {
             // Guard against re-entry: assigning slider.value below fires this listener again.
             if (disableCallback)
+            {
+                oldValue = value;
                 return;
+            }
 
             slider.value = GetClampedValue(value);
             // The callback fires only on a real change after rounding, so dragging inside one step
@@ -204,10 +207,10 @@ public class GenericSlider : MonoBehaviour, IPointerClickHandler, IDragHandler
 
     private void SliderOnSlider(float mouseX)
     {
-        // Span is taken as position ± width, which assumes the pivot is centred. t outside 0..1 is
+        // Span is taken as position ± half the width, which assumes the pivot is centred. t outside 0..1 is
         // clamped by Lerp.
-        float s = transform.position.x - width;
-        float e = transform.position.x + width;
+        float s = transform.position.x - width / 2f;
+        float e = transform.position.x + width / 2f;
         float t = (mouseX - s) / ((e - s));
         float v = Mathf.Lerp(slider.minValue, slider.maxValue, t);
         SetSliderValue(v, false);
