@@ -145,6 +145,7 @@ public class GraphContainerUI : MonoBehaviour, IPoolableObject
 			WMG_Series seriesGroupBar = null;
 			for(int i = 0; i < currentGraphs.Count; i++) {
 				serie = currentGraphs[i] as AxisGraphData;
+				seriesGroupBar = null;
 				// Series with two or fewer points are skipped and never get a line, which shifts
 				// later series off their lineSeries index i.
 				if(serie.serie.Count > 2) {
