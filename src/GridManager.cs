@@ -389,10 +389,9 @@ public static class GridManager
 
     public static Vector3 GetRandomWalkablePosition(Vector3 startPosition, PersonPermissions permissions, float distance)
     {
-        // The two-argument Vector3 gives z 0, so the random sample always lands on the ground
-        // floor, whatever startPosition.z is. The sampled cell is created if it does not exist
-        // yet.
-        PersonNode node = GetPersonNodeFromPosition(new Vector3(startPosition.x + Utils.RandomRangeF(-distance, distance), startPosition.y + Utils.RandomRangeF(-distance, distance)));
+        // The random sample stays on the floor given by startPosition.z. The sampled cell is
+        // created if it does not exist yet.
+        PersonNode node = GetPersonNodeFromPosition(new Vector3(startPosition.x + Utils.RandomRangeF(-distance, distance), startPosition.y + Utils.RandomRangeF(-distance, distance), startPosition.z));
         
         // If the sample is invalid, unwalkable or not permitted, the caller gets its own start
         // position back, clamped.
