@@ -329,7 +329,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
     {
         Singleton<ConnectionManager>.Instance.Unsubscribe(this);
 
-        Singleton<TimeController>.Instance.Unsubscribe(this as IObserverQuartersTime);
+        Singleton<TimeController>.Instance.Unsubscribe(this as IObserverMinutesTimeInstant);
 
         TaxiwayController.shouldMergeTaxiwayTiles = true;
         Singleton<TaxiwayController>.Instance.UpdateAllRunwayConnections();
@@ -654,6 +654,7 @@ public class HangarController : PlaceableStructure, IObserverMinutesTimeInstant,
         if (currentAircraftReferenceID.Equals(referenceID))
         {
             currentAircraftReferenceID = "";
+            flightType = Enums.FlightType.Unspeficied;
 
             OpenCloseDoors(false, 10f);
         }
