@@ -49,6 +49,11 @@ public partial class Heap<T> where T : IHeapItem<T> {
         item.HeapIndex = 0;
         items[0] = item;
         SortUp(item);
+
+        // The shift moves items to new parents, so heap order is rebuilt bottom-up.
+        for (var i = Count / 2 - 1; i >= 0; i--) {
+            SortDown(items[i]);
+        }
     }
 
     [MethodImpl(256)]
