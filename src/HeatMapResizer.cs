@@ -27,7 +27,11 @@ public static class HeatMapResizer {
                 ResizeResult result = new ResizeResult {
                     resizedArray = ResizeMap(request)
                 };
-                request.callback.Invoke(result);
+                try {
+                    request.callback.Invoke(result);
+                } catch (Exception ex) {
+                    Debug.Log(ex + " " + ex.StackTrace);
+                }
             }
         } catch {
             //Nothing.
@@ -57,9 +61,10 @@ public static class HeatMapResizer {
                         if (originalHeatValue <= 0) continue;
                         int newHeatMapX = (int)Utils.Clamp(xFactor * x, 0, resolution - 1);
                         int newHeatMapY = (int)Utils.Clamp(yFactor * y, 0, resolution - 1);
-                        // Several source cells sum into one byte, so heavy areas wrap past 255
-                        // rather than saturating.
-                        result[Utils.To1D(newHeatMapX, newHeatMapY, value, resolution, resolution)] += originalHeatValue;
+                        // Several source cells sum into one byte, saturating at 255 so heavy areas
+                        // do not wrap around.
+                        int targetIndex = Utils.To1D(newHeatMapX, newHeatMapY, value, resolution, resolution);
+                        result[targetIndex] = (byte)Math.Min(255, result[targetIndex] + originalHeatValue);
                     }
                 }
             }
