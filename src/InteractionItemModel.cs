@@ -137,6 +137,7 @@ public class InteractionItemModel : PlaceableItem, IObserverOnPlaced, IVariation
         if ((animatorFound = transform.Find("Sprite").GetComponentInChildren<Animator>()) != null)
         {
             animator = animatorFound;
+            hasInteractionAnimator = true;
         }
 
         ParticleSystem particlesFound;
@@ -675,6 +676,10 @@ public class InteractionItemModel : PlaceableItem, IObserverOnPlaced, IVariation
                 interactionPoints[i].OccupyingObjectReferenceID = "";
                 interactionPoints[i].hasBeenOccupied = false;
                 AddRemoveInteractionPointToAvailabilityList(Enums.OperatorType.Add, interactionPoints[i]);
+                if (interactionPoints[i].allowedPersonType == Enums.PersonType.Employee)
+                {
+                    currentlyOccupiedEmployeeInteractionPoints.Remove(interactionPoints[i]);
+                }
             }
         }
     }
@@ -688,8 +693,12 @@ public class InteractionItemModel : PlaceableItem, IObserverOnPlaced, IVariation
         {
             interactionPoints[i].OccupyingObjectReferenceID = "";
             interactionPoints[i].hasBeenOccupied = false;
-            AddRemoveInteractionPointToAvailabilityList(Enums.OperatorType.Add, interactionPoints[i]);
+            if (!interactionPoints[i].isNotOccupiable)
+            {
+                AddRemoveInteractionPointToAvailabilityList(Enums.OperatorType.Add, interactionPoints[i]);
+            }
         }
+        currentlyOccupiedEmployeeInteractionPoints?.Clear();
     }
 
     /// <summary>
@@ -780,7 +789,7 @@ public class InteractionItemModel : PlaceableItem, IObserverOnPlaced, IVariation
                 // IsInteractionPointOccupied.
                 if (persn == null || Utils.GetDistance2D(persn.Position, interactionPoints[i].transform.position) > 5f)
                 {
-                    interactionPoints[i].OccupyingObjectReferenceID = "";
+                    UnoccupyInteractionPoint(i);
                 }
             }
         }
@@ -931,7 +940,8 @@ public class InteractionItemModel : PlaceableItem, IObserverOnPlaced, IVariation
         }
         else
         {
-            return GetInteractionPointAccessNodeByIndex(Utils.RandomRangeI(0f, accessibleAccessNodes.Count - 1)).worldPosition;
+            Nodes.PersonNode accessNode = GetInteractionPointAccessNodeByIndex(Utils.RandomRangeI(0f, accessibleAccessNodes.Count - 1));
+            return accessNode != null ? accessNode.worldPosition : FloorPosition;
         }
     }
 
