@@ -25,12 +25,12 @@ public class InteractionOccupancyData : IComparable<InteractionOccupancyData>
     #region IComparable  
 
     /// <summary>
-    /// Returns 0 for the same index and -1 for any other, whichever index is larger.
+    /// Returns 0 for the same index, otherwise orders by index ascending.
     /// </summary>
     public int CompareTo(InteractionOccupancyData other)
     {
         if (other.index != this.index)
-            return -1;
+            return this.index.CompareTo(other.index);
         else
             return 0;
     }
