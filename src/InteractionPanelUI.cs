@@ -1845,6 +1845,10 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
                 prefab.time = time;
                 currentlyDisplayedFunds.Add(prefab);
             }
+            else
+            {
+                pool.ReturnPoolObject(prefab);
+            }
         }
     }
 
@@ -1870,6 +1874,10 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
                 prefab.time = time;
                 currentlyDisplayedFunds.Add(prefab);
             }
+            else
+            {
+                pool.ReturnPoolObject(prefab);
+            }
         }
     }
 
@@ -1891,6 +1899,10 @@ public class InteractionPanelUI : Singleton<InteractionPanelUI>, IObserverMinute
                 prefab.startPosition = position;
                 prefab.time = time;
                 currentlyDisplayedFunds.Add(prefab);
+            }
+            else
+            {
+                pool.ReturnPoolObject(prefab);
             }
         }
     }
