@@ -198,6 +198,7 @@ public class InvestigationPanelUI : Singleton<InvestigationPanelUI>, IObserverMi
             else //If investigation data is corrupted, exit straight away (can happen for failed activities that are from unspecified agent types (e.g. Path Person) and do not include origin and destination AND create no indiviual reports)
             {
                 ShowHidePanel(false);
+                return;
             }
         }
         else if (investigationType == Enums.InvestigationType.Incident)
@@ -597,19 +598,17 @@ public class InvestigationPanelUI : Singleton<InvestigationPanelUI>, IObserverMi
         }
 
         //Plot paths in 'pathsToPlot' that must be validated
+        int segmentStride = 1;
         for (int i = 0; i < possibleSegments; i++)  
         {
             int possiblePathsI = 0;
             for (int j = 0; j < pathsToPlot.Length; j++)
             {
-                // Wraps the index back to 0 when it passes this segment's option count, so rows
-                // cycle through the options as 0,1,0,1... Example: with a 1-option origin, 2
-                // checkpoints and a 1-option target there are 2 rows. Row 0 uses checkpoint 0 and
-                // row 1 uses checkpoint 1.
-                if (possiblePathsI > segmentPossibleEntryAndExitPoints[i].Count - 1)
-                {
-                    possiblePathsI = 0;
-                }
+                // Picks this segment's option from the row number divided by the product of the
+                // earlier segments' option counts, so every combination appears once. Example:
+                // with a 1-option origin, 2 checkpoints and a 1-option target there are 2 rows.
+                // Row 0 uses checkpoint 0 and row 1 uses checkpoint 1.
+                possiblePathsI = (j / segmentStride) % segmentPossibleEntryAndExitPoints[i].Count;
                 pathsToPlot[j].Add(segmentPossibleEntryAndExitPoints[i][possiblePathsI].Item1);
                 // A zeroed Item2 marks a single-point entry (origin or target) that adds only one
                 // waypoint. A real exit point at exactly (0,0,0) would be dropped the same way.
@@ -619,6 +618,7 @@ public class InvestigationPanelUI : Singleton<InvestigationPanelUI>, IObserverMi
                 }
                 possiblePathsI++;
             }
+            segmentStride *= segmentPossibleEntryAndExitPoints[i].Count;
         }
 
         //Determine and plot shortest possible path
@@ -991,6 +991,10 @@ public class InvestigationPanelUI : Singleton<InvestigationPanelUI>, IObserverMi
                 {
                     PlotPositionChain(currentPatrol.GetFullRouteArray(), routeColor, 2f, true, false, true, false);
                     DialogPanel.Instance.ShowQuestionPanel(TrySaveCurrentPatrol, LocalizationManager.GetLocalizedValue("InvestigationPanelUI.cs.key.7"), false, false, false);
+                }
+                else
+                {
+                    Singleton<UIController>.Instance.blockGameMenuPanel = false;
                 }
                 yield break;
             }
