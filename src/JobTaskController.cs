@@ -234,6 +234,10 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
                 {
                     unclaimedJobTasksInTerminalCounter = 0;
                 }
+                else
+                {
+                    unclaimedJobTasksInTerminalCounter += 1;
+                }
             }
             else
             {
@@ -976,6 +980,8 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         for (int i = 0; i < unassignedJobTaskBacklog.Count; i++)
         {
             backlogJobTask = unassignedJobTaskBacklog[i];
+            closestAgent = null;
+            min = float.MaxValue;
 
             if (backlogJobTask.isAssigned)
             {
@@ -2280,7 +2286,7 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
         {
             JobTaskModel jobTask = allJobTasksArray.array[i];
 
-            if (jobTask.isAssigned && jobTask.jobTaskType == Enums.JobTaskType.Vehicle && jobTask.jobTaskOperatorReferenceID.Equals(agentReferenceID))
+            if (jobTask.isAssigned && jobTask.jobTaskType == jobTaskType && jobTask.jobTaskOperatorReferenceID.Equals(agentReferenceID))
             {
                 return jobTask;
             }
