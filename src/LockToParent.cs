@@ -4,7 +4,7 @@ public class LockToParent : MonoBehaviour
 {
     private void Update()
     {
-        // The child's rotation is copied onto its parent every frame.
-        transform.parent.eulerAngles = transform.eulerAngles;
+        // The parent's rotation is copied onto the child every frame.
+        transform.eulerAngles = transform.parent.eulerAngles;
     }
 }
