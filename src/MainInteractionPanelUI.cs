@@ -222,7 +222,7 @@ public class MainInteractionPanelUI : Singleton<MainInteractionPanelUI>, IObserv
 					CreateOption(new SpriteIcon(instance.arrowsIcon), "MainInteractionPanelUI.cs.key.9"),
 					CreateOption(new SpriteIcon(instance.EIcon), "MainInteractionPanelUI.cs.key.10"),
 					CreateOption(new SpriteIcon(instance.shiftIcon), "MainInteractionPanelUI.cs.key.11"),
-					CreateOption(new SpriteIcon(instance.lessThanIcon), LocalizationManager.GetLocalizedValue("MainInteractionPanelUI.cs.key.21")),
+					CreateOption(new SpriteIcon(instance.lessThanIcon), "MainInteractionPanelUI.cs.key.21"),
 				});
 				break;
 			case Enums.ContextType.ArrivalDeparture:
