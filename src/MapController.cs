@@ -132,6 +132,7 @@ public class MapController : Singleton<MapController>
         // Pixels at or below 0.2 brightness, taken as deep water, count as invalid sites; the
         // check samples the current mouse position, not the clicked coordinates.
         bool validPosition = Utils.ColorBrightnessAboveThreshold(mapTexture.GetPixel((int)Input.mousePosition.x, (int)Input.mousePosition.y), 0.2f); //check brightness against a threshold
+        Destroy(mapTexture); //release the temporary texture
 
         SetSelectionMarkerPosition(latitude, longitude, validPosition);
         if (displayDebug)
