@@ -109,6 +109,20 @@ public class MaterialTilingTest : MonoBehaviour
         Graphics.DrawMeshInstancedIndirect(mesh, subMeshIndex, useDiffuse ? materialDiffuse : material, bound, argsBuffer);
     }
 
+    void OnEnable()
+    {
+        if (positionBuffer == null)
+        {
+            positionBuffer = new ComputeBuffer(instanceCount, 4 * sizeof(float));
+            positionBuffer.SetData(positions);
+        }
+        if (argsBuffer == null)
+        {
+            argsBuffer = new ComputeBuffer(1, args.Length * sizeof(uint), ComputeBufferType.DrawIndirect);
+            argsBuffer.SetData(args);
+        }
+    }
+
     void OnDisable()
     {
         if (positionBuffer != null)
