@@ -298,7 +298,7 @@ public class MultipleSelectionHighlightContoller : Singleton<MultipleSelectionHi
 
     /// <summary>
     /// Returns every highlighter to the pool, including the failed-path markers. Their fields are
-    /// not cleared here, and self-deselection is not re-enabled.
+    /// cleared here, but self-deselection is not re-enabled.
     /// </summary>
     public void RemoveAllDisplayedSelectionHighlighters()
     {
@@ -317,6 +317,8 @@ public class MultipleSelectionHighlightContoller : Singleton<MultipleSelectionHi
         }
 
         listToRemove.Clear();
+        pathFailedStartMultipleSelectionHighlighter = null;
+        pathFailedTargetMultipleSelectionHighlighter = null;
     }
 
 
