@@ -122,6 +122,7 @@ public class NativeModsPanel : MonoBehaviour, IPanel
 			this.UpdateModLists();
 			return;
 		}
+		this.modsUpdateInProgress = false;
 		InternetInteractionPanel.Instance.TogglePanel(false);
 	}
 	private void HidePanel()
