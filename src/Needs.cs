@@ -61,6 +61,7 @@ public class Needs
     public Needs(bool isPassenger, bool isDeparting)
     {
         this.ResetRandom(isPassenger, isDeparting);
+        this.funReductionMultiplier = isPassenger ? 5 : 1;
         this.SetSnackDesire(isPassenger);
     }
 
