@@ -117,6 +117,7 @@ public class NegotiationUI : MonoBehaviour
         {
             FinalizeNegotiation();
             StopCoroutine(RotateArrow());
+            awaitingReponse = false;
         }
         
         DestroySliders();
@@ -169,6 +170,10 @@ public class NegotiationUI : MonoBehaviour
         sendOfferButton.onClick.RemoveAllListeners();
         sendOfferButton.onClick.AddListener(() =>
         {
+            if (awaitingReponse)
+            {
+                return;
+            }
             awaitingReponse = true;
             // failChance is read at click time, so the offer uses the odds shown when it was sent.
             StartCoroutine(WaitForAnswer(failChance));
@@ -193,6 +198,15 @@ public class NegotiationUI : MonoBehaviour
         
         SingletonNonDestroy<BusinessController>.Instance.NegotiateBusiness(currentBusiness.contract, success);
 
+        if (success)
+        {
+            // Only an accepted offer writes the slider values back.
+            for (int i = 0; i < negotiationContainers.Length; i++)
+            {
+                negotiationContainers[i].SetNegotiationValue();
+            }
+        }
+
         
         //awaiting business response
         float responseTime = risk * 3 + 0.5f; //business respond speed
@@ -216,12 +230,6 @@ public class NegotiationUI : MonoBehaviour
             
             if (success)
             {
-                // Only an accepted offer writes the slider values back.
-                for (int i = 0; i < negotiationContainers.Length; i++)
-                {
-                    negotiationContainers[i].SetNegotiationValue();
-                }
-            
                 stempel.text += LocalizationManager.GetLocalizedValue("generic.key.accepted");
                 stempel.color = SingletonNonDestroy<DataPlaceholderColors>.Instance.darkGreen;
 
@@ -353,6 +361,10 @@ public class NegotiationUI : MonoBehaviour
     /// </summary>
     private void ResetNegotiation()
     {
+        if (awaitingReponse)
+        {
+            return;
+        }
         SetValues(currentBusiness);
     }
 
