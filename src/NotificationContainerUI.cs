@@ -177,9 +177,9 @@ public class NotificationContainerUI : MonoBehaviour, IPoolableObject {
         System.DateTime now = Singleton<TimeController>.Instance.GetCurrentContinuousTime();
 
         // Today
-        if (now.Day == notification.occuranceTime.Time.Day) {
+        if (now.Date == notification.occuranceTime.Time.Date) {
             this.timeIconText.text = LocalizationManager.GetLocalizedValueVariables("NotificationContainerUI.cs.key.15", new string[] { Utils.GetTimeBasedOnUnitSystem(notification.occuranceTime.Time, GameSettingManager.AmPM) });
-        } else if (now.AddDays(-1).Day == notification.occuranceTime.Time.Day) {  //Yesterday
+        } else if (now.AddDays(-1).Date == notification.occuranceTime.Time.Date) {  //Yesterday
             this.timeIconText.text = LocalizationManager.GetLocalizedValueVariables("NotificationContainerUI.cs.key.16", new string[] { Utils.GetTimeBasedOnUnitSystem(notification.occuranceTime.Time, GameSettingManager.AmPM) });
         } else { // Earlier
             // The whole-day difference is passed to RoundToNearestGivenNumber with a step of 1, so
