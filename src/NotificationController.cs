@@ -963,9 +963,9 @@ public class Notification : IInvestigationData, IFailedInvestigationData, ICompa
             {
                 if (increaseDuplicationCount)
                 {
-                    // The occurrence count grows on the instance IsDuplicate is called on, not on
-                    // the one passed in.
-                    nbrOfOccurrences++;
+                    // The occurrence count grows on the instance passed in, not on the one
+                    // IsDuplicate is called on.
+                    comparingNotification.nbrOfOccurrences++;
                 }
                 return true;
             };
