@@ -54,7 +54,7 @@ public class ObjectAudioHandler : MonoBehaviour, IObserverOnPlaced, IObserverOnA
 
     public void NotifyOnShowHide(bool value, bool forceValue = false)
     {
-        ToggleAudio(value);
+        ToggleAudio(value && parentObject.isBuilt && parentObject.isActivated);
     }
 
     #endregion
