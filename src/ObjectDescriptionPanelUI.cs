@@ -73,7 +73,7 @@ public class ObjectDescriptionPanelUI : Singleton<ObjectDescriptionPanelUI>, IPo
         }
         else
         {
-            currentButtonDescriptionText = currentPlaceableObject.objectDescription;
+            currentButtonDescriptionText = currentPlaceableObject != null ? currentPlaceableObject.objectDescription : null;
         }
 
         // A non-interactable button updates no text or position but still closes the colour picker
@@ -434,9 +434,12 @@ public class ObjectDescriptionPanelUI : Singleton<ObjectDescriptionPanelUI>, IPo
             {
                 theNewTransform = DataPlaceholder.GetDisplayableSpriteGameObjectByPlaceableObject(currentPlaceableObject);
 
-                theNewTransform.transform.SetParent(objectImageTransform);
+                if (theNewTransform != null)
+                {
+                    theNewTransform.transform.SetParent(objectImageTransform);
 
-                theNewTransform.transform.localPosition = Vector3.zero;
+                    theNewTransform.transform.localPosition = Vector3.zero;
+                }
             }
 
             if (theNewTransform == null)
