@@ -4,9 +4,8 @@ public class ObjectEqualityComparer<T> : IEqualityComparer<T>
 {
     public bool Equals(T x, T y)
     {
-        // Equality is decided only by the hash code, so two objects with the same hash count as
-        // equal.
-        return x.GetHashCode().Equals(y.GetHashCode());
+        // Equality is decided by the objects' own Equals, and null arguments are allowed.
+        return object.Equals(x, y);
     }
 
     public int GetHashCode(T obj)
