@@ -564,6 +564,7 @@ public class ObjectPanelUI : GenericObjectPanelUI
             DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValueVariables("ObjectPanelUI.cs.key.13", new string[] { attemptedObjectName }));
             return;
         }
+        this.panelObject.ObjectName = attemptedObjectName;
         objectNameInputField.text = attemptedObjectName;
         initialObjectName = attemptedObjectName;
     }
