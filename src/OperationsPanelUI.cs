@@ -49,11 +49,12 @@ public class OperationsPanelUI : ManagementPanelUI
     {
         base.LoadPanel();
 
+        bool firstLoad = !initialLoadPerformed;
         InitializePanel();
 
         // Reopens whichever sub-panel was flagged as displayed, checked in this order. If no flag
         // is set, no sub-panel is loaded.
-        if (!initialLoadPerformed)
+        if (firstLoad)
         {
             DisplayOverviewPanel();
             initialLoadPerformed = true;
