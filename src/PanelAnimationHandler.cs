@@ -217,7 +217,7 @@ public class PanelAnimationHandler : MonoBehaviour
     {
         // Compares exact positions; a panel stopped partway through a move counts as hidden, so
         // the toggle shows it again.
-        if (rectTransform.anchoredPosition == animationMovementDataPoints[movementTargetIndex].animationPositionTargetTransform.anchoredPosition)
+        if (movementTargetIndex >= 0 && rectTransform.anchoredPosition == animationMovementDataPoints[movementTargetIndex].animationPositionTargetTransform.anchoredPosition)
         {
             EnableDisableAnimation(false, defaultTransitionTime, -1, null);
         }
