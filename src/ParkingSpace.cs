@@ -112,11 +112,12 @@ public class ParkingSpace
     }
 
     /// <summary>
-    /// Rechecks the current occupant with its own ID and no type filter, only to clear stale
-    /// occupations.
+    /// Rechecks the current occupant with its own ID and a type accepted by this space, only to
+    /// clear stale occupations.
     /// </summary>
     public void VerifyOccupation(float distance = 5f)
     {
-        IsOccupied(occupyingVehicleReferenceID, Enums.VehicleType.Unspecified, true, distance);
+        Enums.VehicleType acceptedType = specificVehicleType == Enums.VehicleType.FuelTruck ? Enums.VehicleType.FuelTruckJetA1 : specificVehicleType;
+        IsOccupied(occupyingVehicleReferenceID, acceptedType, true, distance);
     }
 }
