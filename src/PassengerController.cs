@@ -944,7 +944,7 @@ public class PassengerController : PersonController
             
             SetCurrentRoom();
 
-            if (currentRoom == null || (PassengerModel.isInAirlineLounge && currentRoom.roomType != Enums.RoomType.AirlineLounge && currentRoom.roomType != Enums.RoomType.Bathroom) || (PassengerModel.isAtBaggageClaim && currentRoom.roomType != Enums.RoomType.AirlineLounge))
+            if (currentRoom == null || (PassengerModel.isInAirlineLounge && currentRoom.roomType != Enums.RoomType.AirlineLounge && currentRoom.roomType != Enums.RoomType.Bathroom) || (PassengerModel.isAtBaggageClaim && currentRoom.roomType != Enums.RoomType.BaggageClaimArea))
             {
                 attemptRoomReset = true;
             }
@@ -3203,9 +3203,16 @@ public class PassengerController : PersonController
         AirsideShuttleBusController tempVehicle = Singleton<TrafficController>.Instance.GetVehicleByReferenceID<AirsideShuttleBusController>(PassengerModel.assignedVehicleParkingSpaceIndex == 0 ? PassengerModel.CurrentFlight.Stand
             .currentPrimaryAirsideShuttleBusReferenceID : PassengerModel.CurrentFlight.Stand.currentSecondaryAirsideShuttleBusReferenceID);
         
-        AssetHandler.ShowHideCarriedAssets(false, Position, Rotation);
-
-        if (tempVehicle != null) tempVehicle.RequestBoarding(this, PassengerModel.CurrentFlight);
+        if (tempVehicle != null)
+        {
+            AssetHandler.ShowHideCarriedAssets(false, Position, Rotation);
+            tempVehicle.RequestBoarding(this, PassengerModel.CurrentFlight);
+        }
+        else
+        {
+            SetAsDisplaced();
+            cancellationAction(true, "airside shuttle bus missing (PAX48)");
+        }
     }
 
     private IEnumerator<float> MoveToConveyorBelt()
