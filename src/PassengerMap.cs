@@ -64,6 +64,7 @@ public class PassengerMap
 
     private void SetMaterialProperties(Material renderMaterial, bool useBuffer)
     {
+        Vector4[] data = this.data;
         if (data.Length != 0 )
         {
             if (useBuffer)                                  //On M1 CPUs SetBuffer() only sets the data after 2 frames - therefore we use 2 different materials (SetVectorArray() has no downside though, so we always use it) - setting two buffers would be to slow!
