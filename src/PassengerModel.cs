@@ -171,7 +171,7 @@ public class PassengerModel : PersonModel
 
     /// <summary>
     /// Restores from a save. The base person state comes first so passenger fields can override it.
-    /// isAtBaggageClaim is not restored, so it keeps its default.
+    /// isAtBaggageClaim is restored with the other location flags.
     /// </summary>
     public void SetPassengerModelFromSerializer(PassengerModelSerializable pms)
     {
@@ -208,6 +208,7 @@ public class PassengerModel : PersonModel
         isAtEntrance = pms.isAtEntrance;
         isAtGate = pms.isAtGate;
         isBoarding = pms.isBoarding;
+        isAtBaggageClaim = pms.isAtBaggageClaim;
 
         isUnhappyWithEmployees = pms.isUnhappyWithEmployees;
         isUnhappyWithWaitTime = pms.isUnhappyWithWaitTime;
@@ -298,6 +299,7 @@ public class PassengerModelSerializable : PersonModelSerializable
         isAtEntrance = pm.isAtEntrance;
         isAtGate = pm.isAtGate;
         isBoarding = pm.isBoarding;
+        isAtBaggageClaim = pm.isAtBaggageClaim;
 
         isUnhappyWithEmployees = pm.isUnhappyWithEmployees;
         isUnhappyWithWaitTime = pm.isUnhappyWithWaitTime;
