@@ -132,6 +132,16 @@ public class PathFindingContractor
                 if (ct.IsCancellationRequested)
                 {
                     UnityEngine.Debug.Log("Path finding was cancelled. Time: " + sw.Elapsed.TotalMilliseconds + "ms");
+                    for (int i = 0; i < expandedNodes.Count; i++)
+                    {
+                        PersonNode currentNode = expandedNodes[i];
+                        if (currentNode != null)
+                        {
+                            currentNode.openedBy = 0;
+                            currentNode.closed = false;
+                            currentNode.parent = null;
+                        }
+                    }
                     callback(new PathResultPerson() { callback = request.callback, path = new PersonNode[0], success = false });
                     return;
                 }
