@@ -202,7 +202,10 @@ public class PathFindingConveyorBelt
         path.Add(endNode);
         while (currentNode != startNode)
         {
-            path.Add(currentNode);
+            if (currentNode != endNode)
+            {
+                path.Add(currentNode);
+            }
             currentNode = currentNode.parent as ConveyorBeltNode;
         }
         var wayPoints = path.ToArray();
