@@ -170,6 +170,10 @@ public class PathFindingPersonMultipleFloor
             // nodeDatasArray records every NodeData touched in this call so they can be reset
             // afterwards. The NodeData objects themselves stay in the nodeDatas dictionary across
             // calls.
+            for (int i = 0; i < nodeDatasArray.Length; i++)
+            {
+                nodeDatasArray.array[i].Clear();
+            }
             nodeDatasArray.Clear();
 
             startOpenSetDetail.ResetHeap();
