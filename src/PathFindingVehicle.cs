@@ -164,7 +164,7 @@ public class PathFindingVehicle
     private RoadNode[] RetracePath(RoadNode startNode, RoadNode endNode)
     {
         path.Clear();
-        var currentNode = endNode;
+        var currentNode = endNode.parent as RoadNode;
         path.Add(endNode);
         // Caps the walk back along parent links so that a cycle cannot loop forever.
         var maxIterations = Singleton<TrafficController>.Instance.GetSizeOfListByRoadType();
