@@ -239,7 +239,7 @@ public class PathRequestManagerAircraft : Singleton<PathRequestManagerAircraft>,
         }
         if (retrace && success)
         {
-            List<TaxiwayNode> path = new List<TaxiwayNode>() { targetNode };
+            List<TaxiwayNode> path = new List<TaxiwayNode>();
 
             TaxiwayNode currentNode = targetNode;
             var roadNodeCount = Singleton<TaxiwayController>.Instance.GetTaxiwayNodeCount();
