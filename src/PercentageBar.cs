@@ -50,7 +50,7 @@ public class PercentageBar : MonoBehaviour
         tempValue = value;
         // "P0" multiplies by 100, so a value of 0.42 shows as the prefix followed by "42 %" in the
         // current culture's format.
-        sliderText.text = valueStringPrefix + " " + value.ToString("P0");
+        sliderText.text = valueStringPrefix + " " + (sliderValueType == Enums.SliderValueType.Integer ? value / slider.maxValue : value).ToString("P0");
         slider.value = value;
 
         UpdateBar();
@@ -130,11 +130,11 @@ public class PercentageBar : MonoBehaviour
                     {
                         sliderFillArea.color = colorPlaceholder.lightGreen;
                     }
-                    else if (tempValue < slider.maxValue * 0.5f && tempValue >= slider.maxValue * 0.75f)
+                    else if (tempValue < slider.maxValue * 0.5f && tempValue >= slider.maxValue * 0.25f)
                     {
                         sliderFillArea.color = colorPlaceholder.orange;
                     }
-                    else if (tempValue < slider.maxValue * 0.75f)
+                    else if (tempValue < slider.maxValue * 0.25f)
                     {
                         sliderFillArea.color = colorPlaceholder.lightRed;
                     }
@@ -149,7 +149,7 @@ public class PercentageBar : MonoBehaviour
     public void UpdateValue(float value)
     {
         tempValue = value;
-        sliderText.text = valueStringPrefix + " " + value.ToString("P0");
+        sliderText.text = valueStringPrefix + " " + (sliderValueType == Enums.SliderValueType.Integer ? value / slider.maxValue : value).ToString("P0");
         slider.value = value;
 
         UpdateBar();
