@@ -88,7 +88,7 @@ public class PersonAnimationData
     /// </summary>
     public void Walk(bool carryRight, bool carryLeft, bool carryFront)
     {
-        if (!carryLeft && !carryRight)
+        if (!carryLeft && !carryRight && !carryFront)
             SetAnimation(Enums.PersonAminations.Walk);
         else if ((carryLeft && carryRight) || carryFront)
             SetAnimation(Enums.PersonAminations.WalkHoldBoth);
@@ -137,10 +137,10 @@ public class PersonAnimationData
     public void UpdateWorkingAtComputerAnimationState(bool activeWorkState)
     {
         // From SitDownToWork the state always moves to WorkComputer. After that it depends on
-        // activeWorkState, and a false value leaves the state unchanged.
+        // activeWorkState: a false value moves WorkComputer to SitDownIdle, a true value moves back to WorkComputer.
         if (currentAnimationType == Enums.PersonAminations.SitDownToWork)
             WorkAtComputer();
-        else if (currentAnimationType == Enums.PersonAminations.WorkComputer && activeWorkState)
+        else if (currentAnimationType == Enums.PersonAminations.WorkComputer && !activeWorkState)
             SitDownIdle();
         else if (currentAnimationType != Enums.PersonAminations.WorkComputer && activeWorkState)
             WorkAtComputer();
