@@ -28,6 +28,8 @@ public class PersonAnimationManagerTest : Singleton<PersonAnimationManagerTest>
             for (int i = 0; i < size; i++)
             {
                 AnimationData ad = array[i];
+                if (ad.renderer == null)
+                    continue;
                 // Counter must be below sprites.Length when subscribed, since it is used as an
                 // index before the wrap check.
                 ad.renderer.sprite = sprites[ad.counter];
