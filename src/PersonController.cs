@@ -1433,7 +1433,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
             currentNode = SingletonNonDestroy<GridController>.Instance.GetPersonNodeFromPosition(PersonModel.FloorPosition);
             // GetPersonNodeFromPosition may return null here; unlike GetNearestNode it is not
             // guaranteed to find a node.
-            currentNode.Occupy(ReferenceBytes, currentInteractionItem.ReferenceBytes);
+            currentNode?.Occupy(ReferenceBytes, currentInteractionItem.ReferenceBytes);
         }
 
         nextQueuePoint = currentQueueingDesk.GetStaticQueuePointAtIndex(currentQueueingDesk.GetNbrOfStaticQueuePoints() - 1);
@@ -1774,7 +1774,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
                 if (currentNode == null)
                 {
                     currentNode = SingletonNonDestroy<GridController>.Instance.GetPersonNodeFromPosition(PersonModel.FloorPosition);
-                    currentNode.Occupy(ReferenceBytes, currentInteractionItem.ReferenceBytes);
+                    currentNode?.Occupy(ReferenceBytes, currentInteractionItem.ReferenceBytes);
                 }
             }
             while (true)
@@ -2013,7 +2013,7 @@ public abstract class PersonController : MonoBehaviour, IPoolableObject, IGameWo
         string relatedBusinessObjectReferenceID = "";
         if (checkJobTaskStatus)
         {
-            relatedBusinessObjectReferenceID = ((EmployeeController)this).currentJobTask.businessObjectReferenceID;
+            relatedBusinessObjectReferenceID = ((EmployeeController)this).currentJobTask?.businessObjectReferenceID ?? "";
         }
         bool shouldWaitMaxAmountTime = currentTransitStructure.StructureType != Enums.StructureType.AirsideShuttleBusStop;
         if (shouldWaitMaxAmountTime)
