@@ -50,19 +50,12 @@ public class PersonMoveDirectSystem : MonoBehaviour
 
     void Awake()
     {
-        // Fixed capacity for the multi-job path; with more than 10000 subscribers the copy loop in
-        // Update indexes past the end of these arrays.
+        // Initial capacity for the multi-job path; Update reallocates these arrays when they are
+        // missing or too small for the current subscribers.
         int maxCount = 10000;
         if (useJobSystemForMovement)
         {
-            positions = new NativeArray<Vector3>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            targets = new NativeArray<Vector3>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            rotations = new NativeArray<Quaternion>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            targetRotations = new NativeArray<Quaternion>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            speeds = new NativeArray<float>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            distances = new NativeArray<float>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            shouldMoves = new NativeArray<TBool>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
-            useTargetRotation = new NativeArray<TBool>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+            AllocateJobArrays(maxCount);
             input = new NativeArray<MoveDataInput>(maxCount, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
         }
     }
@@ -208,6 +201,10 @@ public class PersonMoveDirectSystem : MonoBehaviour
         }
         
         // Multi-job path: copy into the preallocated parallel arrays shared by the three jobs.
+        if (!positions.IsCreated || positions.Length < currentInstances)
+        {
+            AllocateJobArrays(currentInstances);
+        }
         for (int i = 0; i < currentInstances; i++)
         {
             MoveData data = dataList.array[i];
@@ -336,6 +333,19 @@ public class PersonMoveDirectSystem : MonoBehaviour
         DisposeAllArrays();
     }
 
+    private void AllocateJobArrays(int count)
+    {
+        DisposeAllArrays();
+        positions = new NativeArray<Vector3>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        targets = new NativeArray<Vector3>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        rotations = new NativeArray<Quaternion>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        targetRotations = new NativeArray<Quaternion>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        speeds = new NativeArray<float>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        distances = new NativeArray<float>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        shouldMoves = new NativeArray<TBool>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+        useTargetRotation = new NativeArray<TBool>(count, Allocator.Persistent, NativeArrayOptions.UninitializedMemory);
+    }
+
     private void DisposeAllArrays()
     {
         if (useJobSystemForMovement)
@@ -417,13 +427,13 @@ public class PersonMoveDirectSystem : MonoBehaviour
                 }
                 else
                 {
-                    // The angle is already converted to degrees before AxisAngle, matching the
-                    // RAD2DEG step of the main-thread path.
+                    // AxisAngle takes radians, so the atan2 result is passed without the
+                    // RAD2DEG step used by AngleAxis in the main-thread path.
                     moveData.rotation =
                         Quaternion.Slerp(moveData.rotation, quaternion.AxisAngle(FORWARD,
                                 math.atan2(
                                     moveData.target.y - moveData.position.y,
-                                    moveData.target.x - moveData.position.x) * RAD2DEG)
+                                    moveData.target.x - moveData.position.x))
                             , speed * 2f * deltaTime);
                 }
             }

@@ -46,6 +46,8 @@ namespace Unity.Collections
 
         public bool IsCreated { get { return m_Buffer != null; } }
 
+        public int Length { get { return Data.Length; } }
+
         public T this[int index]
         {
             get { return Data[index]; }
