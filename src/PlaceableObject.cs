@@ -926,9 +926,9 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
         }
         else
         {
-            // This needs the overlay to be present. Objects without an overlay sprite have overlay
-            // null.
-            overlay.ToggleConstructionOverlay(false);
+            // Objects without an overlay sprite have overlay null, so the overlay is only toggled
+            // when present.
+            overlay?.ToggleConstructionOverlay(false);
             ChangeToBuilt(true);
         }
 
@@ -1891,11 +1891,11 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
     {
         spawnFromSerializable = true;
         reference = new(plobs.referenceID);
-        // Rotation is snapped down to a multiple of 90 degrees. Example: a saved z of 179.6 gives
-        // (int)(1.9956) = 1, so 90 degrees, not 180. Values just under a right angle round down to
-        // the previous one.
+        // Rotation is snapped to the nearest multiple of 90 degrees. Example: a saved z of 179.6
+        // gives 1.9956, rounded to 2, so 180 degrees. Values just under a right angle round up to
+        // it.
         transform.position = plobs.position;
-        transform.eulerAngles = new(0, 0, (int)(plobs.rotation.eulerAngles.z / 90) * 90);
+        transform.eulerAngles = new(0, 0, Mathf.RoundToInt(plobs.rotation.eulerAngles.z / 90) * 90);
         Floor = plobs.floor;
     }
 
@@ -1977,19 +1977,19 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
             {
                 // The sprite is only hidden for unbuilt objects that toggle their sprite during
                 // construction. The construction overlay follows the floor.
-                overlay.ToggleConstructionOverlay(ShouldShowOnFloor(floor));
+                overlay?.ToggleConstructionOverlay(ShouldShowOnFloor(floor));
                 ToggleSprite(!shouldToggleSprite && ShouldShowOnFloor(floor));
             }
             else
             {
                 ToggleSprite(ShouldShowOnFloor(floor));
-                overlay.ToggleConstructionOverlay(false);
+                overlay?.ToggleConstructionOverlay(false);
             }
         }
         else
         {
             ToggleSprite(ShouldShowOnFloor(floor));
-            overlay.ToggleConstructionOverlay(ShouldShowOnFloor(floor));
+            overlay?.ToggleConstructionOverlay(ShouldShowOnFloor(floor));
         }
     }
 
