@@ -175,6 +175,9 @@ namespace PlacementStrategies
 
                     if (placeableObject == null || currentObject == null)
                     {
+                        isAnchored = false;
+                        PlacementUtils.DisableDragger();
+                        DeleteDiagonalDraggers();
                         yield break;
                     }
                     // The diagonal draggers were made for last frame's end point. They are removed
@@ -582,7 +585,7 @@ namespace PlacementStrategies
                             else
                             {
                                 // Diagonal tiles are always placed at rotation 0. The sum in num2
-                                // is never paid in this branch.
+                                // is paid once after the loop.
                                 for (int m = 0; m < vectorArray.Length; m += (int)snapSize)
                                 {
                                     float x2 = vectorArray[m].x;
@@ -591,6 +594,10 @@ namespace PlacementStrategies
                                     {
                                         num2 += placeableObject.ObjectCost;
                                     }
+                                }
+                                if (!placeableObject.IsPlanned)
+                                {
+                                    Singleton<EconomyController>.Instance.PayForConstructionAtPosition(num2, mousePostionSnapped2);
                                 }
                             }
                         }
