@@ -245,9 +245,9 @@ namespace PlacementStrategies
                         }
 
                         // On relocation the old object is demolished only after its copy is
-                        // placed, then relocation ends with true. The coroutine keeps looping, but
-                        // relocationActive stays true for this run.
-                        if (relocationActive)
+                        // placed, then relocation ends with true, which stops placement on the
+                        // next frame. A Control-click places no copy and keeps the relocation.
+                        if (relocationActive && !holdingControl)
                         {
                             if (Singleton<BuildingController>.Instance.relocatedObject != null)
                             {
