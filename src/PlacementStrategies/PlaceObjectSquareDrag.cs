@@ -136,6 +136,8 @@ namespace PlacementStrategies
                     // when the objects are destroyed.
                     if (placeableObject == null || currentObject == null)
                     {
+                        isAnchored = false;
+                        PlacementUtils.DisableDragger();
                         yield break;
                     }
 
