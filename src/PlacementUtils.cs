@@ -359,7 +359,7 @@ public class PlacementUtils
                         List<PlaceableItem> listOfObjects = SingletonNonDestroy<GridController>.Instance.GetListOfAllObjectsFromVector<PlaceableItem>(pos);
                         for (int k = 0; k < listOfObjects.Count; k++)
                         {
-                            if (listOfObjects[k] != null)
+                            if (listOfObjects[k] != null && !listOfObjects[k].isFixedObject)
                             {
                                 listToDestroy.Add(listOfObjects[k]);
                             }
