@@ -346,7 +346,7 @@ public class ProcurementController : Singleton<ProcurementController>
 				new PrerequisiteContainer(Singleton<AirportController>.Instance.HasConnectedVehicleCheckpoint, LocalizationManager.GetLocalizedValue("ProcurementController.cs.key.5")),
 				new PrerequisiteContainer(Singleton<AirportController>.Instance.HasEmergencyResponseStation, LocalizationManager.GetLocalizedValue("generic.key.emergency-response-station"))
 			};
-			procureableProduct.operatingCost = Singleton<EconomyController>.Instance.GetVehicleOperationCost(VehicleType.AirportPoliceCar, VehicleSubType.Unspecified, 0);
+			procureableProduct.operatingCost = Singleton<EconomyController>.Instance.GetVehicleOperationCost(VehicleType.FireTruck, VehicleSubType.Unspecified, 0);
 			procureableProduct.deliveryTime = new TimeSpan(1, 0, 0);
 			break;
 		case ProcureableProductType.PushbackTruck:
