@@ -905,7 +905,7 @@ public class ProgressionManager : Singleton<ProgressionManager>, IObserverMinute
             case Enums.ItemType.Elevator:
                 return GetProjectCompletionStatus(Enums.SpecificProjectType.FloorConstructionPermit);
             case Enums.ItemType.BaggageBay:
-                return GetProjectCompletionStatus(Enums.SpecificProjectType.FloorConstructionPermit);
+                return GetProjectCompletionStatus(Enums.SpecificProjectType.BaggageHandling);
             case Enums.ItemType.GenericConveyorBeltScanner:
             case Enums.ItemType.ConveyorBeltCargoDestroyer:
                 return GetProjectCompletionStatus(Enums.SpecificProjectType.BaggageSecurityOne);
