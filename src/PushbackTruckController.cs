@@ -176,13 +176,17 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
             //Move towards the front of the plane
             do {
                 if (aircraftToPushBack == null || IsPushbackCompleted(isPushingBackFromHangar)) {
+                    FinishTowing();
                     cancellationAction(false, "pushback completed (ID: P3)");
                     yield break;
                 }
+
+                yield return null;
             } while (NotAlignedWithPushbackPoint(towingPoint));
 
             while (true) {
                 if (aircraftToPushBack == null || IsPushbackCompleted(isPushingBackFromHangar)) {
+                    FinishTowing();
                     cancellationAction(false, "pushback completed (ID: P3)");
                     yield break;
                 }
@@ -220,8 +224,8 @@ public class PushbackTruckController : ServiceVehicleController, ICombineMateria
             }
 
             yield return Utils.oneSecondWait;
-            // Destroys the tow bar and takes the truck out of reverse. This runs only on the
-            // normal exit path; the early cancellations above skip it.
+            // Destroys the tow bar and takes the truck out of reverse. The early cancellations
+            // above also call it before leaving.
             FinishTowing();
             yield return new WaitForSeconds(Utils.RandomRangeF(0f, 1f));
         } else {
