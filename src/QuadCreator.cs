@@ -22,7 +22,7 @@ public class QuadCreator : MonoBehaviour
         CombineInstance[] combine = new CombineInstance[size * size];
         // A temporary object is moved to each grid cell only to read its matrix, then destroyed.
         GameObject obj = new GameObject("Dummy");
-        obj.transform.SetParent(transform);
+        obj.transform.SetParent(transform, false);
         int index = 0;
         for (int x = 0; x < size; x++)
         {
@@ -31,8 +31,8 @@ public class QuadCreator : MonoBehaviour
                 combine[index].mesh = CreateMesh();
                 // Cells are one unit apart regardless of width and height, so quads overlap or
                 // leave gaps unless both are 1.
-                obj.transform.position = new Vector3(transform.position.x + x, transform.position.y + y, 0);
-                combine[index].transform = obj.transform.localToWorldMatrix;
+                obj.transform.localPosition = new Vector3(x, y, 0);
+                combine[index].transform = transform.worldToLocalMatrix * obj.transform.localToWorldMatrix;
                 index++;
             }
         }
