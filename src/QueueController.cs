@@ -93,14 +93,11 @@ public class QueueController : MonoBehaviour
         /// <returns></returns>
         private int GetQueueWorldRotation()
         {
-            int unconvertedQueueWorldRotation = (int)queueAnchorPoint.transform.eulerAngles.z;
+            int unconvertedQueueWorldRotation = (int)queueAnchorPoint.transform.eulerAngles.z - queueAnchorRotation;
 
-            // Unity reports eulerAngles in the range 0 to below 360, so the subtraction branch is
-            // only reached for values above 360.
-            if (unconvertedQueueWorldRotation > 360)
-                return ((int)queueAnchorPoint.transform.eulerAngles.z - queueAnchorRotation);
-            else
-                return unconvertedQueueWorldRotation;
+            // Unity reports eulerAngles in the range 0 to below 360, so the difference is wrapped
+            // back into that range.
+            return ((unconvertedQueueWorldRotation % 360) + 360) % 360;
         }
 
         private Vector3 currentQueueEntryPosition;
