@@ -113,11 +113,14 @@ public class RenderManager : MonoBehaviour
                   // rate and a combined speed of 2, tick is 1/60 s.
                   if(time >= personAnimationData.nextTick) {
                         float playbackSpeed = Math.Abs(defaultAnimation.playbackSpeed * md.animationSpeed);
-                        // The floor of 0.0001 keeps a zero speed from producing an infinite tick.
-                        float tick = Math.Max(0.0001f, (1f / 30f) / playbackSpeed);
-                        personAnimationData.nextTick = time + tick;
-                        personAnimationData.lastFrameTime = time;
-                        personAnimationData.StepThroughAnimation();
+                        // A zero speed holds the current frame and leaves the tick due, so stepping
+                        // continues once the speed resumes; the floor of 0.0001 caps very high speeds.
+                        if (playbackSpeed > 0f) {
+                              float tick = Math.Max(0.0001f, (1f / 30f) / playbackSpeed);
+                              personAnimationData.nextTick = time + tick;
+                              personAnimationData.lastFrameTime = time;
+                              personAnimationData.StepThroughAnimation();
+                        }
                   }
                   personApperance = personModel.personApperance;
                   // Without instancing each person is drawn alone, so the colour arrays hold a
