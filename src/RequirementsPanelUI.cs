@@ -28,8 +28,7 @@ public class RequirementsPanelUI : MonoBehaviour
     {
         List<Requirement> reflection = BusinessController.Instance.requirements;
 
-        // Only Cheap, Small and Medium have a case; requirements of any other class get a null
-        // folder and end up outside the class folders.
+        // Each business class has a case that places its requirements in that class's folder.
         for (int i = 0; i < reflection.Count; i++)
         {
             Transform folder = null;
@@ -50,6 +49,18 @@ public class RequirementsPanelUI : MonoBehaviour
                 case Enums.BusinessClass.Medium:
 
                     folder = mediumRequirementFolder;
+
+                    break;
+
+                case Enums.BusinessClass.Large:
+
+                    folder = largeRequirementFolder;
+
+                    break;
+
+                case Enums.BusinessClass.Exclusive:
+
+                    folder = execlusiveRequirementFolder;
 
                     break;
             }
