@@ -122,6 +122,7 @@ public class RightClickPlaceableObjectPanelUI : GenericObjectPanelUI
     public override void HidePanel()
     {
         EnableDisableObjectNameInputField(false);
+        PlayerInputController.allowPlayerKeyboardInput = true;
         // Setting alpha to 0 at once hides the panel without waiting for an animation.
         panelAnimationHandler.SetCanvasGroupTransparency(0);
 
