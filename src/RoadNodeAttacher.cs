@@ -817,12 +817,12 @@ public class RoadNodeAttacher : NodeAttacher, IObserverOnBuild, IObserverOnPlace
 		if (rn == null && transitionDown)
 		{
 			//Get the position below and check for the node
-			position = position + Vector3.back;
+			position = position + Vector3.back * (transitionUp ? 2 : 1);
 			rn = Singleton<TrafficController>.Instance.GetNodeAtPosition(position);
 		}
 
-		// On a miss the probed position is still returned. With both transitions set, the back
-		// offset cancels the forward one, so it ends on the original floor.
+		// On a miss the probed position is still returned. With both transitions set, it ends on
+		// the floor below.
 		newPosition = position;
 		
 		// Inactive nodes count as absent, so partly placed pieces never connect.
