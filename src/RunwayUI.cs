@@ -338,6 +338,8 @@ public class RunwayUI : MonoBehaviour, IObjectPanel<RunwayModel>, IObserverOnAct
         //Hide Arrows Of All Entrances
         for (int i = 0, count = runway.runwayEntrances.Count; i < count; i++)
         {
+            if (runway.runwayEntrances[i] == null) continue;
+
             runway.runwayEntrances[i].HideArrows();
         }
 
@@ -512,10 +514,13 @@ public class RunwayUI : MonoBehaviour, IObjectPanel<RunwayModel>, IObserverOnAct
                     // this back when it sets the slider.
                     runways[i].useSpecificTakeoffPoints = (int)value == 0;
                     if (!isLoadingSliders) runways[i].ToggleDirectionArrows(true);
-                    // This message reads the focused runway and is shown once per selected runway,
-                    // even while sliders are loading.
-                    GameMessagePanelUI.Instance.ShowTextMiddle(getRunway().useSpecificTakeoffPoints ? LocalizationManager.GetLocalizedValue("RunwayUI.key.specific-position") : LocalizationManager.GetLocalizedValue("RunwayUI.key.common-position"), Color.white);
                 }
+            }
+            // This message reads the focused runway and is shown once for the selection, only
+            // for user changes.
+            if (!isLoadingSliders)
+            {
+                GameMessagePanelUI.Instance.ShowTextMiddle(getRunway().useSpecificTakeoffPoints ? LocalizationManager.GetLocalizedValue("RunwayUI.key.specific-position") : LocalizationManager.GetLocalizedValue("RunwayUI.key.common-position"), Color.white);
             }
         }
         else
