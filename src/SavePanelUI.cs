@@ -102,12 +102,16 @@ public class SavePanelUI : Singleton<SavePanelUI>, IPanel
 
     public void SetSelectedSavePath(string path)
     {
-        // Empty paths and names containing "autosave" or "_temp" in any case are ignored, so those
-        // folders cannot be chosen for saving.
-        if (string.IsNullOrEmpty(path)
-            || path.ToLower().Contains("autosave")
+        // Empty paths are ignored; names containing "autosave" or "_temp" in any case clear the
+        // selection, so those folders cannot be chosen for saving.
+        if (string.IsNullOrEmpty(path))
+        {
+            return;
+        }
+        if (path.ToLower().Contains("autosave")
             || path.ToLower().Contains("_temp")) // <--- just extra prevenebtion of saving these
         {
+            selectedSaveFolder = "";
             return; 
         }
 
