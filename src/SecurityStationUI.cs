@@ -14,6 +14,7 @@ public class SecurityStationUI : DeskUI, IObjectPanel<SecurityStationController>
     /// </summary>
     private SwitchManager paxSlider;
     private SwitchManager empSlider;
+    private bool isSyncingSliders;
 
     //Inherited methods
     public override void Initialize() {
@@ -38,10 +39,12 @@ public class SecurityStationUI : DeskUI, IObjectPanel<SecurityStationController>
         ObjectPanelUI.Instance.Width = 0;
 
         //Update sliders
+        isSyncingSliders = true;
         paxSlider.Toggle = securityCheckPoint.acceptPAX;
-        // Setting the switch to the model's value passes through the toggle handler. The model is
-        // written back with the same value.
+        // Setting the switch to the model's value passes through the toggle handler. The handler
+        // ignores it while the switches sync.
         empSlider.Toggle = securityCheckPoint.acceptEMP;
+        isSyncingSliders = false;
 
         //Activate the overlay
         securityCheckPoint.ActivateDeactivateStaticQueueOverlay(true);
@@ -119,6 +122,7 @@ public class SecurityStationUI : DeskUI, IObjectPanel<SecurityStationController>
 
     //Slider methods
     private void ChangePAXSliderValue(bool value) {
+        if (isSyncingSliders) return;
         // With several stations selected, each gets the value but the panel children are not
         // reloaded; the single path reloads them.
         if (SelectionController.Instance.TryGetMultipleSelectedOfType<SecurityStationController>(out SecurityStationController[] stations)) {
@@ -133,6 +137,7 @@ public class SecurityStationUI : DeskUI, IObjectPanel<SecurityStationController>
     }
 
     private void ChangeEMPSliderValue(bool value) {
+        if (isSyncingSliders) return;
         if (SelectionController.Instance.TryGetMultipleSelectedOfType<SecurityStationController>(out SecurityStationController[] stations)) {
             for (int i = 0; i < stations.Length; i++) {
                 stations[i].acceptEMP = value;
