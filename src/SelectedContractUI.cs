@@ -92,7 +92,8 @@ public class SelectedContractUI : Singleton<SelectedContractUI>
 
         Utils.AttemptEnableDisableGameObject(textArea.gameObject, true);
         Utils.AttemptEnableDisableGameObject(unionPanel.gameObject, false);
-        Utils.AttemptEnableDisableGameObject(loadingIcon.gameObject, false);
+        if (loadingIcon != null)
+            Utils.AttemptEnableDisableGameObject(loadingIcon.gameObject, false);
         negotiationPanel.ShowHidePanel(false);
 
         // This runs before SetPanelValues because the toggle clears onEnterButton, and
@@ -538,6 +539,8 @@ public class SelectedContractUI : Singleton<SelectedContractUI>
         acceptBtn.onClick.RemoveAllListeners();
         acceptBtn.onClick.AddListener(() => 
         {
+            if (awaitingResponse)
+                return;
             // The flag is set before the coroutines start, because RotateArrow stops as soon as it
             // reads false.
             awaitingResponse = true;
