@@ -401,7 +401,7 @@ public class SelectionController : Singleton<SelectionController>
 
             SortRightClickableObjects();
 
-            for (int i = 0; i < allClickableObjectsSorted.Count; i++)
+            for (int i = 0; !objectClicked && i < allClickableObjectsSorted.Count; i++)
             {
                 for (int j = 0; j < allClickableObjectsSorted[i].Count; j++)
                 {
@@ -1100,8 +1100,11 @@ public class SelectionController : Singleton<SelectionController>
         {
             PlacementUtils.DisableDragger();
             GameMessagePanelUI.Instance.HidePanel();
-            // Toggles planned mode off. This is called only while the mode is on.
-            Singleton<BuildingController>.Instance.ToggleBuildPlannedMode();
+            // Toggles planned mode off if it is still on.
+            if (Singleton<BuildingController>.Instance.BuildPlannedMode)
+            {
+                Singleton<BuildingController>.Instance.ToggleBuildPlannedMode();
+            }
             ObjectPlacementController.hasAttemptedBuild = false;
         }
 
