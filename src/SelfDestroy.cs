@@ -55,7 +55,7 @@ public class SelfDestroy : MonoBehaviour
     private void PerformImmediateSelfDestroy()
     {
         if (enableImmediateSelfDestroy)
-            Destroy(this);
+            Destroy(gameObject);
     }
 
     // --- Events ---
@@ -66,7 +66,7 @@ public class SelfDestroy : MonoBehaviour
     }
 
     /// <summary>
-    /// Unity calls this when the attached particle system stops. Removing the component also ends
+    /// Unity calls this when the attached particle system stops. Destroying the object also ends
     /// any SimulateSelfDestroy still running on it.
     /// </summary>
     private void OnParticleSystemStopped()
