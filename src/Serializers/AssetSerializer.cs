@@ -194,10 +194,12 @@ namespace Serializers
                 loadedTool.AssetModel.assetColor = Color.white;
             }
 
-            // Goods have no duplicate or owner check, so every saved entry is spawned again on
-            // each call.
+            // Goods have no owner check; an entry is skipped when a live asset already has its
+            // reference ID.
             for (int i = 0; i < allLoadedAssets.commodities.Count; i++)
             {
+                if (AirportController.Instance.GetAssetByReferenceID(allLoadedAssets.commodities[i].referenceID) != null)
+                    continue;
                 GoodsController loadedCommodity = ObjectPoolController.Instance.GetGoods();
                 loadedCommodity.Initialize();
                 loadedCommodity.RestoreGoodsFromSerializer(allLoadedAssets.commodities[i]);
