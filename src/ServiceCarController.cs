@@ -299,6 +299,8 @@ public class ServiceCarController : ServiceVehicleController, ICombineMaterialSp
                 }
 
                 if (terminateBoarding || !cargoRequested) {
+                    terminateBoarding = false;
+
                     // After ramp service completes, the car gives agents up to 30 more one-second
                     // waits to board. It leaves with whoever is aboard when the time runs out.
                     if (CurrentFlight.rampAgentServiceCompleted) {
