@@ -28,7 +28,7 @@ public class StaffTypeContainerUI : MonoBehaviour, IPointerClickHandler
 
     public void SetToggle(bool value)
     {
-        toggle.isOn = value;
+        toggle.SetIsOnWithoutNotify(value);
     }
 
     /// <summary>

@@ -30,6 +30,12 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>Sets isOn without raising onValueChanged.</summary>
+        public void SetIsOnWithoutNotify(bool value)
+        {
+            on = value;
+        }
+
         /// <summary>A left click on an active, interactable toggle flips isOn.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
