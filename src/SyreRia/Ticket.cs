@@ -59,8 +59,9 @@ using UnityEngine;
             }
             set
             {
-                // Sets only the id; an airport already cached is kept and returned by later reads.
+                // Sets the id and the cached airport, so later reads return the new airport.
                 fromAirport = value.id;
+                cachedFromAirport = value;
             }
         }
 
@@ -87,6 +88,7 @@ using UnityEngine;
             set
             {
                 toAirport = value.id;
+                cachedToAirport = value;
             }
         }
 
@@ -111,14 +113,17 @@ using UnityEngine;
         }
 
         /// <summary>
-        /// Swaps the ids only; cached airports stay, so FromAirport and ToAirport return the old
-        /// objects if they were read before.
+        /// Swaps the ids and the cached airports, so FromAirport and ToAirport return the reversed
+        /// objects.
         /// </summary>
         public void ReverseRoute()
         {
             var fromIndx = fromAirport;
             fromAirport = toAirport;
             toAirport = fromIndx;
+            var fromCached = cachedFromAirport;
+            cachedFromAirport = cachedToAirport;
+            cachedToAirport = fromCached;
         }
     }
 
