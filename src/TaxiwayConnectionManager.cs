@@ -317,6 +317,14 @@ public class TaxiwayConnectionManager : Singleton<TaxiwayConnectionManager>
         }
     }
 
+    private bool TryGetConnection(byte[] reference, out Connection connection)
+    {
+        lock (connectionsByObject)
+        {
+            return connectionsByObject.TryGetValue(reference, out connection);
+        }
+    }
+
     /// <summary>
     /// Returns the runways reachable from the stand for the given operation. It returns an empty
     /// list for a null stand or an unknown stand.
@@ -330,7 +338,7 @@ public class TaxiwayConnectionManager : Singleton<TaxiwayConnectionManager>
                 case Enums.RunwayOperationTypes.Both:
                     // Both returns a result only when the stand has at least one arrival runway
                     // and at least one departure runway. Otherwise the result is empty.
-                    if(connectionsByObject.TryGetValue(stand.ReferenceBytes, out Connection connection))
+                    if(TryGetConnection(stand.ReferenceBytes, out Connection connection))
                     {
                         if (connection.connectedFromObjects.Count > 0 && connection.connectedToObjects.Count > 0)
                         {
@@ -339,14 +347,14 @@ public class TaxiwayConnectionManager : Singleton<TaxiwayConnectionManager>
                     }
                     break;
                 case Enums.RunwayOperationTypes.Arrival:
-                    if (connectionsByObject.TryGetValue(stand.ReferenceBytes, out connection))
+                    if (TryGetConnection(stand.ReferenceBytes, out connection))
                     {
                         // Returns the live list, not a copy.
                         return connection.connectedToObjects;
                     }
                     break;
                 case Enums.RunwayOperationTypes.Departure:
-                    if (connectionsByObject.TryGetValue(stand.ReferenceBytes, out connection))
+                    if (TryGetConnection(stand.ReferenceBytes, out connection))
                     {
                         return connection.connectedFromObjects;
                     }
@@ -426,7 +434,7 @@ public class TaxiwayConnectionManager : Singleton<TaxiwayConnectionManager>
         try
         {
             float runwayOpacity = 0.4f;
-            if(connectionsByObject.TryGetValue(stand.ReferenceBytes, out Connection connection))
+            if(TryGetConnection(stand.ReferenceBytes, out Connection connection))
             {
                 for (int i = 0; i < connection.connectedToObjects.Count; i++)
                 {
