@@ -72,8 +72,7 @@ public class TaxiwayNodeModel : PlaceableStructure, IPlaceableObjectBuilderUpdat
         List<PlaceableObject> placeables = SingletonNonDestroy<GridController>.Instance.GetListOfAllObjectsFromVectors<PlaceableObject>(positionArray);
         for (int i = 0; i < placeables.Count; i++)
         {
-            // An unsupported object writes the helper text, but isLegalPosition can still end up
-            // true from the tile loop below.
+            // An unsupported object writes the helper text and makes the position illegal.
             if (placeables[i] is PlaceableRoad || placeables[i] is TaxiwayNodeModel || placeables[i] is PlaceableItem || placeables[i] is EnvironmentTerrainObject)
             {
                 isLegalPosition = true;
@@ -82,7 +81,7 @@ public class TaxiwayNodeModel : PlaceableStructure, IPlaceableObjectBuilderUpdat
             {
                 helperText = LocalizationManager.GetLocalizedValue("TaxiwayNodeModel.cs.key.2");
 
-                break;
+                return false;
             }
         }
 
