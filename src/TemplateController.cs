@@ -234,6 +234,8 @@ public class TemplateController : Singleton<TemplateController>, IDontDestroyOnL
         bool justTyping = false;
 
         ClearTempDeskWithStaticQueuesList();
+        tempTemplateObjects.Clear();
+        tempPlaceableList.Clear();
 
 		// An empty selection gives no template; the temporary desk list has already been cleared
 		// so nothing is left from an earlier capture.
@@ -293,8 +295,8 @@ public class TemplateController : Singleton<TemplateController>, IDontDestroyOnL
             // quadratic in the number of selected objects; the order it walks is the order the
             // entries are written.
             PlaceableObject plo = finalPloList.ElementAt(i);
-            // tempPlaceableList also guards against the same object being added twice when the
-            // picker calls this again without being reset.
+            // tempPlaceableList also guards against the same object being added twice within one
+            // capture.
             if (!tempPlaceableList.Contains(plo))
             {
                 tempPlaceableList.Add(plo);
