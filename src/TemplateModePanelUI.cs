@@ -228,26 +228,27 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 		this.templateNameInput.text = template.name;
 		this.templateDescriptionInput.text = template.description;
 		string text = "";
-		// Tags are joined with "; " for display; ["a","b","c"] becomes "a; b; c", with no
+		// Tags are joined with "," for display; ["a","b","c"] becomes "a,b,c", with no
 		// separator after the last.
 		for (int i = 0; i < template.tags.Length; i++)
 		{
 			text += template.tags[i];
 			if (i <= template.tags.Length - 2)
 			{
-				text += "; ";
+				text += ",";
 			}
 		}
 		this.templateTagsInput.text = text;
 	}
 	private void SetImageValues()
 	{
-		// New templates start on icon 0, but iconIndex itself is not reset, so arrows continue
-		// from the last value.
+		// New templates start on icon 0, and iconIndex is reset to match.
+		this.iconIndex = 0;
 		this.iconImage.sprite = Singleton<TemplateController>.Instance.iconSprites[0];
 	}
 	private void SetImageValues(Template template)
 	{
+		this.iconIndex = template.buttonIconIndex;
 		this.iconImage.sprite = Singleton<TemplateController>.Instance.iconSprites[template.buttonIconIndex];
 	}
 }
