@@ -17,7 +17,7 @@ public class TerminalAudio : MonoBehaviour, IPoolableObject, IMultipleFloorObjec
     #region Getters
 
     /// <summary>
-    /// Setting is clamped to the current intensity cap, but Update changes the source volume
+    /// Setting is clamped to the current intensity cap, but Update reduces the source volume
     /// directly and bypasses this clamp.
     /// </summary>
     public float Volume
@@ -49,7 +49,7 @@ public class TerminalAudio : MonoBehaviour, IPoolableObject, IMultipleFloorObjec
                 audioSource.volume -= volumeShift;
                 break;
             case VolumeAdjustment.Increase:
-                audioSource.volume += volumeShift;
+                Volume = audioSource.volume + volumeShift;
                 break;
         }
     }
