@@ -17,9 +17,9 @@ public class TextConverter : MonoBehaviour
         Font textFont = text.font;
         float textFontSize = text.fontSize;
         Color textColor = text.color;
-        // Destroy is deferred to the end of the frame, and the values are read before it so they
-        // survive.
-        Destroy(text);
+        // The Text is destroyed immediately so another Graphic can be added, and the values are
+        // read before it so they survive.
+        DestroyImmediate(text);
 
         LocalizedText localizedText = GetComponent<LocalizedText>();
         string localizedTextKey = localizedText.key;
