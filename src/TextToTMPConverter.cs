@@ -46,7 +46,7 @@ public class TextToTMPConverter : MonoBehaviour
 			}
 			component.sizeDelta = sizeDelta;
 		}
-		LocalizedText[] localizedTexts = base.GetComponentsInChildren<LocalizedText>();
+		LocalizedText[] localizedTexts = base.GetComponentsInChildren<LocalizedText>(this.convertDisabled);
 		MonoBehaviour.print("Converting " + localizedTexts.Length + " localizedText components");
 		for (int j = 0; j < localizedTexts.Length; j++)
 		{
@@ -68,9 +68,13 @@ public class TextToTMPConverter : MonoBehaviour
 			int fontSize = inputField.textComponent.fontSize;
 			TextAnchor alignment = inputField.textComponent.alignment;
 			Color color = inputField.textComponent.color;
+			Text oldTextComponent = inputField.textComponent;
+			GameObject textObject = oldTextComponent.gameObject;
 			UnityEngine.Object.DestroyImmediate(inputField);
+			UnityEngine.Object.DestroyImmediate(oldTextComponent);
 			// Adds the TMP_InputField to this object, not to the object of the replaced field.
 			TMP_InputField tmp_InputField = base.gameObject.AddComponent<TMP_InputField>();
+			tmp_InputField.textComponent = textObject.AddComponent<TextMeshProUGUI>();
 			TMP_FontAsset font;
 			if (this.GetTMPFont(name, out font))
 			{
