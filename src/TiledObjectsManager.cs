@@ -430,7 +430,7 @@ public class TiledObjectsManager : Singleton<TiledObjectsManager>
 
     public void ValidateWalls()
     {
-        for (int i = 0; i < tileables.Length; i++)
+        for (int i = tileables.Length - 1; i >= 0; i--)
         {
             if (tileables.array[i].TileType == Enums.TileType.Wall)
             {
