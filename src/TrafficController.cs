@@ -844,9 +844,9 @@ public class TrafficController : Singleton<TrafficController>
                 }
             }
         }
-        // After an unsuccessful search this returns the last tunnel checked rather than null.
-        // Callers cannot use a non-null result to tell that a match was found.
-        return worldEntranceTunnel;
+        // After an unsuccessful search this returns null.
+        // Callers can use a non-null result to tell that a match was found.
+        return null;
     }
 
     public bool IsNearAnyWorldEntranceTunnelExitPoint(Vector2 vehiclePosition)
@@ -1182,18 +1182,17 @@ public class TrafficController : Singleton<TrafficController>
             if (worldEntranceTunnel != null && !worldEntranceTunnel.reachableStructures.Contains(checkPoint)) { continue; }
 
             float distance = Utils.GetDistance2D(requestPosition, checkPoint.transform.position);
-            // On each candidate there is a 50% chance of returning the best point found so far.
-            // The result is biased toward early random picks, and can be null if the first
-            // candidate triggers the coin flip.
-            if (Utils.ChanceOccured(0.5f))
-            {
-                return preferredCheckPoint as CheckPointGateController;
-            }
-
             if (distance < closestDistance)
             {
                 preferredCheckPoint = checkPoint;
                 closestDistance = distance;
+            }
+
+            // On each candidate there is a 50% chance of returning the best point found so far.
+            // The result is biased toward early random picks.
+            if (Utils.ChanceOccured(0.5f))
+            {
+                return preferredCheckPoint as CheckPointGateController;
             }
         }
 
