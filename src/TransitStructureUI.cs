@@ -176,6 +176,9 @@ public class TransitStructureUI : MonoBehaviour, IObjectPanel<TransitStructureCo
     }
 
     public void HidePanel() {
+        if (transitStructure == null) {
+            return;
+        }
         transitStructure.UnsubscribeFromActivate(this);
         transitStructure.UnsubscribeFromDeactivate(this);
     }
