@@ -923,7 +923,7 @@ public class PathFindingPersonMultipleFloor
 
                             if (!floorData.CanTransition(oppositeArea.Floor, false)) continue; // Exclude transition points which allows pathfinding only in target floors.
                             
-                            // Bans are directional pairs. Banning A to B does not ban B to A.
+                            // Bans are unordered pairs: banning A to B also bans B to A.
                             if (bannedTransitions.Contains(new Transitions()
                                 {
                                     transitionItemA = node.ReferenceBytes,

@@ -17,4 +17,11 @@ public struct Transitions : IEquatable<Transitions>
         }
         return false;
     }
+
+    public override int GetHashCode()
+    {
+        int hashA = transitionItemA == null ? 0 : transitionItemA.GetHashCode();
+        int hashB = transitionItemB == null ? 0 : transitionItemB.GetHashCode();
+        return hashA ^ hashB;
+    }
 }
