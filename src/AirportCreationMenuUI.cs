@@ -635,26 +635,25 @@ public class AirportCreationMenuUI : MonoBehaviour
       airportLogoImage.sprite = logo.AirportLogo;
       if(!logo.shouldShowIATA)
       {
-         // A logo without the IATA code still gets stored in the profile, and the early return
-         // skips both the font styling and the additional texts.
+         // A logo without the IATA code skips the font styling but still gets its additional
+         // texts below.
          logoIATACode.text = "";
-         SetLogoIATACodeSettings(logo);
-         return;
       }
       else
+      {
          SetLogoIATACode(airportIATAInputField.text);
-
-      logoIATACode.font = logo.textSettingsIATA.TextFont;
-      logoIATACode.fontSize = logo.textSettingsIATA.fontSize;
-      logoIATACode.color = logo.textSettingsIATA.color;
-      // textPos is read as left (x), top (y), right (z), bottom (w) insets; the right and top
-      // insets are negated because offsetMax is measured from the upper-right corner. For example,
-      // textPos (10, 5, 20, 8) gives offsetMin (10, 8) and offsetMax (-20, -5).
-      logoIATACode.rectTransform.offsetMin = new Vector2(logo.textSettingsIATA.textPos.x, logo.textSettingsIATA.textPos.w);
-      logoIATACode.rectTransform.offsetMax = new Vector2(-logo.textSettingsIATA.textPos.z, -logo.textSettingsIATA.textPos.y);
-      logoIATACode.rectTransform.eulerAngles = new Vector3(0, 0, logo.textSettingsIATA.textRot);
-      logoIATACode.alignment = logo.textSettingsIATA.textAlignment;
-      logoIATACode.GetComponent<LetterSpacing>().spacing = logo.textSettingsIATA.letterSpacing;
+         logoIATACode.font = logo.textSettingsIATA.TextFont;
+         logoIATACode.fontSize = logo.textSettingsIATA.fontSize;
+         logoIATACode.color = logo.textSettingsIATA.color;
+         // textPos is read as left (x), top (y), right (z), bottom (w) insets; the right and top
+         // insets are negated because offsetMax is measured from the upper-right corner. For example,
+         // textPos (10, 5, 20, 8) gives offsetMin (10, 8) and offsetMax (-20, -5).
+         logoIATACode.rectTransform.offsetMin = new Vector2(logo.textSettingsIATA.textPos.x, logo.textSettingsIATA.textPos.w);
+         logoIATACode.rectTransform.offsetMax = new Vector2(-logo.textSettingsIATA.textPos.z, -logo.textSettingsIATA.textPos.y);
+         logoIATACode.rectTransform.eulerAngles = new Vector3(0, 0, logo.textSettingsIATA.textRot);
+         logoIATACode.alignment = logo.textSettingsIATA.textAlignment;
+         logoIATACode.GetComponent<LetterSpacing>().spacing = logo.textSettingsIATA.letterSpacing;
+      }
       SetLogoIATACodeSettings(logo);
 
       if(logo.additionalText == null)
