@@ -185,9 +185,9 @@ public class WasteDepotController : PlaceableStructure, IVehicleAccessible, IFlo
                 switch (vehicleType)
                 {
                     // Delivery trucks leave from the last exit waypoint; cabin cleaning trucks
-                    // leave from the first waypoint of the first exit path, whatever their space.
+                    // leave from the last waypoint of their own space's exit path.
                     case Enums.VehicleType.DeliveryTruck: return deliveryTruckExitPathList[deliveryTruckExitPathList.Count - 1].position;
-                    case Enums.VehicleType.AircraftCabinCleaningTruck: return aircraftCabinCleaningTruckExitPaths[0][0].position;
+                    case Enums.VehicleType.AircraftCabinCleaningTruck: return aircraftCabinCleaningTruckExitPaths[parkingSpaceIndex][aircraftCabinCleaningTruckExitPaths[parkingSpaceIndex].Count - 1].position;
                     default: return Vector3.zero;
                 }
             default: return transform.position;
