@@ -332,7 +332,7 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
 
     public bool IsIncomingShipmentStillDesired()
     {
-        return this.GetDepotLoadInPercent() < 1f;
+        return this.GetDepotLoadInPercent() < this.RefillMaxPercentage;
     }
 
     public override bool IsAccessible()
