@@ -74,6 +74,22 @@ public class BuildGridTests : IDisposable
         Assert.Null(AreaManager<ZoneArea>.GetArea(middle[1]));
     }
 
+    [Fact]
+    public void WallsWithoutAFloorBeneathAreAllRemoved()
+    {
+        world.Root.AddComponent<TileBuilderManager>();
+        GenericAreaManager.InitializeGenericManager();
+        foreach (float x in new[] { 25f, 26f, 27f })
+            TiledObjectsManager.Instance.AddTileable(new WallTile(new Vector4(x, 5, 0, 1), false));
+        Assert.Equal(3, TiledObjectsManager.Instance.tileables.Length);
+
+        TiledObjectsManager.Instance.ValidateWalls();
+        // Removing walls schedules a wall merge in TileMerger's static flags; later worlds start without it.
+        TileMerger.shouldMergeWalls = false;
+
+        Assert.Equal(0, TiledObjectsManager.Instance.tileables.Length);
+    }
+
     private static void Paint(Vector3[] cells)
     {
         foreach (Vector3 cell in cells)

@@ -101,6 +101,21 @@ public class BuildPlacementTests : IDisposable
     }
 
     [Fact]
+    public void PlannedObjectWithoutOverlayIsBuiltWhenConfirmed()
+    {
+        AirportDecoration prefab = BuildWorld.Prefab<AirportDecoration>();
+        prefab.IsPlanned = true;
+        PlaceableObject planned = PlacementUtils.InstantiateObject(prefab, new Vector2(10, 10), 0, 0);
+        Assert.False(planned.isBuilt);
+
+        BuildingController.Instance.BuildPlannedObjects(new System.Collections.Generic.List<PlaceableObject> { planned });
+
+        Assert.False(planned.IsPlanned);
+        Assert.True(planned.isBuilt);
+        Assert.Empty(world.Errors);
+    }
+
+    [Fact]
     public void DemolitionOfBuiltObjectIsQueuedCancellableAndWorkedOff()
     {
         AirportDecoration prefab = BuildWorld.Prefab<AirportDecoration>(cost: 100f, overlay: true);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -45,5 +46,66 @@ public class DataTemplateTests : IDisposable
         Assert.Equal(("Bench", 2, -1, 90), (bench.subtype, bench.x, bench.y, bench.rot));
         Assert.Equal(new Vector2(4.5f, 6), bench.roomProperties.endPos);
         Assert.Equal(new Vector2(3.5f, 4), bench.roomProperties.size);
+    }
+
+    [Fact]
+    public void ATemplateOpenedForEditingAndSavedUntouchedKeepsItsTagsAndIcon()
+    {
+        TemplateController controller = Controller(2);
+        string folder = Path.Combine(Application.persistentDataPath, "Templates", "Gates");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, "Gates_image.jpg"), new byte[] { 1, 2, 3 });
+        controller.ReserializeTemplate(new Template { name = "Gates", description = "", tags = new string[0], templateObjects = new TemplateObject[0] }, "Gates", "Two desks", new[] { "gates", "desks" }, 1, "Gates");
+        GameObject bubble = new GameObject("TemplateButtonBubble");
+        bubble.AddComponent<RectTransform>();
+        VehicleWorld.SetField(new GameObject("InteractionPanel").AddComponent<InteractionPanelUI>(), "templateButtonBubble", bubble.AddComponent<BubbleEffectHandler2>());
+        TemplateModePanelUI panel = new GameObject("TemplateModePanel").AddComponent<TemplateModePanelUI>();
+        GameObject main = new GameObject("MainPanel");
+        main.transform.SetParent(panel.transform);
+        foreach (string field in new[] { "TemplateNameInputField", "TemplateDescriptionInputField", "TemplateTagsInputField" })
+            Part(main, field).AddComponent<TMP_InputField>();
+        foreach (string button in new[] { "SaveTemplateButton", "UploadTemplateButton", "CloseButton", "IconSelection/ArrowLeft", "IconSelection/ArrowRight" })
+            Part(main, button).AddComponent<Button>();
+        Part(main, "IconSelection/Icon").AddComponent<Image>();
+        panel.InitializePanel();
+        // Already shown, as the template mode shows it before an edit opens.
+        panel.isDisplayed = true;
+        Assert.True(controller.TryGetTemplateFromDictionary("Gates", out Template saved));
+
+        panel.OpenEditTemplatePanel(saved);
+        panel.transform.Find("MainPanel/SaveTemplateButton").GetComponent<Button>().onClick.Invoke();
+
+        Assert.True(controller.TryGetTemplateFromDictionary("Gates", out Template edited));
+        Assert.Equal(new[] { "gates", "desks" }, edited.tags);
+        Assert.Equal(1, edited.buttonIconIndex);
+    }
+
+    // A template controller with its button prefab and the given number of icons.
+    private static TemplateController Controller(int icons)
+    {
+        TemplateController controller = new GameObject("Templates").AddComponent<TemplateController>();
+        controller.templateButtonContainer = new GameObject("Buttons").transform;
+        controller.iconSprites = new Sprite[icons];
+        GameObject button = new GameObject("TemplateButton");
+        new GameObject("Icon").AddComponent<Image>().transform.SetParent(button.transform);
+        button.AddComponent<TemplateButtonAssigner>();
+        controller.templateButton = button;
+        return controller;
+    }
+
+    // The child at the slash-separated path under parent, made with its folders.
+    private static GameObject Part(GameObject parent, string path)
+    {
+        foreach (string name in path.Split('/'))
+        {
+            Transform child = parent.transform.Find(name);
+            if (child == null)
+            {
+                child = new GameObject(name).transform;
+                child.SetParent(parent.transform);
+            }
+            parent = child.gameObject;
+        }
+        return parent;
     }
 }

@@ -84,4 +84,28 @@ public class PaxCheckInTests : IDisposable
         Assert.False(desk.queuersShouldWait);
         Assert.Empty(world.Errors);
     }
+
+    [Fact]
+    public void AutomatedDeskGoesOnCheckingInItsOtherFlightOnceTheFirstIsComplete()
+    {
+        CheckInDeskController desk = AutomatedDesk(10);
+        CommercialFlightModel early = PaxWorld.Flight(2);
+        CommercialFlightModel late = PaxWorld.Flight(50);
+        early.arrivalTimeDT = late.arrivalTimeDT = TimeController.Instance.GetCurrentContinuousTime().AddHours(2);
+        desk.AutomatedActivateDeactivateJobTaskObject(true, early);
+        desk.AutomatedActivateDeactivateJobTaskObject(true, late);
+
+        early.NbrOfCheckedInPassengers = 2;
+        Assert.True(EngineLoop.RunUntil(() => early.checkinClosed, 300));
+        EngineLoop.RunFrames(120);
+        Assert.True(desk.isOperated);
+        Assert.True(late.isCheckingIn);
+        Assert.Same(late, desk.GetFirstFlight());
+
+        late.NbrOfCheckedInPassengers = 50;
+        Assert.True(EngineLoop.RunUntil(() => late.checkinClosed, 300));
+        Assert.False(desk.isOperated);
+        Assert.Equal(0, desk.GetFlightCount());
+        Assert.Empty(world.Errors);
+    }
 }

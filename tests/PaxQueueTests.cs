@@ -73,4 +73,18 @@ public class PaxQueueTests : IDisposable
         Assert.True(point.IsInteractionPointOccupied(0, second.ReferenceID, false));
         Assert.False(point.IsInteractionPointOccupied(0, second.ReferenceID, true));
     }
+
+    [Fact]
+    public void PointOfAVanishedOccupantIsOfferedAgainAfterVerification()
+    {
+        CheckInDeskController desk = MannedDesk();
+        desk.OccupyInteractionPoint(1, "gone");
+        Assert.True(desk.IsOccupied(Enums.PersonType.Passenger));
+
+        // Nobody with that reference is at the airport: the claim is dropped and the point is free again.
+        desk.VerifyCurrentOccupation();
+
+        Assert.Equal("", desk.interactionPoints[1].OccupyingObjectReferenceID);
+        Assert.False(desk.IsOccupied(Enums.PersonType.Passenger));
+    }
 }

@@ -39,4 +39,19 @@ public class PeopleProcurementTests : IDisposable
         Assert.False(procurement.IsOrdered(ProcureableProductType.ServiceCar));
         Assert.True(procurement.GetProcureableProductDataByProcureableProductType(ProcureableProductType.ServiceCar).isProcured);
     }
+
+    [Fact]
+    public void FireTruckIsListedWithItsOwnOperatingCost()
+    {
+        PeopleWorld.Staff(10);
+        EconomyController economy = PeopleWorld.Economy(100000f);
+        PeopleWorld.Add<ApplicationVersionHandler>();
+        ProcurementController procurement = PeopleWorld.Add<ProcurementController>();
+        procurement.InitializeProcurementSystem();
+
+        ProcureableProduct fireTruck = procurement.GetProcureableProductByProcureableProductType(ProcureableProductType.FireTruck);
+
+        Assert.Equal(economy.GetVehicleOperationCost(VehicleType.FireTruck), fireTruck.operatingCost);
+        Assert.NotEqual(economy.GetVehicleOperationCost(VehicleType.AirportPoliceCar), fireTruck.operatingCost);
+    }
 }

@@ -142,4 +142,55 @@ public class SaveGameTests : IDisposable
         }
         Assert.DoesNotContain(world.Errors, error => error.Contains("Serializ"));
     }
+
+    [Fact]
+    public void ASaveWhoseTemporaryFolderCannotBeMadeKeepsTheLastGoodSave()
+    {
+        string save = Path.Combine(Utils.GetDefaultSavePath(), "MyAirport");
+        Directory.CreateDirectory(save);
+        File.WriteAllText(Path.Combine(save, "GameData.json"), "{}");
+        // A file stands where the temporary folder goes, so no pass can create it.
+        File.WriteAllText(save + "_temp", "");
+        // The error dialog and the settings panel it offers the issue report from.
+        GameObject dialog = new GameObject("DialogPanel");
+        dialog.SetActive(false);
+        dialog.AddComponent<DataPlaceholderColors>();
+        dialog.AddComponent<PlayerInputController>();
+        UiWorld.Child<Image>(dialog.transform, "DialogDisplay");
+        UiWorld.Child<TMPro.TextMeshProUGUI>(dialog.transform, "DialogDisplay/MessageText");
+        foreach (string button in new[] { "OKButton", "YesButton", "NoButton" })
+        {
+            UiWorld.Button(dialog.transform, "DialogDisplay/Buttons/" + button);
+            UiWorld.Child<TMPro.TextMeshProUGUI>(dialog.transform, "DialogDisplay/Buttons/" + button + "/Label");
+        }
+        UiWorld.Button(dialog.transform, "DialogDisplay/CloseButton").gameObject.AddComponent<SimpleButton>();
+        DialogPanel panel = dialog.AddComponent<DialogPanel>();
+        dialog.SetActive(true);
+        new GameObject("GameSettingsPanel").AddComponent<GameSettingsPanelUI>();
+
+        EngineLoop.RunFrame();
+        SaveLoadGameDataController.Instance.InvokeSaveGameData("MyAirport");
+        Assert.True(EngineLoop.RunUntil(() => !SaveLoadGameDataController.isSaving, 1000), string.Join("\n", world.Errors));
+
+        Assert.True(SaveLoadGameDataController.Instance.exceptionOccurredDuringSaving);
+        Assert.True(File.Exists(Path.Combine(save, "GameData.json")));
+        Assert.True(panel.isDisplayed);
+    }
+
+    [Fact]
+    public void ALoanLoadedBackRunsUntilItsPrincipalIsRepaid()
+    {
+        TimeController.Instance.ForceSetWorldTime(1, 1, 10, 12, 0, 0);
+        DateTime now = TimeController.Instance.GetCurrentContinuousTime();
+        // A 240-hour loan of 240000 at 10 % interest, signed 100 hours ago and paid for 100 hours.
+        BankModel bank = new BankModel(new Business { name = "Save Bank" }) { amount = 240000f, interestPercentage = 0.1f, loanDays = TimeSpan.FromHours(240) };
+        bank.contract.signDate = new WorldTime(now.AddHours(-100), 1, 1);
+        bank.paybackAmount = 100 * bank.HourlyCost;
+
+        bank.SetForSerialization();
+        bank.SetFromSerialization();
+
+        // 140 hourly payments of principal are left, and so are 140 hours of the term.
+        Assert.Equal(-140, (int)Math.Round(bank.LoanDaysLeft.TotalHours));
+    }
 }

@@ -74,6 +74,19 @@ public class SaveLoadGameTests : IDisposable
     }
 
     [Fact]
+    public void PassengerAtBaggageClaimIsStillThereAfterSaveAndLoad()
+    {
+        PassengerModel saved = new PassengerModel { reference = new Reference(), moveData = new MoveData(), needs = new Needs(1f, 1f, 1f, 1f, true), assetHandler = new AssetHandler(), isAtBaggageClaim = true };
+        PassengerModelSerializable data = new PassengerModelSerializable();
+        data.SetPassengerModelForSerializer(saved);
+
+        PassengerModel loaded = new PassengerModel { moveData = new MoveData() };
+        loaded.SetPassengerModelFromSerializer(JsonUtility.FromJson<PassengerModelSerializable>(JsonUtility.ToJson(data)));
+
+        Assert.True(loaded.isAtBaggageClaim);
+    }
+
+    [Fact]
     public void AutosaveReplacesTheOldestOfFiveAutosaves()
     {
         string saves = Utils.GetDefaultSavePath();

@@ -70,8 +70,8 @@ public class SimEconomyHourTests : IDisposable
         world.Dispose();
     }
 
-    [Fact]
-    public void HourEndArchivesTheHourAndTaxesItsProfit()
+    // The economy with the controllers its hour and its start read.
+    private EconomyController Economy()
     {
         world.AddProgression();
         EconomyController economy = world.AddEconomy();
@@ -80,6 +80,13 @@ public class SimEconomyHourTests : IDisposable
         world.Root.AddComponent<ConnectionManager>();
         world.Root.AddComponent<BuildingController>();
         world.Root.AddComponent<TrafficController>();
+        return economy;
+    }
+
+    [Fact]
+    public void HourEndArchivesTheHourAndTaxesItsProfit()
+    {
+        EconomyController economy = Economy();
         // The hour took 10000 in runway fees; the running costs of 500 are paid each hour.
         economy.HourlyEconomy.runwayFees = 10000f;
         economy.AddOperationsCost(500f);
@@ -97,5 +104,36 @@ public class SimEconomyHourTests : IDisposable
         Assert.Equal(0f, economy.HourlyEconomy.taxes);
         Assert.Equal(EconomyController.StartMoneyEasy - 3000f, economy.economyData.funds);
         world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void StartingTheEconomyPaysTheFirstHoursRunningCosts()
+    {
+        EconomyController economy = Economy();
+        economy.AddOperationsCost(500f);
+
+        economy.StartEconomy();
+
+        Assert.Equal(500f, economy.HourlyEconomy.objectOperations);
+        Assert.Equal(EconomyController.StartMoneyEasy - 500f, economy.economyData.funds);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void HourlyHistoryKeepsItsOrderOverTwoLoads()
+    {
+        EconomyState state = new EconomyState(24);
+        for (int hour = 1; hour <= 3; hour++)
+        {
+            state.currentEconomy = new Economy { runwayFees = hour };
+            state.ArchiveHistoricalData(new WorldTime { Time = new DateTime(1, 1, 1, hour, 0, 0) });
+        }
+
+        // Each load restores the state from the saved list.
+        state.RestoreFromSerialization();
+        state.RestoreFromSerialization();
+
+        Assert.Equal(3f, state.PreviousEconomy.runwayFees);
+        Assert.Equal(new[] { 1f, 2f, 3f }, state.historicalData.ConvertAll(d => d.economy.runwayFees));
     }
 }

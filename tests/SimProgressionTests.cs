@@ -36,4 +36,16 @@ public class SimProgressionTests : IDisposable
         Assert.Equal(queued + 1, email.GetAllEmails().Count);
         world.AssertNoErrors();
     }
+
+    [Fact]
+    public void BaggageHandlingUnlocksTheBaggageBayItAdvertises()
+    {
+        Variation bay = new Variation(Enums.ThreeStepScale.Small, Enums.QualityType.Medium, 0, null);
+        Assert.False(progression.IsItemUnlocked(Enums.ItemType.BaggageBay, bay));
+
+        progression.CompleteProject(Enums.SpecificProjectType.BaggageHandling);
+
+        Assert.True(progression.IsItemUnlocked(Enums.ItemType.BaggageBay, bay));
+        world.AssertNoErrors();
+    }
 }

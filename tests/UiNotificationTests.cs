@@ -50,4 +50,16 @@ public class UiNotificationTests : IDisposable
         NotificationController.Instance.RemoveNotification(Enums.NotificationType.Unspecified);
         Assert.Single(NotificationController.Instance.GetNotifications());
     }
+
+    [Fact]
+    public void ARepeatOfAListedNotificationRaisesItsOccurrenceCount()
+    {
+        EngineLoop.RunFrames(35);
+        Spawn(Enums.NotificationType.Unspecified, "Queue too long");
+        Spawn(Enums.NotificationType.Unspecified, "Queue too long");
+        Spawn(Enums.NotificationType.Unspecified, "Queue too long");
+
+        Notification listed = Assert.Single(NotificationController.Instance.GetNotifications());
+        Assert.Equal(2, listed.nbrOfOccurrences);
+    }
 }

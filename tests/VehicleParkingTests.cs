@@ -52,4 +52,16 @@ public class VehicleParkingTests : IDisposable
         Assert.Equal(0, trucks[2].vehicleModel.parkingSpaceIndex);
         world.AssertNoErrors();
     }
+
+    [Fact]
+    public void FuelDepotFreesASpaceHeldByAVehicleThatNoLongerExists()
+    {
+        FuelDepotController depot = world.FuelDepot(new Vector2(10, 10), 1000f);
+        depot.parkingSpaces[0].Occupy("sold-fuel-truck");
+
+        depot.ValidateParkedVehicles();
+
+        Assert.Equal("", depot.parkingSpaces[0].OccupyingVehicleReferenceID);
+        world.AssertNoErrors();
+    }
 }

@@ -62,4 +62,17 @@ public class VehicleServiceTests : IDisposable
         Assert.False(depot.isOffloadingFuel);
         world.AssertNoErrors();
     }
+
+    [Fact]
+    public void AFuelDepotFilledToItsRefillCapWantsNoMoreShipments()
+    {
+        FuelDepotController depot = world.FuelDepot(new Vector2(10, 10), 0f);
+        depot.RefillMaxPercentage = 0.5f;
+        depot.mainFuelTanks[0].CurrentFuelLevel = depot.mainFuelTanks[0].TankCapacity * 0.25f;
+        Assert.True(depot.IsIncomingShipmentStillDesired());
+
+        depot.mainFuelTanks[0].CurrentFuelLevel = depot.mainFuelTanks[0].TankCapacity * 0.5f;
+        Assert.False(depot.IsIncomingShipmentStillDesired());
+        world.AssertNoErrors();
+    }
 }
