@@ -134,9 +134,6 @@ public class PathFindingAircraft
     {
         path.Clear();
         TaxiwayNode currentNode = endNode;
-        // The end node is added before the loop and again on its first pass, so it appears twice
-        // in the result.
-        path.Add(endNode);
         var totalVehiclePathingCount = Singleton<TaxiwayController>.Instance.GetTaxiwayNodeCount();
         int iterations = 0;
         while (currentNode != startNode)
