@@ -282,7 +282,7 @@ public abstract class TransportableAssetController : AssetController, IMultipleH
                             node.parentConveyorBeltCargoDestroyer.InteractWithAsset(this);
                         }
                         CommercialFlightModel flightByReferenceID = Singleton<AirTrafficController>.Instance.GetFlightByReferenceID<CommercialFlightModel>(AssetModel.destinationObjectReferenceID);
-                        if (flightByReferenceID != null)
+                        if (flightByReferenceID != null && AssetModel.travelDirection == Enums.TravelDirection.Departure)
                         {
                             // A destroyed departure bag will never be loaded, so the flight's
                             // expected count is reduced to match.
@@ -296,10 +296,14 @@ public abstract class TransportableAssetController : AssetController, IMultipleH
                     if (node == finalWaypoint)
                     {
                         // An arrival whose destination is its claim area keeps its current action,
-                        // so SetNextActivity restarts this same coroutine.
+                        // so SetNextActivity restarts this same coroutine a frame later.
                         if (finalWaypoint.conveyorBeltNodeType == Enums.ConveyorBeltNodeType.BaggageBayDeparture)
                         {
                             TransportableAssetModel.assetAction = Enums.TransportableAssetAction.ParkAtBaggageBay;
+                        }
+                        else
+                        {
+                            yield return null;
                         }
                         SetNextActivity();
                         yield break;
