@@ -269,6 +269,7 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
             if (interactionDependencyValidationData.interactionDependencyIssueFound)
             {
                 EvaluateActivityExecution(true, interactionDependencyValidationData.interactionDependencyIssueMessage);
+                yield break;
             }
             if (actionList[i].coroutineAction != null)
             {
@@ -736,7 +737,15 @@ public class TransportationVehicleController : VehicleController, IDeliveryVehic
             // The structure is checked again on every retry, because it can disappear while the
             // vehicle waits. Retries are spread over 2.5 to 5 seconds so that queued vehicles do
             // not all poll at once.
-            if (CantProceedWithAction(SetCurrentTransitStructure, 50)) yield break;
+            if (CantProceedWithAction(SetCurrentTransitStructure, 50))
+            {
+                if (occupiedParkingNode != null)
+                {
+                    occupiedParkingNode.Unoccupy(vehicleModel.referenceID);
+                    occupiedParkingNode = null;
+                }
+                yield break;
+            }
             if (!currentTransitStructure.IsOccupied(vehicleModel.referenceID, false))
             {
                 currentTransitStructure.Occupy(vehicleModel.referenceID);
