@@ -1826,12 +1826,13 @@ public class TutorialController : Singleton<TutorialController>, IObserverMinute
             {
                 if (placeableObjects.array[i] is PlaceableItem item)
                 {
-                    // Only the first built baggage bay is examined. Its activation state alone
-                    // decides the flag for this pass, because the loop breaks right after.
+                    // Built baggage bays are examined until an activated one is found. The loop
+                    // breaks right after that bay.
                     if (item.isBuilt && item.itemType == Enums.ItemType.BaggageBay && !hasActivatedBaggageBay)
                     {
                         hasActivatedBaggageBay = item.isActivated;
-                        break;
+                        if (hasActivatedBaggageBay)
+                            break;
                     }
                 }
             }
