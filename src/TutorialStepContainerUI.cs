@@ -174,8 +174,9 @@ public class TutorialStepContainerUI : MonoBehaviour
                     // and never released in this class.
                     RenderTexture renderTexture = new RenderTexture(1000, 1000, 0);
                     videoPlayer.targetTexture = renderTexture;
-                    // Assigns to the Image's material, which may be one material shared by every
-                    // video container.
+                    // Assigns to a copy of the Image's material, so each video container has its
+                    // own material.
+                    displayScreen.material = new Material(displayScreen.material);
                     displayScreen.material.mainTexture = renderTexture;
 
                     displayScreen.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 500f);
