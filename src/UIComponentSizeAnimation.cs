@@ -20,8 +20,8 @@ public class UIComponentSizeAnimation : MonoBehaviour, IPointerEnterHandler, IPo
     private Vector3 maximumSize;        // The larger size
 
     /// <summary>
-    /// The rest scale is captured on the first hover and never again, so later scale changes made
-    /// elsewhere are not picked up.
+    /// The rest scale is captured on the first hover or invoked change and never again, so later
+    /// scale changes made elsewhere are not picked up.
     /// </summary>
     private bool actualFirstSizeSet;         // If the first size has set to the current size, for now it updates to the currentsize every time the transform is pointer entered. This marks it doesn't
 
@@ -55,11 +55,21 @@ public class UIComponentSizeAnimation : MonoBehaviour, IPointerEnterHandler, IPo
     {
         // This does not stop an animation already running, so two routines can fight over the
         // scale.
+        if (!actualFirstSizeSet)
+        {
+            originalScale = sizeTarget.localScale;
+            actualFirstSizeSet = true;
+        }
         activeRoutine = StartCoroutine(ChangeSize(timeToBig, true));
     }
 
     public void InvokeMakeSmall()
     {
+        if (!actualFirstSizeSet)
+        {
+            originalScale = sizeTarget.localScale;
+            actualFirstSizeSet = true;
+        }
         activeRoutine = StartCoroutine(ChangeSize(timeToSmall, false));
     }
 
@@ -77,8 +87,8 @@ public class UIComponentSizeAnimation : MonoBehaviour, IPointerEnterHandler, IPo
         }
         else
         {
-            // When shrinking, the animation starts from wherever the scale is now. Its end point
-            // maximumSize is originalScale times (1 - change), so it lands below the rest scale.
+            // When shrinking, the animation starts from wherever the scale is now and ends at the
+            // rest scale originalScale.
             minimumSize = sizeTarget.localScale;
         }
 
@@ -110,8 +120,8 @@ public class UIComponentSizeAnimation : MonoBehaviour, IPointerEnterHandler, IPo
             if (currentTimer >= timeToBig) break;
 
             sizeTarget.transform.GetComponent<RectTransform>().localScale = Vector3.Lerp(
-                makeBig ? minimumSize : maximumSize,
-                makeBig ? maximumSize : minimumSize,
+                minimumSize,
+                makeBig ? maximumSize : originalScale,
                 curve.Evaluate(currentTimer / timeToBig)
             );
 
