@@ -225,7 +225,7 @@ public class UpdatePanelUI : MonoBehaviour
                 }
                 break;
             case "Beta":
-            case " ":
+            case "":
                 updateButtonC.image.sprite = noEdgeBackground;
                 updateButtonD.image.sprite = leftSingleEdgeBackground;
                 break;
@@ -270,8 +270,8 @@ public class UpdatePanelUI : MonoBehaviour
                 break;
             case "Beta":
                 return 7;
-            case " ":
-                if (ApplicationVersionHandler.Instance.ApplicationMinorVersion == 1)
+            case "":
+                if (ApplicationVersionHandler.Instance.ApplicationMinorVersion >= 1)
                 {
                     if (ApplicationVersionHandler.Instance.ApplicationMinorVersion == 23)
                         return 11;
