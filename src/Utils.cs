@@ -1185,7 +1185,7 @@ public static class Utils
         // sector. Near 0 degrees, front is +x and right is -y.
         float rotationValue = CorrectNegativeAngleValueAlt(rotation.eulerAngles.z);
 
-        if ((rotationValue > 315 && rotationValue <= 360) || (rotationValue > 0 && rotationValue <= 45))
+        if ((rotationValue > 315 && rotationValue <= 360) || (rotationValue >= 0 && rotationValue <= 45))
         {
             switch (direction)
             {
@@ -1490,7 +1490,7 @@ public static class Utils
     /// </summary>
     public static void GetRotatedBorderPositions(Vector2 startPos, Vector2 endPos, Vector2 size, float rotation, out Vector2 newStartPos, out Vector2 newEndPos)
     {
-        int roundedRotation = rotation.RoundToIntLikeANormalPerson();
+        int roundedRotation = Mathf.RoundToInt(rotation);
 
         switch (roundedRotation)
         {
@@ -1772,7 +1772,7 @@ public static class Utils
         {
             int result = originalAngleValue - changeAmount;
             if (result < 0)
-                return -result;
+                return result + 360;
             else
                 return result;
         }
@@ -2256,7 +2256,7 @@ public static class Utils
         float halfSizeY = size.y / 2;
 
         float hypotenus = Mathf.Sqrt(Mathf.Pow(halfSizeX, 2) + Mathf.Pow(halfSizeY, 2));
-        float sinA = Mathf.Sin((halfSizeY) / hypotenus);
+        float sinA = Mathf.Asin((halfSizeY) / hypotenus);
 
         Vector2 newPos0 = new Vector2(hypotenus * Mathf.Cos(sinA + zRotation) + position.x, hypotenus * Mathf.Sin(sinA + zRotation) + position.y);
         Vector2 newPos1 = new Vector2(hypotenus * Mathf.Cos(-sinA + zRotation) + position.x, hypotenus * Mathf.Sin(-sinA + zRotation) + position.y);
@@ -2289,12 +2289,12 @@ public static class Utils
     {
         // Barycentric weights of point relative to the triangle p1, p2, p3. The point is inside
         // exactly when all three weights lie in 0..1. A weight of exactly 0 means the point is on
-        // an edge line, and that case returns edgeInclusive without any further range check.
+        // an edge line, and that case returns edgeInclusive when all weights lie in 0..1.
         double a = ((p2.y - p3.y) * (point.x - p3.x) + (p3.x - p2.x) * (point.y - p3.y)) / ((p2.y - p3.y) * (p1.x - p3.x) + (p3.x - p2.x) * (p1.y - p3.y));
         double b = ((p3.y - p1.y) * (point.x - p3.x) + (p1.x - p3.x) * (point.y - p3.y)) / ((p2.y - p3.y) * (p1.x - p3.x) + (p3.x - p2.x) * (p1.y - p3.y));
         double c = 1 - a - b;
 
-        if (a == 0 || b == 0 || c == 0)
+        if ((a == 0 || b == 0 || c == 0) && a >= 0 && a <= 1 && b >= 0 && b <= 1 && c >= 0 && c <= 1)
             return edgeInclusive;
 
         if (a >= 0 && a <= 1 && b >= 0 && b <= 1 && c >= 0 && c <= 1)
@@ -3250,9 +3250,9 @@ public static class Utils
             returnText.Append(">");
         }
 
-        returnText.Append("<sprite index=");
+        returnText.Append("<sprite name=\"");
         returnText.Append(name);
-        returnText.Append(">");
+        returnText.Append("\">");
 
         if (size != -1)
         {
