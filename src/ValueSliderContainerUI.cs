@@ -71,7 +71,7 @@ public class ValueSliderContainerUI : MonoBehaviour
         };
 
         // When disregardText is set there is no text reference, and only the TimeSlider branch
-        // checks for that; the other branches would fail on null.
+        // and the integer colour update check for that; the other branches would fail on null.
         if (!disregardText) {
             sliderValueText = transform.Find("SliderValueDisplay/SliderValueText").GetComponent<TextMeshProUGUI>();
         }
@@ -124,6 +124,9 @@ public class ValueSliderContainerUI : MonoBehaviour
                         }
                         break;
                 }
+
+                // Without a text reference there is no colour to update
+                if (disregardText) break;
 
                 // Reverses the colors if it's maintenance
                 if (!reverseScale)
