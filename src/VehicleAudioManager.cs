@@ -135,20 +135,20 @@ public class VehicleAudioManager : MonoBehaviour {
     #region Audio Sources Play and Stop
 
     /// <summary>
-    /// Skips the start sound while the engine loop is already playing; this check reads the engine
-    /// source without a null test.
+    /// Skips the start sound while the engine loop is already playing; a missing engine source
+    /// does not block it.
     /// </summary>
     public void PlayStartSound() {
         if (startAudioSource != null && startAudioSource.enabled &&
             startAudioSource.gameObject.activeInHierarchy &&
-            !persistentEngineAudioSource.isPlaying) {
+            (persistentEngineAudioSource == null || !persistentEngineAudioSource.isPlaying)) {
             startAudioSource.Play();
         }
     }
 
     /// <summary>
-    /// Only the play branch checks for null and an active object; stopping is always attempted on
-    /// the engine source.
+    /// Only the play branch checks for an active object; stopping is attempted whenever the
+    /// engine source exists.
     /// </summary>
     public void PlayStopPersistentEngineSound(bool status) {
         if (status) {
@@ -157,7 +157,7 @@ public class VehicleAudioManager : MonoBehaviour {
                 persistentEngineAudioSource.Play();
             }
         }
-        else {
+        else if (persistentEngineAudioSource != null) {
             persistentEngineAudioSource.Stop();
         }
     }
@@ -240,6 +240,7 @@ public class VehicleAudioManager : MonoBehaviour {
             superSoakerAudioSource.gameObject.activeInHierarchy) {
             // Volume goes back to full because the stop path fades it to zero instead of stopping
             // playback.
+            superSoakerAudioSource.DOKill();
             superSoakerAudioSource.volume = 1f;
             superSoakerAudioSource.Play();
         }

@@ -1,5 +1,6 @@
 // Stand-in for the DOTween package (namespace DG.Tweening): only AudioSource.DOFade, which moves
-// the source's volume to a target value over a duration on the frame loop.
+// the source's volume to a target value over a duration on the frame loop, and DOKill, which
+// stops it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +15,12 @@ namespace DG.Tweening
         public static void DOFade(this AudioSource target, float endValue, float duration)
         {
             AudioFadeRunner.Instance.Begin(target, endValue, duration);
+        }
+
+        /// <summary>Stops the running fades of target where they are; returns how many.</summary>
+        public static int DOKill(this AudioSource target)
+        {
+            return AudioFadeRunner.Instance.Kill(target);
         }
     }
 
@@ -55,6 +62,11 @@ namespace DG.Tweening
                 return;
             }
             fades.Add(new Fade { Source = target, StartValue = target.volume, EndValue = endValue, Duration = duration });
+        }
+
+        internal int Kill(AudioSource target)
+        {
+            return fades.RemoveAll(f => f.Source == target);
         }
 
         private void Update()
