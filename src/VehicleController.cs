@@ -227,8 +227,9 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
     public float CurrentQuantityLoadedGoods
     {
         get { return vehicleModel.currentQuantityLoadedGoods; }
-        // Stored goods are clamped between zero and the model's maximum.
-        set { vehicleModel.currentQuantityLoadedGoods = Utils.Clamp(value, 0f, vehicleModel.maxQuantityLoadedGoods); }
+        // Stored goods are clamped between zero and the model's maximum. A maximum of -1 only
+        // keeps them at or above zero.
+        set { vehicleModel.currentQuantityLoadedGoods = vehicleModel.maxQuantityLoadedGoods == -1 ? Mathf.Max(value, 0f) : Utils.Clamp(value, 0f, vehicleModel.maxQuantityLoadedGoods); }
     }
 
     public virtual string HauledGoodsTypeString { get { return ""; } }
@@ -1136,7 +1137,7 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
                 break;
             }
 
-            tempResult = vehiclePathSmooth.nodes[nodeCheckIndex].GetOccupantReferenceID();
+            tempResult = vehiclePathSmooth.nodes[nodeCheckIndex]?.GetOccupantReferenceID() ?? "";
             if (vehiclePathSmooth.nodes[nodeCheckIndex] != null && !tempResult.Equals("") && !tempResult.Equals(ReferenceID))
             {
 				recordedVehicleInFront = true;
@@ -1265,11 +1266,23 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
         var pathToPassThrough = vehicleNonNodePath.path != null ? Utils.ConvertTransformToVectorList(vehicleNonNodePath.path) : vehicleNonNodePath.vectorPath;
 
         vehiclePathSmooth = new SmoothPath<Nodes.RoadNode>(Utils.RefinePath(pathToPassThrough, Position), Position, 0, 0);
-        StartCoroutine(FollowPath(false));
-        // The drive is limited by time, not distance. After the given seconds the follow loop is
-        // told to stop at its next tick, wherever the vehicle is.
+        StartCoroutine(FollowSlowPassPath());
+        // The drive is limited by time, not distance. After the given seconds a follow loop that
+        // is still running is told to stop at its next tick, wherever the vehicle is.
         yield return new WaitForSeconds(distanceToSecondsValue);
-        forceBreakFollowPath = true;
+        if (isFollowingSlowPassPath)
+        {
+            forceBreakFollowPath = true;
+        }
+    }
+
+    private bool isFollowingSlowPassPath;
+
+    private IEnumerator FollowSlowPassPath()
+    {
+        isFollowingSlowPassPath = true;
+        yield return (StartCoroutine(FollowPath(false)));
+        isFollowingSlowPassPath = false;
     }
 
     protected IEnumerator PerformSingleRotation(Vector3 finalRotationVector)
@@ -2160,7 +2173,7 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
 
     protected void SetCurrentAttachedTrailer()
     {
-        if (currentAttachedTrailer != null)
+        if (currentAttachedTrailer == null)
         {
             currentAttachedTrailer = Singleton<TrafficController>.Instance.GetTrailerByReferenceID<TrailerController>(vehicleModel.attachedTrailerReferenceID);
         }
