@@ -88,7 +88,7 @@ public class VehicleDepotController : PlaceableStructure, IVehicleAccessible, IR
 
             return this.occupationBool;
         }
-        set { this.occupationBool = value; }
+        set { this.occupationBool = value; this.occupationCounter = 0; }
     }
 
     public Transform ExitRestorePoint
@@ -134,6 +134,8 @@ public class VehicleDepotController : PlaceableStructure, IVehicleAccessible, IR
     {
         base.Awake();
 
+        vehicleRestorePoint = transform.Find("LocationPoints").Find("VehicleRestorePoint");
+
         // Indices are assigned in list order, and saved occupants are restored by that same order.
         for (int i = 0; i < this.parkingSpaces.Count; i++)
         {
@@ -148,7 +150,6 @@ public class VehicleDepotController : PlaceableStructure, IVehicleAccessible, IR
         // These lookups need child objects with exactly these names under "LocationPoints", and
         // they replace any values set in the inspector.
         vehicleEntryPointRoad = transform.Find("LocationPoints").Find("VehicleEntryPointRoad");
-        vehicleRestorePoint = transform.Find("LocationPoints").Find("VehicleRestorePoint");
         vehicleExitPointRoad = transform.Find("LocationPoints").Find("VehicleExitPointRoad");
 
         vehicleSpawnPoint = transform.Find("LocationPoints").Find("VehicleSpawnPoint");
