@@ -201,7 +201,7 @@ public class VehicleDoorManager : MonoBehaviour
     public void FlipAllDoors(bool value)
     {
         // Ensue the doors don't play any sprite animation, we do this via code.
-        animator.enabled = false;
+        if (animator != null) { animator.enabled = false; }
 
         // Ensure always setting the opposite opening direction when reversing.
         if (value)
