@@ -223,10 +223,13 @@ public class VehicleUI : MonoBehaviour, IObjectPanel<VehicleController>, IMultip
             ObjectPanelUI.Instance.ConnectFromMovingObject(Enums.ConnectableObjectType.ParkingObject, vehicle, vehicle as IObjectConnectable, DestroyLines);
         }
 
-        connectingObject = true;
-        // Target coloring uses only the vehicle shown in the panel, even when several are
-        // selected.
-        Singleton<ConnectionLineController>.Instance.currentlyColoredObjects.AddRange(Singleton<BuildingController>.Instance.ColorSpecificObjectType(vehicle as ServiceVehicleController, (vehicle as ServiceVehicleController).ConnectableStructureTypes));
+        if (vehicle is ServiceVehicleController displayedServiceVehicle)
+        {
+            connectingObject = true;
+            // Target coloring uses only the vehicle shown in the panel, even when several are
+            // selected.
+            Singleton<ConnectionLineController>.Instance.currentlyColoredObjects.AddRange(Singleton<BuildingController>.Instance.ColorSpecificObjectType(displayedServiceVehicle, displayedServiceVehicle.ConnectableStructureTypes));
+        }
     }
 
     private void DestroyLines()
