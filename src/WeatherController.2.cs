@@ -30,6 +30,7 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 	private ParticleSystem rainPrecipitation, hailPrecipitation, sleetPrecipitation, snowPrecipitation, fogPrecipitation, ashPrecipitation;
 	private float maxRainPrecipitationEmission, maxHailPrecipitationEmission, maxSleetPrecipitationEmission, maxSnowPrecipitationEmission, maxFogPrecipitationEmission, maxAshPrecipitationEmission;
 	private int weatherFadeTime = 2500;
+	private Coroutine thunderCoroutine;
 
 	public bool SimulatingWeather { get; set; }
 	/// <summary>
@@ -732,8 +733,11 @@ public class WeatherController : Singleton<WeatherController>, IMultipleFloorTog
 				case Enums.WeatherState.Rain:
 				case Enums.WeatherState.RainStorm:
 					ActivateDeactivatePrecipitation(Enums.PrecipitationType.Rain, weather.isSevere, true);
-					if (weather.weatherState == Enums.WeatherState.RainStorm)
-						StartCoroutine(SimulateThunder());
+					if (weather.weatherState == Enums.WeatherState.RainStorm) {
+						if (thunderCoroutine != null)
+							StopCoroutine(thunderCoroutine);
+						thunderCoroutine = StartCoroutine(SimulateThunder());
+					}
 					break;
 				case Enums.WeatherState.Hail:
 				case Enums.WeatherState.HailStorm:
