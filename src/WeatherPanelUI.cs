@@ -219,9 +219,9 @@ public class WeatherPanelUI : MonoBehaviour, IPanel
                 string displayedTime;
 
                 // Once today's entries are used up, the rest come from day index 1 in order. After
-                // the first switch currentWeatherDay stays tomorrow, so the check compares against
-                // tomorrow's count from then on.
-                if (i + 1 >= currentWeatherDay.weatherList.Count)
+                // the first switch every remaining row keeps reading tomorrow's entries in
+                // sequence.
+                if (tomorrowIndex > 0 || i + 1 >= currentWeatherDay.weatherList.Count)
                 {
                     currentWeatherDay = Singleton<WeatherController>.Instance.GetWeatherDayByDayIndex(1);
                     currentWeatherData = currentWeatherDay.weatherList[tomorrowIndex].weatherData;
