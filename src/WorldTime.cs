@@ -32,14 +32,13 @@ public class WorldTime
 
     public string FormattedTime
     {
-        // Reads the backing field directly, so it shows the default time until the Time getter has
-        // run after deserialization.
-        get { return Utils.GetTimeBasedOnUnitSystem(time, GameSettingManager.AmPM, false); }
+        // Reads through the Time property, so a deserialized value shows the saved time.
+        get { return Utils.GetTimeBasedOnUnitSystem(Time, GameSettingManager.AmPM, false); }
     }
 
     public int Hour
     {
-        get { return time.Hour; }
+        get { return Time.Hour; }
     }
 
     public int Day
@@ -74,14 +73,14 @@ public class WorldTime
 
     public WorldTime Add(System.TimeSpan timeSpan)
     {
-        System.DateTime newDate = time.Add(timeSpan);
+        System.DateTime newDate = Time.Add(timeSpan);
         
         int newDay = day;
         int newYear = year;
         
         // Only a change of calendar date moves the day, and by exactly one, so spans of a day or
         // more still advance Day by one.
-        if (newDate.Date != time.Date)
+        if (newDate.Date != Time.Date)
         {
             // The day is incrementing
             if (day == 12)
@@ -95,17 +94,17 @@ public class WorldTime
             }
         }
         
-        return new WorldTime(time.Add(timeSpan), newYear, newDay);
+        return new WorldTime(newDate, newYear, newDay);
     }
 
     public WorldTime Subtract(System.TimeSpan timeSpan)
     {
-        System.DateTime newDate = time.Subtract(timeSpan);
+        System.DateTime newDate = Time.Subtract(timeSpan);
         
         int newDay = day;
         int newYear = year;
         
-        if (newDate.Date != time.Date)
+        if (newDate.Date != Time.Date)
         {
             // The day is decrementing
             if (day <= 1)
@@ -119,19 +118,18 @@ public class WorldTime
             }
         }
         
-        return new WorldTime(time.Subtract(timeSpan), newYear, newDay);
+        return new WorldTime(newDate, newYear, newDay);
     }
 
     public WorldTime AddDays(int nbrOfDays)
     {
         int newDay = day;
         int newYear = year;
-        // Whole years rounded up; e.g. 5 days gives 1, 13 days gives 2.
-        int dayRemainder = (int)UnityEngine.Mathf.Ceil(nbrOfDays / 12f);
+        // Whole years passed; e.g. from day 7, 5 days gives 0, 6 days gives 1.
+        int dayRemainder = (day + nbrOfDays - 1) / 12;
         
-        // From day 7 plus 5 days: 7 + 5 - 12 = day 0 of the next year, which the clamp below
-        // raises to 1.
-        if (day + nbrOfDays >= 12)
+        // From day 7 plus 6 days: 7 + 6 - 12 = day 1 of the next year.
+        if (day + nbrOfDays > 12)
         {
             newDay = day + nbrOfDays - (12 * dayRemainder);
             newYear += dayRemainder;
@@ -141,7 +139,7 @@ public class WorldTime
             newDay = day + nbrOfDays;
         }
         
-        return new WorldTime(time.AddDays(nbrOfDays), newYear, Utils.Clamp(newDay, 1, 12));
+        return new WorldTime(Time.AddDays(nbrOfDays), newYear, Utils.Clamp(newDay, 1, 12));
     }
 
     public WorldTime SubtractDays(int nbrOfDays)
@@ -149,7 +147,7 @@ public class WorldTime
         int newDay = day;
         int newYear = year;
         // From day 3 minus 5 days: 3 - 5 + 12 = day 10, one year back.
-        int dayRemainder = (int)UnityEngine.Mathf.Ceil(nbrOfDays / 12f);
+        int dayRemainder = (nbrOfDays - day + 12) / 12;
         
         if (day - nbrOfDays <= 0)
         {
@@ -161,18 +159,18 @@ public class WorldTime
             newDay = day - nbrOfDays;
         }
         
-        return new WorldTime(time.AddDays(-nbrOfDays), newYear, newDay);
+        return new WorldTime(Time.AddDays(-nbrOfDays), newYear, newDay);
     }
 
     public WorldTime AddYears(int nbrOfYears)
     {
         // A calendar year is twelve clock days, so the clock moves by twelve days per year.
-        return new WorldTime(time.AddDays(12 * nbrOfYears), year + nbrOfYears, day);
+        return new WorldTime(Time.AddDays(12 * nbrOfYears), year + nbrOfYears, day);
     }
 
     public WorldTime SubtractYears(int nbrOfYears)
     {
-        return new WorldTime(time.AddDays(-(12 * nbrOfYears)), year - nbrOfYears, day);
+        return new WorldTime(Time.AddDays(-(12 * nbrOfYears)), year - nbrOfYears, day);
     }
 
     public string ToShortDateString()
