@@ -111,6 +111,7 @@ public class ParkingLotController : PlaceableStructure, IPersonTransportationObj
         set
         {
             occupationBool = value;
+            occupationCounter = 0;
         }
     }
 
