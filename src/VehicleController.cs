@@ -2645,7 +2645,10 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
             vehicleModel.direction = Utils.GetDirectionBasedOnRotation(Utils.CorrectNegativeAngleValueAlt((int)transform.eulerAngles.z));
 
             // Engine pitch rises with speed. Example: speed 25 gives 25 / 50 + 1 = 1.5.
-            audioManager.persistentEngineAudioSource.pitch = (currentSpeed / 50) + 1;
+            if (audioManager.persistentEngineAudioSource != null)
+            {
+                audioManager.persistentEngineAudioSource.pitch = (currentSpeed / 50) + 1;
+            }
 
             // Exhaust is emitted only at 1 or below, so it shows while idling and not while
             // driving.
