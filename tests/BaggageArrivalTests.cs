@@ -123,4 +123,47 @@ public class BaggageArrivalTests : IDisposable
         world.AssertNoErrors();
         Assert.Equal(handled + passengers.Length, StatisticsRepository.Instance.GetCurrentStatisticValue(Enums.StatisticType.PassengersHandled));
     }
+
+    [Fact]
+    public void AnArrivingBagWaitsOnAClaimBeltThatEndsInItsTargetTurn()
+    {
+        VehicleWorld world = arrival.flow.world;
+        GridManager.CreateCustomSizeGrid(new Vector3(160, 60, 5));
+        arrival.PlacedStand();
+        clear = PaxWorld.People(world.Root);
+        world.Root.GetComponent<PersonMoveDirectSystem>().runInstantly = true;
+        BaggageWorld.BeltSystem(world.Root);
+        RoomsRoomTests.RoomPanels();
+        // A claim belt laid south into the claim area that turns west; the player then takes up the piece
+        // after the turn, so the turn the claim area sends its bags to now ends the belt.
+        SaveLoadGameDataController.loadComplete = false;
+        BaggageClaimRoom room = RoomsRoomTests.Room<BaggageClaimRoom>(Enums.RoomType.BaggageClaimArea, new Vector2(88, 33), new Vector2(98, 26));
+        ConveyorBeltModel belt = BaggageWorld.BeltPrefab();
+        BaggageWorld.BeltLine(belt, new Vector2(94, 37), new Vector2(94, 30));
+        List<ConveyorBeltModel> turnWest = BaggageWorld.BeltLine(belt, new Vector2(94, 29), new Vector2(92, 29));
+        room.CheckConnections();
+        DemolitionController.Instance.DemolishSinglePlaceableObject(turnWest[1]);
+        SaveLoadGameDataController.loadComplete = true;
+        Nodes.ConveyorBeltNode end = room.baggageClaimAreaConveyorBeltTargetNode;
+        Assert.True(end == turnWest[0].ConveyorBeltNode && end.TrueFrontNode == null);
+
+        // An arriving bag for that claim area, held as the bay's agent holds it, then put on the belt.
+        BagController bag = ObjectPoolController.Instance.GetBaggage();
+        bag.Initialize();
+        bag.BagModel.travelDirection = Enums.TravelDirection.Arrival;
+        bag.BagModel.containerType = Enums.DeliveryContainerType.CheckedInBaggage;
+        bag.BagModel.hasBeenCheckedIn = true;
+        bag.BagModel.cargoClaimAreaReferenceID = room.ReferenceID;
+        bag.BagModel.assetAction = Enums.TransportableAssetAction.Wait;
+        AirportController.Instance.AddAssetToList(bag);
+        bag.Launch();
+        bag.EnterConveyorBeltSystem(new Vector3(94, 37, 0));
+
+        EngineLoop.RunUntil(() => Vector2.Distance(bag.Position, end.worldPosition) < 0.1f || world.Errors.Count > 0, 3000);
+        EngineLoop.RunFrames(60);
+
+        world.AssertNoErrors();
+        Assert.True(Vector2.Distance(bag.Position, end.worldPosition) < 0.1f, bag.Position + " " + bag.TransportableAssetModel.assetAction);
+        Assert.True(bag.TransportableAssetModel.isInConveyorBeltSystem);
+    }
 }

@@ -87,4 +87,14 @@ public class PaxQueueTests : IDisposable
         Assert.Equal("", desk.interactionPoints[1].OccupyingObjectReferenceID);
         Assert.False(desk.IsOccupied(Enums.PersonType.Passenger));
     }
+
+    // A passenger whose desk closes while it queues steps one unit to its left before leaving.
+    [Fact]
+    public void PassengerFacingEastStepsAsideToItsLeft()
+    {
+        PassengerController passenger = PaxWorld.Passenger(new Vector3(10, 7, 0));
+        passenger.PersonModel.Rotation = Quaternion.Euler(0, 0, 0);
+
+        Assert.Equal(new Vector3(10, 8, 0), Utils.GetPositionInLocalDirectionAndRange(Enums.DirectionNonCompass.Left, passenger.PersonModel.FloorPosition, passenger.PersonModel.Rotation, 1f));
+    }
 }

@@ -48,4 +48,25 @@ public class PeopleJobTaskTests : IDisposable
         Assert.False(task.isAvailable);
         Assert.Equal(TimeSpan.FromHours(22 - 15), task.jobTaskTimeLength);
     }
+
+    [Fact]
+    public void ShiftLengthSliderWithoutTextStoresTheHoursItIsSetTo()
+    {
+        PeopleWorld.Staff(10);
+        JobTaskController jobs = Singleton<JobTaskController>.Instance;
+        // An hours slider that shows no text, wired as the shifts panel wires it after it wakes.
+        GameObject go = new GameObject("ShiftLengthSlider");
+        go.SetActive(false);
+        UiWorld.Child<UnityEngine.UI.Slider>(go.transform, "Slider").maxValue = 12;
+        ValueSliderContainerUI slider = go.AddComponent<ValueSliderContainerUI>();
+        slider.sliderType = SliderType.TimeSlider;
+        slider.sliderValueType = SliderValueType.Integer;
+        slider.disregardText = true;
+        go.SetActive(true);
+        slider.OnValueChanged.AddListener((value) => { jobs.JobTaskData.operateInformationDeskShiftLengthHours = (int)value; });
+
+        slider.Value = 6;
+
+        Assert.Equal(6, jobs.JobTaskData.operateInformationDeskShiftLengthHours);
+    }
 }

@@ -93,6 +93,25 @@ public class RoomsTutorialTests : IDisposable
     }
 
     [Fact]
+    public void BaggageBayStepFindsTheActivatedBayBehindAnInactiveOne()
+    {
+        TutorialController tutorials = Start(Branch.InternationalAirport, 3);
+        world.Root.AddComponent<FolderController>();
+        foreach (bool activated in new[] { false, true })
+        {
+            PlaceableItem bay = BuildWorld.Prefab<PlaceableItem>();
+            bay.itemType = Enums.ItemType.BaggageBay;
+            bay.isBuilt = true;
+            bay.isActivated = activated;
+            BuildingController.Instance.allObjectsArray.Add(bay);
+        }
+
+        // The scan repeats every three real seconds.
+        Assert.True(EngineLoop.RunUntil(() => tutorials.hasActivatedBaggageBay, 400));
+        Assert.True(world.Errors.Count == 0, string.Join("\n", world.Errors));
+    }
+
+    [Fact]
     public void SavedProgressIsRestoredAndTheLastTutorialOfABranchLeadsIntoTheNext()
     {
         TutorialController tutorials = Start(Branch.RegionalAirport, 99);

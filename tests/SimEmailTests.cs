@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 public class SimEmailTests : IDisposable
@@ -45,5 +46,17 @@ public class SimEmailTests : IDisposable
 
         Assert.Equal(100, email.GetAllEmails().Count);
         Assert.DoesNotContain(first, email.GetAllEmails());
+    }
+
+    [Fact]
+    public void MailLoadedBackShowsTheTimeItWasSent()
+    {
+        world.Time.ForceSetWorldTime(1, 1, 3, 14, 25, 0);
+        email.GenerateBonusEmail();
+        string sentAt = email.GetAllEmails()[0].sentWorldTime.FormattedTime;
+
+        email.SetEmailDataForSerialization(JsonUtility.FromJson<EmailData>(JsonUtility.ToJson(email.GetEmailDataForSerialization())));
+
+        Assert.Equal(sentAt, email.GetAllEmails()[0].sentWorldTime.FormattedTime);
     }
 }

@@ -81,4 +81,18 @@ public class SimTimeTests : IDisposable
         Assert.Equal(1, world.Time.GetCurrentWorldTime().Day);
         world.AssertNoErrors();
     }
+
+    [Fact]
+    public void DaysAddedOrTakenWrapOnTheTwelveDayCalendar()
+    {
+        WorldTime tenthDay = new WorldTime(new DateTime(1, 1, 10), 1, 10);
+        WorldTime twelfthDay = tenthDay.AddDays(2);
+        Assert.Equal(12, twelfthDay.Day);
+        Assert.Equal(1, twelfthDay.Year);
+
+        // Thirteen days back from day 3 of year 2 is day 2 of year 1.
+        WorldTime earlier = new WorldTime(new DateTime(1, 1, 15), 2, 3).SubtractDays(13);
+        Assert.Equal(2, earlier.Day);
+        Assert.Equal(1, earlier.Year);
+    }
 }

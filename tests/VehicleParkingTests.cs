@@ -54,6 +54,36 @@ public class VehicleParkingTests : IDisposable
     }
 
     [Fact]
+    public void AnExitClaimedAfterManyFreeChecksStaysClaimedAtTheNextCheck()
+    {
+        VehicleDepotController depot = world.Depot(new Vector2(10, 10), 1);
+        FuelTruckController truck = world.FuelTruck(9, 7);
+        truck.GetParkingObject(Enums.VehicleParkingObjectType.VehicleDepot, 0, true);
+        ParkingLotController lot = VehicleWorld.Structure<ParkingLotController>(Enums.StructureType.ServiceVehicleParkingLot, go =>
+        {
+            GameObject points = VehicleWorld.Child(go, "LocationPoints");
+            foreach (string point in new[] { "VehicleEntryPoint", "VehicleEntryTurnPoint", "VehicleExitTurnPoint", "VehicleExitPoint" })
+                VehicleWorld.Child(points, point);
+            VehicleWorld.Child(VehicleWorld.Child(go, "RoadConnectors"), "Connector");
+        }, l => l.parkingSpaces = VehicleWorld.Spaces(1));
+        // Earlier departures found both exits free.
+        for (int i = 0; i < 250; i++)
+        {
+            Assert.False(depot.ExitPointOccupied);
+            Assert.False(lot.ExitPointOccupied);
+        }
+
+        Run(truck, "WaitAtParkingObjectForExit");
+        // The same check and claim at the lot's exit.
+        Assert.False(lot.ExitPointOccupied);
+        lot.ExitPointOccupied = true;
+
+        Assert.True(depot.ExitPointOccupied);
+        Assert.True(lot.ExitPointOccupied);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
     public void FuelDepotFreesASpaceHeldByAVehicleThatNoLongerExists()
     {
         FuelDepotController depot = world.FuelDepot(new Vector2(10, 10), 1000f);

@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +23,38 @@ public class VehicleServiceTests : IDisposable
 
         Assert.True(truck.IsOperated);
         Assert.False(VehicleWorld.Source(truck, "StartAudioSource").isPlaying);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void ServiceVehicleWithoutAnEngineLoopStartsRunsAndShutsDown()
+    {
+        // A prefab without the engine loop child: its manager never finds the source.
+        Transform audio = world.Traffic.fuelTruckPrefab.transform.Find("Audio");
+        UnityEngine.Object.DestroyImmediate(audio.Find("PersistentEngineAudioSource").gameObject);
+        audio.GetComponent<VehicleAudioManager>().persistentEngineAudioSource = null;
+        FuelTruckController truck = world.FuelTruck();
+
+        truck.Startup(false);
+        EngineLoop.RunFrames(3);
+        Assert.True(VehicleWorld.Source(truck, "StartAudioSource").isPlaying);
+        typeof(VehicleController).GetMethod("ShutDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(truck, new object[] { false });
+
+        Assert.False(truck.IsOperated);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void ABusWhoseDoorsHaveNoAnimatorFlipsThemWhenItTurnsAround()
+    {
+        BusController bus = world.Truck<BusController>(Enums.VehicleType.Bus, p => world.Traffic.busPrefab = p);
+        bus.canFlipSprites = true;
+        bus.doorManager.doorsToFlipX = new SpriteRenderer[0];
+        bus.doorManager.doorsToFlipY = new[] { bus.doorManager.frontDoorPoints[0].gameObject.AddComponent<SpriteRenderer>() };
+
+        bus.FlipSprites(true);
+
+        Assert.True(bus.doorManager.doorsToFlipY[0].flipY);
         world.AssertNoErrors();
     }
 
@@ -74,5 +109,46 @@ public class VehicleServiceTests : IDisposable
         depot.mainFuelTanks[0].CurrentFuelLevel = depot.mainFuelTanks[0].TankCapacity * 0.5f;
         Assert.False(depot.IsIncomingShipmentStillDesired());
         world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void ATruckThatPassedSlowlyOutOfItsSpotStillDrivesItsNextPath()
+    {
+        FuelTruckController truck = world.FuelTruck(10, 10);
+        truck.vehicleModel.isOccupied = true;
+        bool passed = false, driven = false;
+        // Out of its spot as a belt loader lets a service truck out: a short way, given 2.5 seconds.
+        truck.StartCoroutine(Then(truck.PassSlowlyThroughDirectPath(new VehicleNonNodePath(new List<Vector2> { new Vector2(10, 10), new Vector2(12, 10) }), 2.5f), () => passed = true));
+        EngineLoop.RunUntil(() => passed, 3000);
+        Assert.True(passed);
+        Vector3 before = truck.transform.position;
+
+        IEnumerator next = (IEnumerator)typeof(VehicleController).GetMethod("MoveThroughDirectPath", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(truck, new object[] { new VehicleNonNodePath(new List<Vector2> { new Vector2(12, 10), new Vector2(12, 20) }), Enums.PathDirection.Forward, false, false });
+        truck.StartCoroutine(Then(next, () => driven = true));
+        EngineLoop.RunUntil(() => driven, 3000);
+
+        Assert.True(driven);
+        Assert.True(Vector3.Distance(before, truck.transform.position) > 5f, before + " -> " + truck.transform.position);
+        world.AssertNoErrors();
+    }
+
+    // The click test of a vehicle's hitbox, as the selection runs it: the truck spans x 3..7 and y 4..6.
+    [Fact]
+    public void AClickSelectsATruckOnlyWithinItsHitbox()
+    {
+        GameWorldClickData click = world.FuelTruck(5, 5).GetGameWorldClickData();
+
+        Assert.True(Utils.IsPointWithinRectangle(click.worldPosition, click.hitboxes[0], click.rotation, new Vector2(6.5f, 5.97f)));
+        Assert.False(Utils.IsPointWithinRectangle(click.worldPosition, click.hitboxes[0], click.rotation, new Vector2(7.02f, 5f)));
+        // In line with its front edge, but well below the truck.
+        Assert.False(Utils.IsPointWithinRectangle(click.worldPosition, click.hitboxes[0], click.rotation, new Vector2(7f, 1f)));
+        world.AssertNoErrors();
+    }
+
+    private static IEnumerator Then(IEnumerator routine, Action after)
+    {
+        yield return routine;
+        after();
     }
 }
