@@ -45,8 +45,8 @@ public class WorkForceStatisticsPanel : PageStatisticsPanel
                 {
                     int hiredEmployeeCount = Singleton<AirportController>.Instance.GetHiredEmployeesCount(nonExecutiveEmployeeTypes[i], CurrentPage);
 
-                    int nbrOfNotClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, nonExecutiveEmployeeTypes[i], Enums.VehicleType.Unspecified, true, CurrentPage);
-                    int nbrOfClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, nonExecutiveEmployeeTypes[i], Enums.VehicleType.Unspecified, false, CurrentPage);
+                    int nbrOfClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, nonExecutiveEmployeeTypes[i], Enums.VehicleType.Unspecified, true, CurrentPage);
+                    int nbrOfUnclaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, nonExecutiveEmployeeTypes[i], Enums.VehicleType.Unspecified, false, CurrentPage);
 
                     // Each row starts with this label and dark gray; SetTextAndColor keeps them
                     // when none of its cases match.
@@ -55,9 +55,9 @@ public class WorkForceStatisticsPanel : PageStatisticsPanel
 
                     // The arguments go in the order the method's parameters are declared: first
                     // count, then workforce, then the other count.
-                    this.SetTextAndColor(nbrOfClaimed, hiredEmployeeCount, nbrOfNotClaimed, ref jobLoad, ref containerBackgroundColor);
+                    this.SetTextAndColor(nbrOfUnclaimed, hiredEmployeeCount, nbrOfClaimed, ref jobLoad, ref containerBackgroundColor);
 
-                    container.SetContainerValues(containerBackgroundColor, SingletonNonDestroy<DataPlaceholderUI>.Instance.GetStaffIcon(nonExecutiveEmployeeTypes[i]), LocalizationManager.GetGenericKeyFromEnum<Enums.EmployeeType>(nonExecutiveEmployeeTypes[i], true), hiredEmployeeCount, nbrOfNotClaimed, nbrOfClaimed, jobLoad);
+                    container.SetContainerValues(containerBackgroundColor, SingletonNonDestroy<DataPlaceholderUI>.Instance.GetStaffIcon(nonExecutiveEmployeeTypes[i]), LocalizationManager.GetGenericKeyFromEnum<Enums.EmployeeType>(nonExecutiveEmployeeTypes[i], true), hiredEmployeeCount, nbrOfClaimed, nbrOfUnclaimed, jobLoad);
                     Utils.AttemptEnableDisableGameObject(container.gameObject, true);
                 }
             }
@@ -81,15 +81,15 @@ public class WorkForceStatisticsPanel : PageStatisticsPanel
                 {
                     int nbrOfVehiclesActive = Singleton<TrafficController>.Instance.GetNbrOfVehiclesInWorldByType(vehicleTypes[i], false, CurrentPage);
 
-                    int nbrOfNotClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, Enums.EmployeeType.All, vehicleTypes[i], true, CurrentPage);
-                    int nbrOfClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, Enums.EmployeeType.All, vehicleTypes[i], false, CurrentPage);
+                    int nbrOfClaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, Enums.EmployeeType.All, vehicleTypes[i], true, CurrentPage);
+                    int nbrOfUnclaimed = Singleton<JobTaskController>.Instance.GetNbrOfJobTasksByAgentType(jobtaskType, Enums.EmployeeType.All, vehicleTypes[i], false, CurrentPage);
 
                     string jobLoad = LocalizationManager.GetLocalizedValue("JobTasksPanelUI.cs.key.20");
                     Color containerBackgroundColor = SingletonNonDestroy<DataPlaceholderColors>.Instance.darkGray;
 
-                    this.SetTextAndColor(nbrOfClaimed, nbrOfVehiclesActive, nbrOfNotClaimed, ref jobLoad, ref containerBackgroundColor);
+                    this.SetTextAndColor(nbrOfUnclaimed, nbrOfVehiclesActive, nbrOfClaimed, ref jobLoad, ref containerBackgroundColor);
 
-                    container.SetContainerValues(containerBackgroundColor, SingletonNonDestroy<DataPlaceholderUI>.Instance.GetVehicleIcon(vehicleTypes[i]), LocalizationManager.GetGenericKeyFromEnum<Enums.VehicleType>(vehicleTypes[i], true), nbrOfVehiclesActive, nbrOfNotClaimed, nbrOfClaimed, jobLoad);
+                    container.SetContainerValues(containerBackgroundColor, SingletonNonDestroy<DataPlaceholderUI>.Instance.GetVehicleIcon(vehicleTypes[i]), LocalizationManager.GetGenericKeyFromEnum<Enums.VehicleType>(vehicleTypes[i], true), nbrOfVehiclesActive, nbrOfClaimed, nbrOfUnclaimed, jobLoad);
                     Utils.AttemptEnableDisableGameObject(container.gameObject, true);
                 }
 
