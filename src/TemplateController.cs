@@ -928,8 +928,8 @@ public class TemplateController : Singleton<TemplateController>, IDontDestroyOnL
 
 		Utils.TryWriteFile(templateJSON, Path.Combine(updatedTemplate.path, updatedTemplate.name + ".json"), out _);
 
-		// File.Move throws if the new path already exists, so saving under the same name throws
-		// here after the JSON has been written.
+		// File.Move throws when no image stands under the old name, or when another file already
+		// stands at the new path; the JSON has been written by then.
 		File.Move(Path.Combine(Application.persistentDataPath, "Templates", oldName, oldName + "_image.jpg"), updatedTemplate.descriptionImagePath);
 
 		return updatedTemplate;
