@@ -40,7 +40,7 @@ public class FlightPathTests : IDisposable
         paths.RequestPath(from, to, (p, ok) => { result = p; success = ok; }, false, size, Enums.TravelDirection.Arrival);
         Assert.True(EngineLoop.RunUntil(() => result != null, 10));
         found = success;
-        return result.Distinct().ToArray();
+        return result;
     }
 
     [Fact]
