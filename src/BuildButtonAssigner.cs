@@ -149,18 +149,18 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
       PlaceableItem placeableItem;
       if ((object) (placeableItem = component as PlaceableItem) != null)
       {
-        PlaceableItem component1 = Singleton<BuildingController>.Instance.GetItemGameObject(placeableItem.itemType, variationPackage.size, variationPackage.quality, variationPackage.index).GetComponent<PlaceableItem>();
-        if (component1.IsColorable)
-          placeableObjectList.Add((PlaceableObject) component1);
+        PlaceableItem variationItem = Singleton<BuildingController>.Instance.GetItemGameObject(placeableItem.itemType, variationPackage.size, variationPackage.quality, variationPackage.index).GetComponent<PlaceableItem>();
+        if (variationItem.IsColorable)
+          placeableObjectList.Add((PlaceableObject) variationItem);
       }
       else
       {
         PlaceableStructure placeableStructure;
         if ((object) (placeableStructure = component as PlaceableStructure) != null)
         {
-          PlaceableObject component2 = Singleton<BuildingController>.Instance.GetStructureGameObject(placeableStructure.structureType, variationPackage.size, variationPackage.quality, variationPackage.index).GetComponent<PlaceableObject>();
-          if (component2.IsColorable)
-            placeableObjectList.Add(component2);
+          PlaceableObject variationObject = Singleton<BuildingController>.Instance.GetStructureGameObject(placeableStructure.structureType, variationPackage.size, variationPackage.quality, variationPackage.index).GetComponent<PlaceableObject>();
+          if (variationObject.IsColorable)
+            placeableObjectList.Add(variationObject);
         }
       }
     }

@@ -296,9 +296,9 @@ public class HeatMapManager : Singleton<HeatMapManager>, IMultipleFloorToggler, 
                     int floor = i / (sizeX * sizeY);
                     if (floor == Utils.GetIndexByFloor(FloorManager.currentFloor))
                     {
-                        int remainder1 = i - floor * sizeX * sizeY;
-                        int y = remainder1 / sizeX;
-                        int x = remainder1 % sizeX;
+                        int indexInFloor = i - floor * sizeX * sizeY;
+                        int y = indexInFloor / sizeX;
+                        int x = indexInFloor % sizeX;
 
                         if (allPersons[i] > 0)
                         {

@@ -110,7 +110,7 @@ public class JobTaskAgentAssignmentContainerUI : MonoBehaviour
     this.assignedNbr = 0;
     this.availableNbr = 0;
     this.gameObject.SetActive(false);
-    this.iconImage.sprite = (Sprite) null;
+    this.iconImage.sprite = null;
     this.iconImage.color = Color.white;
     this.assignedNbrText.text = "";
     this.availableNbrText.text = "";
@@ -120,20 +120,20 @@ public class JobTaskAgentAssignmentContainerUI : MonoBehaviour
   {
     // Holding Ctrl moves ten at a time; the step is capped by what is left, e.g. Ctrl+increase
     // with 4 available assigns only 4, leaving 0.
-    int num = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl) ? 10 : 1;
-    int jobReqDelta = num;
+    int step = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl) ? 10 : 1;
+    int jobReqDelta = step;
     if (increase)
     {
       // This cap keeps availableNbr and assignedNbr from going below zero; the buttons are also
       // disabled at zero.
-      if (num >= this.availableNbr)
+      if (step >= this.availableNbr)
         jobReqDelta = this.availableNbr;
       this.availableNbr -= jobReqDelta;
       this.assignedNbr += jobReqDelta;
     }
     else
     {
-      if (num >= this.assignedNbr)
+      if (step >= this.assignedNbr)
         jobReqDelta = this.assignedNbr;
       this.availableNbr += jobReqDelta;
       this.assignedNbr -= jobReqDelta;

@@ -2611,19 +2611,19 @@ public class JobTaskController : Singleton<JobTaskController>, IObserverMinutesT
             bool[] terminalHasUnassignedJobTasks = new bool[nbrOfTerminals];
 
             // Becomes true if any terminal, including 0, has unclaimed tasks.
-            bool allTerminalsHaveUnclaimedJobTasks = false;
+            bool anyTerminalHasUnclaimedJobTasks = false;
 
             for (int i = 0; i < nbrOfTerminals; i++)
             {
                 terminalHasUnassignedJobTasks[i] = UnclaimedJobTasksForUnassignedJobTaskAgentTypesInTerminalExist(i, jobTaskType);
 
-                if (!allTerminalsHaveUnclaimedJobTasks && terminalHasUnassignedJobTasks[i])
+                if (!anyTerminalHasUnclaimedJobTasks && terminalHasUnassignedJobTasks[i])
                 {
-                    allTerminalsHaveUnclaimedJobTasks = true;
+                    anyTerminalHasUnclaimedJobTasks = true;
                 }
             }
 
-            if (allTerminalsHaveUnclaimedJobTasks)
+            if (anyTerminalHasUnclaimedJobTasks)
             {
                 // Terminal 0 is the unassigned pool. The loop below checks only visible terminals,
                 // from 1 up.

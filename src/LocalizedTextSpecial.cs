@@ -40,10 +40,10 @@ public class LocalizedTextSpecial : MonoBehaviour {
         float fontSize = text.fontSize;
         Color color = text.color;
 
-        LocalizedTextSpecial ref0 = this.GetComponent<LocalizedTextSpecial>();
-        string key = ref0.key;
-        string addition = ref0.addition;
-        bool upperCase = ref0.upperCase;
+        LocalizedTextSpecial localizedTextSpecial = this.GetComponent<LocalizedTextSpecial>();
+        string key = localizedTextSpecial.key;
+        string addition = localizedTextSpecial.addition;
+        bool upperCase = localizedTextSpecial.upperCase;
 
         // The Text must be gone before a TextMeshProUGUI can be added, since both are graphics on
         // the same object.
@@ -61,7 +61,7 @@ public class LocalizedTextSpecial : MonoBehaviour {
         // The upperCase flag read above is not carried over to the new component.
         localizedTextMeshPro.useAddition = !string.IsNullOrEmpty(addition);
 
-        DestroyImmediate(ref0);
+        DestroyImmediate(localizedTextSpecial);
         // Adding and removing components can resize the rect, so the saved size is put back last.
         rect.sizeDelta = dela;
     }

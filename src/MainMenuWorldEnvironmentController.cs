@@ -135,8 +135,8 @@ public class MainMenuWorldEnvironmentController : MonoBehaviour
         int verticalDistanceSpacingBetweenAircrafts = 50;
         int horizontalDistanceSpacingBetweenAircrafts = 100; // Only works for horizontal flying position relative to center of screen
         
-        // Despite the name this is the full screen width, used as the right-hand exit point.
-        int horizontalMiddlePointOfScreen = Screen.width;
+        // The full screen width, used as the right-hand exit point.
+        int rightEdgeOfScreen = Screen.width;
         int verticalMiddlePointOfScreen = Screen.height / 2;
 
         bool firstPointSideIsLeftSide = true;
@@ -146,7 +146,7 @@ public class MainMenuWorldEnvironmentController : MonoBehaviour
         int tmpVerticalDistanceSpacingBetweenAircrafts = verticalDistanceSpacingBetweenAircrafts;
 
         Vector2 aircraftStartPosition = new Vector2(-100, verticalMiddlePointOfScreen);
-        Vector2 aircraftTargetPosition = new Vector2(horizontalMiddlePointOfScreen + 100, verticalMiddlePointOfScreen);
+        Vector2 aircraftTargetPosition = new Vector2(rightEdgeOfScreen + 100, verticalMiddlePointOfScreen);
         Vector3 aircraftRotation = new Vector3(0, 0, 0);
 
         // Shuffled so a different aircraft leads the formation each time.
@@ -158,7 +158,7 @@ public class MainMenuWorldEnvironmentController : MonoBehaviour
             if (firstPointSideIsLeftSide)
             {
                 aircraftStartPosition = new Vector2(aircraftStartPosition.x - horizontalDistanceSpacingBetweenAircrafts, aircraftStartPosition.y);
-                aircraftTargetPosition = new Vector2(horizontalMiddlePointOfScreen + 100, aircraftStartPosition.y);
+                aircraftTargetPosition = new Vector2(rightEdgeOfScreen + 100, aircraftStartPosition.y);
                 tmpVerticalSpawnDistanceFromMiddlePoint = 0;
                 firstPointSideIsLeftSide = false;
             }
@@ -175,13 +175,13 @@ public class MainMenuWorldEnvironmentController : MonoBehaviour
             if (aircraftIsAboveCenterMiddlePoint)
             {
                 aircraftStartPosition = new Vector2(aircraftStartPosition.x, verticalMiddlePointOfScreen + tmpVerticalDistanceSpacingBetweenAircrafts);
-                aircraftTargetPosition = new Vector2(horizontalMiddlePointOfScreen + 100, aircraftStartPosition.y);
+                aircraftTargetPosition = new Vector2(rightEdgeOfScreen + 100, aircraftStartPosition.y);
                 aircraftIsAboveCenterMiddlePoint = false;
             }
             else
             {
                 aircraftStartPosition = new Vector2(aircraftStartPosition.x, verticalMiddlePointOfScreen - tmpVerticalDistanceSpacingBetweenAircrafts);
-                aircraftTargetPosition = new Vector2(horizontalMiddlePointOfScreen + 100, aircraftStartPosition.y);
+                aircraftTargetPosition = new Vector2(rightEdgeOfScreen + 100, aircraftStartPosition.y);
                 aircraftIsAboveCenterMiddlePoint = true;
             }
         }

@@ -548,19 +548,19 @@ public class OperationsOverviewPanelUI : MonoBehaviour
 
     void SetJetA1RefuelingServiceSlider(bool setSlider = true) {
         // This flag holds the Jet A-1 depot check.
-        bool avgasCondition = Singleton<AirportController>.Instance.hasConnectedJetA1FuelDepot == true;
+        bool jetA1Condition = Singleton<AirportController>.Instance.hasConnectedJetA1FuelDepot == true;
         bool supplierCondition = SingletonNonDestroy<BusinessController>.Instance.CurrentAviationFuelSupplier != null;
         bool truckCondition = Singleton<TrafficController>.Instance.CheckIfVehicleExistsInWorld(Enums.VehicleType.FuelTruckJetA1);
 
         jetA1Hover.textToDisplay =
             Utils.BoolColoredTextList("• ", trueColor, falseColor,
-                Tuple.Create(avgasCondition   , LocalizationManager.GetLocalizedValue("requirements.key.has-jeta1-depot")),
+                Tuple.Create(jetA1Condition   , LocalizationManager.GetLocalizedValue("requirements.key.has-jeta1-depot")),
                 Tuple.Create(supplierCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-fuel-supplier")),
                 Tuple.Create(truckCondition   , LocalizationManager.GetLocalizedValue("requirements.key.has-jeta1-truck"))
             );
 
         if (setSlider) {
-            jetA1RefuelingSlider.Interactable = avgasCondition && supplierCondition && truckCondition;
+            jetA1RefuelingSlider.Interactable = jetA1Condition && supplierCondition && truckCondition;
         }
 
         if (jetA1RefuelingSlider.Interactable == false) {
@@ -672,20 +672,20 @@ public class OperationsOverviewPanelUI : MonoBehaviour
     /// </summary>
     void SetCateringServiceSlider(bool setSlider = true) {
         // Requirements section
-        bool fuelDepotCondition = Singleton<AirportController>.Instance.HasCateringDepot();
+        bool cateringDepotCondition = Singleton<AirportController>.Instance.HasCateringDepot();
         bool supplierCondition = SingletonNonDestroy<BusinessController>.Instance.CurrentCateringFoodSupplier != null;
         bool truckCondition = Singleton<TrafficController>.Instance.CheckIfVehicleExistsInWorld(Enums.VehicleType.CateringTruck);
 
         cateringHover.textToDisplay =
             Utils.BoolColoredTextList("• ", trueColor, falseColor,
-                Tuple.Create(fuelDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-catering-depot")),
+                Tuple.Create(cateringDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-catering-depot")),
                 Tuple.Create(supplierCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-catering-supplier")),
                 Tuple.Create(truckCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-catering-truck"))
             );
 
         // Check to see if it's interactable
         if (setSlider) {
-            cateringServiceSlider.Interactable = fuelDepotCondition && supplierCondition && truckCondition;
+            cateringServiceSlider.Interactable = cateringDepotCondition && supplierCondition && truckCondition;
         }
         if (cateringServiceSlider.Interactable == false) {
             Singleton<AirportController>.Instance.AirportData.cateringServiceEnabled = false;
@@ -714,18 +714,18 @@ public class OperationsOverviewPanelUI : MonoBehaviour
     /// </summary>
     void SetAircraftCabinCleaningServiceSlider(bool setSlider = true) {
         // Requirements section
-        bool fuelDepotCondition = Singleton<AirportController>.Instance.HasWasteDepot();
+        bool wasteDepotCondition = Singleton<AirportController>.Instance.HasWasteDepot();
         bool truckCondition = Singleton<TrafficController>.Instance.CheckIfVehicleExistsInWorld(Enums.VehicleType.AircraftCabinCleaningTruck);
 
         cleaningHover.textToDisplay =
             Utils.BoolColoredTextList("• ", trueColor, falseColor,
-                Tuple.Create(fuelDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-waste-depot")),
+                Tuple.Create(wasteDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-waste-depot")),
                 Tuple.Create(truckCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-cleaning-truck"))
             );
 
         // Check to see if it's interactable
         if (setSlider) {
-            aircraftCabinCleaningServiceSlider.Interactable = fuelDepotCondition && truckCondition;
+            aircraftCabinCleaningServiceSlider.Interactable = wasteDepotCondition && truckCondition;
         }
         if (aircraftCabinCleaningServiceSlider.Interactable == false) {
             Singleton<AirportController>.Instance.AirportData.aircraftCabinCleaningServiceEnabled = false;
@@ -762,14 +762,14 @@ public class OperationsOverviewPanelUI : MonoBehaviour
     /// </summary>
     void SetDeicingServiceSlider(bool setSlider = true) {
         // Requirements section
-        bool fuelDepotCondition = Singleton<AirportController>.Instance.HasDeicingFluidDepot();
+        bool deicingFluidDepotCondition = Singleton<AirportController>.Instance.HasDeicingFluidDepot();
         bool deicingStandCondition = Singleton<AirportController>.Instance.HasDeicingStand();
         bool supplierCondition = SingletonNonDestroy<BusinessController>.Instance.CurrentDeicingFluidSupplier != null;
         bool truckCondition = Singleton<TrafficController>.Instance.CheckIfVehicleExistsInWorld(Enums.VehicleType.DeicingTruck);
 
         deicingHover.textToDisplay =
             Utils.BoolColoredTextList("• ", trueColor, falseColor,
-                Tuple.Create(fuelDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-deicing-fluid-depot")),
+                Tuple.Create(deicingFluidDepotCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-deicing-fluid-depot")),
                 Tuple.Create(deicingStandCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-deicing-pad")),
                 Tuple.Create(supplierCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-deicing-supplier")),
                 Tuple.Create(truckCondition, LocalizationManager.GetLocalizedValue("requirements.key.has-deicing-truck"))
@@ -777,7 +777,7 @@ public class OperationsOverviewPanelUI : MonoBehaviour
 
         // Check to see if it's interactable
         if (setSlider) {
-            deicingServiceSlider.Interactable = fuelDepotCondition && deicingStandCondition && supplierCondition && truckCondition;
+            deicingServiceSlider.Interactable = deicingFluidDepotCondition && deicingStandCondition && supplierCondition && truckCondition;
         }
         if (deicingServiceSlider.Interactable == false) {
             Singleton<AirportController>.Instance.AirportData.deicingServiceEnabled = false;

@@ -1268,16 +1268,16 @@ public class PathFindingPersonMultipleFloor
 
         // The end nodes are placed by hand, so two slots are reserved for them beyond the two
         // chain lengths.
-        var resultLargingInt = pathA.Length + pathB.Length + 2;
+        var finalPathLength = pathA.Length + pathB.Length + 2;
 
-        finalPath = new Nodes.PersonNode[resultLargingInt];
+        finalPath = new Nodes.PersonNode[finalPathLength];
 
         finalPath[0] = nodeAStart;
 
         pathA.CopyTo(finalPath, 1);
         pathB.CopyTo(finalPath, pathA.Length + 1);
 
-        finalPath[resultLargingInt - 1] = nodeBStart;
+        finalPath[finalPathLength - 1] = nodeBStart;
 
         return finalPath;
     }
