@@ -1776,8 +1776,8 @@ public class BuildingController : Singleton<BuildingController>
         firstPos = new Vector2(Utils.RoundToNearestGivenNumber(firstPos.x - nodeDiameter / 2, 0.5f), Utils.RoundToNearestGivenNumber(firstPos.y - nodeDiameter / 2, 0.5f));
         secondPos = new Vector2(Utils.RoundToNearestGivenNumber(secondPos.x + nodeDiameter / 2, 0.5f), Utils.RoundToNearestGivenNumber(secondPos.y + nodeDiameter / 2, 0.5f));
 
-        float xDist = (float)Math.Round((float)((firstPos.x - secondPos.x) / nodeDiameter));
-        float yDist = (float)Math.Round((float)((firstPos.y - secondPos.y) / nodeDiameter));
+        float xDist = (float)Math.Round((firstPos.x - secondPos.x) / nodeDiameter);
+        float yDist = (float)Math.Round((firstPos.y - secondPos.y) / nodeDiameter);
 
         Vector2 yxDist = new Vector2(Math.Abs(xDist) + 1, Math.Abs(yDist) + 1);
         // Array size is (cells across + 2) × (cells down + 2), for the extra ring. For example, a

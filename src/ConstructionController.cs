@@ -847,7 +847,7 @@ public class ConstructionController : Singleton<ConstructionController>
                                     else if(dist <= minDist)
                                     {
                                         // not close enough, but may be the closest order in general, calculate and report
-                                        minDist = (float)dist;
+                                        minDist = dist;
                                         result = currentOrder;
                                     }
                                 }

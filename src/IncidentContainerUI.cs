@@ -74,8 +74,8 @@ public class IncidentContainerUI : MonoBehaviour
   public void ResetContainerValues()
   {
     this.ShowHide(false);
-    this.currentIncident = (Incident) null;
-    this.icon.sprite = (Sprite) null;
+    this.currentIncident = null;
+    this.icon.sprite = null;
     this.durationText.text = "";
   }
 }

@@ -239,7 +239,7 @@ public class JiraManager : Singleton<JiraManager>
         screenImage.Apply();
 
         //Encode the image into a byte data type
-        byte[] imageBytes = screenImage.EncodeToJPG((int)25);
+        byte[] imageBytes = screenImage.EncodeToJPG(25);
 
         //Determine the screenshot's local path and store it
         screenshotPath = Application.persistentDataPath + screenshotFileName;

@@ -642,10 +642,10 @@ public class PathFindingContractor
         {
             if (dstX > dstY)
             {
-                return (int)(D * (dstX - dstY) + D2 * dstY);
+                return D * (dstX - dstY) + D2 * dstY;
             }
 
-            return (int)(D * (dstY - dstX) + D2 * dstX);
+            return D * (dstY - dstX) + D2 * dstX;
         }
 
         if (heuristic == Enums.AStarHeuristics.Greedy)
