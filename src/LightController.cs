@@ -45,8 +45,8 @@ public class LightController : Singleton<LightController>, IObserverMinutesTime,
         lightning = transform.Find("Lightning/Lightning").GetComponent<Light>();
         // Light curve: dark until 6, full by 7, full until sunset start, dark by sunset end.
         AddToCurve(sunLightCurve, 0, 0);
-        AddToCurve(sunLightCurve, 6, 0);
-        AddToCurve(sunLightCurve, 7, 1);
+        AddToCurve(sunLightCurve, SUNRISE_START, 0);
+        AddToCurve(sunLightCurve, SUNRISE_END, 1);
         AddToCurve(sunLightCurve, SUNSET_START, 1);
         AddToCurve(sunLightCurve, SUNSET_END, 0);
         AddToCurve(sunLightCurve, 24, 0);
@@ -89,7 +89,7 @@ public class LightController : Singleton<LightController>, IObserverMinutesTime,
         // until both finish.
         while (!Mathf.Approximately(currentValue, tagetValue)) {
             counter++;
-            float t = (float)counter / lerpTime;
+            float t = counter / lerpTime;
             currentValue = Mathf.Lerp(startValue, tagetValue, t);
             dayLightIntensity = currentValue;
             yield return null;
