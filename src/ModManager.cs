@@ -219,8 +219,7 @@ public static class ModManager {
 
     public static GameDataArrayWrapper GetGameData(string path) {
         string fileDataString = Utils.ReadFile(path + "/GameData.json");
-        GameDataArrayWrapper wrapper = Utils.CreateFromJSON<GameDataArrayWrapper>(fileDataString);
-        return wrapper;
+        return Utils.CreateFromJSON<GameDataArrayWrapper>(fileDataString);
     }
 
     /// <summary>

@@ -63,8 +63,7 @@ namespace UnityEngine
             get
             {
                 if (!m_Task.IsCompleted || !m_Task.IsFaulted) return null;
-                Exception e = m_Task.Exception.GetBaseException();
-                return e.Message;
+                return m_Task.Exception.GetBaseException().Message;
             }
         }
 

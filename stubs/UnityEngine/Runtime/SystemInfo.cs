@@ -43,8 +43,7 @@ namespace UnityEngine
         {
             get
             {
-                string name = CpuInfo("model name");
-                return name ?? RuntimeInformation.ProcessArchitecture.ToString();
+                return CpuInfo("model name") ?? RuntimeInformation.ProcessArchitecture.ToString();
             }
         }
 
