@@ -159,7 +159,7 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 		bool result = true;
 		// Starts true only below ground; at floor 0 or above it becomes true only if the tile
 		// check with fullCoveragePossible false fails.
-		bool result2 = Floor < 0;
+		bool hasFloorOrIsBelowGround = Floor < 0;
 		List<PlaceableObject> listOfAllObjectsFromVectors = SingletonNonDestroy<GridController>.Instance.GetListOfAllObjectsFromVectors<PlaceableObject>(positionArray);
 		if (NodeType == Enums.ConveyorBeltNodeType.Escalator)
 		{
@@ -188,7 +188,7 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 			nonLegalTiles = new Enums.TileType[1];
 			if (!IsLegalTiles(positionArray, out errorCount, false, 0))
 			{
-				result2 = true;
+				hasFloorOrIsBelowGround = true;
 			}
 		}
 		if (result)
@@ -207,12 +207,12 @@ public class ConveyorBeltModel : InteractionItemModel, IVariation, IPlaceableObj
 				result = false;
 			}
 		}
-		if (!result2)
+		if (!hasFloorOrIsBelowGround)
 		{
-			// May overwrite an earlier helper text, since this runs whenever result2 is false.
+			// May overwrite an earlier helper text, since this runs whenever hasFloorOrIsBelowGround is false.
 			helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", new string[1] { "" });
 		}
-		return result && result2 && IsLegalWorldPosition(positionArray, ref helperText);
+		return result && hasFloorOrIsBelowGround && IsLegalWorldPosition(positionArray, ref helperText);
 	}
 
 	public override void SetVariation(Enums.ThreeStepScale sizeType, Enums.QualityType qualityType, int variationIndex, bool invokedAtPlacement)

@@ -82,16 +82,16 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
     {
         get
         {
-            int num = 0;
+            int count = 0;
             for (int i = 0; i < this.parkingSpaces.Count; i++)
             {
                 // An empty reference ID marks a free bay.
                 if (!this.parkingSpaces[i].OccupyingVehicleReferenceID.Equals(""))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
     }
 
@@ -244,7 +244,7 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
 
     public IEnumerator LoadDeicingFluid(FuelTruckController fuelTruck)
     {
-        float num = 0f;
+        float offloadAmount = 0f;
         // The chunk size is ten times the truck's flow rate per one-second step.
         float deicingFluidTransitChunkSize = fuelTruck.FuelTruckModel.FuelFlowRate * 10;
         this.isLoadingDeicingFluid = true;
@@ -261,9 +261,9 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
             {
                 deicingFluidTransitChunkSize = (float)((int)(this.depotCapacityLiters * this.RefillMaxPercentage - this.currentDeicingFluidLevelLiters)) + 5f;
             }
-            num = fuelTruck.UnloadGoods(deicingFluidTransitChunkSize);
-            this.currentDeicingFluidLevelLiters += num;
-            SingletonNonDestroy<BusinessController>.Instance.PayForDeicingFluid<DeicingFluidDepotController>(num, this);
+            offloadAmount = fuelTruck.UnloadGoods(deicingFluidTransitChunkSize);
+            this.currentDeicingFluidLevelLiters += offloadAmount;
+            SingletonNonDestroy<BusinessController>.Instance.PayForDeicingFluid<DeicingFluidDepotController>(offloadAmount, this);
             // Both sides are truncated to whole litres. Once the level reaches the
             // RefillMaxPercentage share, it is set to exactly that level and loading stops.
             if ((float)((int)(this.GetDepotLoadInPercent() * this.depotCapacityLiters)) >= (float)((int)(this.depotCapacityLiters * this.RefillMaxPercentage)))
@@ -285,7 +285,7 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
 
     public IEnumerator UnloadDeicingFluid(DeicingTruckController deicingTruck, int parkingSpaceNbr)
     {
-        float num = 0f;
+        float loadAmount = 0f;
         // Fills go in 250 L steps every 0.1 s, until the truck is full, leaves airport ownership
         // or is gone.
         float deicingFluidTransitChunkSize = 250f;
@@ -308,9 +308,9 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
                 deicingFluidTransitChunkSize = this.currentDeicingFluidLevelLiters;
                 this.currentDeicingFluidLevelLiters = 0f;
             }
-            num = deicingFluidTransitChunkSize;
-            deicingTruck.CurrentQuantityLoadedGoods += num;
-            if (Mathf.Approximately(num, 0f))
+            loadAmount = deicingFluidTransitChunkSize;
+            deicingTruck.CurrentQuantityLoadedGoods += loadAmount;
+            if (Mathf.Approximately(loadAmount, 0f))
             {
                 break;
             }
@@ -382,10 +382,10 @@ public class DeicingFluidDepotController : PlaceableStructure, IVehicleAccessibl
     
     public ParkingSpace OccupyAvailableParkingSpace(string vehicleReferenceID, Enums.VehicleType vehicleType, bool overrideSelfCheck)
     {
-        int num = this.OccupyAvailableParkingSpaceIndex(vehicleReferenceID, vehicleType, overrideSelfCheck);
-        if (num > -1)
+        int parkingSpaceIndex = this.OccupyAvailableParkingSpaceIndex(vehicleReferenceID, vehicleType, overrideSelfCheck);
+        if (parkingSpaceIndex > -1)
         {
-            return this.GetParkingSpaceByIndex(num);
+            return this.GetParkingSpaceByIndex(parkingSpaceIndex);
         }
         return null;
     }

@@ -256,13 +256,13 @@ public class FlightScheduleRowContainerUI : MonoBehaviour, IPoolableObject, IPos
       options.Add(byTypes[index].referenceID);
     this.airlineDropdown.AddOptions(options);
     ((UnityEvent<int>) this.airlineDropdown.onValueChanged).AddListener((UnityAction<int>) (value => this.SetAirlineStand(value, stand)));
-    bool flag = false;
+    bool airlineMatched = false;
     // The loop starts at 1 to skip the "no preference" entry; with no airlines it never runs, and
     // the caption is left as it is.
-    for (int index1 = 1; index1 < this.airlineDropdown.options.Count; ++index1)
+    for (int optionIndex = 1; optionIndex < this.airlineDropdown.options.Count; ++optionIndex)
     {
-      int index2 = index1;
-      TMP_Dropdown.OptionData option = this.airlineDropdown.options[index2];
+      int currentOptionIndex = optionIndex;
+      TMP_Dropdown.OptionData option = this.airlineDropdown.options[currentOptionIndex];
       AirlineModel businessModelByReferenceId = SingletonNonDestroy<BusinessController>.Instance.GetBusinessModelByReferenceID<AirlineModel>(option.text);
       option.text = businessModelByReferenceId.businessName;
       option.image = businessModelByReferenceId.BusinessLogo;
@@ -272,13 +272,13 @@ public class FlightScheduleRowContainerUI : MonoBehaviour, IPoolableObject, IPos
       {
         // Setting value here fires onValueChanged, and so SetAirlineStand, which writes back the
         // same airline.
-        this.airlineDropdown.value = index2;
+        this.airlineDropdown.value = currentOptionIndex;
         this.airlineDropdown.captionText.text = option.text;
         this.airlineDropdown.captionImage.sprite = option.image;
-        flag = true;
+        airlineMatched = true;
       }
       // On the last option, if no airline matched, the dropdown falls back to "no preference".
-      if (index1 == this.airlineDropdown.options.Count - 1 && !flag)
+      if (optionIndex == this.airlineDropdown.options.Count - 1 && !airlineMatched)
       {
         this.airlineDropdown.value = 0;
         this.airlineDropdown.captionText.text = options[0];

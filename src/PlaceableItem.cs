@@ -515,31 +515,31 @@ public class PlaceableItem : PlaceableObject, IVariation, IComparable<PlaceableI
 		{
 			if (!isInAllowedRoom)
 			{
-				string text = "";
+				string roomName = "";
 				// Only the last allowed room or zone ends up in the message.
 				for (int roomIndex = 0; roomIndex < allowedRooms.Length; roomIndex++)
 				{
-					text = LocalizationManager.GetGenericKeyFromEnum(allowedRooms[roomIndex]);
+					roomName = LocalizationManager.GetGenericKeyFromEnum(allowedRooms[roomIndex]);
 				}
-				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", text);
+				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", roomName);
 			}
 			if (!isInAllowedGenericZone)
 			{
-				string text2 = "";
+				string genericZoneName = "";
 				for (int zoneIndex = 0; zoneIndex < allowedGenericZones.Length; zoneIndex++)
 				{
-					text2 = LocalizationManager.GetGenericKeyFromEnum(allowedGenericZones[zoneIndex]);
+					genericZoneName = LocalizationManager.GetGenericKeyFromEnum(allowedGenericZones[zoneIndex]);
 				}
-				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", text2);
+				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", genericZoneName);
 			}
 			if (!isInAllowedSpecificZone)
 			{
-				string text3 = "";
+				string specificZoneName = "";
 				for (int zoneIndex = 0; zoneIndex < allowedSpecificZones.Length; zoneIndex++)
 				{
-					text3 = LocalizationManager.GetGenericKeyFromEnum(allowedSpecificZones[zoneIndex]);
+					specificZoneName = LocalizationManager.GetGenericKeyFromEnum(allowedSpecificZones[zoneIndex]);
 				}
-				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", text3);
+				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", specificZoneName);
 			}
 			if (!isInAllowedArea)
 			{

@@ -133,7 +133,7 @@ public class PlaceableLogotype : PlaceableItem, ISizeable
     public override bool IsLegalPosition(Vector3[] positionArray, ref string helperText)
     {
         // Taxiway or tarmac under any position makes the spot legal even if the base check failed.
-        bool flag = base.IsLegalPosition(positionArray, ref helperText);
+        bool isLegal = base.IsLegalPosition(positionArray, ref helperText);
         for (int i = 0; i < positionArray.Length; i++)
         {
             ITileable t;
@@ -144,7 +144,7 @@ public class PlaceableLogotype : PlaceableItem, ISizeable
             {
                 if (t.TileType == TileType.Taxiway || t.TileType == TileType.Tarmac)
                 {
-                    flag = true;
+                    isLegal = true;
                 }
             }
         }
@@ -153,10 +153,10 @@ public class PlaceableLogotype : PlaceableItem, ISizeable
         if (positionArray.Length > 25 && GameSettingManager.GameSettings.unlimitedLogoSize == false)
         {
             helperText = LocalizationManager.GetLocalizedValue("PlaceableLogotype.cs.key.1");
-            flag = false;
+            isLegal = false;
         }
 
-        return flag;
+        return isLegal;
     }
 
     public override void ChangeToPlaced(bool setFolder)

@@ -105,33 +105,33 @@ public class PlacementUtils
                         }
                     }
                 }
-                else if (referencePlo is ITileSource terminalWall)
+                else if (referencePlo is ITileSource tileSource)
                 {
-                    Vector4 vector4 = Utils.SetW(posVector3, terminalWall.WLayer);
-                    bool isWall = terminalWall.TileType == TileType.Wall && terminalWall.SnapSize == SnapSize.Small;
+                    Vector4 tilePosition = Utils.SetW(posVector3, tileSource.WLayer);
+                    bool isWall = tileSource.TileType == TileType.Wall && tileSource.SnapSize == SnapSize.Small;
 
                     // Ponds and flower beds under the position are treated like empty cells, so
                     // the new tile is added to the grid as if nothing were there.
-                    if (Singleton<TiledObjectsManager>.Instance.TryGetTileable(vector4, out ITileable existantTile) && existantTile.TileType != TileType.Pond && existantTile.TileType != TileType.FlowerBed)
+                    if (Singleton<TiledObjectsManager>.Instance.TryGetTileable(tilePosition, out ITileable existantTile) && existantTile.TileType != TileType.Pond && existantTile.TileType != TileType.FlowerBed)
                     {
                         // A small wall on an occupied cell is still added to the grid, so walls
                         // can stack on top of existing tiles.
                         if (isWall)
                         {
-                            terminalWall.AddTileToGrid(vector4);
+                            tileSource.AddTileToGrid(tilePosition);
                             return true;
                         }
 
                         // A tile of the same quality changes nothing, so it returns false and
                         // nothing is charged.
-                        if(existantTile.Quality == terminalWall.Quality)
+                        if(existantTile.Quality == tileSource.Quality)
                         {
                             return false;
                         }
 
-                        Singleton<EconomyController>.Instance.ReduceOperationsCost(Singleton<TiledObjectsManager>.Instance.GetTileOperationCost(terminalWall.TileType, existantTile.Quality));
-                        existantTile.Quality = terminalWall.Quality;
-                        Singleton<EconomyController>.Instance.AddOperationsCost(Singleton<TiledObjectsManager>.Instance.GetTileOperationCost(terminalWall.TileType, existantTile.Quality));
+                        Singleton<EconomyController>.Instance.ReduceOperationsCost(Singleton<TiledObjectsManager>.Instance.GetTileOperationCost(tileSource.TileType, existantTile.Quality));
+                        existantTile.Quality = tileSource.Quality;
+                        Singleton<EconomyController>.Instance.AddOperationsCost(Singleton<TiledObjectsManager>.Instance.GetTileOperationCost(tileSource.TileType, existantTile.Quality));
                         return true;
                     }
 
@@ -139,16 +139,16 @@ public class PlacementUtils
                     // they are added.
                     if (!isWall)
                     {
-                        Singleton<EnvironmentController>.Instance.AttemptRemoveTerrainObjects(terminalWall.GetBorderPositions(vector4));
+                        Singleton<EnvironmentController>.Instance.AttemptRemoveTerrainObjects(tileSource.GetBorderPositions(tilePosition));
                     }
-                    terminalWall.AddTileToGrid(vector4);
+                    tileSource.AddTileToGrid(tilePosition);
                     // Tiles are only queued for construction in simulated construction or planning
                     // mode. The queued operation is Plan in planning mode and Construct otherwise.
                     if(Singleton<ConstructionController>.Instance.simulateConstruction || Singleton<BuildingController>.Instance.PlanningMode)
                     { 
-                        if (terminalWall.ShouldBuild)
+                        if (tileSource.ShouldBuild)
                         {
-                            Singleton<ConstructionController>.Instance.AddTileForConstruction(Singleton<BuildingController>.Instance.PlanningMode ? Enums.ConstructionOperation.Planned : Enums.ConstructionOperation.Construct, vector4, terminalWall.SnapSize, !Singleton<BuildingController>.Instance.PlanningMode);
+                            Singleton<ConstructionController>.Instance.AddTileForConstruction(Singleton<BuildingController>.Instance.PlanningMode ? Enums.ConstructionOperation.Planned : Enums.ConstructionOperation.Construct, tilePosition, tileSource.SnapSize, !Singleton<BuildingController>.Instance.PlanningMode);
                         }
                     }
                     return true;

@@ -530,29 +530,29 @@ public class ProcurementController : Singleton<ProcurementController>
 		{
 			// Every small fuel truck is spawned from the generic FuelTruck prefab, and the
 			// fuel-specific vehicle type is set only after Initialize.
-			FuelTruckController component7 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FuelTruck).GetComponent<FuelTruckController>();
-			component7.Initialize();
+			FuelTruckController fuelTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FuelTruck).GetComponent<FuelTruckController>();
+			fuelTruck.Initialize();
 			if (productType == ProcureableProductType.SmallOldAvgas100LLFuelTruck || productType == ProcureableProductType.SmallModernAvgas100LLFuelTruck)
 			{
 				// The vehicle type and the hauled fuel are set together, so the running cost
 				// lookup and the fuel actually carried agree.
-				component7.vehicleModel.vehicleType = VehicleType.FuelTruckAvgas100LL;
-				(component7.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.Avgas100LL;
+				fuelTruck.vehicleModel.vehicleType = VehicleType.FuelTruckAvgas100LL;
+				(fuelTruck.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.Avgas100LL;
 			}
 			else if (productType == ProcureableProductType.SmallOldJetA1FuelTruck || productType == ProcureableProductType.SmallModernJetA1FuelTruck)
 			{
-				component7.vehicleModel.vehicleType = VehicleType.FuelTruckJetA1;
-				(component7.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.JetA1;
+				fuelTruck.vehicleModel.vehicleType = VehicleType.FuelTruckJetA1;
+				(fuelTruck.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.JetA1;
 			}
 			if (productType == ProcureableProductType.SmallOldAvgas100LLFuelTruck || productType == ProcureableProductType.SmallOldJetA1FuelTruck)
 			{
-				component7.vehicleModel.variationIndex = 0;
+				fuelTruck.vehicleModel.variationIndex = 0;
 			}
 			else if (productType == ProcureableProductType.SmallModernAvgas100LLFuelTruck || productType == ProcureableProductType.SmallModernJetA1FuelTruck)
 			{
-				component7.vehicleModel.variationIndex = 1;
+				fuelTruck.vehicleModel.variationIndex = 1;
 			}
-			serviceVehicleController = component7;
+			serviceVehicleController = fuelTruck;
 			break;
 		}
 		case ProcureableProductType.OldAvgas100LLFuelTrailerTruck:
@@ -562,130 +562,130 @@ public class ProcurementController : Singleton<ProcurementController>
 		{
 			// The Trailer subtype is passed to choose the prefab and is set again on the model
 			// after Initialize.
-			FuelTruckController component6 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FuelTruck, VehicleSubType.Trailer).GetComponent<FuelTruckController>();
-			component6.Initialize();
-			component6.vehicleModel.vehicleSubType = VehicleSubType.Trailer;
+			FuelTruckController fuelTrailerTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FuelTruck, VehicleSubType.Trailer).GetComponent<FuelTruckController>();
+			fuelTrailerTruck.Initialize();
+			fuelTrailerTruck.vehicleModel.vehicleSubType = VehicleSubType.Trailer;
 			if (productType == ProcureableProductType.OldAvgas100LLFuelTrailerTruck || productType == ProcureableProductType.ModernAvgas100LLFuelTailerTruck)
 			{
-				component6.vehicleModel.vehicleType = VehicleType.FuelTruckAvgas100LL;
-				(component6.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.Avgas100LL;
+				fuelTrailerTruck.vehicleModel.vehicleType = VehicleType.FuelTruckAvgas100LL;
+				(fuelTrailerTruck.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.Avgas100LL;
 			}
 			else if (productType == ProcureableProductType.OldJetA1FuelTrailerTruck || productType == ProcureableProductType.ModernJetA1FuelTrailerTruck)
 			{
-				component6.vehicleModel.vehicleType = VehicleType.FuelTruckJetA1;
-				(component6.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.JetA1;
+				fuelTrailerTruck.vehicleModel.vehicleType = VehicleType.FuelTruckJetA1;
+				(fuelTrailerTruck.vehicleModel as FuelTruckModel).hauledFuelType = FuelType.JetA1;
 			}
 			if (productType == ProcureableProductType.OldAvgas100LLFuelTrailerTruck || productType == ProcureableProductType.OldJetA1FuelTrailerTruck)
 			{
-				component6.vehicleModel.variationIndex = 0;
+				fuelTrailerTruck.vehicleModel.variationIndex = 0;
 			}
 			else if (productType == ProcureableProductType.ModernAvgas100LLFuelTailerTruck || productType == ProcureableProductType.ModernJetA1FuelTrailerTruck)
 			{
-				component6.vehicleModel.variationIndex = 1;
+				fuelTrailerTruck.vehicleModel.variationIndex = 1;
 			}
-			serviceVehicleController = component6;
+			serviceVehicleController = fuelTrailerTruck;
 			break;
 		}
 		case ProcureableProductType.LargeServiceTruckRoof:
 		case ProcureableProductType.LargeServiceTruckRoofless:
 		case ProcureableProductType.SmallServiceTruckRoofless:
 		{
-			ServiceTruckController component4 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.ServiceTruck).GetComponent<ServiceTruckController>();
-			component4.Initialize();
+			ServiceTruckController serviceTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.ServiceTruck).GetComponent<ServiceTruckController>();
+			serviceTruck.Initialize();
 			switch (productType)
 			{
 			case ProcureableProductType.LargeServiceTruckRoof:
-				component4.vehicleModel.variationIndex = 0;
+				serviceTruck.vehicleModel.variationIndex = 0;
 				break;
 			case ProcureableProductType.LargeServiceTruckRoofless:
-				component4.vehicleModel.variationIndex = 1;
+				serviceTruck.vehicleModel.variationIndex = 1;
 				break;
 			case ProcureableProductType.SmallServiceTruckRoofless:
-				component4.vehicleModel.variationIndex = 2;
+				serviceTruck.vehicleModel.variationIndex = 2;
 				break;
 			}
-			serviceVehicleController = component4;
+			serviceVehicleController = serviceTruck;
 			break;
 		}
 		case ProcureableProductType.ServiceCar:
 		{
-			ServiceCarController component2 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.ServiceCar).GetComponent<ServiceCarController>();
-			component2.Initialize();
-			serviceVehicleController = component2;
+			ServiceCarController serviceCar = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.ServiceCar).GetComponent<ServiceCarController>();
+			serviceCar.Initialize();
+			serviceVehicleController = serviceCar;
 			break;
 		}
 		case ProcureableProductType.AirportPoliceCar:
 		{
-			AirportPoliceCarController component9 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AirportPoliceCar).GetComponent<AirportPoliceCarController>();
-			component9.Initialize();
-			serviceVehicleController = component9;
+			AirportPoliceCarController policeCar = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AirportPoliceCar).GetComponent<AirportPoliceCarController>();
+			policeCar.Initialize();
+			serviceVehicleController = policeCar;
 			break;
 		}
 		case ProcureableProductType.Ambulance:
 		{
-			AmbulanceController component12 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.Ambulance).GetComponent<AmbulanceController>();
-			component12.Initialize();
-			serviceVehicleController = component12;
+			AmbulanceController ambulance = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.Ambulance).GetComponent<AmbulanceController>();
+			ambulance.Initialize();
+			serviceVehicleController = ambulance;
 			break;
 		}
 		case ProcureableProductType.FireTruck:
 		{
-			FireTruckController component14 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FireTruck).GetComponent<FireTruckController>();
-			component14.Initialize();
-			serviceVehicleController = component14;
+			FireTruckController fireTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.FireTruck).GetComponent<FireTruckController>();
+			fireTruck.Initialize();
+			serviceVehicleController = fireTruck;
 			break;
 		}
 		case ProcureableProductType.PushbackTruck:
 		case ProcureableProductType.LargePushbackTruck:
 		{
 			// One controller type serves both pushback sizes, and only the prefab differs.
-			PushbackTruckController component3 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject((productType != ProcureableProductType.PushbackTruck) ? VehicleType.LargePushbackTruck : VehicleType.PushbackTruck).GetComponent<PushbackTruckController>();
-			component3.Initialize();
-			serviceVehicleController = component3;
+			PushbackTruckController pushbackTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject((productType != ProcureableProductType.PushbackTruck) ? VehicleType.LargePushbackTruck : VehicleType.PushbackTruck).GetComponent<PushbackTruckController>();
+			pushbackTruck.Initialize();
+			serviceVehicleController = pushbackTruck;
 			break;
 		}
 		case ProcureableProductType.BeltLoaderTruck:
 		case ProcureableProductType.LargeBeltLoaderTruck:
 		{
 			// The same applies to both belt loader sizes.
-			BeltLoaderTruckController component8 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject((productType != ProcureableProductType.BeltLoaderTruck) ? VehicleType.LargeBeltLoaderTruck : VehicleType.BeltLoaderTruck).GetComponent<BeltLoaderTruckController>();
-			component8.Initialize();
-			serviceVehicleController = component8;
+			BeltLoaderTruckController beltLoaderTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject((productType != ProcureableProductType.BeltLoaderTruck) ? VehicleType.LargeBeltLoaderTruck : VehicleType.BeltLoaderTruck).GetComponent<BeltLoaderTruckController>();
+			beltLoaderTruck.Initialize();
+			serviceVehicleController = beltLoaderTruck;
 			break;
 		}
 		case ProcureableProductType.StairTruck:
 		{
-			StairTruckController component13 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.StairTruck).GetComponent<StairTruckController>();
-			component13.Initialize();
-			serviceVehicleController = component13;
+			StairTruckController stairTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.StairTruck).GetComponent<StairTruckController>();
+			stairTruck.Initialize();
+			serviceVehicleController = stairTruck;
 			break;
 		}
 		case ProcureableProductType.AirsideShuttleBus:
 		{
-			AirsideShuttleBusController component = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AirsideShuttleBus).GetComponent<AirsideShuttleBusController>();
-			component.Initialize();
-			serviceVehicleController = component;
+			AirsideShuttleBusController shuttleBus = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AirsideShuttleBus).GetComponent<AirsideShuttleBusController>();
+			shuttleBus.Initialize();
+			serviceVehicleController = shuttleBus;
 			break;
 		}
 		case ProcureableProductType.CateringTruck:
 		{
-			CateringTruckController component11 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.CateringTruck).GetComponent<CateringTruckController>();
-			component11.Initialize();
-			serviceVehicleController = component11;
+			CateringTruckController cateringTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.CateringTruck).GetComponent<CateringTruckController>();
+			cateringTruck.Initialize();
+			serviceVehicleController = cateringTruck;
 			break;
 		}
 		case ProcureableProductType.DeicingTruck:
 		{
-			DeicingTruckController component10 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.DeicingTruck).GetComponent<DeicingTruckController>();
-			component10.Initialize();
-			serviceVehicleController = component10;
+			DeicingTruckController deicingTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.DeicingTruck).GetComponent<DeicingTruckController>();
+			deicingTruck.Initialize();
+			serviceVehicleController = deicingTruck;
 			break;
 		}
 		case ProcureableProductType.AircraftCabinCleaningTruck:
 		{
-			AircraftCabinCleaningTruckController component5 = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AircraftCabinCleaningTruck).GetComponent<AircraftCabinCleaningTruckController>();
-			component5.Initialize();
-			serviceVehicleController = component5;
+			AircraftCabinCleaningTruckController cabinCleaningTruck = Singleton<TrafficController>.Instance.SpawnVehicleGameObject(VehicleType.AircraftCabinCleaningTruck).GetComponent<AircraftCabinCleaningTruckController>();
+			cabinCleaningTruck.Initialize();
+			serviceVehicleController = cabinCleaningTruck;
 			break;
 		}
 		}
@@ -726,15 +726,15 @@ public class ProcurementController : Singleton<ProcurementController>
 	/// </summary>
 	public ProcureableProductData GetProcureableProductDataByProcureableProductType(ProcureableProductType procurementProductType)
 	{
-		bool flag = false;
+		bool productExists = false;
 		for (int i = 0; i < procurementData.allProducts.Count; i++)
 		{
 			if (procurementData.allProducts[i].type == procurementProductType)
 			{
-				flag = true;
+				productExists = true;
 			}
 		}
-		if (!flag)
+		if (!productExists)
 		{
 			procurementData.allProducts.Add(new ProcureableProductData(procurementProductType));
 		}

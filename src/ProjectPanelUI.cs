@@ -204,11 +204,11 @@ public class ProjectPanelUI : MonoBehaviour, IObserverMinutesTime, IObserverComp
         Utils.AttemptEnableDisableGameObject(infoPanel.gameObject, true);
         backButton.interactable = true;
 
-        Transform text = infoPanel.Find("Scroll View/Viewport/CustomVerticalLayoutGroup");
+        Transform projectListContainer = infoPanel.Find("Scroll View/Viewport/CustomVerticalLayoutGroup");
         for (int i = 0; i < Singleton<AirportController>.Instance.AirportData.completedProjects.Count; i++)
         {
             Project project = Singleton<ProgressionManager>.Instance.GetProject(Singleton<AirportController>.Instance.AirportData.completedProjects[i]);
-            SpecificProjectButtonUI infoText = Instantiate(specificProjectButton, text).transform.GetComponent<SpecificProjectButtonUI>();
+            SpecificProjectButtonUI infoText = Instantiate(specificProjectButton, projectListContainer).transform.GetComponent<SpecificProjectButtonUI>();
             infoText.SetButton(project, null, false);
             infoText.ShowHover = true;
         }

@@ -72,7 +72,7 @@ public class RoadTunnel : PlaceableStructure, ISubjectOnFoundationChange, IConne
 
 	public override bool IsLegalPosition(UnityEngine.Vector3[] positionArray, ref string helperText)
 	{
-		bool flag = true;
+		bool isLegal = true;
 		List<PlaceableObject> listOfAllObjectsFromVectors = SingletonNonDestroy<GridController>.Instance.GetListOfAllObjectsFromVectors<PlaceableObject>(positionArray);
 		// Objects at the same positions on the far-end floor are checked as well, so both ends
 		// must be clear.
@@ -82,22 +82,22 @@ public class RoadTunnel : PlaceableStructure, ISubjectOnFoundationChange, IConne
 			// Any structure blocks the tunnel except environment terrain objects.
 			if (listOfAllObjectsFromVectors[i] is PlaceableStructure && !(listOfAllObjectsFromVectors[i] is EnvironmentTerrainObject))
 			{
-				flag = false;
+				isLegal = false;
 				break;
 			}
 		}
-		if (flag)
+		if (isLegal)
 		{
-			int num2;
-			flag = this.IsLegalTiles(positionArray, out num2, true, 0);
-			if (flag)
+			int legalTileCount;
+			isLegal = this.IsLegalTiles(positionArray, out legalTileCount, true, 0);
+			if (isLegal)
 			{
 				// Tiles are checked on both floors; the far end is checked only after the near end
 				// passes.
-				flag = this.IsLegalTiles(Utils.SetZ(positionArray, (float)this.EscalatorFloor), out num2, true, 0);
+				isLegal = this.IsLegalTiles(Utils.SetZ(positionArray, (float)this.EscalatorFloor), out legalTileCount, true, 0);
 			}
 		}
-		if (!flag)
+		if (!isLegal)
 		{
 			helperText = LocalizationManager.GetLocalizedValue("PlaceableOutside.cs.key.10");
 			return false;

@@ -412,11 +412,11 @@ public class RunwayModel : PlaceableStructure, IFoundation, IMultiSelectable, IG
 		{
 			if (cannotBuiltBelowTerminal)
 			{
-				foreach (Vector3 vector3 in boundary.GetAllBorderPositions(Floor))
+				foreach (Vector3 borderPosition in boundary.GetAllBorderPositions(Floor))
 				{
 					GridReference gridReference;
 
-					if (GridManager.TryGetGridReferenceFromPosition(vector3, out gridReference, false) && gridReference.personNode.hasTerminalAbove)
+					if (GridManager.TryGetGridReferenceFromPosition(borderPosition, out gridReference, false) && gridReference.personNode.hasTerminalAbove)
 					{
 						helperText = LocalizationManager.GetLocalizedValue("PlaceableStructure.cs.key.terminal-above");
 						return false;

@@ -11,34 +11,34 @@ public class SpecificZone : PlaceableZone
 	{
 		if (this.specificZoneType == Enums.SpecificZoneType.InternationalZone)
 		{
-			int num = 0;
-			int num2 = 0;
+			int coveredCount = 0;
+			int checkpointCount = 0;
 			for (int i = 0; i < positionArray.Length; i++)
 			{
 				if (GridManager.GetGenericZoneTypeFromPosition(positionArray[i]) == Enums.GenericZoneType.SecureZone)
 				{
-					num++;
+					coveredCount++;
 					if (SingletonNonDestroy<GridController>.Instance.CheckIfItemTypeExistOnPos(positionArray[i], Enums.ItemType.SecurityCheckpoint) || SingletonNonDestroy<GridController>.Instance.CheckIfItemTypeExistOnPos(positionArray[i], Enums.ItemType.SecureAreaExit))
 					{
-						num2++;
+						checkpointCount++;
 					}
 				}
 				else if (Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(positionArray[i], 1f), Enums.TileType.Wall))
 				{
-					num++;
+					coveredCount++;
 				}
 				else if (SingletonNonDestroy<GridController>.Instance.CheckIfItemTypeExistOnPos(positionArray[i], Enums.ItemType.Window))
 				{
-					num++;
+					coveredCount++;
 				}
 			}
 			// The checkpoint error wins over the coverage error when both apply.
-			if (num2 > 0)
+			if (checkpointCount > 0)
 			{
 				helperText = LocalizationManager.GetLocalizedValue("SpecificZone.cs.key.cannot-cross-checkpoint");
 				return false;
 			}
-			if (num != positionArray.Length)
+			if (coveredCount != positionArray.Length)
 			{
 				helperText = LocalizationManager.GetLocalizedValueVariables("PlaceableItem.cs.key.27", new string[]
 				{

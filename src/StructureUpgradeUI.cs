@@ -135,8 +135,8 @@ public class StructureUpgradeUI : MonoBehaviour
                 {
                     // The PAPI price comes from the object description data rather than a fixed
                     // number, and the option is offered on every paved runway.
-                    float cost2 = ObjectDescriptionController.GetObjectDescription(Enums.StructureType.PAPI).ObjectCost;
-                    InstantiateUpdgradeContainer(cost2, LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.8"), runway.BuildPapiLights); // Add approach lights for landing aircraft
+                    float papiCost = ObjectDescriptionController.GetObjectDescription(Enums.StructureType.PAPI).ObjectCost;
+                    InstantiateUpdgradeContainer(papiCost, LocalizationManager.GetLocalizedValue("StructureUpgradeUI.cs.key.8"), runway.BuildPapiLights); // Add approach lights for landing aircraft
                 }
                 if (runway.Foundation == Enums.FoundationType.Concrete)
                 {

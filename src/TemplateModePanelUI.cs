@@ -133,8 +133,8 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 	}
 	private void SerializeTemplate()
 	{
-		string text = this.templateNameInput.text;
-		if (text.Equals(""))
+		string templateName = this.templateNameInput.text;
+		if (templateName.Equals(""))
 		{
 			DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValue("TemplateModePanelUI.cs.key.specify-name"), false, TextAlignmentOptions.Center);
 			return;
@@ -142,12 +142,12 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 		Template template;
 		// True when another stored template already uses this name; the one being edited does not
 		// count.
-		bool flag = Singleton<TemplateController>.Instance.templates.TryGetValue(text, out template) && template != this.currentTemplate;
+		bool nameTaken = Singleton<TemplateController>.Instance.templates.TryGetValue(templateName, out template) && template != this.currentTemplate;
 		if (this.currentTemplate == null)
 		{
 			// A new template with a taken name asks to overwrite, and the answer goes to
 			// SerializeTemplate(bool).
-			if (flag)
+			if (nameTaken)
 			{
 				DialogPanel.Instance.ShowQuestionPanel(new Action<bool>(this.SerializeTemplate), LocalizationManager.GetLocalizedValue("TemplateModePanelUI.cs.key.overwrite"), true, false, false);
 				return;
@@ -159,7 +159,7 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 		{
 			// While editing, renaming onto another template's name is refused instead of
 			// overwriting it.
-			if (flag)
+			if (nameTaken)
 			{
 				DialogPanel.Instance.ShowMessagePanel(LocalizationManager.GetLocalizedValue("TemplateModePanelUI.cs.key.0"), false, TextAlignmentOptions.Center);
 				return;
@@ -202,8 +202,7 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 	}
 	private void UploadTemplate()
 	{
-		bool flag = Singleton<TemplateController>.Instance.UploadTemplate(this.templateNameInput.text);
-		if (flag)
+		if (Singleton<TemplateController>.Instance.UploadTemplate(this.templateNameInput.text))
 		{
 			DialogPanel.Instance.ShowMessagePanel("Template is uploading!", false, TextAlignmentOptions.Center);
 			return;
@@ -227,18 +226,18 @@ public class TemplateModePanelUI : Singleton<TemplateModePanelUI>
 	{
 		this.templateNameInput.text = template.name;
 		this.templateDescriptionInput.text = template.description;
-		string text = "";
+		string tagsText = "";
 		// Tags are joined with "," for display; ["a","b","c"] becomes "a,b,c", with no
 		// separator after the last.
 		for (int i = 0; i < template.tags.Length; i++)
 		{
-			text += template.tags[i];
+			tagsText += template.tags[i];
 			if (i <= template.tags.Length - 2)
 			{
-				text += ",";
+				tagsText += ",";
 			}
 		}
-		this.templateTagsInput.text = text;
+		this.templateTagsInput.text = tagsText;
 	}
 	private void SetImageValues()
 	{

@@ -51,10 +51,10 @@ public class TextToTMPConverter : MonoBehaviour
 		for (int j = 0; j < localizedTexts.Length; j++)
 		{
 			LocalizedText localizedText = localizedTexts[j];
-			Transform transform2 = localizedText.transform;
+			Transform localizedTextTransform = localizedText.transform;
 			string key = localizedText.key;
 			UnityEngine.Object.DestroyImmediate(localizedText);
-			LocalizedTextMeshPro localizedTextMeshPro = transform2.gameObject.AddComponent<LocalizedTextMeshPro>();
+			LocalizedTextMeshPro localizedTextMeshPro = localizedTextTransform.gameObject.AddComponent<LocalizedTextMeshPro>();
 			localizedTextMeshPro.key = key;
 		}
 		// The converter removes itself after one run.

@@ -356,11 +356,11 @@ public class VehicleDepotUI : MonoBehaviour, IObjectPanel<IVehicleAccessible>, I
     public void SetMultipleSelectionUI()
     {
         // Both are checked because a multi-selection may be made of either controller type.
-        bool selected1 = Singleton<SelectionController>.Instance.TryGetMultipleSelectedOfType(out ParkingLotController[] parkingLotControllers);
-        bool selected2 = Singleton<SelectionController>.Instance.TryGetMultipleSelectedOfType(out VehicleDepotController[] vehicleDepotControllers);
+        bool parkingLotsSelected = Singleton<SelectionController>.Instance.TryGetMultipleSelectedOfType(out ParkingLotController[] parkingLotControllers);
+        bool vehicleDepotsSelected = Singleton<SelectionController>.Instance.TryGetMultipleSelectedOfType(out VehicleDepotController[] vehicleDepotControllers);
 
         // Multiple selection
-        if (selected1 || selected2)
+        if (parkingLotsSelected || vehicleDepotsSelected)
         {
             // A multi-selection shows only the buttons, with the per-object messages and vehicle
             // list removed.

@@ -26,11 +26,11 @@ namespace PlacementStrategies
         {
             DraggerManager draggerManager = null;
             float snapSize = placeableObject.snapSize;
-            Vector2 vector = placeableObject.objectGridSize;
+            Vector2 gridSize = placeableObject.objectGridSize;
             Vector2 snapOffset = placeableObject.snapOffset;
             // Set to true while the current anchored frame is in diagonal mode. The per-frame
             // diagonal draggers then exist and must be deleted before the next frame or on exit.
-            bool flag = false;
+            bool isDiagonal = false;
             // Only taxiway nodes may be dragged diagonally. This is also the only case where
             // diagonalDraggers is created.
             bool canDragDiagonally = placeableObject is TaxiwayNodeModel;
@@ -60,8 +60,8 @@ namespace PlacementStrategies
                 isQueuePoint = true;
             }
 
-            Vector2 array = default;
-            Vector2 array2 = default;
+            Vector2 alteredStartPos = default;
+            Vector2 alteredEndPos = default;
 
             while (!placeableObject.isPlaced)
             {
@@ -85,7 +85,7 @@ namespace PlacementStrategies
                 // The delta runs from end to start: start minus end. A positive x therefore means
                 // the end lies to the left of the anchor. All the loops below walk from startPos
                 // toward the end by subtracting.
-                Vector2 vector2 = new Vector2(startPos.x - endPos.x, startPos.y - endPos.y);
+                Vector2 delta = new Vector2(startPos.x - endPos.x, startPos.y - endPos.y);
                 if (!isAnchored)
                 {
                     currentObject.transform.position = mousePostionSnapped.SetZ(currentObject.transform.position.z);
@@ -106,21 +106,21 @@ namespace PlacementStrategies
                     }
                 }
 
-                array = startPos.GetAlteredPositionForDrag(endPos, true);
-                array2 = startPos.GetAlteredPositionForDrag(endPos, false);
+                alteredStartPos = startPos.GetAlteredPositionForDrag(endPos, true);
+                alteredEndPos = startPos.GetAlteredPositionForDrag(endPos, false);
 
                 // Single-cell objects use the placement-specific position walk. Larger footprints
                 // are inset by half their size at each end, so the positions refer to footprint
                 // centres.
-                if (vector == Vector2.one)
+                if (gridSize == Vector2.one)
                 {
-                    vectorArray = Utils.GetAllPositionsBetweenForPlacement(array, array2, placeableObject.Floor);
+                    vectorArray = Utils.GetAllPositionsBetweenForPlacement(alteredStartPos, alteredEndPos, placeableObject.Floor);
                 }
                 else
                 {
-                    vectorArray = Utils.GetAllPositionsBetween(array + vector / 2f, array2 - vector / 2f, placeableObject.Floor);
+                    vectorArray = Utils.GetAllPositionsBetween(alteredStartPos + gridSize / 2f, alteredEndPos - gridSize / 2f, placeableObject.Floor);
                 }
-                PlacementUtils.SetPlacementColors(placeableObject, placeableObject.ObjectCost, ref visualDeadlock, mousePostionSnapped, vectorArray, draggerManager, vector2);
+                PlacementUtils.SetPlacementColors(placeableObject, placeableObject.ObjectCost, ref visualDeadlock, mousePostionSnapped, vectorArray, draggerManager, delta);
 
                 // A queue point with a locked start anchors without waiting for a click.
                 if (Input.GetMouseButtonDown(0) || (isQueuePoint && lockedStartPos != default))
@@ -182,11 +182,11 @@ namespace PlacementStrategies
                     }
                     // The diagonal draggers were made for last frame's end point. They are removed
                     // so they can be rebuilt or replaced by the straight dragger.
-                    if (flag)
+                    if (isDiagonal)
                     {
                         DeleteDiagonalDraggers();
                         draggerManager.SetDragger(false);
-                        flag = false;
+                        isDiagonal = false;
                     }
                     PlacementUtils.CheckPlayerInput(placeableObject, isAnchored);
 
@@ -198,54 +198,54 @@ namespace PlacementStrategies
                     // The line is locked to whichever axis moved further, with ties going to y.
                     // Cost counts the end cells: a horizontal delta of 4 with a footprint width of
                     // 1 costs 5 * ObjectCost.
-                    vector2 = new Vector2(startPos.x - endPos.x, startPos.y - endPos.y);
-                    float num = 0f;
+                    delta = new Vector2(startPos.x - endPos.x, startPos.y - endPos.y);
+                    float cost = 0f;
                     // On success, endPos is overwritten with the snapped diagonal end.
-                    if (ApplyDiagonalDrag(vector2, startPos, out endPos))
+                    if (ApplyDiagonalDrag(delta, startPos, out endPos))
                     {
-                        flag = true;
+                        isDiagonal = true;
                     }
-                    else if (Math.Abs(vector2.x) > Math.Abs(vector2.y))
+                    else if (Math.Abs(delta.x) > Math.Abs(delta.y))
                     {
                         endPos = new Vector2(mousePostionSnapped2.x, startPos.y);
-                        num = placeableObject.ObjectCost * (Math.Abs(vector2.x) / vector.x + 1f);
+                        cost = placeableObject.ObjectCost * (Math.Abs(delta.x) / gridSize.x + 1f);
                     }
                     else
                     {
                         endPos = new Vector2(startPos.x, mousePostionSnapped2.y);
-                        num = placeableObject.ObjectCost * (Math.Abs(vector2.y) / vector.y + 1f);
+                        cost = placeableObject.ObjectCost * (Math.Abs(delta.y) / gridSize.y + 1f);
                     }
-                    if (!flag)
+                    if (!isDiagonal)
                     {
-                        array = startPos.GetAlteredPositionForDrag(endPos, true);
-                        array2 = startPos.GetAlteredPositionForDrag(endPos, false);
+                        alteredStartPos = startPos.GetAlteredPositionForDrag(endPos, true);
+                        alteredEndPos = startPos.GetAlteredPositionForDrag(endPos, false);
 
-                        if (vector == Vector2.one)
+                        if (gridSize == Vector2.one)
                         {
-                            vectorArray = Utils.GetAllPositionsBetweenForPlacement(array, array2, placeableObject.Floor);
+                            vectorArray = Utils.GetAllPositionsBetweenForPlacement(alteredStartPos, alteredEndPos, placeableObject.Floor);
                         }
                         else
                         {
-                            vectorArray = Utils.GetAllPositionsBetween(array + vector / 2f, array2 - vector / 2f, placeableObject.Floor);
+                            vectorArray = Utils.GetAllPositionsBetween(alteredStartPos + gridSize / 2f, alteredEndPos - gridSize / 2f, placeableObject.Floor);
                         }
                         // visualDeadlock is written through ref. Here true means the line is
                         // legal, and it decides build versus cancel on release.
-                        PlacementUtils.SetPlacementColors(placeableObject, num, ref visualDeadlock, mousePostionSnapped2, vectorArray, draggerManager, vector2);
+                        PlacementUtils.SetPlacementColors(placeableObject, cost, ref visualDeadlock, mousePostionSnapped2, vectorArray, draggerManager, delta);
                         if (draggerManager != null)
                         {
-                            if (Math.Abs(vector2.x) > Math.Abs(vector2.y))
+                            if (Math.Abs(delta.x) > Math.Abs(delta.y))
                             {
                                 // The object and endPos are re-clamped to the dominant axis. This
                                 // keeps the visible ghost on the line.
                                 currentObject.transform.position = new Vector3(mousePostionSnapped2.x, startPos.y, 0f);
                                 endPos = new Vector2(mousePostionSnapped2.x, startPos.y);
-                                draggerManager.UpdateDragger(mousePostionSnapped2, new Vector2(vector2.x, vector2.y), vector, true, startPos);
+                                draggerManager.UpdateDragger(mousePostionSnapped2, new Vector2(delta.x, delta.y), gridSize, true, startPos);
                             }
                             else
                             {
                                 currentObject.transform.position = new Vector3(startPos.x, mousePostionSnapped2.y, 0f);
                                 endPos = new Vector2(startPos.x, mousePostionSnapped2.y);
-                                draggerManager.UpdateDragger(mousePostionSnapped2, new Vector2(vector2.x, vector2.y), vector, false, startPos);
+                                draggerManager.UpdateDragger(mousePostionSnapped2, new Vector2(delta.x, delta.y), gridSize, false, startPos);
                             }
                         }
                     }
@@ -254,8 +254,8 @@ namespace PlacementStrategies
                         // In diagonal mode, one dragger sprite is created per step, coloured by
                         // legality. These sprites are recreated every frame.
                         vectorArray = Utils.GetAllDiagonalPositionsBetween(startPos, endPos, 0);
-                        string text = "";
-                        visualDeadlock = placeableObject.IsLegalPosition(vectorArray, ref text);
+                        string helperText = "";
+                        visualDeadlock = placeableObject.IsLegalPosition(vectorArray, ref helperText);
                         currentObject.transform.position = new Vector3(endPos.x, endPos.y, 0f);
                         draggerManager.ResetDragger();
                         // The step is (int)snapSize, so snapSize must be at least 1 for this loop
@@ -275,7 +275,7 @@ namespace PlacementStrategies
                             }
                             float x = vectorArray[i].x;
                             float y = vectorArray[i].y;
-                            component.UpdateDragger(new Vector2(x, y), vector);
+                            component.UpdateDragger(new Vector2(x, y), gridSize);
                         }
                     }
 
@@ -285,10 +285,10 @@ namespace PlacementStrategies
                     {
                         isAnchored = false;
                         PlacementUtils.DisableDragger();
-                        if (flag)
+                        if (isDiagonal)
                         {
                             DeleteDiagonalDraggers();
-                            flag = false;
+                            isDiagonal = false;
                         }
                         if (isQueuePoint)
                         {
@@ -309,10 +309,10 @@ namespace PlacementStrategies
                             lockedStartPos = default;
                             PlacementUtils.DisableDragger();
                             PlacementUtils.ResetObject(placeableObject);
-                            if (flag)
+                            if (isDiagonal)
                             {
                                 DeleteDiagonalDraggers();
-                                flag = false;
+                                isDiagonal = false;
                             }
                             yield break;
                         }
@@ -325,10 +325,10 @@ namespace PlacementStrategies
                         if (draggerManager == null)
                         {
                             PlacementUtils.ResetObject(placeableObject);
-                            if (flag)
+                            if (isDiagonal)
                             {
                                 DeleteDiagonalDraggers();
-                                flag = false;
+                                isDiagonal = false;
                             }
                             yield break;
                         }
@@ -346,12 +346,12 @@ namespace PlacementStrategies
 
                             isAnchored = false;
                             PlacementUtils.DisableDragger();
-                            if (!flag)
+                            if (!isDiagonal)
                             {
                                 break;
                             }
                             DeleteDiagonalDraggers();
-                            flag = false;
+                            isDiagonal = false;
                             break;
                         }
                         int floor = placeableObject.Floor;
@@ -373,22 +373,22 @@ namespace PlacementStrategies
                                 // Marked true so this frame is treated as valid for the follow-up
                                 // actions below.
                                 visualDeadlock = true;
-                                List<PlaceableObject> list = new List<PlaceableObject>();
-                                List<ITileable> list2 = new List<ITileable>();
-                                if (flag == false)
+                                List<PlaceableObject> objectsToDemolish = new List<PlaceableObject>();
+                                List<ITileable> tileablesToRemove = new List<ITileable>();
+                                if (isDiagonal == false)
                                 {
                                     endPos = mousePostionSnapped2;
-                                    if (Math.Abs(vector2.x) > Math.Abs(vector2.y))
+                                    if (Math.Abs(delta.x) > Math.Abs(delta.y))
                                     {
-                                        if (vector2.x > 0f)
+                                        if (delta.x > 0f)
                                         {
                                             // Walks from the anchor toward the cursor in
                                             // footprint-sized steps, including both end cells. The
                                             // iteration count comes from the delta divided by
                                             // snapSize.
-                                            for (int j = 0; j <= vector2.x / snapSize; j++)
+                                            for (int j = 0; j <= delta.x / snapSize; j++)
                                             {
-                                                Vector4 position = new Vector3(startPos.x - j * vector.x, startPos.y, floor);
+                                                Vector4 position = new Vector3(startPos.x - j * gridSize.x, startPos.y, floor);
                                                 {
                                                     // Tiles of the same tile type on this source's layer
                                                     // are collected for tile removal. Everything else at
@@ -398,31 +398,31 @@ namespace PlacementStrategies
                                                         TryGetTileable(position.SetW(tileSource.WLayer), out ITileable tileable)
                                                         && tileable.TileType == tileSource.TileType)
                                                     {
-                                                        list2.Add(tileable);
+                                                        tileablesToRemove.Add(tileable);
                                                     }
                                                     else
                                                     {
-                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, list);
+                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, objectsToDemolish);
                                                     }
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            for (int j = 0; j >= vector2.x / snapSize; j--)
+                                            for (int j = 0; j >= delta.x / snapSize; j--)
                                             {
-                                                Vector4 position = new Vector3(startPos.x - j * vector.x, startPos.y, floor);
+                                                Vector4 position = new Vector3(startPos.x - j * gridSize.x, startPos.y, floor);
                                                 {
                                                     if (placeableObject is ITileSource tileSource
                                                         && Singleton<TiledObjectsManager>.Instance.
                                                         TryGetTileable(position.SetW(tileSource.WLayer), out ITileable tileable)
                                                         && tileable.TileType == tileSource.TileType)
                                                     {
-                                                        list2.Add(tileable);
+                                                        tileablesToRemove.Add(tileable);
                                                     }
                                                     else
                                                     {
-                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, list);
+                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, objectsToDemolish);
                                                     }
                                                 }
                                             }
@@ -431,42 +431,42 @@ namespace PlacementStrategies
                                     }
                                     else
                                     {
-                                        if (vector2.y > 0f)
+                                        if (delta.y > 0f)
                                         {
-                                            for (int j = 0; j <= vector2.y / snapSize; j++)
+                                            for (int j = 0; j <= delta.y / snapSize; j++)
                                             {
-                                                Vector4 position = new Vector3(startPos.x, startPos.y - j * vector.y, floor);
+                                                Vector4 position = new Vector3(startPos.x, startPos.y - j * gridSize.y, floor);
                                                 {
                                                     if (placeableObject is ITileSource tileSource
                                                         && Singleton<TiledObjectsManager>.Instance.
                                                         TryGetTileable(position.SetW(tileSource.WLayer), out ITileable tileable)
                                                         && tileable.TileType == tileSource.TileType)
                                                     {
-                                                        list2.Add(tileable);
+                                                        tileablesToRemove.Add(tileable);
                                                     }
                                                     else
                                                     {
-                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, list);
+                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, objectsToDemolish);
                                                     }
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            for (int j = 0; j >= vector2.y / snapSize; j--)
+                                            for (int j = 0; j >= delta.y / snapSize; j--)
                                             {
-                                                Vector4 position = new Vector3(startPos.x, startPos.y - j * vector.y, floor);
+                                                Vector4 position = new Vector3(startPos.x, startPos.y - j * gridSize.y, floor);
                                                 {
                                                     if (placeableObject is ITileSource tileSource
                                                         && Singleton<TiledObjectsManager>.Instance.
                                                         TryGetTileable(position.SetW(tileSource.WLayer), out ITileable tileable)
                                                         && tileable.TileType == tileSource.TileType)
                                                     {
-                                                        list2.Add(tileable);
+                                                        tileablesToRemove.Add(tileable);
                                                     }
                                                     else
                                                     {
-                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, list);
+                                                        PlacementUtils.GetRemovableObjects(placeableObject, position, objectsToDemolish);
                                                     }
                                                 }
                                             }
@@ -487,49 +487,49 @@ namespace PlacementStrategies
                                                 TryGetTileable(position.SetW(tileSource.WLayer), out ITileable tileable)
                                                 && tileable.TileType == tileSource.TileType)
                                             {
-                                                list2.Add(tileable);
+                                                tileablesToRemove.Add(tileable);
                                             }
                                             else
                                             {
-                                                PlacementUtils.GetRemovableObjects(placeableObject, position, list);
+                                                PlacementUtils.GetRemovableObjects(placeableObject, position, objectsToDemolish);
                                             }
                                         }
                                     }
                                 }
                                 // Tileables and other objects are removed as two separate batches
                                 // after the whole line has been scanned.
-                                Singleton<TiledObjectsManager>.Instance.RemoveTileables(list2);
-                                Singleton<DemolitionController>.Instance.DemolishListOfObjects(list);
+                                Singleton<TiledObjectsManager>.Instance.RemoveTileables(tileablesToRemove);
+                                Singleton<DemolitionController>.Instance.DemolishListOfObjects(objectsToDemolish);
                             }
                         }
                         else
                         {
-                            float num2 = 0f;
-                            bool flag2 = vector2.x > 0f;
-                            bool flag3 = vector2.y > 0f;
-                            if (flag == false)
+                            float totalCost = 0f;
+                            bool isMovingLeft = delta.x > 0f;
+                            bool isMovingDown = delta.y > 0f;
+                            if (isDiagonal == false)
                             {
                                 // A zero-length drag places one tile at the object's own rotation
                                 // and pays only if that placement succeeded.
-                                if (vector2 == Vector2.zero)
+                                if (delta == Vector2.zero)
                                 {
                                     if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x, startPos.y), placeableObject.transform.eulerAngles.z, floor) && !placeableObject.IsPlanned)
                                     {
                                         Singleton<EconomyController>.Instance.PayForConstructionAtPosition(placeableObject.ObjectCost, mousePostionSnapped2);
                                     }
                                 }
-                                else if (Math.Abs(vector2.x) > Math.Abs(vector2.y))
+                                else if (Math.Abs(delta.x) > Math.Abs(delta.y))
                                 {
-                                    if (flag2)
+                                    if (isMovingLeft)
                                     {
                                         // Moving left: every tile is rotated 180, and cost adds up
                                         // only for tiles that were actually placed. The total is
                                         // paid once at the end.
-                                        for (int l = 0; l <= vector2.x / snapSize; l++)
+                                        for (int l = 0; l <= delta.x / snapSize; l++)
                                         {
-                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x - l * vector.x, startPos.y), 180f, floor))
+                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x - l * gridSize.x, startPos.y), 180f, floor))
                                             {
-                                                num2 += placeableObject.ObjectCost;
+                                                totalCost += placeableObject.ObjectCost;
                                             }
                                         }
                                     }
@@ -537,11 +537,11 @@ namespace PlacementStrategies
                                     {
                                         // Moving right uses rotation 0. The vertical branch below
                                         // uses 270 when moving down and 90 when moving up.
-                                        for (int l = 0; l >= vector2.x / snapSize; l--)
+                                        for (int l = 0; l >= delta.x / snapSize; l--)
                                         {
-                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x - l * vector.x, startPos.y), 0f, floor))
+                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x - l * gridSize.x, startPos.y), 0f, floor))
                                             {
-                                                num2 += placeableObject.ObjectCost;
+                                                totalCost += placeableObject.ObjectCost;
                                             }
                                         }
                                     }
@@ -549,28 +549,28 @@ namespace PlacementStrategies
                                     currentObject.transform.position = new Vector3(mousePostionSnapped2.x, startPos.y);
                                     if (!placeableObject.IsPlanned)
                                     {
-                                        Singleton<EconomyController>.Instance.PayForConstructionAtPosition(num2, mousePostionSnapped2);
+                                        Singleton<EconomyController>.Instance.PayForConstructionAtPosition(totalCost, mousePostionSnapped2);
                                     }
                                 }
                                 else
                                 {
-                                    if (flag3)
+                                    if (isMovingDown)
                                     {
-                                        for (int l = 0; l <= vector2.y / snapSize; l++)
+                                        for (int l = 0; l <= delta.y / snapSize; l++)
                                         {
-                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x, startPos.y - l * vector.y), 270f, floor))
+                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x, startPos.y - l * gridSize.y), 270f, floor))
                                             {
-                                                num2 += placeableObject.ObjectCost;
+                                                totalCost += placeableObject.ObjectCost;
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        for (int l = 0; l >= vector2.y / snapSize; l--)
+                                        for (int l = 0; l >= delta.y / snapSize; l--)
                                         {
-                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x, startPos.y - l * vector.y), 90f, floor))
+                                            if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(startPos.x, startPos.y - l * gridSize.y), 90f, floor))
                                             {
-                                                num2 += placeableObject.ObjectCost;
+                                                totalCost += placeableObject.ObjectCost;
                                             }
                                         }
                                     }
@@ -578,13 +578,13 @@ namespace PlacementStrategies
                                     currentObject.transform.position = new Vector3(startPos.x, mousePostionSnapped2.y);
                                     if (!placeableObject.IsPlanned)
                                     {
-                                        Singleton<EconomyController>.Instance.PayForConstructionAtPosition(num2, mousePostionSnapped2);
+                                        Singleton<EconomyController>.Instance.PayForConstructionAtPosition(totalCost, mousePostionSnapped2);
                                     }
                                 }
                             }
                             else
                             {
-                                // Diagonal tiles are always placed at rotation 0. The sum in num2
+                                // Diagonal tiles are always placed at rotation 0. The sum in totalCost
                                 // is paid once after the loop.
                                 for (int m = 0; m < vectorArray.Length; m += (int)snapSize)
                                 {
@@ -592,12 +592,12 @@ namespace PlacementStrategies
                                     float y2 = vectorArray[m].y;
                                     if (PlacementUtils.InstantiateTiles(placeableObject, new Vector2(x2, y2), 0f, floor))
                                     {
-                                        num2 += placeableObject.ObjectCost;
+                                        totalCost += placeableObject.ObjectCost;
                                     }
                                 }
                                 if (!placeableObject.IsPlanned)
                                 {
-                                    Singleton<EconomyController>.Instance.PayForConstructionAtPosition(num2, mousePostionSnapped2);
+                                    Singleton<EconomyController>.Instance.PayForConstructionAtPosition(totalCost, mousePostionSnapped2);
                                 }
                             }
                         }
@@ -607,12 +607,12 @@ namespace PlacementStrategies
                         PlacementUtils.StandardPlacementActions(placeableObject);
                         Vector2 pos;
                         Vector2 pos2;
-                        if (!flag)
+                        if (!isDiagonal)
                         {
                             // The corners of the built span are the preview ends, moved by half a
                             // snap step inward. They bound the builder and fence refresh.
-                            pos = new Vector2(array.x + snapSize / 2f, array.y + snapSize / 2f);
-                            pos2 = new Vector2(array2.x - snapSize / 2f, array2.y - snapSize / 2f);
+                            pos = new Vector2(alteredStartPos.x + snapSize / 2f, alteredStartPos.y + snapSize / 2f);
+                            pos2 = new Vector2(alteredEndPos.x - snapSize / 2f, alteredEndPos.y - snapSize / 2f);
                         }
                         else
                         {
@@ -626,7 +626,7 @@ namespace PlacementStrategies
 
                         if (placeableObject is IPlaceableObjectBuilderUpdate placeableObjectBuilderUpdate)
                         {
-                            if (!flag)
+                            if (!isDiagonal)
                             {
                                 placeableObjectBuilderUpdate.UpdateBuilders(pos, pos2);
                             }
@@ -671,10 +671,10 @@ namespace PlacementStrategies
                         isAnchored = false;
                         PlacementUtils.DisableDragger();
                         placeableObject.ToggleSprite(true);
-                        if (flag)
+                        if (isDiagonal)
                         {
                             DeleteDiagonalDraggers();
-                            flag = false;
+                            isDiagonal = false;
                         }
                     }
                 }
@@ -682,8 +682,8 @@ namespace PlacementStrategies
                 // Removes any diagonal draggers left over once anchoring ends, whatever path ended
                 // it.
                 DeleteDiagonalDraggers();
-                array = default(Vector2);
-                array2 = default(Vector2);
+                alteredStartPos = default(Vector2);
+                alteredEndPos = default(Vector2);
             }
 
             // Decides whether a drag counts as diagonal, and if so snaps the end point onto an
@@ -698,41 +698,41 @@ namespace PlacementStrategies
                 {
                     return false;
                 }
-                float num = Math.Abs(steps.x);
-                float num2 = Math.Abs(steps.y);
-                if (num <= 1f || num2 <= 1f)
+                float absX = Math.Abs(steps.x);
+                float absY = Math.Abs(steps.y);
+                if (absX <= 1f || absY <= 1f)
                 {
                     return false;
                 }
                 // The allowed gap between the two axes grows with the drag length, in whole snap
                 // steps. For a longest axis of 12: (12 / 4 + 1) / 2 = 2, so the axes may differ by
                 // up to 2 * snapSize. For a longest axis of 5 the tolerance is 1 * snapSize.
-                int num3 = (int)((Mathf.Max(num, num2) / 4f + 1f) / 2f);
+                int toleranceSteps = (int)((Mathf.Max(absX, absY) / 4f + 1f) / 2f);
                 // The x axis dominates. The end is placed |x| away on both axes, so the line is a
-                // true diagonal. For example, steps (-8, 7) with snapSize 1 gives num3 = 1 and a
+                // true diagonal. For example, steps (-8, 7) with snapSize 1 gives toleranceSteps = 1 and a
                 // difference of 1, so endPos = startPos + (8, -8).
-                if (num >= num2 && num - num2 <= snapSize * (float)num3 && num - num2 >= 0f)
+                if (absX >= absY && absX - absY <= snapSize * (float)toleranceSteps && absX - absY >= 0f)
                 {
                     if (steps.x < 0f)
                     {
-                        endPos = startPos + new Vector2(num, -(float)Math.Sign(steps.y) * num);
+                        endPos = startPos + new Vector2(absX, -(float)Math.Sign(steps.y) * absX);
                     }
                     else
                     {
-                        endPos = startPos - new Vector2(num, (float)Math.Sign(steps.y) * num);
+                        endPos = startPos - new Vector2(absX, (float)Math.Sign(steps.y) * absX);
                     }
                     return true;
                 }
                 // The y axis dominates. This mirrors the x case, using |y| as the diagonal length.
-                if (num2 >= num && num2 - num <= snapSize * (float)num3 && num2 - num >= 0f)
+                if (absY >= absX && absY - absX <= snapSize * (float)toleranceSteps && absY - absX >= 0f)
                 {
                     if (steps.y < 0f)
                     {
-                        endPos = startPos + new Vector2(-(float)Math.Sign(steps.x) * num2, num2);
+                        endPos = startPos + new Vector2(-(float)Math.Sign(steps.x) * absY, absY);
                     }
                     else
                     {
-                        endPos = startPos - new Vector2((float)Math.Sign(steps.x) * num2, num2);
+                        endPos = startPos - new Vector2((float)Math.Sign(steps.x) * absY, absY);
                     }
                     return true;
                 }

@@ -48,10 +48,10 @@ namespace Serializers
                         // structure that reaches this point.
                         save.earthPatches = EnvironmentController.Instance.GetAllEarthPatchPositions();
                     }
-                    catch (Exception ex11)
+                    catch (Exception ex)
                     {
-                        Debug.LogError("[Saving] ERROR: EarthPatches couldn't be initialized! Stack: " + ex11.StackTrace);
-                        latestException = ex11.StackTrace;
+                        Debug.LogError("[Saving] ERROR: EarthPatches couldn't be initialized! Stack: " + ex.StackTrace);
+                        latestException = ex.StackTrace;
                         return false; // Quit serialization
                     }
                     // The checks run top to bottom and the first match wins. A structure that
@@ -66,10 +66,10 @@ namespace Serializers
                             environmentTracker.SetObjectForSerializer(placeableStructure as EnvironmentTerrainObject);
                             save.environmentTerrainObjects.Add(environmentTracker);
                         }
-                        catch (Exception ex1)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Environment couldn't be serialized! Stack: " + ex1.StackTrace);
-                            latestException = ex1.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Environment couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -81,10 +81,10 @@ namespace Serializers
                             roadTracker.SetObjectForSerializer(placeableStructure as PlaceableRoad);
                             save.roads.Add(roadTracker);
                         }
-                        catch (Exception ex2)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: PlaceableRoad couldn't be serialized! Stack: " + ex2.StackTrace);
-                            latestException = ex2.StackTrace;
+                            Debug.LogError("[Saving] ERROR: PlaceableRoad couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -96,10 +96,10 @@ namespace Serializers
                             runwayTracker.SetObjectForSerializer(placeableStructure as RunwayModel);
                             save.runways.Add(runwayTracker);
                         }
-                        catch (Exception ex3)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Runway couldn't be serialized! Stack: " + ex3.StackTrace);
-                            latestException = ex3.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Runway couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -111,10 +111,10 @@ namespace Serializers
                             standTracker.SetObjectForSerializer(placeableStructure as StandModel);
                             save.stands.Add(standTracker);
                         }
-                        catch (Exception ex4)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Stand couldn't be serialized! Stack: " + ex4.StackTrace);
-                            latestException = ex4.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Stand couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -126,10 +126,10 @@ namespace Serializers
                             hangarTracker.SetObjectForSerializer(placeableStructure as HangarController);
                             save.hangars.Add(hangarTracker);
                         }
-                        catch (Exception ex5)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Hangar couldn't be serialized! Stack: " + ex5.StackTrace);
-                            latestException = ex5.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Hangar couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -141,10 +141,10 @@ namespace Serializers
                             deicingStandTracker.SetObjectForSerializer(placeableStructure as DeicingPadController);
                             save.deicingStands.Add(deicingStandTracker);
                         }
-                        catch (Exception ex6)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Deicingpad couldn't be serialized! Stack: " + ex6.StackTrace);
-                            latestException = ex6.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Deicingpad couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -156,10 +156,10 @@ namespace Serializers
                             runwayEntranceTracker.SetObjectForSerializer(placeableStructure as RunwayEntrance);
                             save.runwayEntrances.Add(runwayEntranceTracker);
                         }
-                        catch (Exception ex7)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Runway entrance couldn't be serialized! Stack: " + ex7.StackTrace);
-                            latestException = ex7.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Runway entrance couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -171,10 +171,10 @@ namespace Serializers
                             transitStructureTracker.SetObjectForSerializer(placeableStructure as TransitStructureController);
                             save.personTransitStructures.Add(transitStructureTracker);
                         }
-                        catch (Exception ex8)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: TransitStructure couldn't be serialized! Stack: " + ex8.StackTrace);
-                            latestException = ex8.StackTrace;
+                            Debug.LogError("[Saving] ERROR: TransitStructure couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -186,10 +186,10 @@ namespace Serializers
                             vehicleDepotTracker.SetObjectForSerializer(placeableStructure as VehicleDepotController);
                             save.vehicleDepotStructures.Add(vehicleDepotTracker);
                         }
-                        catch (Exception ex9)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: VehicleDepot couldn't be serialized! Stack: " + ex9.StackTrace);
-                            latestException = ex9.StackTrace;
+                            Debug.LogError("[Saving] ERROR: VehicleDepot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -201,10 +201,10 @@ namespace Serializers
                             cateringDepotTracker.SetObjectForSerializer(placeableStructure as CateringDepotController);
                             save.cateringDepotStructures.Add(cateringDepotTracker);
                         }
-                        catch (Exception ex10)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: CateringDepot couldn't be serialized! Stack: " + ex10.StackTrace);
-                            latestException = ex10.StackTrace;
+                            Debug.LogError("[Saving] ERROR: CateringDepot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -216,10 +216,10 @@ namespace Serializers
                             parkingLotTracker.SetObjectForSerializer(placeableStructure as ParkingLotController);
                             save.parkingLotStructures.Add(parkingLotTracker);
                         }
-                        catch (Exception ex12)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: ParkingLot couldn't be serialized! Stack: " + ex12.StackTrace);
-                            latestException = ex12.StackTrace;
+                            Debug.LogError("[Saving] ERROR: ParkingLot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -231,10 +231,10 @@ namespace Serializers
                             fuelDepotTracker.SetObjectForSerializer(placeableStructure as FuelDepotController);
                             save.fuelDepotStructures.Add(fuelDepotTracker);
                         }
-                        catch (Exception ex13)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: FuelDepot couldn't be serialized! Stack: " + ex13.StackTrace);
-                            latestException = ex13.StackTrace;
+                            Debug.LogError("[Saving] ERROR: FuelDepot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -246,10 +246,10 @@ namespace Serializers
                             attachableFuelTankTracker.SetObjectForSerializer(placeableStructure as AttachableFuelTankController);
                             save.attachableFuelTankStructures.Add(attachableFuelTankTracker);
                         }
-                        catch (Exception ex14)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: FuelTank couldn't be serialized! Stack: " + ex14.StackTrace);
-                            latestException = ex14.StackTrace;
+                            Debug.LogError("[Saving] ERROR: FuelTank couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -261,10 +261,10 @@ namespace Serializers
                             deicingFluidDepotTracker.SetObjectForSerializer(placeableStructure as DeicingFluidDepotController);
                             save.deicingFluidDepotStructures.Add(deicingFluidDepotTracker);
                         }
-                        catch (Exception ex15)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: DeicingFluidDepot couldn't be serialized! Stack: " + ex15.StackTrace);
-                            latestException = ex15.StackTrace;
+                            Debug.LogError("[Saving] ERROR: DeicingFluidDepot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -276,10 +276,10 @@ namespace Serializers
                             wasteDepotTracker.SetObjectForSerializer(placeableStructure as WasteDepotController);
                             save.wasteDepotStructures.Add(wasteDepotTracker);
                         }
-                        catch (Exception ex16)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: WasteDepot couldn't be serialized! Stack: " + ex16.StackTrace);
-                            latestException = ex16.StackTrace;
+                            Debug.LogError("[Saving] ERROR: WasteDepot couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -291,10 +291,10 @@ namespace Serializers
                             airportPoliceStationTracker.SetObjectForSerializer(placeableStructure as AirportPoliceStationController);
                             save.airportPoliceStations.Add(airportPoliceStationTracker);
                         }
-                        catch (Exception ex17)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: AirportPoliceStationController couldn't be serialized! Stack: " + ex17.StackTrace);
-                            latestException = ex17.StackTrace;
+                            Debug.LogError("[Saving] ERROR: AirportPoliceStationController couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -306,10 +306,10 @@ namespace Serializers
                             emergencyResponseStationTracker.SetObjectForSerializer(placeableStructure as EmergencyResponseStationController);
                             save.emergencyResponseStations.Add(emergencyResponseStationTracker);
                         }
-                        catch (Exception ex18)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: AirportPoliceStationController couldn't be serialized! Stack: " + ex18.StackTrace);
-                            latestException = ex18.StackTrace;
+                            Debug.LogError("[Saving] ERROR: AirportPoliceStationController couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -321,10 +321,10 @@ namespace Serializers
                             birdPreventionSystemTracker.SetObjectForSerializer(placeableStructure as BirdStrikePreventionController);
                             save.bspsSerializables.Add(birdPreventionSystemTracker);
                         }
-                        catch (Exception ex19)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: BirdStrikePreventionController couldn't be serialized! Stack: " + ex19.StackTrace);
-                            latestException = ex19.StackTrace;
+                            Debug.LogError("[Saving] ERROR: BirdStrikePreventionController couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -336,10 +336,10 @@ namespace Serializers
                             worldEntranceTunnelSerializable.SetObjectForSerializer(placeableStructure as WorldEntranceTunnel);
                             save.worldEntranceTunnelSerializables.Add(worldEntranceTunnelSerializable);
                         }
-                        catch (Exception ex20)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: BirdStrikePreventionController couldn't be serialized! Stack: " + ex20.StackTrace);
-                            latestException = ex20.StackTrace;
+                            Debug.LogError("[Saving] ERROR: BirdStrikePreventionController couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }
@@ -354,10 +354,10 @@ namespace Serializers
                             structureTracker.SetObjectForSerializer(placeableStructure);
                             save.structures.Add(structureTracker);
                         }
-                        catch (Exception ex21)
+                        catch (Exception ex)
                         {
-                            Debug.LogError("[Saving] ERROR: Structure couldn't be serialized! Stack: " + ex21.StackTrace);
-                            latestException = ex21.StackTrace;
+                            Debug.LogError("[Saving] ERROR: Structure couldn't be serialized! Stack: " + ex.StackTrace);
+                            latestException = ex.StackTrace;
                             return false; // Quit serialization
                         }
                     }

@@ -108,12 +108,12 @@ namespace Serializers
 				}
 				// The saved position is the centre; subtracting half the size gives the lower-left
 				// corner. Centre (10,6) with size (4,8) gives (8,2).
-				Vector2 vector = new Vector2(mergedTileSerializeable.position.x - size.x / 2, mergedTileSerializeable.position.y - size.y / 2);
+				Vector2 corner = new Vector2(mergedTileSerializeable.position.x - size.x / 2, mergedTileSerializeable.position.y - size.y / 2);
 				// For SnapSize 1 the corner rounds up to whole cells. Centre 10 with width 3 gives
 				// 8.5, which rounds to 9.
 				if (mergedTileSerializeable.SnapSize == 1)
 				{
-					vector = new Vector2(Mathf.CeilToInt(vector.x), Mathf.CeilToInt(vector.y));
+					corner = new Vector2(Mathf.CeilToInt(corner.x), Mathf.CeilToInt(corner.y));
 				}
 				switch (mergedTileSerializeable.tileType)
 				{
@@ -135,32 +135,32 @@ namespace Serializers
 							{
 								// w is 1 only for wall tiles. The zone pass below looks up walls
 								// with w set to 1.
-								Vector4 vector2 = new Vector4(vector.x + x + floatTileOffset, vector.y + y + floatTileOffset, mergedTileSerializeable.floor, mergedTileSerializeable.tileType == Enums.TileType.Wall ? 1 : 0);
+								Vector4 tilePosition = new Vector4(corner.x + x + floatTileOffset, corner.y + y + floatTileOffset, mergedTileSerializeable.floor, mergedTileSerializeable.tileType == Enums.TileType.Wall ? 1 : 0);
 								switch (mergedTileSerializeable.tileType)
 								{
 									case Enums.TileType.Sidewalk:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new SidewalkTile(vector2, mergedTileSerializeable.isPlanned));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new SidewalkTile(tilePosition, mergedTileSerializeable.isPlanned));
 										break;
 									case Enums.TileType.FlowerBed:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(vector2, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new FlowerBed(tilePosition, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
 										break;
 									case Enums.TileType.Tarmac:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new DecorationTile(vector2, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new DecorationTile(tilePosition, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
 										break;
 									case Enums.TileType.Taxiway:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new TaxiwayTile(vector2, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new TaxiwayTile(tilePosition, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
 										break;
 									case Enums.TileType.Floor:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new TerminalFloor(vector2, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new TerminalFloor(tilePosition, mergedTileSerializeable.isPlanned, mergedTileSerializeable.quality));
 										break;
 									case Enums.TileType.Wall:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new WallTile(vector2, mergedTileSerializeable.isPlanned));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new WallTile(tilePosition, mergedTileSerializeable.isPlanned));
 										break;
 									case Enums.TileType.Fence:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new FenceTile(vector2, mergedTileSerializeable.isPlanned));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new FenceTile(tilePosition, mergedTileSerializeable.isPlanned));
 										break;
 									case Enums.TileType.Pond:
-										Singleton<TiledObjectsManager>.Instance.AddTileable(new PondTile(vector2, mergedTileSerializeable.isPlanned));
+										Singleton<TiledObjectsManager>.Instance.AddTileable(new PondTile(tilePosition, mergedTileSerializeable.isPlanned));
 										break;
 									default:
 										break;
@@ -179,12 +179,12 @@ namespace Serializers
 											TiledObjectsManager.floorChanged = true;
 										}
 
-										Vector4 tileCenterPosition = TiledObjectsManager.GetCenterPosition(vector2);
+										Vector4 tileCenterPosition = TiledObjectsManager.GetCenterPosition(tilePosition);
 										if (!Singleton<TiledObjectsManager>.Instance.ContainsBuildable(tileCenterPosition))
 											Singleton<TiledObjectsManager>.Instance.AddBuildableTile(new BuildableTile(tileCenterPosition, Enums.ConstructionType.Planned, 4.0f));
 									}
 									else
-										Singleton<TiledObjectsManager>.Instance.AddBuildableTile(new BuildableTile(vector2, Enums.ConstructionType.Planned, mergedTileSerializeable.SnapSize));
+										Singleton<TiledObjectsManager>.Instance.AddBuildableTile(new BuildableTile(tilePosition, Enums.ConstructionType.Planned, mergedTileSerializeable.SnapSize));
 								}
 							}
 						}
@@ -199,7 +199,7 @@ namespace Serializers
 						{
 							for (int y = 0; y < size.y; y++)
 							{
-								Vector3 newPos = new Vector3(vector.x + x, vector.y + y, mergedTileSerializeable.floor);
+								Vector3 newPos = new Vector3(corner.x + x, corner.y + y, mergedTileSerializeable.floor);
 								if (Singleton<TiledObjectsManager>.Instance.ContainsTileable(Utils.SetW(newPos, 1), Enums.TileType.Wall))
 									continue;
 								switch (mergedTileSerializeable.tileType)
