@@ -744,7 +744,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
             {
                 if (Utils.ChanceOccured(0.07f) && spawnPoints.Count < maxSpawnPoints)
                 {
-                    spawnPoints.Add(new Vector2(position.x + (float)offsetSize * x + Utils.RandomRangeI(-50, 50), position.y + (float)offsetSize * y + Utils.RandomRangeI(-50, 50)));
+                    spawnPoints.Add(new Vector2(position.x + offsetSize * x + Utils.RandomRangeI(-50, 50), position.y + offsetSize * y + Utils.RandomRangeI(-50, 50)));
                 }
             }
         }
@@ -784,7 +784,7 @@ public class EnvironmentController : Singleton<EnvironmentController>, IObserver
         {
             for (int y = 0; y < countY; y++)
             {
-                Vector2 newPosition = new Vector2((int)(position.x + (float)offsetSize * x + Utils.RandomRangeF(-25, 25)), (int)(position.y + (float)offsetSize * y + Utils.RandomRangeF(-25, 25)));
+                Vector2 newPosition = new Vector2((int)(position.x + offsetSize * x + Utils.RandomRangeF(-25, 25)), (int)(position.y + offsetSize * y + Utils.RandomRangeF(-25, 25)));
                 if (newPosition.x < 0 || newPosition.x > GridManager.worldSizeX - 1 || newPosition.y < 0 || newPosition.y > GridManager.worldSizeY - 1)
                 {
                     continue;

@@ -69,7 +69,7 @@ public class FlightScheduleDisplayController : MonoBehaviour
 
     public bool CanSnapToRow(Vector3 flightSlotContainerPosition)
     {
-        return flightScheduleRowMgr.GetNearestSnappingRow((Vector3)flightSlotContainerPosition) != null;
+        return flightScheduleRowMgr.GetNearestSnappingRow(flightSlotContainerPosition) != null;
     }
 
     // -----------------------------------------------------------

@@ -416,7 +416,7 @@ public class PlaceableStructure : PlaceableObject, IComparable<PlaceableStructur
 		structureType = plss.structureType;
 
 		// Rotation is snapped to a whole number of degrees after loading.
-		CorrectObjectRotation((int)Rotation.eulerAngles.z.RoundToIntLikeANormalPerson());
+		CorrectObjectRotation(Rotation.eulerAngles.z.RoundToIntLikeANormalPerson());
 	}
 
 	public int CompareTo(PlaceableStructure other)

@@ -171,7 +171,7 @@ public class TaxiwayNodeModel : PlaceableStructure, IPlaceableObjectBuilderUpdat
             // Arrow angles combine camera and sprite rotation; the parity of count flips which
             // arrow means which way.
             bool isTwoWayRotation = count % 2 == 0;
-            int rotationValue = 360 - (int)Singleton<CameraController>.Instance.cameraRotation + (int)spriteTransform.rotation.eulerAngles.z;
+            int rotationValue = 360 - Singleton<CameraController>.Instance.cameraRotation + (int)spriteTransform.rotation.eulerAngles.z;
 
             string arrowUp = Utils.TextSprite(1);
             string arrowDown = Utils.TextSprite(1, Color.black);

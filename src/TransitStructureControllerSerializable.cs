@@ -28,7 +28,7 @@ public class TransitStructureControllerSerializable : PlaceableStructureSerializ
         this.currentlyQueueingPersonReferenceIDs = tsc.currentlyQueueingPersonReferenceIDs;
         this.currentlyBoardingPersonRefIDs = tsc.currentlyBoardingPersonReferenceIDs;
         this.connectedBoardingDeskReferenceIDs = tsc.connectedBoardingDeskReferenceIDs;
-        // Entry side is narrowed to a byte, so its enum values must fit in 0 to 255.
-        this.entrySide = (byte)tsc.entrySide;
+        // Entry side is a byte on the controller too (0 main, 1 alternative), so it is copied as is.
+        this.entrySide = tsc.entrySide;
     }
 }
