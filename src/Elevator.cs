@@ -548,7 +548,7 @@ public class Elevator : PlaceableItem, IFloorTransition, IPlaceableObjectBuilder
     {
         // Floors outside -2 to 2 are reported as None instead of indexing past the array. The
         // neighbour scans in TryBuildOnFloor and RemoveOnFloor rely on this.
-        if (floor > 2 || floor < -2)
+        if (floor > FloorManager.MAX_FLOOR || floor < FloorManager.MIN_FLOOR)
         {
             return ElevatorType.None;
         }
