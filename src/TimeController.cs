@@ -259,8 +259,7 @@ public class TimeController : Singleton<TimeController>
 		for (;;)
 		{
 			yield return new WaitForSecondsRealtime(60f);
-			int minutes2 = minutes;
-			minutes = minutes2 + 1;
+			minutes++;
 			if (minutes % GameSettingManager.AutoSaveIntervalMinutes == 0)
 			{
 				Singleton<SaveLoadGameDataController>.Instance.AttemptAutoSave();

@@ -835,8 +835,7 @@ public static class Utils
     {
         Vector3 difference = (originPosition - targetPosition);
         // Vector3.Angle is unsigned, so the result is always 0..180.
-        float angle = Vector3.Angle(originAngle, difference);
-        return angle;
+        return Vector3.Angle(originAngle, difference);
     }
 
     public static Vector2 RoundVectorToInt(this Vector2 v)
@@ -2369,8 +2368,7 @@ public static class Utils
         // Spherical law of cosines with degrees converted to radians. The arc in degrees is
         // multiplied by 60 to get nautical miles, by 1.1515 to get statute miles, and by 1.609344
         // to get kilometres, so the result is in kilometres.
-        double distance = 60 * 1.1515 * (180 / Math.PI) * Math.Acos(Math.Sin(latitude1 * (Math.PI / 180)) * Math.Sin(latitude2 * (Math.PI / 180)) + Math.Cos(latitude1 * (Math.PI / 180)) * Math.Cos(latitude2 * (Math.PI / 180)) * Math.Cos(theta * (Math.PI / 180))) * 1.609344;
-        return distance;
+        return 60 * 1.1515 * (180 / Math.PI) * Math.Acos(Math.Sin(latitude1 * (Math.PI / 180)) * Math.Sin(latitude2 * (Math.PI / 180)) + Math.Cos(latitude1 * (Math.PI / 180)) * Math.Cos(latitude2 * (Math.PI / 180)) * Math.Cos(theta * (Math.PI / 180))) * 1.609344;
     }
 
     #endregion
