@@ -799,7 +799,7 @@ public class BeltLoaderTruckController : ServiceVehicleController, ICombineMater
         asset.TransportableAssetModel.assetAction = TransportableAssetAction.OnBeltLoaderFromAircraft;
         asset.moveData.SetTarget(CargoTransferPosition, true);
         // Each bag gets a random spin around one axis, so bags on the belt do not look identical.
-        asset.moveData.SetRotationAndTarget(new Vector3(Utils.RandomRangeF(0, 359), -90, 1));
+        asset.moveData.SetRotationAndTargetRotation(new Vector3(Utils.RandomRangeF(0, 359), -90, 1));
         asset.ActivateMovement(true);
     }
 

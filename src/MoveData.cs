@@ -74,10 +74,9 @@ public class MoveData : IIndexable
         }
     }
 
-    public void SetRotationAndTarget(Vector3 targetRotation)
+    public void SetRotationAndTargetRotation(Vector3 targetRotation)
     {
-        // Despite the name, this sets both rotations to the same Euler angles and does not touch
-        // target.
+        // Both rotations get the same Euler angles; target is not touched.
         rotation.eulerAngles = targetRotation;
         this.targetRotation.eulerAngles = targetRotation;
     }

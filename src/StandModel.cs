@@ -3271,7 +3271,7 @@ public class StandModel : PlaceableStructure, IObserverQuartersTime, IVehicleAcc
                 {
                     asset.Position = bltc.CargoTransferPosition;
                     asset.targetOffset = Vector3.zero;
-                    asset.moveData.SetRotationAndTarget(new Vector3(Utils.RandomRangeF(0, 359), -90, 0));
+                    asset.moveData.SetRotationAndTargetRotation(new Vector3(Utils.RandomRangeF(0, 359), -90, 0));
                     asset.SetHoldingParentReferenceID(bltc.ReferenceID);
                     asset.EnterBeltLoader(bltc.CargoAircraftPosition, asset.moveData.rotation, OnCargoLoaded);
                 }

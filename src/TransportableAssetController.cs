@@ -124,7 +124,7 @@ public abstract class TransportableAssetController : AssetController, IMultipleH
         moveData.Position = startPosition;
         targetOffset = Vector3.zero;
         // Random yaw so that bags on the same belt do not all look aligned.
-        moveData.SetRotationAndTarget(new Vector3(Utils.RandomRangeF(0f, 359f), -90f, 0f));
+        moveData.SetRotationAndTargetRotation(new Vector3(Utils.RandomRangeF(0f, 359f), -90f, 0f));
         TransportableAssetModel.assetAction = Enums.TransportableAssetAction.PassThroughConveyorBeltSystem;
         SetNextActivity();
     }
