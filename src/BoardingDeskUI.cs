@@ -263,16 +263,15 @@ public class BoardingDeskUI : DeskUI, IObjectPanel<BoardingDeskController>
     {
         base.UpdatePanel();
 
-        // The name says next hour, but this holds the current weather data.
-        WeatherData weatherAtNextHour = Singleton<WeatherController>.Instance.GetCurrentWeatherData();
+        WeatherData currentWeather = Singleton<WeatherController>.Instance.GetCurrentWeatherData();
 
         messageText.text = LocalizationManager.GetLocalizedValueVariables(
                                                         "BoardingDeskUI.cs.key.40",
                                                         new string[] {
-                                                            LocalizationManager.GetGenericKeyFromEnum(weatherAtNextHour.weatherState, true),
-                                                            weatherAtNextHour.TemperatureString,
-                                                            weatherAtNextHour.WindSpeedKnotsString.ToUpper(),
-                                                            weatherAtNextHour.PrecipitationChanceString});
+                                                            LocalizationManager.GetGenericKeyFromEnum(currentWeather.weatherState, true),
+                                                            currentWeather.TemperatureString,
+                                                            currentWeather.WindSpeedKnotsString.ToUpper(),
+                                                            currentWeather.PrecipitationChanceString});
 
         CommercialFlightModel nextFlight;
 

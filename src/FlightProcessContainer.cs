@@ -118,9 +118,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
 
         // ------------ Turnaround ------------
         TimeSpan turnaroundTimeLeft = flight.departureTimeDT - currentTime;
-        // Despite its name this span is 60 minutes; every "tenMinutes" threshold below therefore
-        // means one hour.
-        TimeSpan tenMinutes = new TimeSpan(0, 60, 0);
+        TimeSpan oneHour = new TimeSpan(0, 60, 0);
 
         lineBGColor = defaultBGColor;
         // The remaining time is capped at the turnaround length, so an early view shows at most
@@ -147,8 +145,8 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
 
         // After check-in closes the denominator becomes the number actually checked in, not the
         // booked total.
-        passengersPassedSecurity.SetDataText(flight.checkinClosed ? flight.NbrOfPassengersPassedSecurity + "/" + flight.NbrOfCheckedInPassengers : flight.NbrOfPassengersPassedSecurity + "/" + flight.currentTotalNbrOfDepartingPassengers, colorHolder.GetColorBasedOnPercentValue(flight.checkinClosed ? (float)flight.NbrOfPassengersPassedSecurity / flight.NbrOfCheckedInPassengers : (float)flight.NbrOfPassengersPassedSecurity / flight.currentTotalNbrOfDepartingPassengers, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency));
-        deboardedPassengers.SetDataText(flight.nbrOfDeboardedArrivingPassengers + "/" + flight.currentTotalNbrOfArrivingPassengers, colorHolder.GetColorBasedOnPercentValue((float)flight.nbrOfDeboardedArrivingPassengers / flight.currentTotalNbrOfArrivingPassengers, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency));
+        passengersPassedSecurity.SetDataText(flight.checkinClosed ? flight.NbrOfPassengersPassedSecurity + "/" + flight.NbrOfCheckedInPassengers : flight.NbrOfPassengersPassedSecurity + "/" + flight.currentTotalNbrOfDepartingPassengers, colorHolder.GetColorBasedOnPercentValue(flight.checkinClosed ? (float)flight.NbrOfPassengersPassedSecurity / flight.NbrOfCheckedInPassengers : (float)flight.NbrOfPassengersPassedSecurity / flight.currentTotalNbrOfDepartingPassengers, turnaroundTimeLeft < oneHour).Opacity(colorTransparency));
+        deboardedPassengers.SetDataText(flight.nbrOfDeboardedArrivingPassengers + "/" + flight.currentTotalNbrOfArrivingPassengers, colorHolder.GetColorBasedOnPercentValue((float)flight.nbrOfDeboardedArrivingPassengers / flight.currentTotalNbrOfArrivingPassengers, turnaroundTimeLeft < oneHour).Opacity(colorTransparency));
         // Boarding turns green once completed, and is otherwise urgent only when the departure
         // time has passed.
         boardedPassengers.SetDataText(flight.NbrOfBoardedDepartingPassengers + "/" + flight.currentTotalNbrOfDepartingPassengers, (flight.boardingCompleted ? colorHolder.lightGreen : colorHolder.GetColorBasedOnPercentValue((float)flight.NbrOfBoardedDepartingPassengers / flight.currentTotalNbrOfDepartingPassengers, turnaroundTimeLeft < TimeSpan.Zero)).Opacity(colorTransparency));
@@ -178,7 +176,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
                 lineBGColor = bgSuccessColor;
             else if (unloaded > 0)
                 lineBGColor = bgWarningColor;
-            else if (turnaroundTimeLeft < tenMinutes)
+            else if (turnaroundTimeLeft < oneHour)
                 lineBGColor = bgErrorColor;
 
             // ClampMax keeps the ULD numerator from exceeding the expected count, so the text
@@ -193,7 +191,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
                 lineBGColor = bgSuccessColor;
             else if (loaded > 0)
                 lineBGColor = bgWarningColor;
-            else if (turnaroundTimeLeft < tenMinutes)
+            else if (turnaroundTimeLeft < oneHour)
                 lineBGColor = bgErrorColor;
 
             this.loadedBaggage.SetDataText(!isUldDataType ? loaded.ToString() : Utils.ClampMax(flight.currentULDLoaded, flight.expectedULDsToLoad).ToString() + "/" + flight.expectedULDsToLoad, lineBGColor);
@@ -205,7 +203,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
             else if (flight.rampAgentServiceCompleted)
                 lineBGColor = bgSuccessColor;
             else
-                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.Aircraft.am.ServiceCondition, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency);
+                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.Aircraft.am.ServiceCondition, turnaroundTimeLeft < oneHour).Opacity(colorTransparency);
 
             // "P0" prints the fraction as a whole percentage, so 0.85 shows as "85%".
             this.serviceRoundStatus.SetDataText(flight.Aircraft.am.ServiceCondition.ToString("P0"), lineBGColor);
@@ -217,7 +215,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
             else if (flight.refuelingCompleted)
                 lineBGColor = bgSuccessColor;
             else
-                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.RequestedFuelPercentage, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency);
+                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.RequestedFuelPercentage, turnaroundTimeLeft < oneHour).Opacity(colorTransparency);
 
             this.refuelingStatus.SetDataText(flight.RequestedFuelPercentage.ToString("P0"), lineBGColor);
 
@@ -228,7 +226,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
             else if (flight.cateringServiceCompleted)
                 lineBGColor = bgSuccessColor;
             else
-                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.RequestedCateringMealsPercentage, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency);
+                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.RequestedCateringMealsPercentage, turnaroundTimeLeft < oneHour).Opacity(colorTransparency);
 
             this.cateringStatus.SetDataText(flight.RequestedCateringMealsPercentage.ToString("P0"), lineBGColor);
 
@@ -239,7 +237,7 @@ public class FlightProcessContainer : MonoBehaviour, IObserverMinutesTimeInstant
             else if (flight.cabinCleaningServiceCompleted)
                 lineBGColor = bgSuccessColor;
             else
-                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.TrashBagRemovalPercentage, turnaroundTimeLeft < tenMinutes).Opacity(colorTransparency);
+                lineBGColor = colorHolder.GetColorBasedOnPercentValue(flight.TrashBagRemovalPercentage, turnaroundTimeLeft < oneHour).Opacity(colorTransparency);
 
             // Cleaning only shows its percentage while in progress or completed; before that it
             // reads "0%" even when requested.

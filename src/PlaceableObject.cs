@@ -1748,38 +1748,38 @@ public abstract class PlaceableObject : MonoBehaviour, ISubjectOnPlaced, ISubjec
     {
         float positionX, positionY;        
         Vector2 objectSize = GetAdjustedObjectAreaSize();
-        // These are the min and max corners around the pivot, despite the names. The point is
+        // The min and max corners around the pivot. The point is
         // placed half a cell outside one random edge.
-        Vector2 objectHalfSize = new(Position.x - objectSize.x / 2, Position.y - objectSize.y / 2);
-        Vector2 objectMaxHalfSize = new(Position.x + objectSize.x / 2, Position.y + objectSize.y / 2);
+        Vector2 objectMinCorner = new(Position.x - objectSize.x / 2, Position.y - objectSize.y / 2);
+        Vector2 objectMaxCorner = new(Position.x + objectSize.x / 2, Position.y + objectSize.y / 2);
         if (Utils.RandomRangeF(0f, 1f) < 0.5f)
         {
             // Default width
-            positionX = Utils.RandomRangeI(objectHalfSize.x, objectMaxHalfSize.x);
+            positionX = Utils.RandomRangeI(objectMinCorner.x, objectMaxCorner.x);
             if(Utils.RandomRangeF(0f, 1f) < 0.5f)
             {
                 // Subtracted height
-                positionY = objectHalfSize.y - 0.5f;
+                positionY = objectMinCorner.y - 0.5f;
             } else
             {
                 // Added height
-                positionY = objectMaxHalfSize.y + 0.5f;
+                positionY = objectMaxCorner.y + 0.5f;
             }
         }
         else
         {
             // Default height
-            positionY = Utils.RandomRangeI(objectHalfSize.y, objectMaxHalfSize.y);
+            positionY = Utils.RandomRangeI(objectMinCorner.y, objectMaxCorner.y);
             if (Utils.RandomRangeF(0f, 1f) < 0.5f)
             {
                 // Subtracted width
-                positionX = objectHalfSize.x - 0.5f;
+                positionX = objectMinCorner.x - 0.5f;
 
             }
             else
             {
                 // Added width
-                positionX = objectMaxHalfSize.x + 0.5f;
+                positionX = objectMaxCorner.x + 0.5f;
             }
         }
         return new Vector3(positionX, positionY, Floor);
