@@ -29,7 +29,7 @@ public class BubbleEffectHandler : MonoBehaviour
   public void EnableBubbleEffect(float sizeDifferencePercentage, int timeInterval)
   {
     // Unity's overloaded null check catches a destroyed component that is still referenced.
-    if ((Object) this == (Object) null || (Object) this.transform == (Object) null)
+    if (this == null || this.transform == null)
       return;
     this.gameObject.SetActive(true);
     this.timer = (float) timeInterval;
@@ -64,7 +64,7 @@ public class BubbleEffectHandler : MonoBehaviour
   private IEnumerator SimulateEffect()
   {
     float currentTimer = 0.0f;
-    while ((Object) this != (Object) null && (Object) this.transform != (Object) null && this.gameObject.activeInHierarchy)
+    while (this != null && this.transform != null && this.gameObject.activeInHierarchy)
     {
       // Wraps to the start of the curve instead of clamping, so the pulse repeats.
       if ((double) currentTimer >= (double) this.timer)

@@ -82,7 +82,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
       Singleton<PlaceablePanelUI>.Instance.EnableDisableSearchFieldInput(false);
       Singleton<ObjectDescriptionPanelUI>.Instance.HidePanel();
       ObjectPlacementController.hasAttemptedBuild = false;
-      EventSystem.current.SetSelectedGameObject((GameObject) null);
+      EventSystem.current.SetSelectedGameObject(null);
     }));
     // Any object type other than structure, item or zone is treated as a room.
     switch (this.objectType)
@@ -133,7 +133,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
         gameObject = Singleton<BuildingController>.Instance.GetStructureGameObject(this.structureType);
     }
     else
-      gameObject = this.objectType == Enums.ObjectType.Item ? Singleton<BuildingController>.Instance.GetItemGameObject(this.itemType) : (GameObject) null;
+      gameObject = this.objectType == Enums.ObjectType.Item ? Singleton<BuildingController>.Instance.GetItemGameObject(this.itemType) : null;
     if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
       return;
     List<PlaceableObject> placeableObjectList = new List<PlaceableObject>();
@@ -151,7 +151,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
       {
         PlaceableItem variationItem = Singleton<BuildingController>.Instance.GetItemGameObject(placeableItem.itemType, variationPackage.size, variationPackage.quality, variationPackage.index).GetComponent<PlaceableItem>();
         if (variationItem.IsColorable)
-          placeableObjectList.Add((PlaceableObject) variationItem);
+          placeableObjectList.Add(variationItem);
       }
       else
       {
@@ -179,7 +179,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
   public void OnPointerEnter(PointerEventData eventData)
   {
     Singleton<AudioController>.Instance.PlayAudio(Enums.AudioClip.PointerEnter, true, 1f, 1f, false);
-    PlaceableObject description = (PlaceableObject) null;
+    PlaceableObject description = null;
     switch (this.objectType)
     {
       case Enums.ObjectType.Structure:
@@ -191,7 +191,7 @@ public class BuildButtonAssigner : MonoBehaviour, IPointerClickHandler, IEventSy
       case Enums.ObjectType.Room:
         // The room type is written onto the object returned for the description before it is
         // shown.
-        description = (PlaceableObject) (ObjectDescriptionController.GetObjectDescription(this.roomType) as PlaceableRoom);
+        description = ObjectDescriptionController.GetObjectDescription(this.roomType) as PlaceableRoom;
         (description as PlaceableRoom).roomType = this.roomType;
         description = description as PlaceableRoom;
         break;

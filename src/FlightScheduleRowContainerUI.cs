@@ -58,7 +58,7 @@ public class FlightScheduleRowContainerUI : MonoBehaviour, IPoolableObject, IPos
     this.rectTrans = this.GetComponent<RectTransform>();
     this.settings = this.standNameDisplay.Find("StandSettings");
     this.settings.Find("CloseButtonContainer/CloseButton").GetComponent<SimpleButton>().OnClick = new Action(this.ToggleSettings);
-    ((UnityEvent) this.standNameDisplay.Find("SettingsButton").GetComponent<Button>().onClick).AddListener(new UnityAction(this.ToggleSettings));
+    this.standNameDisplay.Find("SettingsButton").GetComponent<Button>().onClick.AddListener(new UnityAction(this.ToggleSettings));
     this.nightFlightToggle = this.settings.Find("NightToggle/StandardSwitch").GetComponent<SwitchManager>();
     this.nightFlightToggle.toggleEvent = new Action<bool>(this.SetNightSliderToggle);
     this.mediumFlightTransform = this.settings.Find("MediumFlightToggle");

@@ -42,7 +42,7 @@ public class PanelColorSetter : MonoBehaviour
     }
     this.GetComponent<Image>().color = Utils.Opacity(color, (float) this.transparency / 100f);
     // Removes itself after one use, so later changes to the fields have no effect.
-    Object.Destroy((Object) this);
+    Object.Destroy(this);
   }
 
   public enum PanelType
