@@ -547,7 +547,6 @@ public class OperationsOverviewPanelUI : MonoBehaviour
     }
 
     void SetJetA1RefuelingServiceSlider(bool setSlider = true) {
-        // This flag holds the Jet A-1 depot check.
         bool jetA1Condition = Singleton<AirportController>.Instance.hasConnectedJetA1FuelDepot == true;
         bool supplierCondition = SingletonNonDestroy<BusinessController>.Instance.CurrentAviationFuelSupplier != null;
         bool truckCondition = Singleton<TrafficController>.Instance.CheckIfVehicleExistsInWorld(Enums.VehicleType.FuelTruckJetA1);
