@@ -19,7 +19,8 @@ public sealed class BuildWorld : IDisposable
         Root.AddComponent<DataPlaceholderUI>();
         Root.AddComponent<DataPlaceholderColors>().dustFilthTileColors = new[] { Color.gray };
         Root.AddComponent<DataPlaceholderMaterials>();
-        Root.AddComponent<DataPlaceholder>();
+        // A blank Christmas hat: aircraft may put one on from 17 to 29 December.
+        Root.AddComponent<DataPlaceholder>().christmasHat = new GameObject("ChristmasHat");
         DataPlaceholderPerson person = Root.AddComponent<DataPlaceholderPerson>();
         person.personSkinColor = person.personShoeColors = person.personHairColors = new[] { Color.white };
         Root.AddComponent<AudioController>();
