@@ -212,10 +212,9 @@ public class ActiveProjectButtonUI : MonoBehaviour, IObserverCompletedProject
 
     public void UpdateAdminAmount(Project project)
     {
-        // Runs before the null check, so the caller has to pass a non-null project.
-        SetMinimumAdminTextColor(project);
         if (project == null)
             return;
+        SetMinimumAdminTextColor(project);
 
         adminCounter.Value = project.AssignedAdmins;
         //total available admins

@@ -22,9 +22,7 @@ public class BubbleEffectHandler2 : MonoBehaviour {
 	
 	public void OnEnable () {
 		if (enableOnActivation && !isEnabled) {
-			// Rounds timer to whole seconds, so a timer of 0.4 becomes 0 and every frame of the
-			// loop evaluates the curve at currentTimer / 0.
-			EnableBubbleEffect (0.5f, Mathf.RoundToInt (timer));
+			EnableBubbleEffect (0.5f, timer);
 		}
 	}
 

@@ -162,9 +162,8 @@ public class AchievementManager : SingletonNonDestroy<AchievementManager>
     public void UpdateAchievement(Enums.Achievements achievementType)
     {
         AchievementData updatedAchievement = null;
-        // This is the entry object held in the saved list, or a fresh one when no entry exists.
-        // Setting a flag on it therefore changes the save list directly, before the old-versus-new
-        // comparison below.
+        // A copy of the saved entry, or a fresh one when no entry exists, so setting a flag on it
+        // leaves the saved entry for the old-versus-new comparison below.
         AchievementData saveData = GetAchievementDataFromSave(GameManager.Instance.activeLocation.LocationAchievements.AchievementId);
         switch (achievementType)
         {
@@ -221,8 +220,6 @@ public class AchievementManager : SingletonNonDestroy<AchievementManager>
     {
         if (IsValid)
         {
-            // When updatedData is the same object as the saved entry, both counts are equal. In
-            // that case no popup is shown and the else branch runs.
             AchievementData oldSaveData = GetAchievementDataFromSave(updatedData.AchievementId);
 
             //update achievement
@@ -273,14 +270,15 @@ public class AchievementManager : SingletonNonDestroy<AchievementManager>
     //DATA
     private AchievementData GetAchievementDataFromSave(int achievement)
     {
-        // When there is no active profile or no achievement list, a new, unsaved AchievementData
-        // is returned, and changes made to it are not stored.
+        // A copy of the saved entry is returned, so changes made to it are stored only through
+        // SetAchievementDataToSave. When there is no active profile or no achievement list, a new,
+        // unsaved AchievementData is returned.
         if (PlayerProfileManager.Instance.hasActiveProfile && PlayerSaveData.Instance.activePlayerSaveData.Achievements != null)
         {
             List<AchievementData>  savedChanges = PlayerSaveData.Instance.activePlayerSaveData.Achievements;
             var index = savedChanges.FindIndex(item => item.AchievementId == achievement);
             if (index != -1) {
-                return savedChanges[index];
+                return JsonUtility.FromJson<AchievementData>(JsonUtility.ToJson(savedChanges[index]));
             } 
             return new AchievementData();
         }

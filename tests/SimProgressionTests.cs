@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 public class SimProgressionTests : IDisposable
@@ -34,6 +35,17 @@ public class SimProgressionTests : IDisposable
         Assert.True(progression.GetProjectUnlockStatus(Enums.SpecificProjectType.MediumAircraft));
         Assert.Contains(Enums.SpecificProjectType.CommercialLicense, Singleton<AirportController>.Instance.AirportData.completedProjects);
         Assert.Equal(queued + 1, email.GetAllEmails().Count);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void AdminCountOfAnEmptyOptionalSlotIsUpdatedWithoutAProject()
+    {
+        ActiveProjectButtonUI button = new GameObject("ActiveProjectButton").AddComponent<ActiveProjectButtonUI>();
+        Assert.Null(progression.GetActiveProject(1));
+
+        button.UpdateAdminAmount(progression.GetActiveProject(1));
+
         world.AssertNoErrors();
     }
 

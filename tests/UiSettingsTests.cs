@@ -123,6 +123,24 @@ public class UiSettingsTests : IDisposable
     }
 
     [Fact]
+    public void ABubbleStartedOnActivationPulsesOverItsOwnTimer()
+    {
+        GameObject bubble = new GameObject("Bubble");
+        bubble.AddComponent<RectTransform>();
+        bubble.SetActive(false);
+        BubbleEffectHandler2 effect = bubble.AddComponent<BubbleEffectHandler2>();
+        effect.enableOnActivation = true;
+        effect.timer = 0.4f;
+        effect.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+
+        bubble.SetActive(true);
+        EngineLoop.RunFrames(2);
+
+        Assert.InRange(bubble.transform.localScale.x, 0.5f, 1.5f);
+        Assert.Equal(0.4f, effect.timer);
+    }
+
+    [Fact]
     public void NewResolutionIsAskedForAndNoKeepsTheSavedOne()
     {
         DialogPanel dialog = Dialog();
