@@ -139,13 +139,13 @@ public class DashboardPanelUI : ManagementPanelUI
     /// </summary>
     public override void LoadPanel()
     {
+        base.LoadPanel();
+        InitializePanel();
         if(AirportController.Instance.HasHiredEmployeeType(Enums.EmployeeType.CIO) == true)
         {
             StatisticsRepository.Instance.Subscribe(budgetGraphContainer);
         }
 
-        base.LoadPanel();
-        InitializePanel();
         UpdatePanel();
         return;
     }
@@ -339,14 +339,14 @@ public class DashboardPanelUI : ManagementPanelUI
             Utils.AttemptEnableDisableGameObject(existingWorldNotificationContainer, true);
         }
 
-        // Only containers whose notification is null are destroyed. A container still holding a
-        // notification stays in the list even after that notification leaves the first six.
+        // Containers whose notification is null, removed or outside the first six are destroyed.
         // Destroy takes effect at the end of the frame, so childCount does not change while this
         // loop runs.
         for(int i = 0; i < operationsDisplayContainerList.childCount; i++)
         {
             NotificationContainerUI currentWorldNotificationContainer = operationsDisplayContainerList.GetChild(i).GetComponent<NotificationContainerUI>();
-            if(currentWorldNotificationContainer.currentNotification == null)
+            int notificationIndex = allNotificationsList.IndexOf(currentWorldNotificationContainer.currentNotification);
+            if(currentWorldNotificationContainer.currentNotification == null || notificationIndex < 0 || notificationIndex > 5)
             {
                 Destroy(operationsDisplayContainerList.GetChild(i).gameObject);
                 continue;

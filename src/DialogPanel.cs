@@ -69,17 +69,17 @@ public class DialogPanel : MonoBehaviour, IPointerClickHandler
 
     public void ShowMessagePanel(string message, Color dialogDisplayBackgroundColor, bool suppressDefaultAudioEmission = false)
     {
-        // The override color is applied before the shared show path, which resets the background
-        // to originalColor, so this color does not survive.
-        dialogDisplayBackground.color = dialogDisplayBackgroundColor;
+        // The override color is applied after the shared show path, which resets the background
+        // to originalColor.
         ShowMessagePanel(message, suppressDefaultAudioEmission);
+        dialogDisplayBackground.color = dialogDisplayBackgroundColor;
     }
 
     public void ShowMessagePanelAtWorldPosition(string message, Vector2 cameraWorldPositon, Color dialogDisplayBackgroundColor, bool suppressDefaultAudioEmission = false)
     {
         Singleton<CameraController>.Instance.CenterCameraOnObject(cameraWorldPositon, 50f);
-        dialogDisplayBackground.color = dialogDisplayBackgroundColor;
         ShowMessagePanel(message, suppressDefaultAudioEmission);
+        dialogDisplayBackground.color = dialogDisplayBackgroundColor;
     }
 
     public void ShowMessagePanel(string message, bool suppressDefaultAudioEmission = false, TextAlignmentOptions alignment = TextAlignmentOptions.Center)

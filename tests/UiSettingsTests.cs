@@ -175,6 +175,20 @@ public class UiSettingsTests : IDisposable
         Assert.Null(PlayerInputController.Instance.onEnterButton);
     }
 
+    [Fact]
+    public void AColoredMessageShowsItsColorAndThePlainOneTheOriginal()
+    {
+        DialogPanel dialog = Dialog();
+        Image background = dialog.transform.Find("DialogDisplay").GetComponent<Image>();
+        Color original = background.color;
+
+        dialog.ShowMessagePanel("Runway closed.", Color.red);
+        Assert.Equal(Color.red, background.color);
+        dialog.ShowMessagePanel("Runway open.");
+
+        Assert.Equal(original, background.color);
+    }
+
     /// <summary>The game's audio controller with one song on its soundtrack, started as the game world starts it.</summary>
     private static AudioSource GameAudio()
     {
