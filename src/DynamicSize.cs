@@ -153,7 +153,7 @@ public class DynamicArray<T> where T : IComparable<T>
             return;
         }
 
-        // Clears the slot in place without moving later items. This leaves a gap below Length.
+        // Clears the slot in place.
         array[index] = default(T);
 
         if (overrideLength)
@@ -163,6 +163,9 @@ public class DynamicArray<T> where T : IComparable<T>
         }
         else
         {
+            // The last item fills the cleared slot, so no gap stays below Length.
+            array[index] = array[Length - 1];
+            array[Length - 1] = default(T);
             Length--;
         }
 

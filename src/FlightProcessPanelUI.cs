@@ -357,8 +357,17 @@ public class FlightProcessPanelUI : MonoBehaviour, IObserverQuartersTime
                 unsortedList = unsortedList.OrderBy(f => f.RequestedFuelPercentage).ToArray();
                 break;
 
+            case SortingOptions.CateringStatus:
+                unsortedList = unsortedList.OrderBy(f => f.RequestedCateringMealsPercentage).ToArray();
+                break;
+
+            case SortingOptions.CleaningStatus:
+                // The cleaning column reads 0% until cleaning is in progress or completed.
+                unsortedList = unsortedList.OrderBy(f => f.cabinCleaningServiceInProgress || f.cabinCleaningServiceCompleted ? f.TrashBagRemovalPercentage : 0f).ToArray();
+                break;
+
             case SortingOptions.NotificationStatus:
-                unsortedList = unsortedList.OrderBy(f => Singleton<NotificationController>.Instance.GetNotificationsByObjectReference(f.ReferenceBytes)).ToArray();
+                unsortedList = unsortedList.OrderBy(f => Singleton<NotificationController>.Instance.GetNotificationsByObjectReference(f.ReferenceBytes).Length).ToArray();
                 break;
         }
 

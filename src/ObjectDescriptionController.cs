@@ -80,7 +80,8 @@ public static class ObjectDescriptionController
     }
 
     /// <summary>
-    /// Returns a reference to the first cached room description.
+    /// Returns the cached room description: the baggage claim room for baggage claim areas, the
+    /// generic room for every other room type.
     /// </summary>
     /// <param name="roomType"></param>
     /// <returns></returns>
@@ -89,7 +90,7 @@ public static class ObjectDescriptionController
         for (int i = 0; i < listOfObjects.Count; i++)
         {
             PlaceableObject _description = listOfObjects[i];
-            if (_description is PlaceableRoom)
+            if (_description is PlaceableRoom && (_description is BaggageClaimRoom) == (roomType == RoomType.BaggageClaimArea))
             {
                 return _description;
             }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -146,5 +148,30 @@ public class BuildPlacementTests : IDisposable
         Assert.Equal(0, data.Count);
         Assert.Equal(funds + 50f, world.Economy.economyData.funds);
         Assert.Empty(world.Errors);
+    }
+
+    private static GameObject Described<T>() where T : PlaceableObject
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        go.AddComponent<T>();
+        return go;
+    }
+
+    [Fact]
+    public void BuildMenuDescribesBaggageClaimAreasByTheirOwnRoomPrefab()
+    {
+        BuildingController buildings = BuildingController.Instance;
+        buildings.genericZone = Described<GenericZone>();
+        buildings.specificZone = Described<SpecificZone>();
+        buildings.room = Described<PlaceableRoom>();
+        buildings.baggageClaimRoom = Described<BaggageClaimRoom>();
+        // The descriptions are cached once per process: take them again from these prefabs.
+        List<PlaceableObject> cached = (List<PlaceableObject>)typeof(ObjectDescriptionController).GetField("listOfObjects", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        cached.Clear();
+        typeof(ObjectDescriptionController).GetMethod("GenerateZoneAndRoomDescriptions", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+
+        Assert.Same(buildings.baggageClaimRoom.GetComponent<BaggageClaimRoom>(), ObjectDescriptionController.GetObjectDescription(Enums.RoomType.BaggageClaimArea));
+        Assert.Same(buildings.room.GetComponent<PlaceableRoom>(), ObjectDescriptionController.GetObjectDescription(Enums.RoomType.Bathroom));
     }
 }

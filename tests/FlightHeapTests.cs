@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Nodes;
 using UnityEngine;
 using Xunit;
@@ -52,5 +53,17 @@ public class FlightHeapTests : IDisposable
         while (heap.Count > 0)
             order.Add(data[heap.RemoveFirst()].fCost);
         Assert.Equal(new[] { 1, 2, 3, 5, 7, 8 }, order);
+    }
+
+    [Fact]
+    public void DynamicArrayRemovingAMiddleIndexKeepsEveryOtherItem()
+    {
+        DynamicArray<string> items = new DynamicArray<string>(8);
+        items.AddRange(new[] { "a", "b", "c", "d" });
+
+        items.Remove(1);
+
+        Assert.Equal(3, items.Length);
+        Assert.Equal(new[] { "a", "c", "d" }, items.ToArray().OrderBy(item => item));
     }
 }

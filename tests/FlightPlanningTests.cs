@@ -180,4 +180,46 @@ public class FlightPlanningTests : IDisposable
         for (int i = 0; i < 5; i++)
             Assert.Same(open, flight.GetRandomBoardingDesk(true));
     }
+
+    // A flight whose aircraft holds the given meals and waste (of 100 seats), being cleaned.
+    private CommercialFlightModel ServicedFlight(int meals, int waste)
+    {
+        CommercialFlightModel flight = Flight();
+        flight.currentTotalNbrOfDepartingPassengers = 100;
+        GameObject go = new GameObject("Aircraft");
+        go.SetActive(false);
+        flight.Aircraft = go.AddComponent<AircraftController>();
+        flight.Aircraft.am = new AircraftModel { maxPax = 200, modelSerialized = new AircraftModelSerialized() };
+        flight.Aircraft.am.CurrentCateringMealsStored = meals;
+        flight.Aircraft.am.CurrentWasteStored = waste;
+        flight.cabinCleaningServiceInProgress = true;
+        return flight;
+    }
+
+    [Theory]
+    [InlineData("CateringStatus")]
+    [InlineData("CleaningStatus")]
+    [InlineData("NotificationStatus")]
+    public void FlightProcessPanelSortsByTheServiceAndNotificationColumns(string column)
+    {
+        PeopleWorld.AddWith<DataPlaceholderUI>(ui =>
+        {
+            PeopleWorld.FillArrays(ui);
+            ui.notificationTypeIcons = new Sprite[10];
+        });
+        PeopleWorld.AddWith<DataPlaceholderColors>(PeopleWorld.FillArrays);
+        PeopleWorld.Add<NotificationController>().InitializeNotificationSystem();
+        // Meals 60, 20, 40 of 100; cleaning done 90%, 30%, 60%; notifications 2, 0, 1.
+        CommercialFlightModel most = ServicedFlight(60, 10), least = ServicedFlight(20, 70), middle = ServicedFlight(40, 40);
+        foreach (string text in new[] { "Fire on board", "Bird strike" })
+            NotificationController.Instance.SpawnNotification(Enums.NotificationType.Emergency, Vector3.zero, false, most.ReferenceBytes, text, Enums.NotificationOnClickAction.None, true);
+        NotificationController.Instance.SpawnNotification(Enums.NotificationType.Emergency, Vector3.zero, false, middle.ReferenceBytes, "Fire on board", Enums.NotificationOnClickAction.None, true);
+
+        FlightProcessPanelUI panel = new GameObject("FlightProcessPanel").AddComponent<FlightProcessPanelUI>();
+        object sorting = Enum.Parse(typeof(FlightProcessPanelUI).GetNestedType("SortingOptions", BindingFlags.NonPublic), column);
+        CommercialFlightModel[] sorted = (CommercialFlightModel[])typeof(FlightProcessPanelUI).GetMethod("SortList", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(panel, new object[] { new[] { most, least, middle }, sorting, true });
+
+        Assert.Equal(new[] { least, middle, most }, sorted);
+    }
 }
