@@ -1031,8 +1031,8 @@ public class TrailerController : MonoBehaviour, IGameWorldClickHandler, ITransfo
     }
 
     /// <summary>
-    /// Applies the change even when isInside is unchanged, and doesn't refresh floor visibility of
-    /// cargo.
+    /// Applies the change to every trailer down the chain even when isInside is unchanged, and
+    /// doesn't refresh floor visibility of the trailers or their cargo.
     /// </summary>
     public void ForceSpriteMaterials(Material materialToSet, bool isInside)
     {
@@ -1047,7 +1047,12 @@ public class TrailerController : MonoBehaviour, IGameWorldClickHandler, ITransfo
 
             if (currentAttachedTrailer != null)
             {
-                currentAttachedTrailer.UpdateSpriteMaterials(materialToSet, isInside);
+                currentAttachedTrailer.ForceSpriteMaterials(materialToSet, isInside);
+
+                if (TrailerAttachesByLink)
+                {
+                    currentTrailerLink.GetComponent<SpriteRenderer>().material = materialToSet;
+                }
             }
         }
     }

@@ -232,12 +232,11 @@ public class VehicleDoorManager : MonoBehaviour
         for (int i = 0; i < doorsToFlipX.Length; i++)
         {
             doorsToFlipX[i].flipX = value;
-            // These sprites flip on X but their position is still mirrored on Y, the same rule as
-            // the loop above.
-            float yVal = doorsToFlipX[i].transform.localPosition.y;
-            if ((value && yVal < 0) || (!value && yVal > 0))
+            // The same rule as the loop above, on X.
+            float xVal = doorsToFlipX[i].transform.localPosition.x;
+            if ((value && xVal < 0) || (!value && xVal > 0))
             {
-                doorsToFlipX[i].transform.localPosition = doorsToFlipX[i].transform.localPosition.SetY(yVal *= -1);
+                doorsToFlipX[i].transform.localPosition = doorsToFlipX[i].transform.localPosition.SetX(xVal *= -1);
             }
         }
     }

@@ -31,7 +31,7 @@ internal static class BaggageWorld
     /// <summary>The baggage cart prefab the traffic controller hitches to service trucks: its chassis, the
     /// slots bags ride in, its hitch points and the points bags are handed on and off at; with the link
     /// prefab a cart is towed by.</summary>
-    private static void BaggageCartPrefab(VehicleWorld world)
+    public static void BaggageCartPrefab(VehicleWorld world)
     {
         GameObject go = new GameObject("BaggageCart");
         go.SetActive(false);

@@ -59,6 +59,48 @@ public class VehicleServiceTests : IDisposable
     }
 
     [Fact]
+    public void ABusThatTurnsAroundMirrorsTheDoorsItFlipsOnXAcrossX()
+    {
+        BusController bus = world.Truck<BusController>(Enums.VehicleType.Bus, p => world.Traffic.busPrefab = p);
+        bus.canFlipSprites = true;
+        Transform door = bus.doorManager.frontDoorPoints[0];
+        door.localPosition = new Vector3(-1, 1, 0);
+        bus.doorManager.doorsToFlipX = new[] { door.gameObject.AddComponent<SpriteRenderer>() };
+        bus.doorManager.doorsToFlipY = new SpriteRenderer[0];
+
+        bus.FlipSprites(true);
+
+        Assert.True(bus.doorManager.doorsToFlipX[0].flipX);
+        Assert.Equal(new Vector3(1, 1, 0), door.localPosition);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
+    public void ForcedMaterialsReachEveryCartAndLinkOfAChainAlreadyInside()
+    {
+        BaggageWorld.BaggageCartPrefab(world);
+        TrailerController first = world.Traffic.SpawnTrailer(Enums.TrailerType.BaggageCart);
+        first.AttachTrailer(Enums.TrailerType.BaggageCart, 2, Color.white, 0);
+        first.isInside = true;
+        Material forced = new Material((Shader)null);
+
+        first.ForceSpriteMaterials(forced, true);
+
+        FieldInfo link = typeof(TrailerController).GetField("currentTrailerLink", BindingFlags.Instance | BindingFlags.NonPublic);
+        TrailerController cart = first;
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Same(forced, cart.transform.Find("Sprite/Chassie").GetComponent<SpriteRenderer>().sharedMaterial);
+            if (i < 2)
+            {
+                Assert.Same(forced, ((GameObject)link.GetValue(cart)).GetComponent<SpriteRenderer>().sharedMaterial);
+                cart = world.Traffic.GetTrailerByReferenceID<TrailerController>(cart.TrailerModel.attachedChildTrailerReferenceID);
+            }
+        }
+        world.AssertNoErrors();
+    }
+
+    [Fact]
     public void InstantSpawnsJoinTheQueueBehindItsHeadAndFluidTrucksWaitForACheckpoint()
     {
         FuelTruckController truck = world.FuelTruck();
