@@ -191,6 +191,7 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
         }
 
         Singleton<TimeController>.Instance.Subscribe((IObserverMinutesTime)this);
+        Singleton<TimeController>.Instance.Subscribe((IObserverDaysTime)this);
         Singleton<TimeController>.Instance.Subscribe((IObserverYearsTime)this);
         Singleton<ProgressionManager>.Instance.Subscribe(this);
 
@@ -890,7 +891,7 @@ public class AirportRatingManager : Singleton<AirportRatingManager>, IObserverMi
         var rating = GetRating(Enums.RatingType.AverageSecurityRating);
 
         //On security ratings below 50%, we start warning the player to increase their security rating.
-        if (rating <= 0.5f) {
+        if (rating < 0.5f) {
             //If under 30%, high chance of getting an email
             if (rating <= 0.3f && Utils.ChanceOccured(0.5f)) {
                 Singleton<EmailController>.Instance.GenerateSecurityWarning();

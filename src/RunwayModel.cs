@@ -1023,12 +1023,12 @@ public class RunwayModel : PlaceableStructure, IFoundation, IMultiSelectable, IG
 			for (int i = 0; i < selected.Length; i++)
 			{
 				RunwayModel runway = (RunwayModel)selected[i];
-				// In multi-select, the first runway that cannot afford the upgrade or already has
-				// that surface stops the loop. Runways earlier in the loop stay upgraded and paid
-				// for.
-				if (!runway.CanUpgrade(runway.GetUpgradeCost(foundationType))) { return; }
+				// In multi-select, a runway that already has that surface is skipped before it is
+				// charged, and the first runway that cannot afford the upgrade stops the loop.
+				// Runways earlier in the loop stay upgraded and paid for.
+				if (runway.Foundation == foundationType) { continue; }
 
-				if (runway.Foundation == foundationType) { return; }
+				if (!runway.CanUpgrade(runway.GetUpgradeCost(foundationType))) { return; }
 
 				// The operations cost is taken off at the old quality and added back at the new
 				// one, so the running total follows the surface change.

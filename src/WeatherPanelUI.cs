@@ -240,9 +240,9 @@ public class WeatherPanelUI : MonoBehaviour, IPanel
                     displayedTime = Utils.GetTimeBasedOnUnitSystem(time, GameSettingManager.AmPM);
                 }
 
-                // The icon uses the day's average state and only picks its day or night variant
-                // from the slot's time, so every row of one day shows the same weather state.
-                currentWeatherForecastedStateIcons[i].sprite = Singleton<WeatherController>.Instance.GetWeatherIcon(currentWeatherDay.averageWeatherDayData.weatherState, Singleton<TimeController>.Instance.GetDayStateAtTime(time));
+                // The icon uses the slot's own state and picks its day or night variant from the
+                // slot's time.
+                currentWeatherForecastedStateIcons[i].sprite = Singleton<WeatherController>.Instance.GetWeatherIcon(currentWeatherData.weatherState, Singleton<TimeController>.Instance.GetDayStateAtTime(time));
                 Utils.AttemptEnableDisableGameObject(currentWeatherForecastedStateIcons[i].transform.Find("SevereIcon"), canUpdateForecastedWeather && currentWeatherData.isSevere);
                 // TMP rich-text bold tags frame the time and the separators.
                 currentWeatherForecastedTexts[i].text = "<b>" + displayedTime + ":</b> " + currentWeatherData.TemperatureString + " <b>-</b> " + currentWeatherData.WindSpeedKnotsString + " <b>-</b> " + currentWeatherData.PrecipitationAmountString + " (" + currentWeatherData.PrecipitationChanceString + ")";

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +19,11 @@ public class OpsRunwayTests : IDisposable
     private static RunwayModel Runway()
     {
         AddProgressionAndRating();
+        return UnratedRunway();
+    }
+
+    private static RunwayModel UnratedRunway()
+    {
         RunwayModel runway = VehicleWorld.Structure<RunwayModel>(Enums.StructureType.Runway, go =>
         {
             VehicleWorld.Child(go.transform.Find("Sprite").gameObject, "DirectionArrow").AddComponent<SpriteRenderer>();
@@ -71,6 +79,49 @@ public class OpsRunwayTests : IDisposable
         Assert.Equal(1f, runway.Condition);
         Assert.False(runway.isBroken);
         Assert.Empty(NotificationController.Instance.GetNotificationsByObjectReferenceAsList(runway.ReferenceBytes));
+        world.AssertNoErrors();
+    }
+
+    /// <summary>The upgrade panel with its option list and the option row it copies, as the scene holds them.</summary>
+    private static void UpgradePanel()
+    {
+        GameObject row = new GameObject("UpgradeContainer");
+        row.AddComponent<RectTransform>();
+        UiWorld.Child<TextMeshProUGUI>(row.transform, "UpgradeText");
+        UiWorld.Child<TextMeshProUGUI>(row.transform, "PriceText");
+        row.AddComponent<StructureUpgradeContainerUI>();
+        GameObject panel = new GameObject("StructureUpgradePanel");
+        panel.SetActive(false);
+        panel.AddComponent<RectTransform>();
+        UiWorld.Child<RectTransform>(panel.transform, "DataDisplay/Upgrades/ContainerList/List");
+        panel.AddComponent<StructureUpgradeUI>().upgradeContainer = row;
+        panel.SetActive(true);
+    }
+
+    [Fact]
+    public void DowngradingSeveralSelectedRunwaysChargesOnlyThoseNotYetOnThatSurface()
+    {
+        RunwayModel paved = Runway();
+        paved.Foundation = Enums.FoundationType.Asphalt;
+        paved.runwayMiddle = VehicleWorld.Child(paved.gameObject, "Middle").AddComponent<SpriteRenderer>();
+        paved.runwayEnds = paved.runwayAimsA = paved.runwayAimsB = new SpriteRenderer[0];
+        world.Root.AddComponent<DataPlaceholderStructures>();
+        RunwayModel grass = UnratedRunway();
+        UpgradePanel();
+        // The player picks the paved runway, then the grass one, and takes the first one's grass option.
+        List<IMultiSelectable> selected = (List<IMultiSelectable>)typeof(SelectionController)
+            .GetField("multipleSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SelectionController.Instance);
+        selected.Add(paved);
+        selected.Add(grass);
+        EconomyController economy = EconomyController.Instance;
+        float funds = economy.economyData.funds;
+        float cost = paved.GetUpgradeCost(Enums.FoundationType.Grass);
+
+        paved.UpgradeRunway(Enums.FoundationType.Grass);
+
+        Assert.Equal(Enums.FoundationType.Grass, paved.Foundation);
+        Assert.Equal(Enums.FoundationType.Grass, grass.Foundation);
+        Assert.Equal(funds - cost, economy.economyData.funds, 2);
         world.AssertNoErrors();
     }
 }

@@ -75,6 +75,25 @@ public class PaxQueueTests : IDisposable
     }
 
     [Fact]
+    public void DynamicQueueNodeStaysTakenWhileAnotherOfItsQueuersStandsOnIt()
+    {
+        CheckInDeskController desk = MannedDesk();
+        Nodes.PersonNode node = GridManager.GetPersonNodeFromPosition(new Vector3(10, 6, 0));
+        PassengerController first = PaxWorld.Passenger(node.worldPosition);
+        PassengerController second = PaxWorld.Passenger(node.worldPosition);
+        PassengerController next = PaxWorld.Passenger(new Vector3(10, 5, 0));
+        node.Occupy(first.ReferenceBytes, desk.ReferenceBytes);
+        node.Occupy(second.ReferenceBytes, desk.ReferenceBytes);
+
+        // One of the two steps off: the other still holds the node for the desk's queue.
+        node.Unoccupy(first.ReferenceBytes, desk.ReferenceBytes);
+        Assert.True(node.IsOccupied(next.ReferenceBytes, desk.ReferenceBytes));
+
+        node.Unoccupy(second.ReferenceBytes, desk.ReferenceBytes);
+        Assert.False(node.IsOccupied(next.ReferenceBytes, desk.ReferenceBytes));
+    }
+
+    [Fact]
     public void PointOfAVanishedOccupantIsOfferedAgainAfterVerification()
     {
         CheckInDeskController desk = MannedDesk();

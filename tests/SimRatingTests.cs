@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 public class SimRatingTests : IDisposable
@@ -60,5 +61,23 @@ public class SimRatingTests : IDisposable
             Assert.Equal(passengers, (int)SimWorld.Call(rating, "ReportPassengersLastYear"));
             Assert.Equal(passengers / 100, (int)SimWorld.Call(rating, "ReportAircraftHandledLastYear"));
         }
+    }
+
+    [Fact]
+    public void LowSecurityRatingBringsFinesAsTheDaysPass()
+    {
+        world.Root.AddComponent<EmailController>().InitializeEmailSystem();
+        EconomyController economy = Singleton<EconomyController>.Instance;
+        // Between 0.3 and 0.5 no warning comes first: each day has a one in four chance of a fine.
+        rating.GetAirportRatingData().averageSecurityRating = 0.4f;
+
+        for (int day = 0; day < 60 && economy.HourlyEconomy.fines == 0f; day++)
+        {
+            world.Time.UpdateTimeObservers(Enums.TimeUnit.Day);
+            EngineLoop.RunFrames(3);
+        }
+
+        Assert.True(economy.HourlyEconomy.fines > 0f);
+        world.AssertNoErrors();
     }
 }

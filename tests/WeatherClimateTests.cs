@@ -125,4 +125,51 @@ public class WeatherClimateTests : IDisposable
             Directory.Delete(root, true);
         }
     }
+
+    /// <summary>The weather panel with the icons and texts its InitializePanel looks up, and the given number of
+    /// forecast rows (an icon with its hidden severe marker, then a text) under each weather list.</summary>
+    private static WeatherPanelUI WeatherPanel(int rows)
+    {
+        GameObject panel = new GameObject("WeatherPanel");
+        UiWorld.Child<TMPro.TextMeshProUGUI>(UiWorld.Child<RectTransform>(panel.transform, "AccessDisplay"), "Text");
+        UiWorld.Child<UnityEngine.UI.Image>(panel.transform, "WeatherDisplay/ForecastedWeather/Background");
+        foreach (string side in new[] { "CurrentWeather", "ForecastedWeather" })
+        {
+            Transform display = UiWorld.Child<RectTransform>(panel.transform, "WeatherDisplay/" + side);
+            UiWorld.Child<UnityEngine.UI.Image>(display, "StateIcon/SevereIcon");
+            foreach (string field in new[] { "State", "Temp", "Precep", "Wind", "Humidity", "Pressure" })
+            {
+                UiWorld.Child<UnityEngine.UI.Image>(display, field + "Icon");
+                UiWorld.Child<TMPro.TextMeshProUGUI>(display, field + "Text");
+            }
+            for (int i = 0; i < rows; i++)
+            {
+                UiWorld.Child<UnityEngine.UI.Image>(display, "ForecastedDisplay/WeatherList/Row" + i + "/Icon");
+                UiWorld.Child<UnityEngine.UI.Image>(display, "ForecastedDisplay/WeatherList/Row" + i + "/Icon/SevereIcon").gameObject.SetActive(false);
+                UiWorld.Child<TMPro.TextMeshProUGUI>(display, "ForecastedDisplay/WeatherList/Row" + i + "/Text");
+            }
+        }
+        WeatherPanelUI weatherPanel = panel.AddComponent<WeatherPanelUI>();
+        weatherPanel.InitializePanel();
+        return weatherPanel;
+    }
+
+    [Fact]
+    public void TodaysForecastRowsShowTheirOwnSlotsWeather()
+    {
+        Station(hour => 15f);
+        weather.LaunchGameWorldClimate();
+        world.Root.AddComponent<DataPlaceholder>().weatherIconSprites = Array.ConvertAll(new int[25], _ => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
+        AirportController.Instance.hasSmallWeatherStation = true;
+        WeatherPanelUI panel = WeatherPanel(1);
+        // A sunny day with rain in the slot after the current one.
+        WeatherDay today = weather.GetCurrentWeatherDay();
+        today.averageWeatherDayData.weatherState = Enums.WeatherState.Clear;
+        today.weatherList[1].weatherData.weatherState = Enums.WeatherState.Rain;
+
+        panel.UpdatePanel();
+
+        UnityEngine.UI.Image rowIcon = panel.transform.Find("WeatherDisplay/CurrentWeather/ForecastedDisplay/WeatherList/Row0/Icon").GetComponent<UnityEngine.UI.Image>();
+        Assert.Same(weather.GetWeatherIcon(Enums.WeatherState.Rain, Enums.DayState.Noon), rowIcon.sprite);
+    }
 }

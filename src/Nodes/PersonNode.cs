@@ -66,7 +66,8 @@ namespace Nodes
         
         [NonSerialized] public INodeInteractable iNodeInteractable;
         private HashSet<byte[]> occupyingObjectReferenceIDs;
-        private HashSet<byte[]> queueObjectReferenceIDs;
+        // Keyed by occupant, holding the queue each occupant stands here for.
+        private Dictionary<byte[], byte[]> queueObjectReferenceIDs;
 
         [NonSerialized] public IndexWrapper terminalIndex;
         [NonSerialized] public IndexWrapper genericIndex;
@@ -301,7 +302,7 @@ namespace Nodes
             // Byte-array IDs need a content comparer. The default one compares references, and
             // equal IDs would not match.
             occupyingObjectReferenceIDs ??= new HashSet<byte[]>(new ByteEqualityComparer());
-            queueObjectReferenceIDs ??= new HashSet<byte[]>(new ByteEqualityComparer());
+            queueObjectReferenceIDs ??= new Dictionary<byte[], byte[]>(new ByteEqualityComparer());
         }
         public int CompareTo(PersonNode other) => CompareItemTo(other);
         public new int CompareItemTo(PersonNode other) => base.CompareItemTo(other);
@@ -313,7 +314,7 @@ namespace Nodes
         {
             InstantiateList();
             occupyingObjectReferenceIDs.Add(occupyingObjectReferenceID);
-            queueObjectReferenceIDs.Add(queueObjectReferenceID);
+            queueObjectReferenceIDs[occupyingObjectReferenceID] = queueObjectReferenceID;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool IsOccupied(byte[] occupyingObjectReferenceID, byte[] queueObjectReferenceID)
@@ -321,7 +322,7 @@ namespace Nodes
             InstantiateList();
             // The node is blocked only for a queue that is listed here, and only when this
             // occupant is not already recorded.
-            if (queueObjectReferenceIDs.Contains(queueObjectReferenceID)) return occupyingObjectReferenceIDs.Contains(occupyingObjectReferenceID)? false : true;
+            if (queueObjectReferenceIDs.Values.Contains(queueObjectReferenceID, queueObjectReferenceIDs.Comparer)) return occupyingObjectReferenceIDs.Contains(occupyingObjectReferenceID)? false : true;
             return false;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -329,7 +330,9 @@ namespace Nodes
         {
             InstantiateList();
             occupyingObjectReferenceIDs.Remove(occupyingObjectReferenceID);
-            queueObjectReferenceIDs.Remove(queueObjectReferenceID);
+            // Only this occupant's entry goes, so its queue stays listed while another occupant
+            // of that queue remains.
+            queueObjectReferenceIDs.Remove(occupyingObjectReferenceID);
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool IsOccupiedBySelf(byte[] occupyingObjectReferenceID)
