@@ -543,10 +543,6 @@ public class StandUI : MonoBehaviour, IObjectPanel<StandModel>, IObserverOnActiv
 
         airlineDropdown.AddOptions(dropDownOptions);
 
-        // Listeners are cleared before the options are rebuilt, so setting the value below also
-        // fires SetAirlineStand with the stand's current airline.
-        airlineDropdown.onValueChanged.AddListener(delegate { SetAirlineStand(airlineDropdown.value); });
-
         // Update the local vars
         bool existsInDropdown = false;
         // Starts at 1 because index 0 is the None option, which has no matching airline.
@@ -580,6 +576,10 @@ public class StandUI : MonoBehaviour, IObjectPanel<StandModel>, IObserverOnActiv
                 airlineDropdown.captionText.text = dropDownOptions[0];
             }
         }
+
+        // Added only after the value is set from the stand, so loading the dropdown does not
+        // fire SetAirlineStand and rewrite the selected stands' airline.
+        airlineDropdown.onValueChanged.AddListener(delegate { SetAirlineStand(airlineDropdown.value); });
     }
     #endregion
 

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Steamworks;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class FlightPlanningTests : IDisposable
@@ -221,5 +224,47 @@ public class FlightPlanningTests : IDisposable
             .Invoke(panel, new object[] { new[] { most, least, middle }, sorting, true });
 
         Assert.Equal(new[] { least, middle, most }, sorted);
+    }
+
+    [Fact]
+    public void AirlineListOfSeveralSelectedStandsOpensWithoutChangingTheirAirlines()
+    {
+        new GameObject("UI").AddComponent<DataPlaceholderUI>();
+        new GameObject("Selection").AddComponent<SelectionController>();
+        BusinessController.Instance.AddToBusinessList(airline);
+        airline.contract.isAccepted = true;
+        StandModel shown = Stand();
+        shown.acceptOnlyAirline = airline.referenceID;
+        StandModel open = Stand();
+        foreach (StandModel stand in new[] { shown, open })
+        {
+            // The stand's place and outline, which rebranding looks for logotypes within.
+            stand.overlay = VehicleWorld.Child(stand.gameObject, "Overlay").AddComponent<OverlayHandler>();
+            VehicleWorld.Boundary(stand.gameObject, 1);
+            stand.boundary = stand.transform.Find("Boundary").GetComponent<BoundaryHandler>();
+            Transform border = stand.boundary.transform.Find("Border");
+            stand.boundary.border = new Boundary(BoundaryHandler.BoundaryType.Border, border.GetChild(0), border.GetChild(1), border.gameObject);
+        }
+        List<IMultiSelectable> selected = (List<IMultiSelectable>)typeof(SelectionController)
+            .GetField("multipleSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(SelectionController.Instance);
+        selected.Add(shown);
+        selected.Add(open);
+        // The stand panel's airline list, as its set-up finds it.
+        StandUI panel = new GameObject("StandPanel").AddComponent<StandUI>();
+        TMP_Dropdown dropdown = UiWorld.Child<TMP_Dropdown>(panel.transform, "InteractionDisplay/AirlineDropdown");
+        dropdown.captionText = UiWorld.Child<TextMeshProUGUI>(dropdown.transform, "Label");
+        dropdown.captionImage = UiWorld.Child<Image>(dropdown.transform, "Logo");
+        dropdown.itemImage = UiWorld.Child<Image>(dropdown.transform, "Template/Item/Logo");
+        VehicleWorld.SetField(panel, "airlineDropdown", dropdown);
+        panel.stand = shown;
+
+        SimWorld.Call(panel, "LoadAirlineDropdown");
+
+        Assert.Equal(airline.businessName, dropdown.captionText.text);
+        Assert.Equal(airline.referenceID, shown.acceptOnlyAirline);
+        Assert.Equal("", open.acceptOnlyAirline);
+        // Choosing "none" in the list still clears the airline of every selected stand.
+        dropdown.value = 0;
+        Assert.Equal("", shown.acceptOnlyAirline);
     }
 }
