@@ -29,6 +29,7 @@ public class DestinationDisplayUI : MonoBehaviour {
 		destinationCityText.text = ticket.route.ToAirport.city.cityName;
 		destinationIATACodeText.text = ticket.route.ToAirport.airportIATACode;
 		flightNbrText.text = ticket.flightNbr;
+		dateText.text = TimeController.Instance.GetCurrentWorldTime().ToShortDateString();
 
 		Utils.AttemptEnableDisableGameObject(codeText.gameObject, true);
 		Utils.AttemptEnableDisableGameObject(destinationCityText.gameObject, true);

@@ -105,6 +105,8 @@ public class DevelopmentConsoleController : MonoBehaviour
 
         functionKeywords.Add("locate vehicle ");
 
+        functionKeywords.Add("locate vehicle plate ");
+
         functionKeywords.Add("locate aircraft ");
 
         functionKeywords.Add("locate object ");
@@ -246,9 +248,9 @@ public class DevelopmentConsoleController : MonoBehaviour
 
     /// <summary>
     /// Entry point for a typed line. The input is echoed to the log first, so it appears above any
-    /// reply. Then, in order: function keywords (by prefix), cheat codes (exact match, only if no
-    /// function matched), and chat keywords (substring, only if neither matched). If nothing
-    /// matches, an error entry is logged.
+    /// reply. Then, in order: function keywords (the longest one the input starts with), cheat
+    /// codes (exact match, only if no function matched), and chat keywords (substring, only if
+    /// neither matched). If nothing matches, an error entry is logged.
     /// </summary>
     public void ProcessConsoleInput(string consoleInput)
     {
@@ -259,6 +261,7 @@ public class DevelopmentConsoleController : MonoBehaviour
         bool foundSmartKeyword = false;
 
         string subString = "";
+        string matchedKeyword = null;
 
         // True keywords, while incomplete input are currently ignored.
         for (int i = 0; i < consoleInput.Length; i++)
@@ -271,15 +274,18 @@ public class DevelopmentConsoleController : MonoBehaviour
                 {
                     foundFunction = true;
 
-                    // Attempt to execute input keyword
-                    this.AttemptExecuteFunction(functionKeywords[j], consoleInput);
+                    // Longer prefixes are still tested on later iterations, so the longest
+                    // keyword the input starts with is the one executed below.
+                    matchedKeyword = functionKeywords[j];
 
-                    // Only stops the keyword scan for this prefix length. Longer prefixes are
-                    // still tested on later iterations.
                     break;
                 }
             }
         }
+
+        // Attempt to execute input keyword
+        if (foundFunction)
+            this.AttemptExecuteFunction(matchedKeyword, consoleInput);
 
         if (!foundFunction)
         {

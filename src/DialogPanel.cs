@@ -84,12 +84,19 @@ public class DialogPanel : MonoBehaviour, IPointerClickHandler
 
     public void ShowMessagePanel(string message, bool suppressDefaultAudioEmission = false, TextAlignmentOptions alignment = TextAlignmentOptions.Center)
     {
+        // Puts back the hide-only OK listener that an earlier action dialog replaced.
+        OKButton.onClick.RemoveAllListeners();
+        OKButton.onClick.AddListener(() =>
+        {
+            HidePanel();
+        });
+
         InvokeShowMessagePanel(message, suppressDefaultAudioEmission, alignment);
     }
 
     /// <summary>
     /// Action-taking overload: the OK button and Enter key both run the given action, replacing any
-    /// earlier OK listener for later dialogs too.
+    /// earlier OK listener until a plain message dialog restores the hide-only one.
     /// </summary>
     public void ShowMessagePanel(Action action, string message, bool suppressDefaultAudioEmission = false)
     {

@@ -15,6 +15,7 @@ public class ObjectLightHandler : MonoBehaviour, IObserverOnPlaced, IObserverOnB
     public Transform[] lights;
 
     private IToggleable[] lightsToggleable;
+    private Coroutine toggleLightsCoroutine;
 
     public Enums.LightingMode lightingMode;
     public bool lightsIsFolder;
@@ -161,6 +162,8 @@ public class ObjectLightHandler : MonoBehaviour, IObserverOnPlaced, IObserverOnB
             }
         }
 
+        if (toggleLightsCoroutine != null) StopCoroutine(toggleLightsCoroutine);
+
         // Inactive objects cannot run coroutines, so they always switch instantly.
         if (lightingMode == Enums.LightingMode.Instant || !allowTimedToggle || !gameObject.activeInHierarchy)
         {
@@ -171,7 +174,7 @@ public class ObjectLightHandler : MonoBehaviour, IObserverOnPlaced, IObserverOnB
         }
         else
         {
-            StartCoroutine(ToggleLightsTimed(value, invokedFromActivateDeactivate));
+            toggleLightsCoroutine = StartCoroutine(ToggleLightsTimed(value, invokedFromActivateDeactivate));
         }
 
         //For Updating custome lighting material

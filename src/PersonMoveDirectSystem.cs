@@ -242,6 +242,8 @@ public class PersonMoveDirectSystem : MonoBehaviour
             rotation = rotations,
             speed = speeds,
             target = targets,
+            targetRotation = targetRotations,
+            useTargetRotation = useTargetRotation,
             distance = distances,
             deltaTime = deltaT
         };

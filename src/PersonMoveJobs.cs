@@ -44,6 +44,8 @@ public struct RotateTowardsJob : IJobParallelFor
     [ReadOnly] public NativeArray<float> speed;
     [ReadOnly] public NativeArray<Vector3> target;
     [ReadOnly] public NativeArray<Vector3> position;
+    [ReadOnly] public NativeArray<Quaternion> targetRotation;
+    [ReadOnly] public NativeArray<TBool> useTargetRotation;
     public NativeArray<float> distance;
 
     public NativeArray<Quaternion> rotation;
@@ -53,7 +55,11 @@ public struct RotateTowardsJob : IJobParallelFor
     {
         // Below 0.1 units the heading is left as it is, which avoids jitter from atan2 on a vector
         // that is almost zero.
-        if (distance[i] > .1f)
+        if (distance[i] > .1f && useTargetRotation[i])
+        {
+            rotation[i] = Quaternion.Slerp(rotation[i], targetRotation[i], speed[i] * 2f * deltaTime);
+        }
+        else if (distance[i] > .1f)
         {
             Vector3 _vectorToTarget = target[i] - position[i];
             rotation[i] = Quaternion.Slerp(rotation[i],

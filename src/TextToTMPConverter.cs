@@ -70,10 +70,10 @@ public class TextToTMPConverter : MonoBehaviour
 			Color color = inputField.textComponent.color;
 			Text oldTextComponent = inputField.textComponent;
 			GameObject textObject = oldTextComponent.gameObject;
+			GameObject fieldObject = inputField.gameObject;
 			UnityEngine.Object.DestroyImmediate(inputField);
 			UnityEngine.Object.DestroyImmediate(oldTextComponent);
-			// Adds the TMP_InputField to this object, not to the object of the replaced field.
-			TMP_InputField tmp_InputField = base.gameObject.AddComponent<TMP_InputField>();
+			TMP_InputField tmp_InputField = fieldObject.AddComponent<TMP_InputField>();
 			tmp_InputField.textComponent = textObject.AddComponent<TextMeshProUGUI>();
 			TMP_FontAsset font;
 			if (this.GetTMPFont(name, out font))

@@ -238,6 +238,7 @@ public class TrailerController : MonoBehaviour, IGameWorldClickHandler, ITransfo
             if (currentAttachedTrailer != null)
             {
                 currentAttachedTrailer.RemoveSelf();
+                Destroy(currentTrailerLink?.gameObject);
             }
         }
 

@@ -358,6 +358,7 @@ public abstract class VehicleController : MonoBehaviour, IGameWorldClickHandler,
                 if (currentAttachedTrailer != null)
                 {
                     currentAttachedTrailer.RemoveSelf();
+                    Destroy(currentTrailerLink?.gameObject);
                 }
             }
             StopAllCoroutines();

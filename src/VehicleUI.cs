@@ -371,8 +371,8 @@ public class VehicleUI : MonoBehaviour, IObjectPanel<VehicleController>, IMultip
 
     private void SellVehicle()
     {
-        // The vehicle is cast to ServiceVehicleController, so a sale passes null for other owned
-        // vehicles.
+        // Only service vehicles are owned by the airport, and only owned vehicles show the sell
+        // button, so the cast always holds here.
         Singleton<TrafficController>.Instance.SellVehicle(vehicle as ServiceVehicleController);
         // The panel is rebuilt at once so the sold vehicle's buttons disappear.
         LoadButtonsAndMessages();

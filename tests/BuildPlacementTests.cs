@@ -150,6 +150,35 @@ public class BuildPlacementTests : IDisposable
         Assert.Empty(world.Errors);
     }
 
+    [Fact]
+    public void LightsHiddenWhileATimedSwitchOnIsUnderWayStayOff()
+    {
+        // The game controller is not launched: its Start, which would start the whole game, stays off.
+        world.Root.GetComponent<GameController>().enabled = false;
+        VehicleWorld.SetField(world.Root.AddComponent<LightController>(), "sun", new GameObject("Sun").AddComponent<Light>());
+        AirportController.Instance.AirportData.tarmacLightsOnTimeHour = 0;
+        AirportDecoration decoration = BuildWorld.Prefab<AirportDecoration>();
+        decoration.isPlaced = decoration.isBuilt = decoration.isActivated = true;
+        GameobjectToggler[] lamps = { new GameObject("Lamp").AddComponent<GameobjectToggler>(), new GameObject("Lamp").AddComponent<GameobjectToggler>() };
+        GameObject lightsObject = new GameObject("Lights");
+        lightsObject.SetActive(false);
+        ObjectLightHandler lights = lightsObject.AddComponent<ObjectLightHandler>();
+        lights.parentObject = decoration;
+        lights.lights = new[] { lamps[0].transform, lamps[1].transform };
+        lights.lightingMode = Enums.LightingMode.Timed;
+        lights.spriteMaterialToToggle = new SpriteRenderer[0];
+        lights.meshRendererMaterialToToggle = new MeshRenderer[0];
+        lightsObject.SetActive(true);
+
+        // Activated, the lamps come on one by one; hidden meanwhile, all go off at once.
+        lights.NotifyOnActivate();
+        lights.NotifyOnShowHide(false);
+        EngineLoop.RunFrames(60);
+
+        Assert.False(lamps[0].state || lamps[1].state);
+        Assert.Empty(world.Errors);
+    }
+
     private static GameObject Described<T>() where T : PlaceableObject
     {
         GameObject go = new GameObject(typeof(T).Name);

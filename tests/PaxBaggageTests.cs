@@ -1,4 +1,5 @@
 using System;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,25 @@ public class PaxBaggageTests : IDisposable
         Assert.Equal(3, AirportController.Instance.AirportData.nbrBagsScanned);
         Assert.Equal(0, suspect.TransportableAssetModel.maxTierScanned);
         Assert.Equal(2, Stat(Enums.StatisticType.BaggageCorrectlyScanned));
+        Assert.Empty(world.Errors);
+    }
+
+    // The bag panel's destination tag, shown for an owner's ticket after a bag whose owner was not found.
+    [Fact]
+    public void BagTagShowsTodaysDateForATicketShownAfterAnOwnerNotFound()
+    {
+        GameObject display = new GameObject("DestinationDisplay");
+        foreach (string text in new[] { "CodeText", "DestinationCityText", "DestinationIATACodeText", "FlightNbrText", "DateText" })
+            VehicleWorld.Child(display, text).AddComponent<TextMeshProUGUI>();
+        VehicleWorld.Child(display, "NotFoundText");
+        DestinationDisplayUI tag = display.AddComponent<DestinationDisplayUI>();
+        tag.InitializeContainer();
+        Route route = new Route(1, 2, 500f) { ToAirport = new Airport { city = new City { cityName = "Northport" }, airportIATACode = "NPT" } };
+
+        tag.SetAsNotFound();
+        tag.SetValues(new Ticket(route, "AB123", "12C"));
+
+        Assert.Equal(TimeController.Instance.GetCurrentWorldTime().ToShortDateString(), display.transform.Find("DateText").GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(world.Errors);
     }
 

@@ -104,8 +104,9 @@ public class SecurityStationTests : IDisposable
         world.AssertNoErrors();
     }
 
-    // A carried bag put on the x-ray belt rides to the belt's end, is scanned on the way and is
-    // free to be picked up; a bag carrying a threat sets off the detection light.
+    // A carried bag put on the x-ray belt rides to the belt's end, keeping the turn it was laid
+    // down with, is scanned on the way and is free to be picked up; a bag carrying a threat sets
+    // off the detection light.
     [Fact]
     public void BagOnTheXRayBeltIsScannedOnItsWayToTheEndAndAThreatFlashesTheLight()
     {
@@ -126,6 +127,7 @@ public class SecurityStationTests : IDisposable
         Assert.True(EngineLoop.RunUntil(() => !bag.TransportableAssetModel.isInConveyorBeltSystem, 600));
         Assert.Equal(2, bag.TransportableAssetModel.maxTierScanned);
         Assert.Equal(station.XRaySystemAssetEndPoint.position.y, bag.Position.y, 1);
+        Assert.True(Quaternion.Angle(bag.moveData.targetRotation, bag.Rotation) < 1f);
         world.AssertNoErrors();
     }
 

@@ -92,6 +92,18 @@ public class UiConsoleTests : IDisposable
     }
 
     [Fact]
+    public void LocateVehiclePlateSearchesOnlyTheLicensePlates()
+    {
+        world.Root.AddComponent<TrafficController>();
+
+        console.ProcessConsoleInput("locate vehicle plate AB12");
+
+        List<LogEntry> entries = console.GetAllEntries();
+        Assert.Equal("locate vehicle plate AB12", entries[entries.Count - 2].logString);
+        Assert.Equal("FATAL ERROR: Could not find a vehicle with that license plate!", Last.logString);
+    }
+
+    [Fact]
     public void CheatCodesChangeTheEconomy()
     {
         EconomyController economy = world.AddEconomy();

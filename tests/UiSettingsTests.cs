@@ -176,6 +176,21 @@ public class UiSettingsTests : IDisposable
     }
 
     [Fact]
+    public void APlainMessageAfterAnActionMessageOnlyHidesOnOK()
+    {
+        DialogPanel dialog = Dialog();
+        int calls = 0;
+
+        dialog.ShowMessagePanel(() => calls++, "Terminal demolished.");
+        UiWorld.Click(DialogButton(dialog, "OKButton"));
+        dialog.ShowMessagePanel("Runway open.");
+        UiWorld.Click(DialogButton(dialog, "OKButton"));
+
+        Assert.Equal(1, calls);
+        Assert.False(dialog.isDisplayed);
+    }
+
+    [Fact]
     public void AColoredMessageShowsItsColorAndThePlainOneTheOriginal()
     {
         DialogPanel dialog = Dialog();
@@ -328,6 +343,22 @@ public class UiSettingsTests : IDisposable
         UiWorld.Click(audioButton);
         Assert.Equal((0.4f, 0.25f, 0f), (master.value, ui.value, music.value));
         Assert.Equal("40%", master.handleRect.GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
+    }
+
+    [Fact]
+    public void ConvertedInputFieldsStayOnTheirOwnObjects()
+    {
+        RectTransform form = UiWorld.Child<RectTransform>(canvas, "Form");
+        TextToTMPConverter converter = form.gameObject.AddComponent<TextToTMPConverter>();
+        InputField field = UiWorld.Child<InputField>(form, "NameInputField");
+        field.textComponent = UiWorld.Child<Text>(form, "NameInputField/Text");
+        field.textComponent.font = Font.CreateDynamicFontFromOSFont("Arial", 14);
+
+        converter.ConvertInputFields();
+
+        Assert.NotNull(form.Find("NameInputField").GetComponent<TMP_InputField>());
+        Assert.Null(form.GetComponent<TMP_InputField>());
         Assert.True(errors.Count == 0, string.Join("\n----\n", errors));
     }
 }

@@ -101,6 +101,22 @@ public class VehicleServiceTests : IDisposable
     }
 
     [Fact]
+    public void ARemovedCartTakesTheLinkToItsChildAlong()
+    {
+        BaggageWorld.BaggageCartPrefab(world);
+        TrailerController first = world.Traffic.SpawnTrailer(Enums.TrailerType.BaggageCart);
+        first.AttachTrailer(Enums.TrailerType.BaggageCart, 1, Color.white, 0);
+        GameObject link = (GameObject)typeof(TrailerController).GetField("currentTrailerLink", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(first);
+        Assert.NotNull(link);
+
+        first.RemoveSelf();
+        EngineLoop.RunFrames(1);
+
+        Assert.True(link == null);
+        world.AssertNoErrors();
+    }
+
+    [Fact]
     public void InstantSpawnsJoinTheQueueBehindItsHeadAndFluidTrucksWaitForACheckpoint()
     {
         FuelTruckController truck = world.FuelTruck();
